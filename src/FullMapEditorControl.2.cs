@@ -1,0 +1,540 @@
+using System.Windows.Forms;
+using Helpers.Streams;
+using System.Drawing.Imaging;
+using System.Collections;
+using System.Drawing.Drawing2D;
+using Ralrator.Entities;
+using Ralrator.tile;
+using Ralrator.ProjectFiles;
+using Ralrator.map;
+using Ralrator.fullmap;
+
+namespace Ralrator
+{
+    public partial class FullMapEditorControl : UserControl, SomeditVScrollable, MouseWheelControl
+    {
+        public void LoadFullMaps(ProjectFile project)
+        {
+            Form1.currentRom.Seek(GlobalOffsetsAndStuff.fullMapTriggerDefinitionsStart);
+
+            int[] doorDefinitionsPointers = new int[GlobalOffsetsAndStuff.numFullMaps];
+
+            for (int i = 0; i < GlobalOffsetsAndStuff.numFullMaps; i++)
+            {
+                doorDefinitionsPointers[i] = Form1.currentRom.ReadUInt16() + 0x80200;
+            }
+
+            Form1.currentRom.Seek(GlobalOffsetsAndStuff.fullMapPiecePlacementStart);
+
+            int[] piecePlacementPointers = new int[GlobalOffsetsAndStuff.numFullMaps];
+
+            for (int i = 0; i < GlobalOffsetsAndStuff.numFullMaps; i++)
+            {
+                piecePlacementPointers[i] = Form1.currentRom.ReadUInt16() + 0x80200;
+            }
+
+            Form1.currentRom.Seek(GlobalOffsetsAndStuff.fullMapObjectsStart);
+
+            int[] objectDefinitionsPointers = new int[GlobalOffsetsAndStuff.numFullMaps];
+
+            for (int i = 0; i < GlobalOffsetsAndStuff.numFullMaps; i++)
+            {
+                objectDefinitionsPointers[i] = Form1.currentRom.ReadUInt16() + 0x80200;
+            }
+
+            for (int i = 0; i < GlobalOffsetsAndStuff.numFullMaps-1; i++)
+            {
+                Ralrator.ProjectFiles.FullMapContainedFile fullMapFile = project.getFileById<Ralrator.ProjectFiles.FullMapContainedFile>(typeof(Ralrator.ProjectFiles.FullMapContainedFile), i);
+                bool mapAlreadyLoaded = false;
+                if (fullMapFile != null)
+                {
+                    Map tempMap = fullMapFile.decodeMap();
+                    if (tempMap != null)
+                    {
+                        LoggingServer.logDebug("Found map " + i,"map");
+                        allmaps[i] = tempMap;
+                        mapAlreadyLoaded = true;
+                        tempMap.modified = true;
+                    }
+                }
+                if (!mapAlreadyLoaded)
+                {
+                    if (project.hasProjectSettings("compositemap" + i + ".properties"))
+                    {
+                        Map yesMap = new Map();
+                        mapAlreadyLoaded = true;
+                        Ralrator.ProjectFiles.ProjectSettingsContainedFile mapFile = project.getProjectSettings("compositemap" + i + ".properties");
+                        int numBgPieces = int.Parse(mapFile.getProperty("numBgPieces"));
+                        for (int j = 0; j < numBgPieces; j++)
+                        {
+                            PiecePlacement tempPlacement = new PiecePlacement();
+                            tempPlacement.piecenum = ushort.Parse(mapFile.getProperty("bgPiece" + j + ".pieceNum"));
+                            tempPlacement.x = byte.Parse(mapFile.getProperty("bgPiece" + j + ".x"));
+                            tempPlacement.y = byte.Parse(mapFile.getProperty("bgPiece" + j + ".y"));
+                            tempPlacement.visibilityFlag = byte.Parse(mapFile.getProperty("bgPiece" + j + ".visFlag"));
+                            tempPlacement.visMinimum = byte.Parse(mapFile.getProperty("bgPiece" + j + ".visMin"));
+                            tempPlacement.visMaximum = byte.Parse(mapFile.getProperty("bgPiece" + j + ".visMax"));
+                            yesMap.bgpieces.Add(tempPlacement);
+                        }
+                        int numFgPieces = int.Parse(mapFile.getProperty("numFgPieces"));
+                        for (int j = 0; j < numFgPieces; j++)
+                        {
+                            PiecePlacement tempPlacement = new PiecePlacement();
+                            tempPlacement.piecenum = ushort.Parse(mapFile.getProperty("fgPiece" + j + ".pieceNum"));
+                            tempPlacement.x = byte.Parse(mapFile.getProperty("fgPiece" + j + ".x"));
+                            tempPlacement.y = byte.Parse(mapFile.getProperty("fgPiece" + j + ".y"));
+                            tempPlacement.visibilityFlag = byte.Parse(mapFile.getProperty("fgPiece" + j + ".visFlag"));
+                            tempPlacement.visMinimum = byte.Parse(mapFile.getProperty("fgPiece" + j + ".visMin"));
+                            tempPlacement.visMaximum = byte.Parse(mapFile.getProperty("fgPiece" + j + ".visMax"));
+                            yesMap.fgpieces.Add(tempPlacement);
+                        }
+                        int numObjects = int.Parse(mapFile.getProperty("numObjects"));
+                        for (int j = 0; j < numObjects; j++)
+                        {
+                            ObjectPlacement tempObject = new ObjectPlacement();
+                            tempObject.direction = DirectionEnum.getByValue(byte.Parse(mapFile.getProperty("object"+j+".direction")));
+                            tempObject.mobile = mapFile.getProperty("object" + j + ".mobile") == "yes";
+                            tempObject.x = byte.Parse(mapFile.getProperty("object" + j + ".x"));
+                            tempObject.y = byte.Parse(mapFile.getProperty("object" + j + ".y"));
+                            tempObject.ev = short.Parse(mapFile.getProperty("object" + j + ".event"));
+                            tempObject.graphicSet = short.Parse(mapFile.getProperty("object" + j + ".graphicsSet"));
+                            if (tempObject.graphicSet >= 0x80) { tempObject.objectType = ObjectTypeEnum.NPC; }
+                            else { tempObject.objectType = ObjectTypeEnum.MONSTER; }
+                            tempObject.visibilityFlag = byte.Parse(mapFile.getProperty("object" + j + ".visFlag"));
+                            tempObject.visMinimum = byte.Parse(mapFile.getProperty("object" + j + ".visMin"));
+                            tempObject.visMaximum = byte.Parse(mapFile.getProperty("object" + j + ".visMax"));
+                            yesMap.objects.Add(tempObject);
+                        }
+                        int numTriggers = int.Parse(mapFile.getProperty("numTriggers"));
+                        for (int j = 0; j < numTriggers; j++)
+                        {
+                            Trigger tempTrigger = new Trigger();
+                            tempTrigger.sourcex = int.Parse(mapFile.getProperty("trigger" + j + ".x"));
+                            tempTrigger.sourcey = int.Parse(mapFile.getProperty("trigger" + j + ".y"));
+                            tempTrigger.data = ushort.Parse(mapFile.getProperty("trigger" + j + ".data"));
+                            yesMap.triggers.Add(tempTrigger);
+                        }
+                        bool hasWalkonEvent = mapFile.getProperty("hasWalkonEvent") == "yes";
+                        if (hasWalkonEvent)
+                        {
+                            yesMap.walkOnEvent = new Trigger();
+                            yesMap.walkOnEvent.data = ushort.Parse(mapFile.getProperty("walkOnEvent.data"));
+                            yesMap.walkOnEvent.sourcex = 0x80;
+                            yesMap.walkOnEvent.sourcey = 0x80;
+                        }
+                        else
+                        {
+                            yesMap.walkOnEvent = new Trigger();
+                            yesMap.walkOnEvent.data = 0;
+                            yesMap.walkOnEvent.sourcex = 0x00;
+                            yesMap.walkOnEvent.sourcey = 0x00;
+                        }
+                        byte hasSpecialEventFlag = 0;
+                        if (mapFile.containsKey("hasSpecialEvent"))
+                        {
+                            hasSpecialEventFlag = (mapFile.getProperty("hasSpecialEvent") == "yes") ? (byte)1 : (byte)0;
+                            Trigger hasSpecialEvent = new Trigger();
+                            hasSpecialEvent.data = ushort.Parse(mapFile.getProperty("specialEvent.data"));
+                            hasSpecialEvent.sourcex = 0x80;
+                            hasSpecialEvent.sourcey = 0x80;
+                            yesMap.specialEvents.Add(hasSpecialEvent);
+                        }
+                        else if (mapFile.containsKey("specialEventTileType"))
+                        {
+                            hasSpecialEventFlag = byte.Parse(mapFile.getProperty("specialEventTileType"));
+                            for (int j = 0; j < hasSpecialEventFlag; j++)
+                            {
+                                Trigger specialEvent = new Trigger();
+                                specialEvent.data = ushort.Parse(mapFile.getProperty("specialEvent" + j + ".data"));
+                                specialEvent.sourcex = 0x80;
+                                specialEvent.sourcey = 0x80;
+                                yesMap.specialEvents.Add(specialEvent);
+                            }
+                        }
+                        yesMap.hostile = mapFile.getProperty("hostile") == "yes";
+                        yesMap.npcpal = int.Parse(mapFile.getProperty("hostile"));
+                        yesMap.tileset8 = int.Parse(mapFile.getProperty("tileset8"));
+                        yesMap.tileset16 = int.Parse(mapFile.getProperty("tileset16"));
+                        yesMap.paletteSet = int.Parse(mapFile.getProperty("paletteSet"));
+                        yesMap.layer1offset = int.Parse(mapFile.getProperty("layer1offset"));
+                        yesMap.layer2offset = int.Parse(mapFile.getProperty("layer2offset"));
+                        yesMap.displaySettingsIndex = byte.Parse(mapFile.getProperty("displaySettingsIndex"));
+                        yesMap.flammieAvailable = mapFile.getProperty("flammie") == "yes";
+                        yesMap.magicRopeAvailable = mapFile.getProperty("magicrope") == "yes";
+                        yesMap.useLayer2Collision = mapFile.getProperty("layer2collision") == "yes";
+                        yesMap.mapNum = i;
+                        byte[] headerTempData = Ralrator.ProjectFiles.ProjectSettingsContainedFile.decodeByteArray(mapFile.getProperty("headerData"));
+                        for (int j = 0; j < 8; j++) { yesMap.headerData[j] = headerTempData[j]; }
+                        allmaps[i] = yesMap;
+                        yesMap.modified = true;
+                    }
+                }
+                if (!mapAlreadyLoaded)
+                {
+                    allmaps[i] = new Map();
+
+                    // Check if the door returns to a map that ignores layer 2 monster collision
+                    // if so, apply the data to this map.
+                    for (int j = 0; j < doorEditor.allDoors.Count; j++)
+                    {
+                        int returnMap = doorEditor.allDoors[j].targetMap;
+                        if (i == returnMap)
+                        {
+                            allmaps[i].useLayer2Collision = doorEditor.allDoors[j].ignoreCollision;
+                            break;
+                        }
+                    }
+
+                    int dataLength = piecePlacementPointers[i + 1] - piecePlacementPointers[i];
+                    Form1.currentRom.Seek(piecePlacementPointers[i]);
+                    byte[] pieceData = Form1.currentRom.ReadBytes(dataLength);
+                    ParsePieceData(allmaps[i],pieceData);
+
+
+                    dataLength = objectDefinitionsPointers[i + 1] - objectDefinitionsPointers[i];
+                    Form1.currentRom.Seek(objectDefinitionsPointers[i]);
+                    byte[] objectData = Form1.currentRom.ReadBytes(dataLength);
+                    ParseObjectData(allmaps[i], objectData);
+                    
+                    dataLength = doorDefinitionsPointers[i + 1] - doorDefinitionsPointers[i];
+                    Form1.currentRom.Seek(doorDefinitionsPointers[i]);
+                    byte[] doorData = Form1.currentRom.ReadBytes(dataLength);
+                    ParseDoorData(allmaps[i], doorData);
+
+                    // Generate a list of all tiles flagged as doors
+                    ArrayList colllayer = allmaps[i].bgpieces; if (allmaps[i].useLayer2Collision) { colllayer = allmaps[i].fgpieces; }
+                    for (int j = 0; j < 128; j++) { for (int k = 0; k < 128; k++) { collisionSearchBuffer[k, j] = 0; } }
+                    for (int j = 0; j < colllayer.Count; j++)
+                    {
+                        PiecePlacement placement = (PiecePlacement)colllayer[j];
+                        int sourceMap = placement.piecenum;
+                        MapPiece mp = MapEditorControl.allmaps[sourceMap + 2];
+                        for (int k = placement.y; k < placement.y + mp.height; k++)
+                        {
+                            for (int m = placement.x; m < placement.x + mp.width; m++)
+                            {
+                                int currentTileKey = allmaps[i].tileset16;
+                                Tileset16 tileset16 = tileManager.getTileset16(currentTileKey);
+                                int adj = 0; if (allmaps[i].useLayer2Collision) { adj = 0xC0; }
+                                Tile16 tileType = tileset16.getTile(adj + mp.data[(k - placement.y) * mp.width + (m - placement.x)]);
+                                collisionSearchBuffer[m, k] = tileType.getCollisionType().getSomType();
+                            }
+                        }
+                    }
+                    for (int k = 0; k < 128; k++)
+                    {
+                        for (int m = 0; m < 128; m++)
+                        {
+                            if (collisionSearchBuffer[m, k] == 22)
+                            {
+                                Trigger newDoor = new Trigger();
+                                newDoor.data = (ushort)TriggerTypeEnum.SOMEDIT_RETURN_DOOR.lowerBoundValue;
+                                newDoor.sourcex = m;
+                                newDoor.sourcey = k;
+                                newDoor.visible = true;
+                                allmaps[i].triggers.Add(newDoor);
+                            }
+                        }
+                    }
+                    allmaps[i].mapNum = i;
+                }
+            }
+            FillMapPieceFilterList();
+            numericUpDown4.Value = 0;
+        }
+
+        public void SaveMapsToProject(ProjectFile project)
+        {
+            for (int i = 0; i < allmaps.Length; i++)
+            {
+                if (allmaps[i].modified)
+                {
+                    Ralrator.ProjectFiles.ProjectSettingsContainedFile mapFile = project.getProjectSettings("compositemap" + i + ".properties");
+                    mapFile.clear();
+                    mapFile.setProperty("numBgPieces", allmaps[i].bgpieces.Count.ToString());
+                    for (int j = 0; j < allmaps[i].bgpieces.Count; j++)
+                    {
+                        mapFile.setProperty("bgPiece" + j + ".pieceNum", ((PiecePlacement)allmaps[i].bgpieces[j]).piecenum.ToString());
+                        mapFile.setProperty("bgPiece" + j + ".x", ((PiecePlacement)allmaps[i].bgpieces[j]).x.ToString());
+                        mapFile.setProperty("bgPiece" + j + ".y", ((PiecePlacement)allmaps[i].bgpieces[j]).y.ToString());
+                    }
+
+                }
+            }
+        }
+
+        private void DrawBG()
+        {
+            int index = (int)numericUpDown1.Value;
+            int _pictureBox1Width = pictureBox1Width;
+            int _pictureBox1Height = pictureBox1Height;
+            if (_pictureBox1Width % 4 != 0) { _pictureBox1Width -= (_pictureBox1Width % 4); }
+            if (_pictureBox1Height % 4 != 0) { _pictureBox1Height -= (_pictureBox1Height % 4); }
+            int startx = hscroll;
+            int endx = hscroll + _pictureBox1Width;
+            int starty = vscroll;
+            int endy = vscroll + _pictureBox1Height;
+            int tsidl = allmaps[index].tileset16;
+            Tileset16 tileset16 = tileManager.getTileset16(tsidl);
+            foreach (PiecePlacement mp in allmaps[index].bgpieces)
+            {
+                if (!mp.visible) { continue; }
+                int sourceMap = mp.piecenum;
+                MapPiece mp2 = MapEditorControl.allmaps[sourceMap + 2];
+                int mx = mp.x * 16; int my = mp.y * 16;
+                int mwidth = mp2.width * 16; int mheight = mp2.height * 16;
+                for (int i = starty; i < endy; i++)
+                {
+                    int yy = i - starty; int x2 = yy * _pictureBox1Width;
+                    int y2 = i - my; int ytile = y2 % 16; int ytilxy = (y2 >> 4) * mp2.width;
+                    if (y2 < 0 || y2 >= mheight) { continue; }
+                    for (int j = startx; j < endx; j++)
+                    {
+                        int xx = j - mx; int xytile = ytilxy + (xx >> 4);
+                        if (xx < 0 || xx >= mwidth || xytile < 0 || xytile >= mp2.data.Length) { continue; }
+                        int xx2 = j - startx; int tilechoice = mp2.data[xytile]; int tilechoice2 = tilechoice + allmaps[index].layer1offset;
+                        int xi = xx % 16; int yi = ytile;
+                        int quadrant = (xi >> 3) + (yi >> 3) * 2;
+                        Tile16 tileFromPiece = tileset16.getTile(tilechoice2);
+                        Tile8WithinTile16 tile8wt16 = tileFromPiece.getTile(quadrant);
+                        Tileset8 tileset8 = tileManager.getTileset8(allmaps[index].tileset8);
+                        Tile8 tileFromTile = tileset8.getTile(tile8wt16.getTileIndex());
+                        SNESTile snestile = tile8wt16.getTile(tileManager, tileset8);
+                        if (snestile != null)
+                        {
+                            if (xi >= 8) { xi -= 8; }
+                            if (yi >= 8) { yi -= 8; }
+                            if (tile8wt16.isHFlipped()) { xi = 7 - xi; }
+                            if (tile8wt16.isVFlipped()) { yi = 7 - yi; }
+                            SNESPalette palette = tileManager.getPalette(allmaps[index].paletteSet, tile8wt16.getPalette());
+                            int c = snestile.data[yi * 8 + xi];
+                            int plus = 0;
+                            if (c == 0) { palette = tileManager.getPalette(allmaps[index].paletteSet, 7); }
+                            if (tileFromTile.b1)
+                            {
+                                if (tileFromTile.getBpp() == 3) { plus = 8; }
+                            }
+                            byte r = palette.data[c + plus, 0];
+                            byte gr = palette.data[c + plus, 1];
+                            byte b = palette.data[c + plus, 2];
+                            
+                            buffer[(x2 + xx2) * 3 + 0] = b;
+                            buffer[(x2 + xx2) * 3 + 1] = gr;
+                            buffer[(x2 + xx2) * 3 + 2] = r;
+                        }
+                        else
+                        {
+                            if (!drawBG2)
+                            {
+                                SNESPalette palette = tileManager.getPalette(allmaps[index].paletteSet, 7);
+                                int c = 0;
+                                byte r = palette.data[c, 0];
+                                byte gr = palette.data[c, 1];
+                                byte b = palette.data[c, 2];
+                                buffer[(x2 + xx2) * 3 + 0] = b;
+                                buffer[(x2 + xx2) * 3 + 1] = gr;
+                                buffer[(x2 + xx2) * 3 + 2] = r;
+                            }
+                        }
+                    }
+                }
+            }
+        }
+
+        private void DrawFG1(bool bgcolor)
+        {
+            int index = (int)numericUpDown1.Value;
+            int _pictureBox1Width = pictureBox1Width;
+            int _pictureBox1Height = pictureBox1Height;
+            if (_pictureBox1Width % 4 != 0) { _pictureBox1Width -= (_pictureBox1Width % 4); }
+            if (_pictureBox1Height % 4 != 0) { _pictureBox1Height -= (_pictureBox1Height % 4); }
+            int startx = hscroll;
+            int endx = hscroll + _pictureBox1Width;
+            int starty = vscroll;
+            int endy = vscroll + _pictureBox1Height;
+            int tsidl = allmaps[index].tileset16;
+            Tileset16 tileset16 = tileManager.getTileset16(tsidl);
+
+            foreach (PiecePlacement mp in allmaps[index].fgpieces)
+            {
+                if (!mp.visible) { continue; }
+                int sourceMap = mp.piecenum;
+                MapPiece mp2 = MapEditorControl.allmaps[sourceMap + 2];
+                int mx = mp.x * 16; int my = mp.y * 16;
+                int mwidth = mp2.width * 16; int mheight = mp2.height * 16;
+                for (int i = starty; i < endy; i++)
+                {
+                    int y2 = i - my;
+                    int yy = i - starty; int x2 = yy * _pictureBox1Width;
+                    int ytilxy = (y2 >> 4) * mp2.width;
+                    int ytile = y2 % 16;
+                    if (y2 < 0 || y2 >= mheight) { continue; }
+                    for (int j = startx; j < endx; j++)
+                    {
+                        int xx = j - mx; int xytile = ytilxy + (xx >> 4);
+                        if (xx < 0 || xx >= mwidth || xytile < 0 || xytile >= mp2.data.Length) { continue; }
+                        int xx2 = j - startx; int tilechoice = mp2.data[xytile];
+                        int xi = xx % 16; int yi = ytile;
+                        int quadrant = (xi >> 3) + (yi >> 3) * 2;
+                        int tilechoice2 = tilechoice + allmaps[index].layer2offset;
+                        if (tilechoice2 >= 384) { continue; }
+                        Tile16 tileFromPiece = tileset16.getTile(tilechoice2);
+                        Tile8WithinTile16 tile8wt16 = tileFromPiece.getTile(quadrant);
+                        Tileset8 tileset8 = tileManager.getTileset8(allmaps[index].tileset8);
+                        Tile8 tileFromTile = tileset8.getTile(tile8wt16.getTileIndex());
+                        SNESTile snestile = tile8wt16.getTile(tileManager, tileset8);
+                        if (snestile != null)
+                        {
+                            if (xi >= 8) { xi -= 8; }
+                            if (yi >= 8) { yi -= 8; }
+                            if (tile8wt16.isHFlipped()) { xi = 7 - xi; }
+                            if (tile8wt16.isVFlipped()) { yi = 7 - yi; }
+                            int c = snestile.data[yi * 8 + xi];
+                            SNESPalette palette = tileManager.getPalette(allmaps[index].paletteSet, tile8wt16.getPalette());
+                            int plus = 0;
+                            if (tileFromTile.b1)
+                            {
+                                if (tileFromTile.getBpp() == 3) { plus = 8; }
+                            }
+                            if (c == 0) { palette = tileManager.getPalette(allmaps[index].paletteSet, 7); }
+                            byte r = palette.data[c + plus, 0];
+                            byte g = palette.data[c + plus, 1];
+                            byte b = palette.data[c + plus, 2];
+                            if (!tile8wt16.isDrawFgLayer())
+                            {
+                                buffer[(x2 + xx2) * 3 + 0] = b;
+                                buffer[(x2 + xx2) * 3 + 1] = g;
+                                buffer[(x2 + xx2) * 3 + 2] = r;
+                            }
+                        }
+                        else
+                        {
+                            if (bgcolor)
+                            {
+                                SNESPalette palette = tileManager.getPalette(allmaps[index].paletteSet, 7);
+                                int c = 0;
+                                byte r = palette.data[c, 0];
+                                byte gr = palette.data[c, 1];
+                                byte b = palette.data[c, 2];
+                                buffer[(x2 + xx2) * 3 + 0] = b;
+                                buffer[(x2 + xx2) * 3 + 1] = gr;
+                                buffer[(x2 + xx2) * 3 + 2] = r;
+                            }
+                        }
+                    }
+                }
+            }
+        }
+
+        private void DrawFG2(bool bgcolor)
+        {
+            int index = (int)numericUpDown1.Value;
+            int _pictureBox1Width = pictureBox1Width;
+            int _pictureBox1Height = pictureBox1Height;
+            if (_pictureBox1Width % 4 != 0) { _pictureBox1Width -= (_pictureBox1Width % 4); }
+            if (_pictureBox1Height % 4 != 0) { _pictureBox1Height -= (_pictureBox1Height % 4); }
+            int startx = hscroll;
+            int endx = hscroll + _pictureBox1Width;
+            int starty = vscroll;
+            int endy = vscroll + _pictureBox1Height;
+            int tsidl = allmaps[index].tileset16;
+            Tileset16 tileset16 = tileManager.getTileset16(tsidl);
+
+            foreach (PiecePlacement mp in allmaps[index].fgpieces)
+            {
+                if (!mp.visible) { continue; }
+                int sourceMap = mp.piecenum;
+                MapPiece mp2 = MapEditorControl.allmaps[sourceMap + 2];
+                int mx = mp.x * 16; int my = mp.y * 16;
+                int mwidth = mp2.width * 16; int mheight = mp2.height * 16;
+                for (int i = starty; i < endy; i++)
+                {
+                    int y2 = i - my;
+                    int yy = i - starty; int x2 = yy * _pictureBox1Width;
+                    int ytilxy = (y2 >> 4) * mp2.width;
+                    int ytile = y2 % 16;
+                    int ytilq = ((ytile >> 3)) * 2;
+                    if (y2 < 0 || y2 >= mheight) { continue; }
+                    for (int j = startx; j < endx; j++)
+                    {
+                        int xx = j - mx; int xytile = ytilxy + (xx >> 4);
+                        if (xx < 0 || xx >= mwidth || xytile < 0 || xytile >= mp2.data.Length) { continue; }
+                        int xx2 = j - startx; int tilechoice = mp2.data[xytile];
+                        int xi = xx % 16; int yi = ytile;
+                        int quadrant = ((xi >> 3)) + ytilq;
+                        int tilechoice2 = tilechoice + allmaps[index].layer2offset;
+                        if (tilechoice2 >= 384) { continue; }
+                        Tile16 tileFromPiece = tileset16.getTile(tilechoice2);
+                        Tile8WithinTile16 tile8wt16 = tileFromPiece.getTile(quadrant);
+                        Tileset8 tileset8 = tileManager.getTileset8(allmaps[index].tileset8);
+                        Tile8 tileFromTile = tileset8.getTile(tile8wt16.getTileIndex());
+                        SNESTile snestile = tile8wt16.getTile(tileManager, tileset8);
+                        if (snestile != null)
+                        {
+                            if (xi >= 8) { xi -= 8; }
+                            if (yi >= 8) { yi -= 8; }
+                            if (tile8wt16.isHFlipped()) { xi = 7 - xi; }
+                            if (tile8wt16.isVFlipped()) { yi = 7 - yi; }
+                            int c = snestile.data[yi * 8 + xi];
+                            SNESPalette palette = tileManager.getPalette(allmaps[index].paletteSet, tile8wt16.getPalette());
+                            int plus = 0;
+                            if (tileFromTile.b1)
+                            {
+                                if (tileFromTile.getBpp() == 3) { plus = 8; }
+                            }
+                            if (c == 0) { palette = tileManager.getPalette(allmaps[index].paletteSet, 7); }
+                            byte r = palette.data[c + plus, 0];
+                            byte g = palette.data[c + plus, 1];
+                            byte b = palette.data[c + plus, 2];
+                            if(tile8wt16.isDrawFgLayer()) {
+                                buffer[(x2 + xx2) * 3 + 0] = b;
+                                buffer[(x2 + xx2) * 3 + 1] = g;
+                                buffer[(x2 + xx2) * 3 + 2] = r;
+                            }
+                        }
+                        else
+                        {
+                            if (bgcolor)
+                            {
+                                SNESPalette palette = tileManager.getPalette(allmaps[index].paletteSet, 7);
+                                int c = 0;
+                                byte r = palette.data[c, 0];
+                                byte gr = palette.data[c, 1];
+                                byte b = palette.data[c, 2];
+                                buffer[(x2 + xx2) * 3 + 0] = b;
+                                buffer[(x2 + xx2) * 3 + 1] = gr;
+                                buffer[(x2 + xx2) * 3 + 2] = r;
+                            }
+                        }
+                    }
+                }
+            }
+        }
+
+        private void DrawLayersNew(bool bgcolor)
+        {
+            int index = (int)numericUpDown1.Value;
+            Ralrator.fullmap.DisplaySettings displaySettings = dispSettings.displaySettings[allmaps[index].displaySettingsIndex];
+            // Draw Layer 2 (background)
+            if (drawBG2 && displaySettings.enableLayer2)
+            {
+                renderMapLayer(2, bgcolor, false, false);
+            }
+            // Draw Layer 1 (background)
+            if (drawBG1 && displaySettings.enableLayer1)
+            {
+                renderMapLayer(1, bgcolor, displaySettings.transparencySettings == TransparencySettingsEnum.LAYER1, false);
+            }
+            // Draw Layer 2 (foreground)
+            if (drawFG2 && displaySettings.enableLayer2)
+            {
+                renderMapLayer(2, bgcolor, displaySettings.transparencySettings == TransparencySettingsEnum.LAYER2, true);
+            }
+            // Draw Layer 1 (foreground)
+            if (drawFG1 && displaySettings.enableLayer1)
+            {
+                renderMapLayer(1, bgcolor, displaySettings.transparencySettings == TransparencySettingsEnum.LAYER1, true);
+            }
+        }
+    }
+}

@@ -1,0 +1,908 @@
+using System;
+using System.Collections.Generic;
+using System.Collections;
+using System.Drawing;
+using System.Threading;
+using System.Windows.Forms;
+
+using Ralrator.fullmap;
+using Ralrator.map;
+using Ralrator.tile;
+
+namespace Ralrator
+{
+    public partial class FullMapEditorControl : UserControl, SomeditVScrollable, MouseWheelControl
+    {
+        #region fields
+
+        public void setTileManager(TileManager mgr)
+        {
+            tileManager = mgr;
+        }
+
+        public bool refresh = true;
+        
+        private Hashtable treeNodePanelMap = new Hashtable();
+
+        private int selectedDoorIndex = -1;
+
+        private int fg_piece_highlight = -1;
+        private int bg_piece_highlight = -1;
+
+        private bool drawBG1 = true;
+        private bool drawFG1 = true;
+        private bool drawBG2 = true;
+        private bool drawFG2 = true;
+        private bool drawObjects = true;
+        private bool drawTriggers = true;
+        private bool drawCollisions = true;
+        private bool drawPieceBorders = true;
+
+        int mouseDownX = -1;
+        int mouseDownY = -1;
+
+        public int fullmapnumber = 128;
+        public Ralrator.fullmap.Map[] allmaps = new Ralrator.fullmap.Map[511];
+
+        ListBox xp_lv = new ListBox();
+        CheckBox xp_add = new CheckBox();
+
+        private byte[,] collisionSearchBuffer = new byte[128,128];
+        #endregion
+
+        #region initializers
+
+        private byte[] buffer = new byte[3 * 256 * 256];
+        int buf_totalwidth = 256;
+        int buf_totalheight = 256;
+
+        // --- embedded list box
+        Dictionary<int, int> listbox5Model = new Dictionary<int, int>();
+
+        // custom combobox model
+        private List<string> listBoxModel = new List<string>();
+
+        private bool treeVisible = true;
+        #endregion
+
+        #region constructors
+        public FullMapEditorControl(Ralrator.fullmap.DisplaySettingsEditor dispSettings, Ralrator.fullmap.DoorEditorControl doorEditor)
+        {
+            InitializeComponent();
+
+            this.doorEditor = doorEditor;
+
+            toolTip1.SetToolTip(linkLabel2, "Not implemented yet!");
+
+            this.pictureBox1.MouseEnter += new System.EventHandler(this.MapMouseEnter);
+            this.pictureBox1.MouseLeave += new System.EventHandler(this.MapMouseLeave);
+            this.pictureBox1.MouseMove += new System.Windows.Forms.MouseEventHandler(this.MapMouseMove);
+            this.pictureBox1.MouseClick += new System.Windows.Forms.MouseEventHandler(this.MapMouseClick);
+            this.pictureBox1.MouseDown += new System.Windows.Forms.MouseEventHandler(this.pictureBox1_MouseDown);
+            this.pictureBox1.MouseUp += new System.Windows.Forms.MouseEventHandler(this.pictureBox1_MouseUp);
+            this.pictureBox1.SizeChanged += new System.EventHandler(this.pictureBox1_SizeChanged);
+
+            this.dispSettings = dispSettings;
+            Panel xplv_panel = new Panel();
+            xp_lv.Items.Add("None");
+            xp_lv.Items.Add("FG1");
+            xp_lv.Items.Add("FG2");
+            xplv_panel.Controls.Add(xp_lv);
+            xp_lv.SelectedIndexChanged += new EventHandler(xp_lv_SelectedIndexChanged);
+            treeNodePanelMap.Add("FG transparent", xplv_panel);
+
+            Panel xpadd_panel = new Panel();
+            xp_add.Text = "Additive?";
+            xp_add.CheckedChanged += new EventHandler(xp_add_CheckedChanged);
+            xpadd_panel.Controls.Add(xp_add);
+            treeNodePanelMap.Add("Additive transparency", xpadd_panel);
+            
+            somEditVScroll1.setScrollable(this);
+            somEditVScroll2.setScrollable(this);
+
+            somEditVScroll2.setHorizontal(true);
+            
+            somEditVScroll1.setGranularity(16*2);
+            somEditVScroll2.setGranularity(16*2);
+
+            pictureBox1Width = pictureBox1.Width;
+            pictureBox1Height = pictureBox1.Height;
+
+            somEditVScroll1.setViewableHeight(pictureBox1Height);
+            somEditVScroll2.setViewableHeight(pictureBox1Width);
+        }
+        #endregion
+
+        private void pictureBox1_MouseUp(object sender, MouseEventArgs e)
+        {
+            mouseDownX = -1;
+            mouseDownY = -1;
+            this.mouseDown = false;
+        }
+
+        private void pictureBox1_MouseDown(object sender, MouseEventArgs e)
+        {
+            mouseDownX = e.X;
+            mouseDownY = e.Y;
+            this.mouseDown = true;
+        }
+
+        #region event-handlers
+        public bool MouseWheel(MouseWheelDir dir, Point location)
+        {
+            if (Util.MouseWheelOverControl(location, pictureBox1))
+            {
+                Point insCoordinate = Util.pointOnScreen(this.pictureBox1);
+
+                Point relativeCoordinate = new Point(
+                    location.X - insCoordinate.X, location.Y - insCoordinate.Y);
+
+                if (relativeCoordinate.X > relativeCoordinate.Y)
+                {
+                    if (dir == MouseWheelDir.DOWN)
+                    {
+                        somEditVScroll1.StepDown();
+                    }
+                    else
+                    {
+                        somEditVScroll1.StepUp();
+                    }
+                }
+                else
+                {
+                    if (dir == MouseWheelDir.DOWN)
+                    {
+                        somEditVScroll2.StepDown();
+                    }
+                    else
+                    {
+                        somEditVScroll2.StepUp();
+                    }
+                }
+                return true;
+            }
+            return false;
+        }
+
+        private void pictureBox1_SizeChanged(object sender, EventArgs e)
+        {
+            pictureBox1Width = pictureBox1.Width;
+            pictureBox1Height = pictureBox1.Height;
+
+            somEditVScroll1.setViewableHeight(pictureBox1Height);
+            somEditVScroll2.setViewableHeight(pictureBox1Width);
+
+            pictureBox1.Image = null;
+            scheduleRefresh();
+        }
+
+        private void scheduleRefresh()
+        {
+            DrawMap();
+        }
+
+        private void refreshLater()
+        {
+            Thread.Sleep(100);
+            
+            somEditVScroll1.setViewableHeight(pictureBox1Height);
+            somEditVScroll2.setViewableHeight(pictureBox1Width);
+            
+            pendingRefresh = null;
+
+            DrawMap();
+        }
+        #endregion
+
+        private void xp_add_CheckedChanged(object sender, EventArgs e)
+        {
+            bool add = xp_add.Checked;
+            int mapnum = (int)numericUpDown1.Value;
+
+            allmaps[mapnum].additiveTransparency = add;
+
+            this.DrawMap();
+        }
+
+        /// <summary>
+        /// Handles a selection in the custom listbox control shown in the tree of properties
+        /// as a 'context' (ie hidden, on-demand) properties panel.
+        /// </summary>
+        public void xp_lv_SelectedIndexChanged(object o, EventArgs e)
+        {
+            int mapnum = (int)numericUpDown1.Value;
+
+            allmaps[mapnum].fgTransparent = xp_lv.SelectedIndex;
+
+            this.DrawMap();
+        }
+#region map event-handlers
+
+        public void MapMouseClick(object sender, MouseEventArgs e)
+        {
+            int selectedTrigger = -1;
+            List<int> movingObjects = new List<int>();
+            List<int> fgSelectedPieces = new List<int>();
+            List<int> selectedSourceTile16_fg = new List<int>();
+            List<int> selectedSourcePiece_fg = new List<int>();
+
+            List<int> selectedPiece = new List<int>();
+
+            List<int> selectedSourceTile16_bg = new List<int>();
+            List<int> selectedSourcePiece_bg = new List<int>();
+
+            List<int> collisionTypes = new List<int>();
+            List<int> collisionLayers = new List<int>();
+
+            // --- check if one of the triggers' boundaries were clicked
+            int mx = (this.hscroll + e.X) / 16;
+            int my = (this.vscroll + e.Y) / 16;
+
+            int mapnum = (int)numericUpDown1.Value;
+            Ralrator.fullmap.Map m = this.allmaps[mapnum];
+
+            if (this.drawTriggers == true)
+            {
+                int _ii = 0;
+                foreach (Trigger t in m.triggers)
+                {
+                    if (t.sourcex == mx && t.sourcey == my && t.visible)
+                    {
+                        selectedTrigger = _ii;
+                        break;
+                    }
+                    _ii += 1;
+                }
+            }
+            // --- end trigger
+
+            // --- check if this click belongs to a moving 'object', eg an enemy
+            
+            if (this.drawObjects == true)
+            {
+                int _ii = 0;
+                foreach (ObjectPlacement p in m.objects)
+                {
+                    if (p.x == mx && p.y == my && p.visible)
+                    {
+                        movingObjects.Add(_ii);
+                    }
+                    _ii += 1;
+                }
+            }
+            // --- end moving 'object' enemies
+
+            // --- check if this click belongs to a foreground 16x16 tile
+            if (this.drawBG2 == true)
+            {
+                int _jj = 0;
+                foreach (PiecePlacement p in m.fgpieces)
+                {
+                    int fmapnum = p.piecenum;
+                    MapPiece fp = MapEditorControl.allmaps[fmapnum + 2];
+
+                    if (mx >= p.x && my >= p.y && mx < p.x + fp.width && my < p.y + fp.height && p.visible)
+                    {
+                        fgSelectedPieces.Add(_jj);
+
+                        int fx = mx - p.x;
+                        int fy = my - p.y;
+                        byte _tile_fg = fp.data[fy * fp.width + fx];
+
+                        int tileset16num_fg = this.allmaps[mapnum].tileset16;
+                        Tileset16 tileset16_fg = this.tileManager.getTileset16(tileset16num_fg);
+
+                        tileset16_fg.getTile(_tile_fg); // the 16x16 tile
+
+                        selectedSourceTile16_fg.Add(_tile_fg);
+                        selectedSourcePiece_fg.Add(p.piecenum);
+
+                    }
+
+                    _jj += 1;
+                }
+            }
+            // ----
+
+            // check if this click belongs to a 'piece' of the current map (the current, inner map's pieces vs the outside round gameplay pieces
+            {
+                ArrayList vsel = new ArrayList();
+
+                if ((this.drawBG1 || this.drawFG1) == true)
+                {
+                    if (m.useLayer2Collision == false)
+                    {
+                        foreach (PiecePlacement p in m.bgpieces)
+                        {
+                            vsel.Add(p);
+                        }
+                    }
+                }
+
+                if ((this.drawBG2 || this.drawFG2) == true)
+                {
+                    if (m.useLayer2Collision == true)
+                    {
+                        foreach (PiecePlacement p in m.fgpieces)
+                        {
+                            vsel.Add(p);
+                        }
+                    }
+                }
+
+                foreach (PiecePlacement p in vsel)
+                {
+                    int fmapnum = p.piecenum;
+                    MapPiece fp = MapEditorControl.allmaps[fmapnum + 2];
+
+                    if (mx >= p.x && my >= p.y && mx < p.x + fp.width && my < p.y + fp.height && p.visible)
+                    {                        
+                        int fx = mx - p.x;
+                        int fy = my - p.y;
+                        
+                        int _tile_bg = fp.data[fy * fp.width + fx];
+
+                        if (m.useLayer2Collision == true)
+                        {
+                            _tile_bg += 192;
+                        }
+
+                        int tileset16num_bg = this.allmaps[mapnum].tileset16;
+                        Tileset16 tileset16_bg = this.tileManager.getTileset16(tileset16num_bg);
+
+                        Tile16 _bgtile = tileset16_bg.getTile(_tile_bg); // the 16x16 tile
+
+                        selectedSourceTile16_bg.Add(_tile_bg);
+                        selectedSourcePiece_bg.Add(p.piecenum);
+
+                        collisionTypes.Add(_bgtile.getCollisionType().getSomType());
+                        
+                        if (m.useLayer2Collision == false)
+                        {
+                            collisionLayers.Add(1);
+                        }
+                        else
+                        {
+                            collisionLayers.Add(2);
+                        }
+                    }
+                }
+            }
+
+            // check for clickety-clicked stuff from L1
+            {
+                if (this.drawBG1 == true)
+                {
+                    int _tt = 0;
+                    foreach (PiecePlacement p in m.bgpieces)
+                    {
+                        int fmapnum = p.piecenum;
+                        MapPiece fp = MapEditorControl.allmaps[fmapnum + 2];
+
+                        if (mx >= p.x && my >= p.y && mx < p.x + fp.width && my < p.y + fp.height && p.visible)
+                        {
+                            selectedPiece.Add(_tt);
+                        }
+                        _tt += 1;
+                    }
+                }
+            }
+
+            if (e.Button == MouseButtons.Right)
+            {
+                try
+                {
+                    ContextMenuStrip menuStrip1 = new ContextMenuStrip();
+
+
+                    ToolStripMenuItem mi1 = new ToolStripMenuItem("Tileset8 " + m.tileset8 + ": edit");
+                    mi1.Name = "tileset8 " + m.tileset8;
+                    mi1.Click += new EventHandler(this.mi1_Click);
+
+                    menuStrip1.Items.Add(mi1);
+
+                    ToolStripMenuItem mi2 = new ToolStripMenuItem("Tileset16 " + m.tileset16 + ": edit");
+                    mi2.Name = "tileset16 " + m.tileset16 + " " + m.tileset8;
+                    mi2.Click += new EventHandler(this.mi1_Click);
+
+                    menuStrip1.Items.Add(mi2);
+
+                    if (selectedTrigger != -1)
+                    {
+                        ToolStripMenuItem mi3 = new ToolStripMenuItem("Trigger " + (selectedTrigger + 1) + ": edit");
+                        mi3.Name = "trigger " + selectedTrigger;
+                        mi3.Click += new EventHandler(this.mi1_Click);
+
+                        menuStrip1.Items.Add(mi3);
+                    } // if //
+
+                    foreach (int movingObject in movingObjects)
+                    {
+                        ToolStripMenuItem mi4 = new ToolStripMenuItem("Object " + (movingObject + 1) + ": edit");
+                        mi4.Name = "object " + movingObject;
+                        mi4.Click += new EventHandler(this.mi1_Click);
+
+                        menuStrip1.Items.Add(mi4);
+                    }
+
+                    for (int s = 0; s < selectedSourceTile16_bg.Count; s++)
+                    {
+                        int tile16num = selectedSourceTile16_bg[s];
+
+                        ToolStripMenuItem mi5 = new ToolStripMenuItem("16x16 Layer1 Tile [x" + tile16num.ToString("X") + "] from Tileset16 [" + this.allmaps[mapnum].tileset16 + "]: edit...");
+                        mi5.Name = "tile16 " + tile16num + " " + this.allmaps[mapnum].tileset16 + " " + this.allmaps[mapnum].tileset8 + ((this.allmaps[mapnum].layer1offset == 192) ? " 1" : " 0");
+                        mi5.Image = new Bitmap(16, 16, System.Drawing.Imaging.PixelFormat.Format24bppRgb); // render a thumbnail
+
+                        Tileset16 mta = this.tileManager.getTileset16(this.allmaps[mapnum].tileset16);
+                        Tile16 curTile = mta.getTile(tile16num + this.allmaps[mapnum].layer1offset);
+
+                        for (int i = 0; i < 16; i++)
+                        {
+                            for (int j = 0; j < 16; j++)
+                            {
+                                int xx = j;
+                                int yy = i;
+                                int tileix = (xx >> 3) + ((yy >> 3) * 2);
+
+                                Tile8WithinTile16 t8 = curTile.getTile(tileix);
+
+                                Tileset8 x8s = this.tileManager.getTileset8(this.allmaps[mapnum].tileset8);
+                                Tile8 t8_16 = x8s.getTile(t8.getTileIndex());
+
+                                byte r = 0, g = 0, b = 0;
+
+                                SNESTile snt = t8.getTile(this.tileManager, x8s);
+
+                                if (snt != null)
+                                {
+                                    if (xx >= 8)
+                                    {
+                                        xx -= 8;
+                                    }
+                                    if (yy >= 8)
+                                    {
+                                        yy -= 8;
+                                    }
+                                    if (t8.isHFlipped() == true)
+                                    {
+                                        xx = 7 - xx;
+                                    }
+                                    if (t8.isVFlipped() == true)
+                                    {
+                                        yy = 7 - yy;
+                                    }
+
+                                    SNESPalette pal2use = this.tileManager.getPalette(this.allmaps[mapnum].paletteSet, t8.getPalette());
+                                    int pindex = snt.data[yy * 8 + xx];
+                                    int pchange = 0;
+
+                                    if (pindex == 0)
+                                    {
+                                        pal2use = this.tileManager.getPalette(this.allmaps[mapnum].paletteSet, 7);
+                                    }
+
+                                    if (t8_16.b1 == true)
+                                    {
+                                        if (t8_16.getBpp() == 3)
+                                        {
+                                            pchange = 8;
+                                        }
+                                    }
+
+                                    // get the color byte components from the current palette
+                                    r = pal2use.data[pindex + pchange, 0];
+                                    g = pal2use.data[pindex + pchange, 1];
+                                    b = pal2use.data[pindex + pchange, 2];
+                                }
+
+
+                                ((Bitmap)mi5.Image).SetPixel(j, i, Color.FromArgb(r, g, b));
+                            }
+                        }
+
+                        ToolStripMenuItem mi7 = new ToolStripMenuItem("Piece " + (selectedSourcePiece_bg[s] + 2).ToString() + ": Edit");
+                        mi7.Name = ((this.allmaps[mapnum].layer1offset == 192) ? "foreground " : "background ") + (selectedSourcePiece_bg[s] + 2).ToString();
+                        mi5.Click += new EventHandler(this.mi1_Click);
+                        mi7.Click += new EventHandler(this.mi1_Click);
+                        mi7.Image = mi5.Image;
+
+                        menuStrip1.Items.Add(mi5);
+                        menuStrip1.Items.Add(mi7);
+                    }
+
+                    for (int s = 0; s < selectedSourceTile16_fg.Count; s++)
+                    {
+                        int tile16num = selectedSourceTile16_fg[s];
+
+                        ToolStripMenuItem mi5 = new ToolStripMenuItem("16x16 Layer2 Tile [x" + tile16num.ToString("X") + "] from Tileset16 [" + this.allmaps[mapnum].tileset16 + "]: edit");
+                        mi5.Name = "tile16 " + tile16num + " " + this.allmaps[mapnum].tileset16 + " " + this.allmaps[mapnum].tileset8 + ((this.allmaps[mapnum].layer2offset == 192) ? " 1" : " 0");
+                        mi5.Image = new Bitmap(16, 16, System.Drawing.Imaging.PixelFormat.Format24bppRgb);
+
+                        Tileset16 mta = this.tileManager.getTileset16(this.allmaps[mapnum].tileset16);
+                        Tile16 curTile = mta.getTile(tile16num + this.allmaps[mapnum].layer2offset);
+
+                        for (int i = 0; i < 16; i++)
+                        {
+                            for (int j = 0; j < 16; j++)
+                            {
+                                int xx = j;
+                                int yy = i;
+                                int tileix = (xx >> 3) + ((yy >> 3) * 2);
+
+                                Tile8WithinTile16 t8 = curTile.getTile(tileix);
+
+                                Tileset8 x8s = this.tileManager.getTileset8(this.allmaps[mapnum].tileset8);
+                                Tile8 t8_16 = x8s.getTile(t8.getTileIndex());
+
+                                byte r = 0, g = 0, b = 0;
+
+                                SNESTile snt = t8.getTile(this.tileManager, x8s);
+
+                                if (snt != null)
+                                {
+                                    if (xx >= 8)
+                                    {
+                                        xx -= 8;
+                                    }
+                                    if (yy >= 8)
+                                    {
+                                        yy -= 8;
+                                    }
+                                    if (t8.isHFlipped() == true)
+                                    {
+                                        xx = 7 - xx;
+                                    }
+                                    if (t8.isVFlipped() == true)
+                                    {
+                                        yy = 7 - yy;
+                                    }
+
+                                    SNESPalette pal2use = this.tileManager.getPalette(this.allmaps[mapnum].paletteSet, t8.getPalette());
+                                    int pindex = snt.data[yy * 8 + xx];
+                                    int pchange = 0;
+
+                                    if (pindex == 0)
+                                    {
+                                        pal2use = this.tileManager.getPalette(this.allmaps[mapnum].paletteSet, 7);
+                                    }
+
+                                    if (t8_16.b1 == true)
+                                    {
+                                        if (t8_16.getBpp() == 3)
+                                        {
+                                            pchange = 8;
+                                        }
+                                    }
+
+                                    // get the color byte components from the current palette
+                                    r = pal2use.data[pindex + pchange, 0];
+                                    g = pal2use.data[pindex + pchange, 1];
+                                    b = pal2use.data[pindex + pchange, 2];
+                                }
+
+                                ((Bitmap)mi5.Image).SetPixel(j, i, Color.FromArgb(r, g, b));
+                            }
+                        }
+
+                        ToolStripMenuItem mi7 = new ToolStripMenuItem("Piece " + (selectedSourcePiece_fg[s] + 2).ToString() + ": Edit");
+                        mi7.Name = ((this.allmaps[mapnum].layer2offset == 192) ? "foreground " : "background ") + (selectedSourcePiece_fg[s] + 2).ToString();
+                        mi7.Image = mi5.Image;
+
+                        mi5.Click += new EventHandler(this.mi1_Click);
+                        mi7.Click += new EventHandler(this.mi1_Click);
+
+                        menuStrip1.Items.Add(mi5);
+                        menuStrip1.Items.Add(mi7);
+                    }
+
+                    int ix = 0;
+                    foreach (int collType in collisionTypes)
+                    {
+                        int collLayer = collisionLayers[ix];
+
+                        ToolStripMenuItem mi6 = new ToolStripMenuItem("Layer " + collLayer + " Collision Type [x" + collType.ToString("X") + "]: info");
+                        mi6.Name = "collision " + collType;
+                        mi6.Click += new EventHandler(this.mi1_Click);
+
+                        menuStrip1.Items.Add(mi6);
+                        ix += 1;
+                    }
+
+                    if (menuStrip1.Items.Count != 0)
+                        menuStrip1.Show(this.pictureBox1, new System.Drawing.Point(e.X, e.Y));
+                }
+                catch (Exception ex)
+                {
+                    LoggingServer.log("" + ex);
+                }
+            }
+            else if (e.Button == MouseButtons.Left)
+            {
+                if (selectedTrigger != -1)
+                {
+                    DrawMap();
+                    return;
+                }
+
+                if (fgSelectedPieces.Count > 0)
+                {
+                    DrawMap();
+                    return;
+                }
+
+                if (selectedPiece.Count != -1)
+                {
+                    DrawMap();
+                    return;
+                }
+            }
+        } // func
+
+        void mi1_Click(object sender, EventArgs e)
+        {
+            string name = ((ToolStripMenuItem)sender).Name;
+            
+            // options:
+            // foreground, int is pieces[int]
+            // background, int is pieces[int]
+            // collision, int is colltype
+            // tileset8, int is tileset8
+            // tileset16, int is tileset16 ,int is tileset8
+            // tile16, int is tile16, int is tileset16, int is tileset8, 1/0 flag
+            // object, int is object[int],
+            // trigger, int is trigger[int]
+
+            string[] cmd = name.Split(' ');
+            
+            int mapnum = (int)numericUpDown1.Value;
+            switch (cmd[0])
+            {
+                case "foreground":
+                    Form1.instance.ShowForegroundMap(
+                        int.Parse(cmd[1]),
+                        this.allmaps[mapnum].tileset16, this.allmaps[mapnum].tileset8,
+                        this.allmaps[mapnum].paletteSet);
+
+                    break;
+
+                case "background":
+
+                    Form1.instance.ShowBackgroundMap
+                        (int.Parse(cmd[1]),
+                        this.allmaps[mapnum].tileset16, this.allmaps[mapnum].tileset8,
+                        this.allmaps[mapnum].paletteSet);
+
+                    break;
+
+                case "collision":
+
+                    Form1.instance.ShowCollision
+                        (int.Parse(cmd[1]));
+
+                    break;
+
+                case "tileset16":
+
+                    Form1.instance.ShowTileset16(
+                        int.Parse(cmd[1]),
+                        int.Parse(cmd[2]), 
+                        this.allmaps[mapnum].paletteSet);
+
+                    break;
+
+                case "tile16":
+
+                    Form1.instance.ShowTile16(
+                        int.Parse(cmd[1]),
+                        int.Parse(cmd[2]), 
+                        int.Parse(cmd[3]),
+                        this.allmaps[mapnum].paletteSet, cmd[4] == "1");
+
+                    break;
+
+                case "tileset8":
+
+                    Form1.instance.ShowTileset8(
+                        int.Parse(cmd[1]), 
+                        this.allmaps[mapnum].paletteSet);
+
+                    break;
+
+                case "object":
+
+                    int counter = 0;
+                    
+                    foreach (TreeNode n1 in this.customTreeView1.Nodes)
+                    {
+                        if (n1.Text.StartsWith("Map "))
+                        {
+                            foreach (TreeNode n2 in n1.Nodes)
+                            {
+                                if (n2.Text.StartsWith("Map objects"))
+                                {
+                                    foreach(TreeNode n3 in n2.Nodes)
+                                    {
+                                        if (n3.Text.StartsWith("Object "))
+                                        {
+                                            if (counter == int.Parse(cmd[1]))
+                                            {
+                                                this.customTreeView1.SelectedNode = n3.Nodes[0];
+                                            }
+                                            ++counter;
+                                        }
+                                    }
+
+                                }
+                            }
+                        }
+                    }
+                    break;
+
+                case "trigger":
+
+                    counter = 0;
+                    foreach (TreeNode n1 in this.customTreeView1.Nodes)
+                    {
+                        if (n1.Text.StartsWith("Map "))
+                        {
+                            foreach (TreeNode n2 in n1.Nodes)
+                            {
+                                if (n2.Text.StartsWith("Map triggers"))
+                                {
+                                    foreach (TreeNode n3 in n2.Nodes)
+                                    {
+                                        if (n3.Text.StartsWith("Trigger "))
+                                        {
+                                            if (counter == int.Parse(cmd[1]))
+                                            {
+                                                this.customTreeView1.SelectedNode = n3.Nodes[0];
+                                            }
+
+                                            ++counter;
+                                        }
+                                    }
+
+                                }
+                            }
+                        }
+                    }
+
+                    break;
+
+                default: break;
+            }
+        }
+
+        public void MapMouseEnter(object sender, EventArgs e)
+        {
+            mouseover = true;
+        }
+
+        public void MapMouseLeave(object sender, EventArgs e)
+        {
+            mouseover = false;
+        }
+
+        public void MapMouseMove(object sender, MouseEventArgs e)
+        {
+            if (mouseDown)
+            {
+                int dx = e.X - mouseDownX;
+                int dy = e.Y - mouseDownY;
+
+                if (dx > 0)
+                {
+                    somEditVScroll2.StepUp(dx);
+                }else if (dx < 0)
+                {
+                    somEditVScroll2.StepDown(-dx);
+                }
+
+                if (dy > 0)
+                {
+                    somEditVScroll1.StepUp(dy);
+                }
+                else if(dy < 0)
+                {
+                    somEditVScroll1.StepDown(-dy);
+                }
+
+                mouseDownX = e.X;
+                mouseDownY = e.Y;
+            }
+
+            this.mouse_x = e.X;
+            this.mouse_y = e.Y;
+
+            int mx = (this.hscroll + e.X) / 16;
+            int my = (this.vscroll + e.Y) / 16;
+
+            label10.Text = "X = " + (mx) + " Y = " + (my);
+        }
+        #endregion
+
+        /// <summary>
+        /// Programmatically changes / ensures that the current map being viewed by the map editor
+        /// is the map by number <code>mapNum</code>.
+        /// </summary>
+        public void ShowMap(int mapNum)
+        {
+            // mapNum here is the number of the full map to view
+            numericUpDown1.Value = mapNum;
+        }
+
+        /// <summary>
+        /// Changes to the map number <code>mapnum</code> and selects tree view node
+        /// for the object number <code>objNum</code>.
+        /// </summary>
+        public void ShowMapObject(int mapnum, int objNum)
+        {
+            // mapNum here is the number of the full map to view
+            numericUpDown1.Value = mapnum;
+
+            int counter = 0;
+            foreach (TreeNode n1 in this.customTreeView1.Nodes)
+            {
+                if (n1.Text.StartsWith("Map "))
+                {
+                    foreach (TreeNode n2 in n1.Nodes)
+                    {
+                        if (n2.Text.StartsWith("Map objects"))
+                        {
+                            foreach (TreeNode n3 in n2.Nodes)
+                            {
+                                if (n3.Text.StartsWith("Object "))
+                                {
+                                    if (counter == objNum)
+                                    {
+                                        this.customTreeView1.SelectedNode = n3.Nodes[0];
+                                    }
+                                    ++counter;
+                                }
+                            }
+
+                        }
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Changes to the map number <code>mapnum</code> and selects tree view node
+        /// for the map piece number <code>pieceNum</code> with <code>fg</code>
+        /// indicating if the piece is foreground or not.
+        /// </summary>
+        public void ShowMapPiece(int mapnum, int pieceNum, bool fg)
+        {
+            // mapNum here is the number of the full map to view
+            numericUpDown1.Value = mapnum;
+
+            int counter = 0;
+            foreach (TreeNode n1 in this.customTreeView1.Nodes)
+            {
+                if (n1.Text.StartsWith("Map "))
+                {
+                    foreach (TreeNode n2 in n1.Nodes)
+                    {
+                        if (n2.Text.StartsWith(fg ? "Layer 2 map pieces" : "Layer 1 map pieces"))
+                        {
+                            foreach (TreeNode n3 in n2.Nodes)
+                            {
+                                if (n3.Text.StartsWith(fg ? "Foreground piece" : "Background piece"))
+                                {
+                                    if (counter == pieceNum)
+                                    {
+                                        this.customTreeView1.SelectedNode = n3.Nodes[0];
+                                    }
+
+                                    ++counter;
+                                }
+                            }
+
+                        }
+                    }
+                }
+            }
+        }
+    } // class
+} // namespace

@@ -1,0 +1,48 @@
+using System;
+using System.Windows.Forms;
+using System.Drawing;
+
+namespace Ralrator
+{
+    public class MouseWheelFilterForm : Form, IMessageFilter {
+        public bool PreFilterMessage(ref Message m) {
+            Control.ControlCollection ctrls = getControls();
+
+            try {
+                // 0x020A: WM_MOUSEWHEEL
+                if(m.Msg == 0x020A) {
+                    LoggingServer.logDebug("Processing mousewheel message", "mousewheel");
+                    bool result = false;
+
+                    if(ctrls.Count > 0) {
+                        Control c = ctrls[0];
+                        if(c is MouseWheelControl) {
+                            Point mouse = new Point(m.LParam.ToInt32() & 0xffff, m.LParam.ToInt32() >> 16);
+                            LoggingServer.logDebug("Mousewheel at point " + mouse.ToString(), "mousewheel");
+
+                            MouseWheelDir wheelDir = (m.WParam.ToInt32() > 0 ? MouseWheelDir.UP : MouseWheelDir.DOWN);
+
+                            Point controlLoc = c.PointToScreen(c.Location);
+                            Point controlCoord = new Point();
+                            controlCoord.X = mouse.X - controlLoc.X;
+                            controlCoord.Y = mouse.Y - controlLoc.Y;
+
+                            result = ((MouseWheelControl)c).MouseWheel(wheelDir, mouse);
+                        }
+                    }
+
+                    return result;
+                }
+            }
+            catch(Exception e) {
+                LoggingServer.logDebug(e.ToString(), "mousewheel");
+                return true;
+            }
+            return false;
+        }
+
+        public virtual Control.ControlCollection getControls() {
+            return Controls;
+        }
+    }
+}

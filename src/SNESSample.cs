@@ -1,0 +1,307 @@
+using System;
+using System.IO;
+using System.Runtime.InteropServices;
+
+using FMOD;
+
+namespace Ralrator
+{
+    public class SNESSample
+    {
+        public struct ReverbStruct
+        {
+            public uint Environment;
+            public float EnvSize;
+            public float EnvDiffusion;
+            public int Room;
+            public int RoomHF;
+            public int RoomLF;
+            public float DecayTime;
+            public float DecayHFRatio;
+            public float DecayLFRatio;
+            public int Reflections;
+            public float ReflectionsDelay;
+            public float[] ReflectionsPan;
+            public int  Reverb;
+            public float ReverbDelay;
+            public float[] ReverbPan;
+            public float EchoTime;
+            public float EchoDepth;
+            public float ModulationTime;
+            public float ModulationDepth;
+            public float AirAbsorptionHF;
+            public float HFReference;
+            public float LFReference;
+            public float RoomRolloffFactor;
+            public float Diffusion;
+            public float Density;
+            public uint Flags;
+        }
+
+        static SNESSample()
+        {
+        }
+
+
+        [DllImport("fmod.dll")]
+        public static extern sbyte FSOUND_Init(int mixrate, int maxsoftwarechannels, uint flags);
+
+        [DllImport("fmod.dll")]
+        public static extern sbyte FSOUND_SetOutput(int outputtype);
+
+        [DllImport("fmod.dll")]
+        public static extern uint FSOUND_Sample_Load(int index,
+            byte[] name_or_data, uint mode, int offset, int length);
+
+        [DllImport("fmod.dll")]
+        public static extern sbyte FSOUND_Sample_SetLoopPoints(uint sptr,
+            int loopstart, int loopend);
+
+        [DllImport("fmod.dll")]
+        public static extern sbyte FSOUND_Sample_SetMode(uint sptr, uint mode);
+
+        [DllImport("fmod.dll")]
+        public static extern int FSOUND_PlaySound(int channel, uint sptr);
+
+        [DllImport("fmod.dll")]
+        public static extern sbyte FSOUND_SetFrequency(int channel, int freq);
+
+        [DllImport("fmod.dll")]
+        public static extern sbyte FSOUND_StopSound(int channel);
+
+        [DllImport("fmod.dll")]
+        public static extern sbyte FSOUND_SetVolume(int channel, int vol);
+
+        [DllImport("fmod.dll")]
+        public static extern sbyte FSOUND_SetPan(int channel, int pan);
+
+        [DllImport("fmod.dll")]
+        public static extern sbyte FSOUND_FX_SetWavesReverb (int fxid, float InGain, float ReverbMix, float ReverbTime, float HighFreqRTRatio);
+
+        [DllImport("fmod.dll")]
+        public static extern int FSOUND_FX_Enable(int channel, uint fxtype);
+
+        [DllImport("fmod.dll")]
+        public static extern sbyte FSOUND_SetPaused(int channel, sbyte paused);
+
+        [DllImport("fmod.dll")]
+        public static extern int FSOUND_Sample_Free(uint sptr);
+
+        [DllImport("fmod.dll")]
+        public static extern sbyte FSOUND_Reverb_SetProperties(ref ReverbStruct props);
+
+        public uint FSOUND_sample;
+        public byte sustain;
+        public byte unknown;
+        public int offset;
+        public int sizeinrom;
+
+        public int looppoint;
+        public int loopendpoint;
+        public int looppointinrom; // They're not the same value here, because this is an offset, whereas what we display is a position.
+        public int freq; // base freq
+        public short freqinrom; // base freq, as read from the ROM
+
+        public byte[] data; // raw SNES data.
+        public short[] rawdata; //raw usable PCM data
+        public FMOD.Sound sample;
+        public static int loopoffset;
+        public int sampleNum;
+
+        public bool modified;
+
+        public byte[] Serialize()
+        {
+            byte[] thing = new byte[0x18 + rawdata.Length * 2];
+            MemoryStream ms = new MemoryStream(thing);
+            BinaryWriter writer = new BinaryWriter(ms);
+            writer.Write((byte)0x01);
+            // Sample format
+            // 0x00: Version
+            writer.Write(sustain);
+            // 0x01: Sustain
+            writer.Write(looppoint);
+            // 0x02: Loop Point
+            writer.Write(looppointinrom);
+            // 0x06: Loop Point in ROM
+            writer.Write(freq);
+            // 0x0A: Base Pitch
+            writer.Write(freqinrom);
+            // 0x0E: Base Pitch in ROM
+            writer.Write(sizeinrom);
+            // 0x10: Size in ROM
+            writer.Write(rawdata.Length);
+            // 0x14: Length
+            // 0x18: Data
+            for (int i = 0; i < rawdata.Length; i++)
+            {
+                writer.Write(rawdata[i]);
+            }
+            return thing;
+        }
+
+        // Deserializes a sample file into a SNESSample
+        public static SNESSample DeSerialize(byte[] data)
+        {
+            SNESSample newSample = new SNESSample();
+            MemoryStream ms = new MemoryStream(data);
+            BinaryReader reader = new BinaryReader(ms);
+            byte version = reader.ReadByte();
+            if (version == 0x01)
+            {
+                newSample.sustain = reader.ReadByte();
+                newSample.looppoint = reader.ReadInt32();
+                newSample.looppointinrom = reader.ReadInt32();
+                newSample.freq = reader.ReadInt32();
+                newSample.freqinrom = reader.ReadInt16();
+                newSample.sizeinrom = reader.ReadInt32();
+                int length = reader.ReadInt32();
+                newSample.rawdata = new short[length];
+                for (int i = 0; i < length; i++)
+                {
+                    newSample.rawdata[i] = reader.ReadInt16();
+                }
+                // Only write the loop end point, since isn't saved elsewhere
+                newSample.loopendpoint = length / 2 - 1;
+                return newSample;
+            }
+            else
+            {
+                LoggingServer.log("Sample file bad version: " + version);
+                return null;
+            }
+        }
+
+        public void init(int snum, bool loadFromRom) 
+        {
+            Form1.currentRom.Seek(offset);
+            if (loadFromRom)
+            {
+                data = Form1.currentRom.ReadBytes(sizeinrom);
+            }
+
+            byte[] pcmdata;
+            if (loadFromRom)
+            {
+                pcmdata = SNESToRaw();
+            }
+            else
+            {
+                pcmdata = new byte[rawdata.Length * 2];
+                for (int i = 0; i < rawdata.Length; i++)
+                {
+                    pcmdata[i * 2] = (byte)(rawdata[i] & 0xFF);
+                    pcmdata[i * 2 + 1] = (byte)((rawdata[i] >> 8) & 0xFF);
+                }
+            }
+            loopendpoint = pcmdata.Length / 2 - 1;
+            uint lp = (uint)looppoint;
+            uint lpe = (uint)loopendpoint;
+            if(Form1.FSOUND_AVAILABLE) {
+                FSOUND_sample = FSOUND_Sample_Load(-2, pcmdata, 0x18030u, 0, pcmdata.Length);
+                
+                // Enable looping mode.
+                if (lpe > lp)
+                {
+                    FSOUND_Sample_SetLoopPoints(FSOUND_sample, (int)lp, (int)lpe);
+                    FSOUND_Sample_SetMode(FSOUND_sample, 0x100002u);
+                }
+                else
+                {
+                    FSOUND_Sample_SetMode(FSOUND_sample, 0x100001u);
+                }
+            }
+        }
+
+        public byte[] SNESToRaw()
+        {
+            byte[] ret = new byte[sizeinrom * 32 / 9]; // we can still use the byte array as our format for holding the data.  
+            short[] samples = new short[sizeinrom * 16 / 9];
+            int j = 0;
+            for (int i = 0; i < sizeinrom - 8; i+=9)
+            {
+                byte filterhack = data[i];
+                int shiftnumber = (filterhack >> 4) & 0x0F;
+                int filter = (filterhack >> 2) & 0x03;
+
+
+                for (int k = 0; k < 8; k++)
+                {
+                    // Two nybbles per byte. 8 bytes.  Break them up and store them in samples. Each byte multiplied by 2 is one 16-bit sample.
+                    byte currbyte = data[i + k + 1];
+                    ushort tempsample = (ushort)((currbyte >> 4) & 0x0F);
+                    if (tempsample > 7)
+                    {
+                        tempsample |= 0xFFF0;
+                    }
+                    tempsample = (ushort)(tempsample << shiftnumber);
+                    short tempshort = (short)tempsample;
+
+                    switch(filter)
+                    {
+                        case 0:
+                            //no filtering.
+                            break;
+                        case 1:
+                            if (j > 0 || k > 0)
+                                tempshort += (short)(samples[j + k * 2 - 1] * 15 / 16);
+                            break;
+                        case 2:
+                            if (j > 0 || k > 1)
+                                tempshort += (short)(samples[j + k * 2 - 1] * 61 / 32 - samples[j + k * 2 - 2] * 15 / 16);
+                            break;
+                        case 3:
+                            if (j > 0 || k > 1)
+                                tempshort += (short)(samples[j + k * 2 - 1] * 115 / 64 - samples[j + k * 2 - 2] * 13 / 15);
+                            break;
+                        default:
+                            break;
+                    }
+
+                    samples[j + k * 2] = tempshort;
+                    tempsample = (ushort)(currbyte & 0x0F);
+                    
+                    if (tempsample > 7)
+                    {
+                        tempsample |= 0xFFF0;
+                    }
+                    tempsample = (ushort)(tempsample << shiftnumber);
+                    short tempshort2 = (short) tempsample;
+
+                    switch (filter)
+                    {
+                        case 0:
+                            //no filtering.
+                            break;
+                        case 1:
+                            tempshort2 += (short)(samples[j + k * 2] * 15 / 16);
+                            break;
+                        case 2:
+                            if (j > 0 || k > 0)
+                                tempshort2 += (short)(samples[j + k * 2] * 61 / 32 - samples[j + k * 2 - 1] * 15 / 16);
+                            break;
+                        case 3:
+                            if (j > 0 || k > 0)
+                                tempshort2 += (short)(samples[j + k * 2] * 115 / 64 - samples[j + k * 2 - 1] * 13 / 15);
+                            break;
+                        default:
+                            break;
+                    }
+
+                    samples[j + k * 2 + 1] = tempshort2;
+                }
+                j += 16;
+            }
+
+            rawdata = samples;
+
+            for (int i = 0; i < samples.Length; i++)
+            {
+                uint tempsample = (uint)samples[i];
+                ret[i * 2] = (byte)(tempsample % 0x100);
+                ret[i * 2 + 1] = (byte)((tempsample / 0x100) % 0x100);
+            }
+            return ret;
+        }
+    }
+}

@@ -1,0 +1,137 @@
+using System;
+using System.IO;
+
+namespace Ralrator.events
+{
+    public class Event
+    {
+        private EventType type;
+        private Object[] args;
+        private string desc;//cached description
+
+        public Event(EventType type, Object[] args)
+        {
+            this.type = type;
+            this.args = args;
+        }
+
+        public EventType getType()
+        {
+            return type;
+        }
+        public void setType(EventType newType)
+        {
+            type = newType;
+        }
+        public Object[] getArgs()
+        {
+            return args;
+        }
+        public void setArgs(Object[] newArgs)
+        {
+            args = newArgs;
+        }
+
+        public String getDescription()
+        {
+            string typeDesc = type.getDescription();
+
+            desc = string.Format(typeDesc, args);
+
+            return desc;
+        }
+
+        public Event copy(){
+            Object[] argscopy = new Object[args.Length];
+            for (int i = 0; i < args.Length; i++)
+            {
+                argscopy[i] = args[i];
+            }
+            return new Event(type, argscopy);
+        }
+
+        public byte[] Serialize()
+        {
+            int[] typeBytes = type.getType();
+
+            MemoryStream outStream = new MemoryStream();
+            BinaryWriter bw = new BinaryWriter(outStream);
+            bw.Write(typeBytes.Length);
+            for (int i = 0; i < typeBytes.Length; i++)
+            {
+                bw.Write(typeBytes[i]);
+            }
+
+            bw.Write(args.Length);
+            foreach (Object arg in args) {
+                if (arg is string)
+                {
+                    bw.Write((byte)1); // string
+                    bw.Write((string)arg);
+                }
+                else if (arg is int || arg is int)
+                {
+                    bw.Write((byte)2); // int
+                    bw.Write((int)arg);
+                }
+                else if (arg is byte)
+                {
+                    bw.Write((byte)3); // byte
+                    bw.Write((byte)arg);
+                }
+            }
+
+            bw.Flush();
+            byte[] b = outStream.ToArray();
+            return b;
+        }
+
+        public static Event DeSerialize(byte[] data)
+        {
+            Stream inStream = new MemoryStream(data);
+            BinaryReader br = new BinaryReader(inStream);
+
+            int length = br.ReadInt32();
+            int[] types = new int[length];
+            for (int i = 0; i < length; i++)
+            {
+                types[i] = br.ReadInt32();
+            }
+
+            EventType t = EventEditorControl.getEventByType(types);
+
+            int numArgs = br.ReadInt32();
+            Object[] args = new Object[numArgs];
+            for (int i = 0; i < numArgs; i++)
+            {
+                byte argType = br.ReadByte();
+                switch (argType)
+                {
+                    case 1:
+                        {
+                            string s = br.ReadString();
+                            args[i] = s;
+                            break;
+                        }
+                    case 2:
+                        {
+                            int s = br.ReadInt32();
+                            args[i] = s;
+                            break;
+                        }
+                    case 3:
+                        {
+                            byte s = br.ReadByte();
+                            args[i] = s;
+                            break;
+                        }
+                    default:
+                        break;
+                }
+            }
+
+            Event e = new Event(t, args);
+            return e; 
+        }
+    }
+}

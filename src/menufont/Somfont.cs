@@ -1,0 +1,61 @@
+namespace Ralrator.menufont {
+    using System.IO;
+
+    public class Somfont {
+        public static byte[,,] fontdata;
+
+        public Somfont() {
+            fontdata = new byte[RegionSettings.getValue("menuFont.numCharacters"), 8, 12];
+        }
+
+        public Somfont(int numChars) {
+            fontdata = new byte[numChars, 8, 12];
+        }
+
+        public void setData(int c, int x, int y, byte value) {
+            fontdata[c, x, y] = value;
+        }
+        public void setData(byte[,,] data) {
+            fontdata = data;
+        }
+
+        public byte[,,] getData() {
+            return fontdata;
+        }
+        public byte[] Serialize() {
+            byte[] toret = new byte[83 * 8 * 12 + 1];
+            MemoryStream stream = new MemoryStream(toret);
+            BinaryWriter writer = new BinaryWriter(stream);
+            writer.Write((byte)1); //version
+            for(int c = 0;c < 83;c++) {
+                for(int x = 0;x < 8;x++) {
+                    for(int y = 0;y < 12;y++) {
+                        writer.Write(fontdata[c, x, y]);
+                    }
+                }
+            }
+            return toret;
+        }
+        public static Somfont DeSerialize(byte[] data) {
+            Somfont toret = new Somfont();
+            byte[,,] fonttmp = new byte[83, 8, 12];
+            MemoryStream stream = new MemoryStream(data);
+            BinaryReader reader = new BinaryReader(stream);
+            byte version = reader.ReadByte();
+            if(version == 1) {
+                for(int c = 0;c < 83;c++) {
+                    for(int x = 0;x < 8;x++) {
+                        for(int y = 0;y < 12;y++) {
+                            fonttmp[c, x, y] = reader.ReadByte();
+                        }
+                    }
+                }
+                toret.setData(fonttmp);
+                return toret;
+            } else {
+                LoggingServer.log("Bad version in font file: " + version);
+                return null;
+            }
+        }
+    }
+}

@@ -1,0 +1,20 @@
+using System;
+
+namespace Ralrator.music
+{
+    public class NoteMusicEvent
+    {
+        private static Byte romDataRangeLow = (Byte)0, romDataRangeHigh = (Byte)0xd1;
+
+        private NotePitchEnum pitch;
+
+        public NoteMusicEvent() { }
+
+        public NoteMusicEvent(Byte[] data, Boolean romData) { }
+        public Byte[] toRomData() { return null; }
+        public Byte[] Serialize() { return null; }
+
+        public static bool canHandle(Byte[] data, Boolean romData) { return (romData ? data.Length >= 1 : data.Length >= 3) && data[0] >= romDataRangeLow && data[0] <= romDataRangeHigh; }
+        public MusicEvent copy() { return null; }
+    }
+}
