@@ -6,14 +6,8 @@ using System.Linq;
 using System.Windows.Forms;
 using System.IO;
 using System.Reflection;
-using somdata=SOM.src.SOM;
 using som=Ralrator.som;
-using somutil=Ralrator.som.util;
-using ralrator;
 using Ralrator.tile;
-using SoundStream;
-using Event=Ralrator.som.Event;
-using FusedFX;
 
 namespace Ralrator
 {
@@ -120,6 +114,7 @@ namespace Ralrator
 
 			LoggingServer.logDebug("Creating screen logging thread", "general");
 			System.Threading.Thread logProcess = new System.Threading.Thread(logProcessThread);
+			logProcess.IsBackground = true;
 			logProcess.Start();
 
 			LoggingServer.logDebug("Installing unhandled exception handler", "general");
@@ -319,10 +314,10 @@ namespace Ralrator
 			openRecentToolStripMenuItem.DropDownItems.Clear();
 			for (int j = 0; j < this.recentFiles.Count; j++)
 			{
-				String filename = CONFIG.getStringProperty("recent.file" + j);
+				String recentName = CONFIG.getStringProperty("recent.file" + j);
 				ToolStripMenuItem item = new ToolStripMenuItem();
 				item.Click += new System.EventHandler(this.OpenRecentCallback);
-				item.Text = filename;
+				item.Text = recentName;
 				openRecentToolStripMenuItem.DropDownItems.Add(item);
 			}
 		}

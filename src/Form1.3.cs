@@ -815,7 +815,7 @@ namespace Ralrator
             Color aux1, aux2;
             aux1 = SystemColors.Control;
             aux2 = SystemColors.Window;
-            this.instance.BackColor = aux1;
+            instance.BackColor = aux1;
             this.categoriesTree.BackColor = aux2;
             this.menuStrip1.BackColor = aux1;
             textBox1.BackColor = aux1;
@@ -828,7 +828,7 @@ namespace Ralrator
             Color aux1, aux2;
             aux1 = Color.FromArgb(225, 245, 245);
             aux2 = Color.FromArgb(240, 245, 245);
-            this.instance.BackColor = aux1;
+            instance.BackColor = aux1;
             this.categoriesTree.BackColor = aux2;
             this.menuStrip1.BackColor = aux1;
             textBox1.BackColor = aux1;
@@ -841,7 +841,7 @@ namespace Ralrator
             Color aux1, aux2;
             aux1 = Color.FromArgb(245, 225, 225);
             aux2 = Color.FromArgb(245, 240, 240);
-            this.instance.BackColor = aux1;
+            instance.BackColor = aux1;
             this.categoriesTree.BackColor = aux2;
             this.menuStrip1.BackColor = aux1;
             textBox1.BackColor = aux1;
@@ -854,7 +854,7 @@ namespace Ralrator
             Color aux1, aux2;
             aux1 = Color.FromArgb(245, 245, 225);
             aux2 = Color.FromArgb(245, 245, 240);
-            this.instance.BackColor = aux1;
+            instance.BackColor = aux1;
             this.categoriesTree.BackColor = aux2;
             this.menuStrip1.BackColor = aux1;
             textBox1.BackColor = aux1;
@@ -867,7 +867,7 @@ namespace Ralrator
             Color aux1, aux2;
             aux1 = Color.FromArgb(215, 215, 245);
             aux2 = Color.FromArgb(230, 230, 245);
-            this.instance.BackColor = aux1;
+            instance.BackColor = aux1;
             this.categoriesTree.BackColor = aux2;
             this.menuStrip1.BackColor = aux1;
             textBox1.BackColor = aux1;
@@ -880,7 +880,7 @@ namespace Ralrator
             Color aux1, aux2;
             aux1 = Color.FromArgb(225, 215, 245);
             aux2 = Color.FromArgb(235, 230, 245);
-            this.instance.BackColor = aux1;
+            instance.BackColor = aux1;
             this.categoriesTree.BackColor = aux2;
             this.menuStrip1.BackColor = aux1;
             textBox1.BackColor = aux1;
@@ -893,7 +893,7 @@ namespace Ralrator
             Color aux1, aux2;
             aux1 = Color.FromArgb(215, 245, 215);
             aux2 = Color.FromArgb(225, 245, 225);
-            this.instance.BackColor = aux1;
+            instance.BackColor = aux1;
             this.categoriesTree.BackColor = aux2;
             this.menuStrip1.BackColor = aux1;
             textBox1.BackColor = aux1;

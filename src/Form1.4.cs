@@ -1,16 +1,7 @@
-using CrashWhileLoadFix;
-using Ralrator.Configuration;
-using Ralrator.Database;
-using Ralrator.Encounters;
 using Ralrator.events;
 using Ralrator.fullmap;
-using Ralrator.overworld;
 using Ralrator.ProjectFiles;
 using Ralrator.som;
-using Ralrator.SQL;
-using Ralrator.Songs;
-using Ralrator.Sounds;
-using Ralrator.Tiles;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -651,7 +642,7 @@ namespace Ralrator
                     {
                         //Special handling for comboboxes
                         ComboBox combo = (ComboBox)f.GetValue(c);
-                        if (combo.DropDownStyle == ComboBoxStyle.DropDownList)
+                        if (combo != null && combo.DropDownStyle == ComboBoxStyle.DropDownList)
                         {
                             for (int i = 0; i < combo.Items.Count; i++)
                             {

@@ -4,8 +4,6 @@ using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
-using Ralrator.editors;
-using Ralrator.Utilities;
 
 namespace Ralrator
 {
@@ -159,7 +157,7 @@ namespace Ralrator
 				LoggingServer.logDebug("Writing Map Pieces (if modified) to ROM", "general");
 				mapPieceEditor.SaveMapPieces(writer);
 				LoggingServer.logDebug("Writing Menu/Font (if modified) to ROM", "general");
-				this.menufont.SaveFont(writer, this.currentRom);
+				this.menufont.SaveFont(writer, currentRom);
 				LoggingServer.logDebug("Writing Music (if modified) to ROM", "general");
 				musicEditor.SaveAllMusic(writer);
 				LoggingServer.logDebug("Writing SPC Samples (if modified) to ROM", "general");

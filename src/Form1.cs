@@ -12,10 +12,7 @@ using System.Windows.Forms;
 using System.IO;
 using System.Security.Cryptography;
 using Microsoft.Win32;
-using Ralrator.audio;
 using Ralrator.som;
-using Ralrator.textedit;
-using Ralrator.asm;
 
 namespace Ralrator {
     public partial class Form1 : MouseWheelFilterForm {

@@ -1,9 +1,7 @@
 using System.Windows.Forms;
-using Helpers.Streams;
 using System.Drawing.Imaging;
 using System.Collections;
 using System.Drawing.Drawing2D;
-using Ralrator.Entities;
 using Ralrator.tile;
 using Ralrator.ProjectFiles;
 using Ralrator.map;

@@ -2,7 +2,7 @@ using System;
 using System.Windows.Forms;
 
 namespace Ralrator {
-	public class FullMapEditorControl : UserControl, SomeditVScrollable, MouseWheelControl{
+	public partial class FullMapEditorControl : UserControl, SomeditVScrollable, MouseWheelControl{
 		#region Selection/Tree Stuff
 		public void UpdateSelectedMap() {
 			try {

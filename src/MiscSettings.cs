@@ -15,10 +15,7 @@ using System.Linq;
 using System.Windows.Forms;
 using System.Globalization;
 using System.IO;
-using Ralrator.TreeViewObjectEditor;
 using Ralrator.fullmap;
-using Ralrator.spriteswin;
-using Ralrator.paletteswin;
 using Ralrator.ProjectFiles;
 
 namespace Ralrator

@@ -153,6 +153,11 @@ namespace Ralrator
             return 0;
         }
 
+        public static int getValue(String name, RegionEnum specificRegion)
+        {
+            return getValue(name, specificRegion, 0);
+        }
+
         public static void setCurrentRegion(RegionEnum value, byte version)
         {
             // Only records the pair; its table is parsed the next time getValue needs it.

@@ -8,6 +8,8 @@ namespace Ralrator
 {
     public class SNESSample
     {
+        public enum FSOUND_OUTPUT { NOSOUND = 0, WINMM = 1, DSOUND = 2, A3D = 3, OSS = 4, ESD = 5, ALSA = 6, ASIO = 7 }
+
         public struct ReverbStruct
         {
             public uint Environment;

@@ -256,23 +256,23 @@ namespace Ralrator
 					if (drawIndex0 || val != 0)
 					{
 						byte r=p.data[data[(y<<3)+x],0];
-						byte g=p.data[data[(y<<3)+x],1];
+						byte gg=p.data[data[(y<<3)+x],1];
 						byte bb=p.data[data[(y<<3)+x],2];
 						
 						if (highlight){
-							if ((r + g + bb) >= (256 + 128))
+							if ((r + gg + bb) >= (256 + 128))
 							{
 								r = 192;
-								g = 212;
+								gg = 212;
 								bb = 255;
 							}else{
 								r = 0;
-								g = 32;
+								gg = 32;
 								bb = 64;
 							}
 						}
 						
-						Color toUse = Color.FromArgb((byte)r, (byte)g, (byte)bb);
+						Color toUse = Color.FromArgb((byte)r, (byte)gg, (byte)bb);
 
 						gf.FillRectangle(new SolidBrush(toUse),m*7-x*m,y*m,m,m);
 					}

@@ -214,12 +214,12 @@ namespace Ralrator.fullmap
                 for (int i = 0; i < numbgpieces; i++)
                 {
                     PiecePlacement o = new PiecePlacement();
-                    o.piecenum = (int)(reader.ReadUInt16());
-                    o.x = (int)(reader.ReadByte());
-                    o.y = (int)(reader.ReadByte());
-                    o.visibilityFlag = (int)(reader.ReadByte());
-                    o.visMinimum = (int)(reader.ReadByte());
-                    o.visMaximum = (int)(reader.ReadByte());
+                    o.piecenum = reader.ReadUInt16();
+                    o.x = reader.ReadByte();
+                    o.y = reader.ReadByte();
+                    o.visibilityFlag = reader.ReadByte();
+                    o.visMinimum = reader.ReadByte();
+                    o.visMaximum = reader.ReadByte();
                     m.bgpieces.Add(o);
                 }
 
@@ -227,12 +227,12 @@ namespace Ralrator.fullmap
                 for (int i = 0; i < numfgpieces; i++)
                 {
                     PiecePlacement o = new PiecePlacement();
-                    o.piecenum = (int)(reader.ReadUInt16());
-                    o.x = (int)(reader.ReadByte());
-                    o.y = (int)(reader.ReadByte());
-                    o.visibilityFlag = (int)(reader.ReadByte());
-                    o.visMinimum = (int)(reader.ReadByte());
-                    o.visMaximum = (int)(reader.ReadByte());
+                    o.piecenum = reader.ReadUInt16();
+                    o.x = reader.ReadByte();
+                    o.y = reader.ReadByte();
+                    o.visibilityFlag = reader.ReadByte();
+                    o.visMinimum = reader.ReadByte();
+                    o.visMaximum = reader.ReadByte();
                     m.fgpieces.Add(o);
                 }
 
@@ -253,9 +253,9 @@ namespace Ralrator.fullmap
                     } else {
                         o.objectType = ObjectTypeEnum.MONSTER;
                     }
-                    o.visibilityFlag = (int)(reader.ReadByte());
-                    o.visMinimum = (int)(reader.ReadByte());
-                    o.visMaximum = (int)(reader.ReadByte());
+                    o.visibilityFlag = reader.ReadByte();
+                    o.visMinimum = reader.ReadByte();
+                    o.visMaximum = reader.ReadByte();
                     // Serialize writes originalData as it is, so it must be eight bytes long for
                     // the following fields to line up.
                     o.originalData = reader.ReadBytes(8);
@@ -268,7 +268,7 @@ namespace Ralrator.fullmap
                     Trigger t = new Trigger();
                     t.sourcex = reader.ReadInt32();
                     t.sourcey = reader.ReadInt32();
-                    t.data = (int)(reader.ReadUInt16());
+                    t.data = reader.ReadUInt16();
                     m.triggers.Add(t);
                 }
 
@@ -281,7 +281,7 @@ namespace Ralrator.fullmap
                     m.walkOnEvent = new Trigger();
                     // The walk-on entry stores data first and then x and y, the reverse of the
                     // trigger list's order.
-                    m.walkOnEvent.data = (int)(reader.ReadUInt16());
+                    m.walkOnEvent.data = reader.ReadUInt16();
                     m.walkOnEvent.sourcex = reader.ReadInt32();
                     m.walkOnEvent.sourcey = reader.ReadInt32();
                 }
@@ -314,7 +314,7 @@ namespace Ralrator.fullmap
                     for (int i = 0; i < m.specialEventType.RomValue; i++)
                     {
                         Trigger t = new Trigger();
-                        t.data = (int)(reader.ReadUInt16());
+                        t.data = reader.ReadUInt16();
                         t.sourcex = reader.ReadInt32();
                         t.sourcey = reader.ReadInt32();
                         m.specialEvents.Add(t);
@@ -347,12 +347,21 @@ namespace Ralrator.fullmap
     /// <summary>
     /// Layer drawing orders; Map keeps one in drawOrder, which Serialize does not save.
     /// </summary>
-    public enum DrawOrderEnum
+    public class DrawOrderEnum
     {
-        BG_FG1_SP_FG2,
-        BG_SP_FG1,
-        BG_SP_FG1_FG2,
-        BG_FG2_SP_FG1,
-        BG_FG1_FG2_SP
+        public string label;
+
+        public static DrawOrderEnum BG_FG1_SP_FG2 = new DrawOrderEnum("BG FG1 SP FG2");
+        public static DrawOrderEnum BG_SP_FG1 = new DrawOrderEnum("BG SP FG1");
+        public static DrawOrderEnum BG_SP_FG1_FG2 = new DrawOrderEnum("BG SP FG1 FG2");
+        public static DrawOrderEnum BG_FG2_SP_FG1 = new DrawOrderEnum("BG FG2 SP FG1");
+        public static DrawOrderEnum BG_FG1_FG2_SP = new DrawOrderEnum("BG FG1 FG2 SP");
+        public static DrawOrderEnum FG1_BG_SP_FG2 = new DrawOrderEnum("FG1 BG SP FG2");
+        public static DrawOrderEnum FG1_SP_BG_FG2 = new DrawOrderEnum("FG1 SP BG FG2");
+
+        private DrawOrderEnum(string label)
+        {
+            this.label = label;
+        }
     }
 }

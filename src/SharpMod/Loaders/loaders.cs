@@ -5,7 +5,6 @@
  * arrays, and every other field keeps its default zero or null until code in the same assembly
  * assigns it, since most fields are internal.
  */
-using SharpMod.IO;
 namespace SharpMod.Loaders {
     /// <summary>
     /// Header of a Fast Tracker II Extended Module (.XM)

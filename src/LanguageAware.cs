@@ -1,0 +1,7 @@
+namespace Ralrator
+{
+    public interface LanguageAware
+    {
+        void languageChanged(string lang);
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+using System.Windows.Forms;
+
+namespace Ralrator.events
+{
+    public interface EventEditorInterface
+    {
+    }
+}

@@ -1,0 +1,25 @@
+using System;
+using System.Windows.Forms;
+
+namespace Ralrator.events
+{
+    public class PlayAudioEventControl : UserControl, EditorControlInterface
+    {
+        public void setData(Event e)
+        {
+            // TODO [events]
+        }
+
+        public Event getEvent()
+        {
+            // TODO [events]
+            return null;
+        }
+
+        public void setMusicEditor(MusicEditorControl m)
+        {
+            // TODO [events]
+        }
+
+    }
+}

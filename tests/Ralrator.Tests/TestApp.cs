@@ -1,0 +1,103 @@
+using System;
+using System.IO;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Ralrator.Tests
+{
+    /// <summary>
+    /// Runs the main window as Program.Main does, on its own UI thread with the user's settings in
+    /// a folder of the test run; tests act on it through UI(...), and reach private members by
+    /// name.
+    /// </summary>
+    public static class TestApp
+    {
+        public static readonly string Dir = Path.Combine(Path.GetTempPath(), "ralrator-tests-" + System.Diagnostics.Process.GetCurrentProcess().Id);
+        private static Form1 form;
+
+        static TestApp()
+        {
+            Directory.CreateDirectory(Dir);
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(Dir, "config"));
+        }
+
+        public static Form1 Form
+        {
+            get
+            {
+                if (form == null)
+                {
+                    ManualResetEvent shown = new ManualResetEvent(false);
+                    Thread ui = new Thread(() =>
+                    {
+                        form = new Form1(new string[0]);
+                        form.Shown += (s, e) => shown.Set();
+                        Application.Run(form);
+                    });
+                    ui.IsBackground = true;
+                    ui.SetApartmentState(ApartmentState.STA);
+                    ui.Start();
+                    shown.WaitOne();
+                }
+                return form;
+            }
+        }
+
+        public static void UI(Action action)
+        {
+            Form.Invoke(action);
+        }
+
+        public static T UI<T>(Func<T> func)
+        {
+            return (T)Form.Invoke(func);
+        }
+
+        /// <summary>
+        /// Starts the program a second time, as a restart does, and keeps the test window the
+        /// running one.
+        /// </summary>
+        public static Form1 Restart(params string[] args)
+        {
+            Form1 running = Form;
+            Form1 started = null;
+            Thread t = new Thread(() => started = new Form1(args));
+            t.Start();
+            t.Join();
+            Form1.instance = running;
+            return started;
+        }
+
+        public static T Get<T>(object o, string name)
+        {
+            for (Type t = o.GetType(); t != null; t = t.BaseType)
+            {
+                FieldInfo f = t.GetField(name, BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);
+                if (f != null)
+                    return (T)f.GetValue(o);
+            }
+            throw new MissingFieldException(o.GetType().Name, name);
+        }
+
+        public static void Click(string item)
+        {
+            UI(() => Get<ToolStripMenuItem>(Form, item).PerformClick());
+        }
+
+        public static object Call(object o, string method, params object[] args)
+        {
+            try
+            {
+                return o.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Invoke(o, args);
+            }
+            catch (TargetInvocationException e)
+            {
+                throw e.InnerException;
+            }
+        }
+    }
+}
