@@ -42,6 +42,10 @@ namespace Ralrator
 		}
 		private void logProcessThread()
 		{
+			// Messages wait in the list until the window exists, so that the text box is only
+			// updated on the UI thread.
+			while (!IsHandleCreated)
+				System.Threading.Thread.Sleep(10);
 			int loopSize = 10;
 			while (true)
 			{

@@ -2,7 +2,7 @@ using System;
 
 namespace Ralrator
 {
-    public static class GlobalOffsetsAndStuff
+    public static partial class GlobalOffsetsAndStuff
     {
         public static int numFullMaps;
         public static int fullMapTriggerDefinitionsStart;
@@ -29,36 +29,6 @@ namespace Ralrator
         public static void LoadThingNames()
         {
             // TODO [project]
-        }
-
-        public static char charTranslate(byte b)
-        {
-            // TODO [project]
-            return '_';
-        }
-
-        public static byte byteTranslate(char c)
-        {
-            // TODO [project]
-            return 0;
-        }
-
-        public static byte charTranslateDisplay(char c)
-        {
-            // TODO [project]
-            return 0;
-        }
-
-        public static int GetMusicEventLength(byte type)
-        {
-            // TODO [project]
-            return 1;
-        }
-
-        public static int GetEventWidth(byte type)
-        {
-            // TODO [project]
-            return 0;
         }
     }
 }

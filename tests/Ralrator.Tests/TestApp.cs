@@ -72,6 +72,54 @@ namespace Ralrator.Tests
             return started;
         }
 
+        /// <summary>
+        /// File > New project on a ROM, after its dialogs: writes the .som holding rom.smc and
+        /// loads it as the program does. Returns the project's path.
+        /// </summary>
+        public static string NewProject(byte[] rom, string name)
+        {
+            string path = Path.Combine(Dir, name + ".som");
+            ProjectFiles.ProjectFile project = new ProjectFiles.ProjectFile(path);
+            project.addFile(new ProjectFiles.RomContainedFile("rom.smc", rom));
+            project.write();
+            OpenProject(path);
+            return path;
+        }
+
+        /// <summary>File > Open project, after its dialog.</summary>
+        public static void OpenProject(string path)
+        {
+            UI(() => Call(Form, "loadProjectFile", path));
+        }
+
+        /// <summary>File > Save project.</summary>
+        public static void SaveProject()
+        {
+            UI(() => Call(Form, "SaveProject"));
+        }
+
+        /// <summary>File > Export to ROM, after its dialog: the exported ROM's bytes.</summary>
+        public static byte[] ExportRom()
+        {
+            return UI(() =>
+            {
+                MemoryStream ms = new MemoryStream();
+                BinaryWriter writer = new BinaryWriter(ms);
+                Call(Form, "saveStuffToRom", writer);
+                byte[] data = ms.ToArray();
+                writer.Close();
+                Call(Form, "postProcessOutputRom", data);
+                return data;
+            });
+        }
+
+        /// <summary>The messages shown in the main window's message box.</summary>
+        public static string Messages()
+        {
+            Thread.Sleep(100);
+            return UI(() => Get<System.Windows.Forms.TextBox>(Form, "textBox1").Text);
+        }
+
         public static T Get<T>(object o, string name)
         {
             for (Type t = o.GetType(); t != null; t = t.BaseType)
