@@ -44,7 +44,7 @@ namespace Ralrator
             foreach (KeyValuePair<string, string> p in properties)
                 sb.Append(p.Key).Append('=').Append(p.Value).Append('\n');
             Directory.CreateDirectory(Path.GetDirectoryName(fileName));
-            File.WriteAllText(fileName, sb.ToString(), Encoding.UTF8);
+            File.WriteAllText(fileName, sb.ToString(), new UTF8Encoding(false));
         }
 
         public void addDefaultProperty(string key, string value)
