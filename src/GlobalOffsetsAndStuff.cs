@@ -2,6 +2,11 @@ using System;
 
 namespace Ralrator
 {
+    /// <summary>
+    /// Counts and table offsets of the ROM parts, read from the offsets properties of the loaded
+    /// ROM's region and version (the USA table until a ROM is loaded). Offsets are file offsets,
+    /// the 512-byte header included.
+    /// </summary>
     public static partial class GlobalOffsetsAndStuff
     {
         public static int numFullMaps;
@@ -26,9 +31,42 @@ namespace Ralrator
         public static int numSpellSprites;
         public static int[] exHiRomConversionOffsets = new int[0];
 
+        static GlobalOffsetsAndStuff()
+        {
+            // Editors size their arrays from these counts when they are built, before any ROM.
+            LoadThingNames();
+        }
+
+        /// <summary>
+        /// Reads every value for the region and version that RegionSettings holds now.
+        /// </summary>
         public static void LoadThingNames()
         {
-            // TODO [project]
+            numFullMaps = RegionSettings.getValue("numFullMaps");
+            fullMapTriggerDefinitionsStart = RegionSettings.getValue("fullMapTriggerDefinitionsStart");
+            fullMapPiecePlacementStart = RegionSettings.getValue("fullMapPiecePlacementStart");
+            fullMapObjectsStart = RegionSettings.getValue("fullMapObjectsStart");
+            numMaps = RegionSettings.getValue("numMaps");
+            mapsStart = (uint)RegionSettings.getValue("mapsStart");
+            numCollisionTables = RegionSettings.getValue("numCollisionTables");
+            collisionTableSize = RegionSettings.getValue("collisionTableSize");
+            collisionTablesStart = RegionSettings.getValue("collisionTablesStart");
+            numTileset8s = RegionSettings.getValue("numTileset8s");
+            numTileset16s = RegionSettings.getValue("numTileset16s");
+            tileset8OffsetsStart = RegionSettings.getValue("tileset8OffsetsStart");
+            tileset8AnimationOffsetsStart = RegionSettings.getValue("tileset8AnimationOffsetsStart");
+            tileset16OffsetsStart = RegionSettings.getValue("tileset16OffsetsStart");
+            backgroundPalettesStart = RegionSettings.getValue("backgroundPalettesStart");
+            numPalettesPerTileset = RegionSettings.getValue("numPalettesPerTileset");
+            spellTileStartOffset = RegionSettings.getValue("spellTileStartOffset");
+            numSpellTiles = RegionSettings.getValue("numSpellTiles");
+            spellSpriteStartOffset = RegionSettings.getValue("spellSpriteStartOffset");
+            numSpellSprites = RegionSettings.getValue("numSpellSprites");
+            exHiRomConversionOffsets = new int[RegionSettings.getValue("exHiRom.numConversionOffsets")];
+            for (int i = 0; i < exHiRomConversionOffsets.Length; i++)
+            {
+                exHiRomConversionOffsets[i] = RegionSettings.getValue("exHiRom.conversionOffset" + i);
+            }
         }
     }
 }

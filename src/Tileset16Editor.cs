@@ -7,19 +7,28 @@ namespace Ralrator
 {
     public class Tileset16Editor : UserControl
     {
+        private TileManager tileManager;
+
         public void setTileManager(TileManager t)
         {
-            // TODO [project]
+            this.tileManager = t;
         }
 
         public void init()
         {
-            // TODO [project]
+            ShowTileset(0, 0, 0);
         }
 
         public void SaveTilesetsToProject(ProjectFile p)
         {
-            // TODO [project]
+            for (int i = 0; i < GlobalOffsetsAndStuff.numTileset16s; i++)
+            {
+                Tileset16 t = tileManager.getTileset16(i);
+                if (t.modified)
+                {
+                    p.addFile(new Tileset16ContainedFile(t));
+                }
+            }
         }
 
         public void ShowTileset(int tileset16, int tileset8, int paletteSet)

@@ -7,19 +7,28 @@ namespace Ralrator
 {
     public class Tileset8Editor : UserControl
     {
+        private TileManager tileManager;
+
         public void setTileManager(TileManager t)
         {
-            // TODO [project]
+            this.tileManager = t;
         }
 
         public void init()
         {
-            // TODO [project]
+            ShowTileset(0, 0);
         }
 
         public void SaveTilesetsToProject(ProjectFile p)
         {
-            // TODO [project]
+            for (int i = 0; i < GlobalOffsetsAndStuff.numTileset8s; i++)
+            {
+                Tileset8 t = tileManager.getTileset8(i);
+                if (t.modified)
+                {
+                    p.addFile(new Tileset8ContainedFile(t));
+                }
+            }
         }
 
         public void ShowTileset(int tileset, int paletteSet)

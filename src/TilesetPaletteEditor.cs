@@ -7,19 +7,24 @@ namespace Ralrator
 {
     public class TilesetPaletteEditor : UserControl
     {
+        private TileManager tileManager;
+
         public void setTileManager(TileManager t)
         {
-            // TODO [project]
+            this.tileManager = t;
         }
 
         public void init()
         {
-            // TODO [project]
+            showPaletteSet(0);
         }
 
         public void SavePalettesToProject(ProjectFile p)
         {
-            // TODO [project]
+            if (tileManager.palettesModified)
+            {
+                p.addFile(new TilesetPalettesContainedFile(tileManager));
+            }
         }
 
         public void DrawPalette()

@@ -13,13 +13,20 @@ namespace Ralrator.ProjectFiles
 
         public MapPieceContainedFile(Ralrator.map.MapPiece p)
         {
-            // TODO [project]
+            this.filename = "mappiece_" + p.mapNum;
+            this.id = p.mapNum;
+            this.data = p.Serialize();
         }
 
+        /// <summary>
+        /// Null for an unknown version; the piece number comes from id.
+        /// </summary>
         public Ralrator.map.MapPiece decodeMap()
         {
-            // TODO [project]
-            return null;
+            Ralrator.map.MapPiece p = Ralrator.map.MapPiece.DeSerialize(data);
+            if (p != null)
+                p.mapNum = id;
+            return p;
         }
     }
 }
