@@ -10,6 +10,7 @@ namespace Ralrator
     {
         public bool OpenROM()
         {
+            RomWrite = new BinaryWriter(new MemoryStream(currentRom.data));
             try
             {
                 LoggingServer.logDebug("Initializing FMOD", "general");
@@ -178,6 +179,7 @@ namespace Ralrator
                         }
                         else
                         {
+                            fsb.Close();
                             StatusMessage("Error: SOMEdit is only capable of editing 32 Megabit SOM ROM files.");
                             return;
                         }
@@ -188,6 +190,7 @@ namespace Ralrator
                     }
                     else
                     {
+                        fsb.Close();
                         StatusMessage("Error: File size of rom did not match a known size.");
                         return;
                     }
@@ -220,7 +223,13 @@ namespace Ralrator
                 {
                     expandRom();
                 }
-                FileStream fs = new FileStream(romname, FileMode.Open);
+                currentRom = new ProjectFiles.RomContainedFile("rom.smc", File.ReadAllBytes(romname));
+                if (!currentRom.readRomRegionAndStuff())
+                {
+                    return;
+                }
+                currentProject = new ProjectFiles.ProjectFile(Path.ChangeExtension(romname, ".som"));
+                currentProject.addFile(currentRom);
                 bool success = OpenROM();
                 if (success)
                 {
@@ -232,6 +241,9 @@ namespace Ralrator
 
         private void expandRom()
         {
+            FileStream file = new FileStream(romname, FileMode.Append);
+            file.Write(new byte[4194816 - file.Length], 0, (int)(4194816 - file.Length));
+            file.Close();
         }
 
         protected override void OnFormClosing(FormClosingEventArgs e)

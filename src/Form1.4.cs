@@ -396,6 +396,7 @@ namespace Ralrator
 
                         if (!rom.readRomRegionAndStuff())
                         {
+                            filestream.Close();
                             return;
                         }
                         //Is it an SoM rom?
@@ -418,7 +419,12 @@ namespace Ralrator
                             return;
                         }
                     }
-                    filestream = new FileStream(romname, FileMode.Open);
+                    else
+                    {
+                        filestream.Close();
+                        StatusMessage(TRANSLATION.getMessage("statusMessage.error.romSize", new string[] { romname }));
+                        return;
+                    }
                 }
                 else
                 {

@@ -479,8 +479,8 @@ namespace Ralrator
 
 
                     int length = byteNum;
-                    if (bitNum == 0)
-                        length--;
+                    if (bitNum != 0)
+                        length++;
 
                     tileset16Write = RomExpansionController.getInstance().getNextWriteOffset(tileset16DataBlocks, tileset16Write, length);
 
@@ -495,6 +495,16 @@ namespace Ralrator
                     romFile.Write(b2);
                     romFile.Write(b3);
                     tileset16Write += (uint)length;
+                }
+
+                //write the collision types, 384 per tileset, where SOMCollisionLoader reads them
+                romFile.BaseStream.Seek(0xB0600, SeekOrigin.Begin);
+                for (int tilesetIndex = 0; tilesetIndex < 32; tilesetIndex++)
+                {
+                    for (int x = 0; x < 0x180; x++)
+                    {
+                        romFile.Write(tileManager.getTileset16(tilesetIndex).getTile(x).getCollisionType().getSomType());
+                    }
                 }
             }
         }
@@ -880,9 +890,9 @@ namespace Ralrator
                     currAltbg == altbg) { //if we only have to worry about the tile number changing (compress by using a new case)
                     if (tileNum == lastTile) { //same as before
                         dropBits(compressed, 2, 0);
-                    } else if (tileNum == lastTile + 1) { //incremented
+                    } else if (tileNum == lastTile + 1 && (lastTile & 0xFF) != 0xFF) { //incremented, within the page as the decoder does
                         dropBits(compressed, 2, 1);
-                    } else if (tileNum % 256 == ((lastTile - 1) % 256)) { //decremented
+                    } else if (tileNum == lastTile - 1 && (lastTile & 0xFF) != 0) { //decremented, within the page
                         dropBits(compressed, 2, 2);
                     } else if (tileNum < lastTile && (lastTile - tileNum) <= 0x40) {
                         dropBits(compressed, 3, 6); //'110'

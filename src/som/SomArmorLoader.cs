@@ -192,6 +192,8 @@ namespace Ralrator.som
         public void LoadArmor(ProjectFiles.ProjectFile project)
         {
             editor.armors.Clear();
+            editor.armorTileRefs.Clear();
+            editor.armorPaletteRefs.Clear();
 
             ProjectFiles.RomContainedFile rom = project.getRom();
 

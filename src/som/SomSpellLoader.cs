@@ -31,6 +31,10 @@ namespace Ralrator.som
             this.editor.spells.Clear();
             this.editor.spellTiles.Clear();
             editor.spellEffectPalettes.Clear();
+            editor.spellTileRefs.Clear();
+            editor.spellPaletteRefs.Clear();
+            editor.elementTileRefs.Clear();
+            editor.elementPaletteRefs.Clear();
 
             Ralrator.ProjectFiles.RomContainedFile rom = project.getRom();
 

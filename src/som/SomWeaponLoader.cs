@@ -41,8 +41,10 @@ namespace Ralrator.som
         public void LoadWeapons(ProjectFile project)
         {
             editor.weapons.Clear();
+            editor.weaponTileRefs.Clear();
+            editor.weaponPaletteRefs.Clear();
 
-            // Fetched up front but used only by the ROM branch below.
+            // Fetched up front for the raw records that both branches read.
             RomContainedFile rom = project.getRom();
 
             if(project.hasProjectSettings("weapons"))
@@ -59,6 +61,9 @@ namespace Ralrator.som
                 for(int i = 0; i < 190; i++)
                 {
                     WeaponData data = new WeaponData();
+                    // The bits no field holds come from the ROM, as SaveToRom keeps them.
+                    rom.Seek(1053184 + i * 12);
+                    data.origData = rom.ReadBytes(12);
 
                     // Numbers are stored as decimal strings; Byte.Parse throws for text that is
                     // not a number or lies outside 0–255, which stops the load with the lists

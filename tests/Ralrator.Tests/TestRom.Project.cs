@@ -23,6 +23,12 @@ namespace Ralrator.Tests
             return (t * 4 + z + 0xF0) & 0x3FF;
         }
 
+        /// <summary>Tileset16 1, entry e: runs up and down across the 0xFF/0x100 page line.</summary>
+        public static int Tileset16Set1Tile(int e)
+        {
+            return e % 64 < 32 ? 0xF0 + e % 32 : 0x10F - e % 32;
+        }
+
         static partial void AddTiles(byte[] rom)
         {
             for (int i = 0; i < 16; i++)
@@ -71,7 +77,7 @@ namespace Ralrator.Tests
             byte[] set0 = w.ToArray();
             w = new BitWriter();
             for (int e = 0; e < 1536; e++)
-                w.Full(0x300 + (e & 0x3F) | 0x4000 | 0x0400);
+                w.Full(Tileset16Set1Tile(e) | 0x4000 | 0x0400);
             byte[] set1 = w.ToArray();
             w = new BitWriter();
             w.Full(0x2001);
