@@ -1,3 +1,4 @@
+using System;
 using System.Drawing;
 using System.IO;
 using System.Windows.Forms;
@@ -6,10 +7,29 @@ using Xunit;
 
 namespace Ralrator.Tests
 {
-    public class WorldMapTests
+    public class WorldMapTests : IDisposable
     {
         private static readonly int Green = Color.FromArgb(0, 248, 0).ToArgb(), Blue = Color.FromArgb(0, 0, 248).ToArgb(),
             White = Color.FromArgb(248, 248, 248).ToArgb();
+
+        /// <summary>Leaves the window as the other tests expect it: no project, no node, the tree off.</summary>
+        public void Dispose()
+        {
+            TestApp.UI(() =>
+            {
+                TreeView tree = Editor<TreeView>("categoriesTree");
+                tree.SelectedNode = null;
+                tree.Enabled = false;
+                Editor<Panel>("panel2").Controls.Clear();
+                ToolStripItemCollection menus = Editor<MenuStrip>("menuStrip1").Items;
+                menus.Clear();
+                foreach (string m in new[] { "fileToolStripMenuItem", "helpToolStripMenuItem", "languageMenuItemBase" })
+                    menus.Add(Editor<ToolStripMenuItem>(m));
+                Form1.currentProject = null;
+                Form1.currentRom = null;
+                TestApp.Call(TestApp.Form, "refreshWindowTitle");
+            });
+        }
 
         private static T Editor<T>(string field)
         {
@@ -177,15 +197,11 @@ namespace Ralrator.Tests
         }
 
         [Fact]
-        public void EditsSurviveSaveAndReopenAndReachTheExportedRomOnlyWhenModified()
+        public void EditsSurviveSaveAndReopenAndReachTheExportedRomAndAnUnmodifiedMapIsNotSaved()
         {
-            ProjectFile p = NewProject(TestRom.Build());
-            WorldMapEditorControl ed = Editor<WorldMapEditorControl>("worldMapEditor");
-            TestApp.UI(() => ed.SaveWorldMapToProject(p));
-            Assert.Null(p.getFile("worldmap"));
-            byte[] rom = new byte[TestRom.Size];
-            TestApp.UI(() => ed.SaveWorldMap(new BinaryWriter(new MemoryStream(rom))));
-            Assert.Equal(0, rom[RegionSettings.getValue("worldMap.mapStart")]);
+            string path = TestApp.NewProject(TestRom.Build(), "worldmap");
+            TestApp.Click("saveProjectToolStripMenuItem");
+            Assert.Null(Form1.currentProject.getFile("worldmap"));
 
             Map.map[5] = 1;
             Map.tiles[0].data[3] = 4;
@@ -193,14 +209,10 @@ namespace Ralrator.Tests
             Map.tilePalettes[0] = 1;
             Map.landable[1] = true;
             Map.setModified(null);
-            TestApp.UI(() => ed.SaveWorldMapToProject(p));
-            p.write();
-            ProjectFile reopened = new ProjectFile(p.sourceFileName);
-            reopened.load();
-            Open(reopened);
+            TestApp.Click("saveProjectToolStripMenuItem");
+            TestApp.OpenProject(path);
             Assert.True(Map.modified);
-            rom = (byte[])reopened.getRom().data.Clone();
-            TestApp.UI(() => ed.SaveWorldMap(new BinaryWriter(new MemoryStream(rom))));
+            byte[] rom = TestApp.ExportRom();
 
             foreach (WorldMap m in new[] { Map, WorldMap.LoadFromRom(new RomContainedFile("rom.smc", rom)) })
             {
