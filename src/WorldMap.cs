@@ -9,7 +9,6 @@
  */
 using System;
 using System.Drawing;
-using System.Drawing.Imaging;
 using System.IO;
 using Ralrator.ProjectFiles;
 
@@ -170,8 +169,8 @@ namespace Ralrator
         }
 
         /// <summary>
-        /// Draws tile t in its palette, each pixel scale x scale, at (x, y) of a 24-bit buffer
-        /// (bytes B, G, R).
+        /// Draws tile t in its palette, each pixel scale x scale, at (x, y) of a 32-bit buffer
+        /// (bytes B, G, R, A) such as Util.CopyBufferToImage copies into a default Bitmap.
         /// </summary>
         public void DrawTile(int t, byte[] buffer, int bufferWidth, int x, int y, int scale)
         {
@@ -181,10 +180,11 @@ namespace Ralrator
                 for (int px = 0; px < 8 * scale; px++)
                 {
                     int val = tiles[t].data[(py / scale) * 8 + px / scale];
-                    int pos = ((y + py) * bufferWidth + x + px) * 3;
+                    int pos = ((y + py) * bufferWidth + x + px) * 4;
                     buffer[pos] = p.data[val, 2];
                     buffer[pos + 1] = p.data[val, 1];
                     buffer[pos + 2] = p.data[val, 0];
+                    buffer[pos + 3] = 255;
                 }
             }
         }
@@ -197,12 +197,12 @@ namespace Ralrator
             int size = 8 * scale;
             int bufferWidth = 16 * size;
             int bufferHeight = (tiles.Length + 15) / 16 * size;
-            byte[] buffer = new byte[bufferWidth * bufferHeight * 3];
+            byte[] buffer = new byte[bufferWidth * bufferHeight * 4];
             for (int t = 0; t < tiles.Length; t++)
             {
                 DrawTile(t, buffer, bufferWidth, t % 16 * size, t / 16 * size, scale);
             }
-            Bitmap b = new Bitmap(bufferWidth, bufferHeight, PixelFormat.Format24bppRgb);
+            Bitmap b = new Bitmap(bufferWidth, bufferHeight);
             Util.CopyBufferToImage(buffer, b);
             DrawSelection(b, selected % 16 * size, selected / 16 * size, size);
             return b;

@@ -109,8 +109,8 @@ namespace Ralrator
             WorldMap w = WorldMap.current;
             if (mapImage == null || mapImage.Width != w.width * 8 || mapImage.Height != w.height * 8)
             {
-                mapImage = new Bitmap(w.width * 8, w.height * 8, PixelFormat.Format24bppRgb);
-                mapBuffer = new byte[w.width * 8 * w.height * 8 * 3];
+                mapImage = new Bitmap(w.width * 8, w.height * 8);
+                mapBuffer = new byte[w.width * 8 * w.height * 8 * 4];
                 whole = true;
             }
             if (whole)

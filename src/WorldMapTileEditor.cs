@@ -81,8 +81,8 @@ namespace Ralrator
         {
             WorldMap w = WorldMap.current;
             int palette = w.tilePalettes[selectedTile];
-            Bitmap tile = new Bitmap(8 * PIXEL, 8 * PIXEL, System.Drawing.Imaging.PixelFormat.Format24bppRgb);
-            byte[] buffer = new byte[8 * PIXEL * 8 * PIXEL * 3];
+            Bitmap tile = new Bitmap(8 * PIXEL, 8 * PIXEL);
+            byte[] buffer = new byte[8 * PIXEL * 8 * PIXEL * 4];
             w.DrawTile(selectedTile, buffer, 8 * PIXEL, 0, 0, PIXEL);
             Util.CopyBufferToImage(buffer, tile);
             tileBox.Image = tile;
