@@ -607,7 +607,7 @@ namespace Ralrator
 			}
 		}
 
-		private string loadHtmlResource(string name)
+		public string loadHtmlResource(string name)
 		{
 			Assembly asm = Assembly.GetExecutingAssembly();
 			Stream strm = asm.GetManifestResourceStream("Ralrator.Resources.Help." + name + ".html");
