@@ -332,6 +332,12 @@ namespace Ralrator
                 return;
             string nodeName = this.categoriesTree.SelectedNode.Name.Trim().ToLower();
             this.panel2.Controls.Clear();
+            // The editor leaves the main window, and so does its menu: it must be in no other
+            // strip before it moves to the new window's (Mono keeps it in both otherwise).
+            this.menuStrip1.Items.Clear();
+            this.menuStrip1.Items.Add(this.fileToolStripMenuItem);
+            this.menuStrip1.Items.Add(this.helpToolStripMenuItem);
+            this.menuStrip1.Items.Add(this.languageMenuItemBase);
             this.categoriesTree.SelectedNode = null;
             string edName = nodeName;
             if(otherWindows.ContainsKey(edName))
@@ -652,6 +658,10 @@ namespace Ralrator
             if (toDelete != null)
             {
                 var removeThis = otherWindows[toDelete];
+                // Gives the editor's menu back too, so that the main menu can take it again.
+                foreach (Control c in removeThis.Controls)
+                    if (c is MenuStrip)
+                        ((MenuStrip)c).Items.Clear();
                 removeThis.Controls.Clear();
                 Application.RemoveMessageFilter(removeThis);
                 otherWindows.Remove(toDelete);

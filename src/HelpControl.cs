@@ -7,11 +7,13 @@ using System.Windows.Forms;
 namespace Ralrator
 {
     /// <summary>
-    /// Shows a help page. Mono has no working HTML view, so the page is shown as plain text:
-    /// headings in bold, a blank line between blocks, list items after a dash, other tags dropped.
+    /// Shows a help page. Mono has no working HTML view, so the page is shown plainly: its
+    /// heading in bold above the text, a blank line between blocks, list items after a dash,
+    /// other tags dropped.
     /// </summary>
     public class HelpControl : UserControl
     {
+        private Label heading;
         private RichTextBox text;
 
         public HelpControl()
@@ -20,33 +22,39 @@ namespace Ralrator
             text.ReadOnly = true;
             text.BackColor = SystemColors.Window;
             text.Dock = DockStyle.Fill;
+            heading = new Label();
+            heading.Font = new Font(Font.FontFamily, 12F, FontStyle.Bold);
+            heading.Dock = DockStyle.Top;
+            heading.Height = 30;
             this.Controls.Add(text);
+            this.Controls.Add(heading);
         }
 
         public void setFile(string name)
         {
             string html = Form1.instance.loadHtmlResource(name);
             text.Clear();
-            bool bold = false;
+            bool inHeading = false;
             foreach (Match m in Regex.Matches(html, @"<(/?)(\w+)[^>]*>|[^<]+"))
             {
                 string tag = m.Groups[2].Value.ToLower();
-                if (tag == "")
-                    Append(WebUtility.HtmlDecode(Regex.Replace(m.Value, @"\s+", " ")), bold);
+                string s = WebUtility.HtmlDecode(Regex.Replace(m.Value, @"\s+", " "));
+                if (tag == "" && inHeading)
+                    heading.Text = s.Trim();
+                else if (tag == "")
+                    Append(s);
+                else if (tag == "h1")
+                    inHeading = m.Groups[1].Value == "";
                 else if (tag == "li" && m.Groups[1].Value == "")
                 {
                     NewLines(1);
-                    Append("- ", false);
+                    Append("- ");
                 }
                 else if (tag == "br")
-                    Append("\n", false);
-                else if (tag == "h1" || tag == "h2" || tag == "h3" || tag == "p" || tag == "ul")
-                {
+                    Append("\n");
+                else if (tag == "h2" || tag == "p" || tag == "ul")
                     NewLines(2);
-                    bold = tag[0] == 'h' && m.Groups[1].Value == "";
-                }
             }
-            text.Select(0, 0);
         }
 
         private void NewLines(int n)
@@ -55,16 +63,11 @@ namespace Ralrator
                 text.AppendText("\n");
         }
 
-        private void Append(string s, bool bold)
+        private void Append(string s)
         {
             if (text.TextLength == 0 || text.Text.EndsWith("\n"))
                 s = s.TrimStart(' ');
-            if (s.Length == 0)
-                return;
-            int start = text.TextLength;
             text.AppendText(s);
-            text.Select(start, s.Length);
-            text.SelectionFont = new Font(text.Font, bold ? FontStyle.Bold : FontStyle.Regular);
         }
     }
 }

@@ -134,8 +134,8 @@ namespace Ralrator
                 digit = keyData - Keys.D0;
             else if (keyData >= Keys.NumPad0 && keyData <= Keys.NumPad9)
                 digit = keyData - Keys.NumPad0;
-            else if (keyData >= Keys.A && keyData <= Keys.F)
-                digit = keyData - Keys.A + 10;
+            else if ((keyData & ~Keys.Shift) >= Keys.A && (keyData & ~Keys.Shift) <= Keys.F)
+                digit = (keyData & ~Keys.Shift) - Keys.A + 10;
             if (digit >= 0)
             {
                 if (lowNybble)

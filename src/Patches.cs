@@ -26,7 +26,7 @@ namespace Ralrator
             list.CheckBoxes = true;
             list.FullRowSelect = true;
             list.Columns.Add("Change", 200);
-            list.Columns.Add("Description", 500);
+            list.Columns.Add("Description", 700);
             list.Dock = DockStyle.Fill;
             list.ItemChecked += new ItemCheckedEventHandler(list_ItemChecked);
             this.Controls.Add(list);

@@ -1,3 +1,4 @@
+using System;
 using System.Drawing;
 using System.IO;
 using System.Linq;
@@ -7,9 +8,24 @@ using Xunit;
 
 namespace Ralrator.Tests
 {
-    public class MiscTests
+    public class MiscTests : IDisposable
     {
         private static Form1 Form { get { return TestApp.Form; } }
+
+        // The main window is left without the tests' project, as the other tests expect it.
+        private readonly ProjectFile oldProject = Form1.currentProject;
+        private readonly RomContainedFile oldRom = Form1.currentRom;
+        private readonly bool oldEnabled = TestApp.UI(() => Field<TreeView>("categoriesTree").Enabled);
+
+        public void Dispose()
+        {
+            TestApp.UI(() =>
+            {
+                Form1.currentProject = oldProject;
+                Form1.currentRom = oldRom;
+                Field<TreeView>("categoriesTree").Enabled = oldEnabled;
+            });
+        }
 
         private static T Field<T>(string name)
         {
@@ -106,7 +122,7 @@ namespace Ralrator.Tests
                 TestApp.Get<TextBox>(hex, "gotoBox").Text = "1B2201";
                 TestApp.Get<Button>(hex, "gotoButton").PerformClick();
                 Message m = new Message();
-                foreach (Keys k in new[] { Keys.A, Keys.D5, Keys.Right, Keys.NumPad7 })
+                foreach (Keys k in new[] { Keys.A | Keys.Shift, Keys.D5, Keys.Right, Keys.NumPad7 })
                     TestApp.Call(hex, "ProcessCmdKey", m, k);
                 Assert.Equal(0x1B2203, TestApp.Get<int>(hex, "selected"));
                 Assert.Equal(0x1B2200 / 16, TestApp.Get<VScrollBar>(hex, "scroll").Value);
@@ -115,7 +131,8 @@ namespace Ralrator.Tests
                 TestApp.Get<Button>(hex, "gotoButton").PerformClick();
                 Assert.Equal(0x1B2203, TestApp.Get<int>(hex, "selected"));
             });
-            Assert.Contains("Not an offset in the ROM: 400200", TestApp.Messages());
+            for (int i = 0; i < 50 && !TestApp.Messages().Contains("Not an offset in the ROM: 400200"); i++) { }
+            string all = TestApp.Messages(); Assert.True(all.Contains("Not an offset in the ROM: 400200"), all.Substring(Math.Max(0, all.Length - 600)));
             byte[] rom = Export(w => { });
             Assert.Equal(new byte[] { 0xA5, 0x02, 0x74 }, rom.Skip(0x1B2201).Take(3).ToArray());
         }
@@ -152,8 +169,9 @@ namespace Ralrator.Tests
             for (int i = 0; i < pages.GetLength(0); i++)
             {
                 HelpControl help = (HelpControl)Select(pages[i, 0]);
+                Assert.Equal(pages[i, 1], TestApp.UI(() => TestApp.Get<Label>(help, "heading").Text));
                 string text = TestApp.UI(() => TestApp.Get<RichTextBox>(help, "text").Text);
-                Assert.StartsWith(pages[i, 1] + "\n", text);
+                Assert.Matches("^[A-Z]", text);
                 Assert.Contains("\n- ", text);
                 Assert.DoesNotContain("<", text);
             }
@@ -177,9 +195,17 @@ namespace Ralrator.Tests
                     Assert.NotSame(Form, window);
                     Assert.True(window.Visible);
                     Assert.Same(window, menu.Owner.FindForm());
+                    Assert.DoesNotContain(menu, Field<MenuStrip>("menuStrip1").Items.Cast<ToolStripItem>());
                     Assert.Empty(Field<Panel>("panel2").Controls);
+                });
+                Select("titleNode");
+                TestApp.UI(() =>
+                {
+                    ToolStrip popped = menu.Owner;
+                    Assert.Same(window, popped.FindForm());
                     window.Close();
                     Assert.Null(editor.Parent);
+                    Assert.Empty(popped.Items);
                 });
                 Assert.Same(editor, Select(editors[i, 0]));
                 TestApp.UI(() => Assert.Same(Field<MenuStrip>("menuStrip1"), menu.Owner));
