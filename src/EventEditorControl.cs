@@ -9,53 +9,75 @@ namespace Ralrator
 {
     public class EventEditorControl : UserControl
     {
+        /// <summary>
+        /// The event types in registration order; shared, since Event.DeSerialize looks types up
+        /// without an editor. A code registered again keeps its first instance.
+        /// </summary>
+        private static List<EventType> eventTypes = new List<EventType>();
+        /// <summary>
+        /// The event lists, indexed by event number.
+        /// </summary>
+        private List<Events> events = new List<Events>();
+        private SOMEventLoader loader;
+        private MusicEditorControl musicEditor;
+
         public static EventType getEventByType(int[] code)
         {
-            // TODO [loaders]
-            return null;
+            return eventTypes.Find(t => System.Linq.Enumerable.SequenceEqual(t.getType(), code));
         }
 
         public EventType addEventType(int[] code, int argsNum, string format, EventFontSettings fontSettings)
         {
-            // TODO [loaders]
-            return null;
+            EventType t = getEventByType(code);
+            if (t == null)
+            {
+                t = new EventType(code, argsNum, format, fontSettings);
+                eventTypes.Add(t);
+            }
+            return t;
         }
 
         public List<EventType> getEventTypes()
         {
-            // TODO [loaders]
-            return null;
+            return eventTypes;
         }
 
         public List<Events> getEvents()
         {
-            // TODO [loaders]
-            return null;
+            return events;
         }
 
         public void addEvents(Events e)
         {
-            // TODO [loaders]
+            events.Add(e);
         }
 
         public void LoadEvents(ProjectFile p)
         {
-            // TODO [loaders]
+            events.Clear();
+            loader = new SOMEventLoader(this);
+            loader.LoadEvents(p);
         }
 
         public void SaveEvents(BinaryWriter w)
         {
-            // TODO [loaders]
+            loader.SaveEvents(w);
         }
 
         public void SaveEventsToProject(ProjectFile p)
         {
-            // TODO [loaders]
+            foreach (Events e in events)
+            {
+                if (e.modified)
+                {
+                    p.addFile(new EventContainedFile(e));
+                }
+            }
         }
 
         public void setMusicEditor(MusicEditorControl m)
         {
-            // TODO [loaders]
+            musicEditor = m;
         }
 
         public void UpdateEventDisplay()

@@ -101,6 +101,7 @@ namespace Ralrator
                             tempObject.visibilityFlag = byte.Parse(mapFile.getProperty("object" + j + ".visFlag"));
                             tempObject.visMinimum = byte.Parse(mapFile.getProperty("object" + j + ".visMin"));
                             tempObject.visMaximum = byte.Parse(mapFile.getProperty("object" + j + ".visMax"));
+                            tempObject.originalData = Ralrator.ProjectFiles.ProjectSettingsContainedFile.decodeByteArray(mapFile.getProperty("object" + j + ".originalData"));
                             yesMap.objects.Add(tempObject);
                         }
                         int numTriggers = int.Parse(mapFile.getProperty("numTriggers"));
@@ -112,7 +113,7 @@ namespace Ralrator
                             tempTrigger.data = ushort.Parse(mapFile.getProperty("trigger" + j + ".data"));
                             yesMap.triggers.Add(tempTrigger);
                         }
-                        bool hasWalkonEvent = mapFile.getProperty("hasWalkonEvent") == "yes";
+                        bool hasWalkonEvent = yesMap.hasWalkonEvent = mapFile.getProperty("hasWalkonEvent") == "yes";
                         if (hasWalkonEvent)
                         {
                             yesMap.walkOnEvent = new Trigger();
@@ -149,8 +150,9 @@ namespace Ralrator
                                 yesMap.specialEvents.Add(specialEvent);
                             }
                         }
+                        yesMap.specialEventType = SpecialEventTileNumberEnum.getFromRomValue(hasSpecialEventFlag);
                         yesMap.hostile = mapFile.getProperty("hostile") == "yes";
-                        yesMap.npcpal = int.Parse(mapFile.getProperty("hostile"));
+                        yesMap.npcpal = int.Parse(mapFile.getProperty("npcpal"));
                         yesMap.tileset8 = int.Parse(mapFile.getProperty("tileset8"));
                         yesMap.tileset16 = int.Parse(mapFile.getProperty("tileset16"));
                         yesMap.paletteSet = int.Parse(mapFile.getProperty("paletteSet"));
@@ -255,10 +257,70 @@ namespace Ralrator
                         mapFile.setProperty("bgPiece" + j + ".pieceNum", ((PiecePlacement)allmaps[i].bgpieces[j]).piecenum.ToString());
                         mapFile.setProperty("bgPiece" + j + ".x", ((PiecePlacement)allmaps[i].bgpieces[j]).x.ToString());
                         mapFile.setProperty("bgPiece" + j + ".y", ((PiecePlacement)allmaps[i].bgpieces[j]).y.ToString());
+                        SavePlacementVisibility(mapFile, "bgPiece" + j, (PiecePlacement)allmaps[i].bgpieces[j]);
                     }
-
+                    Map m = allmaps[i];
+                    mapFile.setProperty("numFgPieces", m.fgpieces.Count.ToString());
+                    for (int j = 0; j < m.fgpieces.Count; j++)
+                    {
+                        PiecePlacement pp = (PiecePlacement)m.fgpieces[j];
+                        mapFile.setProperty("fgPiece" + j + ".pieceNum", pp.piecenum.ToString());
+                        mapFile.setProperty("fgPiece" + j + ".x", pp.x.ToString());
+                        mapFile.setProperty("fgPiece" + j + ".y", pp.y.ToString());
+                        SavePlacementVisibility(mapFile, "fgPiece" + j, pp);
+                    }
+                    mapFile.setProperty("numObjects", m.objects.Count.ToString());
+                    for (int j = 0; j < m.objects.Count; j++)
+                    {
+                        ObjectPlacement o = (ObjectPlacement)m.objects[j];
+                        string key = "object" + j;
+                        mapFile.setProperty(key + ".direction", o.direction.value.ToString());
+                        mapFile.setProperty(key + ".mobile", o.mobile ? "yes" : "no");
+                        mapFile.setProperty(key + ".x", o.x.ToString());
+                        mapFile.setProperty(key + ".y", o.y.ToString());
+                        mapFile.setProperty(key + ".event", o.ev.ToString());
+                        mapFile.setProperty(key + ".graphicsSet", o.graphicSet.ToString());
+                        mapFile.setProperty(key + ".visFlag", o.visibilityFlag.ToString());
+                        mapFile.setProperty(key + ".visMin", o.visMinimum.ToString());
+                        mapFile.setProperty(key + ".visMax", o.visMaximum.ToString());
+                        mapFile.setProperty(key + ".originalData", ProjectSettingsContainedFile.encodeByteArray(o.originalData));
+                    }
+                    mapFile.setProperty("numTriggers", m.triggers.Count.ToString());
+                    for (int j = 0; j < m.triggers.Count; j++)
+                    {
+                        Trigger t = (Trigger)m.triggers[j];
+                        mapFile.setProperty("trigger" + j + ".x", t.sourcex.ToString());
+                        mapFile.setProperty("trigger" + j + ".y", t.sourcey.ToString());
+                        mapFile.setProperty("trigger" + j + ".data", t.data.ToString());
+                    }
+                    mapFile.setProperty("hasWalkonEvent", m.hasWalkonEvent ? "yes" : "no");
+                    mapFile.setProperty("walkOnEvent.data", m.walkOnEvent.data.ToString());
+                    mapFile.setProperty("specialEventTileType", m.specialEventType.RomValue.ToString());
+                    for (int j = 0; j < m.specialEventType.RomValue; j++)
+                    {
+                        mapFile.setProperty("specialEvent" + j + ".data", m.specialEvents[j].data.ToString());
+                    }
+                    mapFile.setProperty("hostile", m.hostile ? "yes" : "no");
+                    mapFile.setProperty("npcpal", m.npcpal.ToString());
+                    mapFile.setProperty("tileset8", m.tileset8.ToString());
+                    mapFile.setProperty("tileset16", m.tileset16.ToString());
+                    mapFile.setProperty("paletteSet", m.paletteSet.ToString());
+                    mapFile.setProperty("layer1offset", m.layer1offset.ToString());
+                    mapFile.setProperty("layer2offset", m.layer2offset.ToString());
+                    mapFile.setProperty("displaySettingsIndex", m.displaySettingsIndex.ToString());
+                    mapFile.setProperty("flammie", m.flammieAvailable ? "yes" : "no");
+                    mapFile.setProperty("magicrope", m.magicRopeAvailable ? "yes" : "no");
+                    mapFile.setProperty("layer2collision", m.useLayer2Collision ? "yes" : "no");
+                    mapFile.setProperty("headerData", ProjectSettingsContainedFile.encodeByteArray(m.headerData));
                 }
             }
+        }
+
+        private void SavePlacementVisibility(ProjectSettingsContainedFile mapFile, string key, PiecePlacement p)
+        {
+            mapFile.setProperty(key + ".visFlag", p.visibilityFlag.ToString());
+            mapFile.setProperty(key + ".visMin", p.visMinimum.ToString());
+            mapFile.setProperty(key + ".visMax", p.visMaximum.ToString());
         }
 
         private void DrawBG()

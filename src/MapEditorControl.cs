@@ -7,26 +7,34 @@ namespace Ralrator
 {
     public class MapEditorControl : UserControl
     {
+        /// <summary>
+        /// Indexed by piece number + 2; entries 0-2 stay null. The loader's own array, so edits
+        /// made here are the ones it saves.
+        /// </summary>
         public static Ralrator.map.MapPiece[] allmaps;
+        private Ralrator.som.SOMMapPieceLoader loader;
+        private TileManager tileManager;
 
         public void setTileManager(TileManager t)
         {
-            // TODO [loaders]
+            tileManager = t;
         }
 
         public void LoadMaps(ProjectFile p)
         {
-            // TODO [loaders]
+            loader = new Ralrator.som.SOMMapPieceLoader();
+            loader.LoadMaps(p);
+            allmaps = loader.allmaps;
         }
 
         public void SaveMapPiecesToProject(ProjectFile p)
         {
-            // TODO [loaders]
+            loader.SaveMapPiecesToProject(p);
         }
 
         public void SaveMapPieces(BinaryWriter w)
         {
-            // TODO [loaders]
+            loader.SaveMaps(w);
         }
 
         public void undo()

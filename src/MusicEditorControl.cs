@@ -11,6 +11,13 @@ namespace Ralrator
         public MusicPlayer player;
         public int currentchannel;
 
+        /// <summary>
+        /// The 59 songs in index order.
+        /// </summary>
+        public List<Song> songs = new List<Song>();
+        private SOMMusicLoader loader;
+        private SampleEditorControl sampleControl;
+
         public MusicEditorControl(MusicPlayer p)
         {
             this.player = p;
@@ -18,38 +25,38 @@ namespace Ralrator
 
         public void setMusicLoader(SOMMusicLoader l)
         {
-            // TODO [loaders]
+            loader = l;
         }
 
         public void setSampleControl(SampleEditorControl s)
         {
-            // TODO [loaders]
+            sampleControl = s;
         }
 
         public void LoadMusic(ProjectFile p)
         {
-            // TODO [loaders]
+            songs.Clear();
+            loader.LoadMusic(p);
         }
 
         public void addSong(Song s)
         {
-            // TODO [loaders]
+            songs.Add(s);
         }
 
         public List<Song> getModifiedSongs()
         {
-            // TODO [loaders]
-            return null;
+            return songs.FindAll(s => s.modified);
         }
 
         public void SaveMusicToProject(ProjectFile p)
         {
-            // TODO [loaders]
+            loader.saveMusicToProject(p);
         }
 
         public void SaveAllMusic(BinaryWriter w)
         {
-            // TODO [loaders]
+            loader.SaveAllMusic(w, songs);
         }
 
         public void SetChannelEnabled(int channel, bool enabled)

@@ -102,7 +102,7 @@ namespace Ralrator.fullmap
                 bufferLen += 10;
 
             if (specialEventType != SpecialEventTileNumberEnum.NO_SPECIAL_EVENT)
-                bufferLen += 10;
+                bufferLen += 10 * specialEvents.Count;
 
             byte[] buffer = new byte[bufferLen];
 

@@ -2,7 +2,7 @@ using System;
 
 namespace Ralrator.music
 {
-    public class NoteMusicEvent
+    public class NoteMusicEvent : MusicEvent
     {
         private static Byte romDataRangeLow = (Byte)0, romDataRangeHigh = (Byte)0xd1;
 
@@ -15,6 +15,6 @@ namespace Ralrator.music
         public Byte[] Serialize() { return null; }
 
         public static bool canHandle(Byte[] data, Boolean romData) { return (romData ? data.Length >= 1 : data.Length >= 3) && data[0] >= romDataRangeLow && data[0] <= romDataRangeHigh; }
-        public MusicEvent copy() { return null; }
+        public override MusicEvent copy() { return base.copy(); }
     }
 }

@@ -9,20 +9,23 @@ namespace Ralrator.music
     {
         public List<SoundEffect> soundEffects = new List<SoundEffect>();
         public MusicPlayer player;
+        private SOMMusicLoader loader;
+        private SampleEditorControl sampleEditor;
 
         public void setEffectLoader(SOMMusicLoader l)
         {
-            // TODO [loaders]
+            loader = l;
         }
 
         public void setSampleEditor(SampleEditorControl s)
         {
-            // TODO [loaders]
+            sampleEditor = s;
         }
 
         public void LoadEffects(ProjectFile p)
         {
-            // TODO [loaders]
+            soundEffects.Clear();
+            loader.LoadSoundEffects(p);
         }
 
     }

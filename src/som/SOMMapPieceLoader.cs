@@ -1130,7 +1130,7 @@ namespace Ralrator.som
                             {
                                 byte[] stackers = new byte[this_nybble + 1];
                                 for (int e = 0; e < this_nybble + 1; e++)
-                                    stackers[e] = m.data[i - (e + 1)];
+                                    stackers[e] = m.data[i - (this_nybble + 1) + e];
 
                                 int tempgain = 0;
                                 // Source tiles before i may already be covered. That is allowed,
