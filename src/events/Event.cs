@@ -98,7 +98,9 @@ namespace Ralrator.events
                 types[i] = br.ReadInt32();
             }
 
-            EventType t = EventEditorControl.getEventByType(types);
+            // A code no type has was an unknown byte, as the loader made it.
+            EventType t = EventEditorControl.getEventByType(types) ?? new EventType(types, 0, "UNKNOWN " + types[0].ToString("X"),
+                new EventFontSettings(System.Drawing.FontStyle.Regular, System.Drawing.Color.Red, false, false));
 
             int numArgs = br.ReadInt32();
             Object[] args = new Object[numArgs];

@@ -90,8 +90,8 @@ namespace Ralrator.Tests
 
             List<Events> events = Field<EventEditorControl>("eventEditor").getEvents();
             Assert.Equal(0xA00, events.Count);
-            Assert.Equal("Hi [BOY]!\rthe end.", events[0].getEvent(1).getArgs()[0]);
-            Assert.Equal(new[] { 40, 0 }, events[0].getEvent(2).getType().getType());
+            Assert.Equal("Hi [BOY]!\rthe end.", events[0].getEvent(2).getArgs()[0]);
+            Assert.Equal(new[] { 40, 0 }, events[0].getEvent(3).getType().getType());
             Assert.Equal("Bye", events[1].getEvent(3).getArgs()[0]);
 
             Assert.Equal(new byte[] { 0x10, 0x11, 0x12, 0x13, 0x10, 0x11, 0x12, 0x13, 0x20, 0x20, 0x20, 0x20 }, MapEditorControl.allmaps[3].data);
@@ -145,17 +145,18 @@ namespace Ralrator.Tests
             string path = TestApp.NewProject(TestRom.Build(), "event");
             EventEditorControl editor = Field<EventEditorControl>("eventEditor");
             int types = editor.getEventTypes().Count;
-            Event text = editor.getEvents()[0].getEvent(1);
-            editor.getEvents()[0].setEvent(1, new Event(text.getType(), new object[] { "Hello [GIRL]", 1 }));
+            Event text = editor.getEvents()[0].getEvent(2);
+            editor.getEvents()[0].setEvent(2, new Event(text.getType(), new object[] { "Hello [GIRL]", 1 }));
             byte[] exported = SaveReopenExport(path);
 
-            Assert.Equal("Hello [GIRL]", editor.getEvents()[0].getEvent(1).getArgs()[0]);
+            Assert.Equal("Hello [GIRL]", editor.getEvents()[0].getEvent(2).getArgs()[0]);
             Assert.False(editor.getEvents()[1].modified);
             Assert.Equal(types, editor.getEventTypes().Count);
             int[] at = Enumerable.Range(0, 3).Select(i => TestRom.EventTableA + exported[TestRom.EventTableA + i * 2] + (exported[TestRom.EventTableA + i * 2 + 1] << 8)).ToArray();
             Events e0 = (Events)TestApp.Call(new SOMEventLoader(editor), "getEvents", exported.Skip(at[0]).Take(at[1] - at[0]).ToArray(), 0);
-            Assert.Equal(new object[] { "Hello [GIRL]", 1 }, e0.getEvent(1).getArgs());
-            Assert.Same(EventEditorControl.getEventByType(new[] { 0x51 }), e0.getEvent(3).getType());
+            Assert.Equal(new object[] { "Hello [GIRL]", 1 }, e0.getEvent(2).getArgs());
+            Assert.Equal(new[] { 0x0B }, e0.getEvent(1).getType().getType());
+            Assert.Same(EventEditorControl.getEventByType(new[] { 0x51 }), e0.getEvent(4).getType());
             Assert.Equal(TestRom.Event1, exported.Skip(at[1]).Take(at[2] - at[1]));
         }
 

@@ -81,11 +81,11 @@ namespace Ralrator.Tests
                 PutUInt16(rom, SfxTable + i * 2, at + (i > 0 ? fx0.Length : 0) + (i > 1 ? fx1.Length : 0) - SfxTable + 0x2C00);
         }
 
-        public static readonly byte[] Event0 = new byte[] { 0x50 }.Concat(Text("Hi ")).Concat(new byte[] { 0x57, 0 }).Concat(Text("!\r"))
+        public static readonly byte[] Event0 = new byte[] { 0x50, 0x0B }.Concat(Text("Hi ")).Concat(new byte[] { 0x57, 0 }).Concat(Text("!\r"))
             .Concat(new byte[] { 0x60 }).Concat(Text("e end.")).Concat(new byte[] { 0x28, 0, 0x51, 0 }).ToArray();
         public static readonly byte[] Event1 = new byte[] { 0x30, 0x12, 1, 0x40, 1, 5, 0, 0, 0x50 }.Concat(Text("Bye")).Concat(new byte[] { 0x51, 0 }).ToArray();
 
-        // Events 0 (text with a name, a line break and a DTE code) and 1 (commands and text);
+        // Events 0 (an unknown command, text with a name, a line break and a DTE code) and 1 (commands and text);
         // the others end at once. All are in table A; their data ends where table B starts.
         static partial void AddEvents(byte[] rom)
         {
