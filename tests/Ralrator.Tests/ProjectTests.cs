@@ -120,6 +120,9 @@ namespace Ralrator.Tests
                 Assert.Equal(som, Field<ToolStripMenuItem>("openRecentToolStripMenuItem").DropDownItems[0].Text);
             });
             Assert.Same(Form1.currentRom, Form1.currentProject.getRom());
+            Form1.RomWrite.Seek(0x300200, SeekOrigin.Begin);
+            Form1.RomWrite.Write((byte)7);
+            Assert.Equal(7, Form1.currentRom.data[0x300200]);
             Assert.Equal(0x12, Field<TileManager>("tileManager").collisionTableEntries[0].b1);
         }
 
@@ -197,6 +200,8 @@ namespace Ralrator.Tests
             Assert.Equal(0x300100, exported.Length);
             Assert.Equal(new byte[] { 0, 1, 0, 0x80, 0xCC, 0x80, 0 }, exported.Take(7));
             Assert.Equal(headerless.Take(0x1000), exported.Skip(512).Take(0x1000));
+            Menu("newProjectToolStripMenuItem", TestRom.Write(exported, "exported16.smc"));
+            Assert.Contains("Unsupported ROM: Region: USA Version: 15", WaitForMessage("Version: 15"));
         }
 
         [Fact]
