@@ -42,9 +42,9 @@ namespace Ralrator
 		}
 		private void logProcessThread()
 		{
-			// Messages wait in the list until the window exists, so that the text box is only
-			// updated on the UI thread.
-			while (!IsHandleCreated)
+			// Messages wait in the list until the window's thread owns it, so that the text box is
+			// only updated on the UI thread.
+			while (!InvokeRequired)
 				System.Threading.Thread.Sleep(10);
 			int loopSize = 10;
 			while (true)
