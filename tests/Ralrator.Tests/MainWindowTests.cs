@@ -18,9 +18,10 @@ namespace Ralrator.Tests
         public void StartShowsFileHelpLanguageMenusTheDisabledTreeAndTheStartupMessages()
         {
             Form1 form = TestApp.Form;
-            string[] menus = TestApp.UI(() => TestApp.Get<MenuStrip>(form, "menuStrip1").Items.Cast<ToolStripItem>().Select(i => i.Name).ToArray());
+            Form1 started = TestApp.Restart();
+            string[] menus = TestApp.Get<MenuStrip>(started, "menuStrip1").Items.Cast<ToolStripItem>().Select(i => i.Name).ToArray();
             Assert.Equal(new[] { "fileToolStripMenuItem", "helpToolStripMenuItem", "languageMenuItemBase" }, menus);
-            Assert.False(TestApp.UI(() => TestApp.Get<TreeView>(form, "categoriesTree").Enabled));
+            Assert.False(TestApp.Get<TreeView>(started, "categoriesTree").Enabled);
             for (int i = 0; i < 100 && !TestApp.UI(() => TestApp.Get<TextBox>(form, "textBox1").Text).Contains("PRELIMINARY"); i++)
                 Thread.Sleep(50);
             string messages = TestApp.UI(() => TestApp.Get<TextBox>(form, "textBox1").Text);
