@@ -44,47 +44,10 @@ namespace Ralrator.Tests
             });
         }
 
-        /// <summary>
-        /// A project of the test ROM, loaded as OpenROM loads this part's editors.
-        /// </summary>
-        private static ProjectFile Load(string name)
-        {
-            ProjectFile project = new ProjectFile(Path.Combine(TestApp.Dir, name + ".som"));
-            project.addFile(new RomContainedFile("rom.smc", TestRom.Build()));
-            project.write();
-            return Reopen(project.sourceFileName);
-        }
-
-        private static ProjectFile Reopen(string path)
-        {
-            ProjectFile project = new ProjectFile(path);
-            project.load();
-            TestApp.UI(() =>
-            {
-                Form1.currentProject = project;
-                Form1.currentRom = project.getRom();
-                Form.LoadMopsPatches();
-                Field<TitleScreenEditor>("title").LoadTitleScreen(project);
-                Field<TitleScreenEditor>("title").LoadTreeGraphic(project.getRom());
-                Field<HexEditor>("hex").LoadFromRom();
-                Field<TreeView>("categoriesTree").Enabled = true;
-            });
-            return project;
-        }
-
-        private static byte[] Export(System.Action<BinaryWriter> save)
-        {
-            MemoryStream ms = new MemoryStream();
-            BinaryWriter w = new BinaryWriter(ms);
-            w.Write(Form1.currentRom.data);
-            TestApp.UI(() => save(w));
-            return ms.ToArray();
-        }
-
         [Fact]
         public void TitleScreenShowsItsMapAndAChangedColourSurvivesSaveReopenAndExport()
         {
-            ProjectFile project = Load("title");
+            TestApp.NewProject(TestRom.Build(), "title");
             TitleScreenEditor title = (TitleScreenEditor)Select("titleNode");
             Color Pixel(int x, int y) => TestApp.UI(() => ((Bitmap)TestApp.Get<PictureBox>(title, "screenBox").Image).GetPixel(x * 2, y * 2));
             Assert.Equal(Color.FromArgb(248, 248, 248), Pixel(3, 3));
@@ -96,26 +59,28 @@ namespace Ralrator.Tests
             {
                 TestApp.Call(title, "paletteBox_MouseDown", null, new MouseEventArgs(MouseButtons.Left, 1, 2 * 16 + 3, 16 + 3, 0));
                 TestApp.Get<NumericUpDown[]>(title, "rgb")[1].Value = 10;
-                title.SaveToProject(project);
-                project.write();
             });
+            TestApp.UI(() => Form.SaveProject()); // File > Save project (TestApp.SaveProject finds two overloads)
             Assert.Equal(Color.FromArgb(248, 80, 0), Pixel(14, 7));
 
-            ProjectFile reopened = Reopen(project.sourceFileName);
-            byte[] rom = Export(w => Field<TitleScreenEditor>("title").SaveToRom(w));
+            TestApp.OpenProject(Path.Combine(TestApp.Dir, "title.som"));
+            TestApp.UI(() => TestApp.Get<PictureBox>(title, "screenBox").Image = null);
+            Select("titleNode");
+            Assert.Equal(Color.FromArgb(248, 80, 0), Pixel(14, 7));
+            byte[] rom = TestApp.ExportRom();
             Assert.Equal(0x1F | 10 << 5, rom[TestRom.TitlePalettes + 36] | rom[TestRom.TitlePalettes + 37] << 8);
             Assert.Equal(0x7C00, rom[TestRom.TitlePalettes + 38] | rom[TestRom.TitlePalettes + 39] << 8);
 
             // An untouched title screen writes nothing.
-            Load("title2");
-            rom = Export(w => { w.Seek(TestRom.TitlePalettes, SeekOrigin.Begin); w.Write(new byte[256]); Field<TitleScreenEditor>("title").SaveToRom(w); });
-            Assert.Equal(0, rom[TestRom.TitlePalettes + 36]);
+            TestApp.NewProject(TestRom.Build(), "title2");
+            TestApp.UI(() => Form1.currentRom.data[TestRom.TitlePalettes + 36] = 0x55);
+            Assert.Equal(0x55, TestApp.ExportRom()[TestRom.TitlePalettes + 36]);
         }
 
         [Fact]
         public void HexEditorGoesToAnOffsetAndATypedByteChangesTheRom()
         {
-            ProjectFile project = Load("hex");
+            TestApp.NewProject(TestRom.Build(), "hex");
             HexEditor hex = (HexEditor)Select("Hex Editor");
             TestApp.UI(() =>
             {
@@ -133,14 +98,14 @@ namespace Ralrator.Tests
             });
             for (int i = 0; i < 50 && !TestApp.Messages().Contains("Not an offset in the ROM: 400200"); i++) { }
             string all = TestApp.Messages(); Assert.True(all.Contains("Not an offset in the ROM: 400200"), all.Substring(Math.Max(0, all.Length - 600)));
-            byte[] rom = Export(w => { });
+            byte[] rom = TestApp.ExportRom();
             Assert.Equal(new byte[] { 0xA5, 0x02, 0x74 }, rom.Skip(0x1B2201).Take(3).ToArray());
         }
 
         [Fact]
         public void PatchesWriteTheirOnValuesWhenCheckedAndTheirOffValuesWhenCleared()
         {
-            Load("patches");
+            TestApp.NewProject(TestRom.Build(), "patches");
             Patches view = (Patches)Select("Pre-defined changes");
             ListView list = TestApp.Get<ListView>(view, "list");
             TestApp.UI(() =>
@@ -163,7 +128,7 @@ namespace Ralrator.Tests
         [Fact]
         public void HelpNodesShowTheirPagesAndNodesWithoutAnEditorAPlainNotice()
         {
-            Load("help");
+            TestApp.NewProject(TestRom.Build(), "help");
             string[,] pages = { { "8x8TileHelpNode", "8x8 Tiles" }, { "16x16TileHelpNode", "16x16 Tiles" }, { "doorsHelpNode", "Doors" },
                 { "displaySettingsHelpNode", "Display Settings" }, { "eventsHelpNode", "Events" }, { "mapsHelpNode", "Maps" }, { "paletteSetHelpNode", "Palette Sets" } };
             for (int i = 0; i < pages.GetLength(0); i++)
@@ -181,7 +146,7 @@ namespace Ralrator.Tests
         [Fact]
         public void MusicAndMapPieceEditorsPopOutWithTheirMenusAndComeBackWhenClosed()
         {
-            Load("popout");
+            TestApp.NewProject(TestRom.Build(), "popout");
             string[,] editors = { { "musicNode", "musicEditor", "musicToolStripMenuItem" }, { "mapPiecesNode", "mapPieceEditor", "mapPieceToolStripMenuItem" } };
             for (int i = 0; i < 2; i++)
             {
