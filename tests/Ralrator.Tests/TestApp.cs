@@ -95,7 +95,7 @@ namespace Ralrator.Tests
         /// <summary>File > Save project.</summary>
         public static void SaveProject()
         {
-            UI(() => Call(Form, "SaveProject"));
+            UI(() => Form.SaveProject());
         }
 
         /// <summary>File > Export to ROM, after its dialog: the exported ROM's bytes.</summary>
