@@ -16,9 +16,9 @@ namespace Ralrator
     /// </summary>
     public class Tileset16Editor : UserControl, SomeditVScrollable
     {
-        private const int ROWS = 12;
-
         private TileManager tileManager;
+
+        private const int ROWS = 12;
 
         private int selectedTile;
 
@@ -105,7 +105,7 @@ namespace Ralrator
                 LinkLabel edit = new LinkLabel();
                 edit.Text = "Edit 8x8 tile";
                 edit.AutoSize = true;
-                edit.Location = new Point(790, y + 47);
+                edit.Location = new Point(840, y + 22);
                 edit.Tag = q;
                 edit.Click += new EventHandler(this.edit_Click);
                 this.Controls.Add(edit);
@@ -221,7 +221,7 @@ namespace Ralrator
                 return;
             }
             Tileset16 ts = this.tileManager.getTileset16((int)this.tilesetUpDown.Value);
-            byte[] buffer = new byte[512 * ROWS * 32 * 3];
+            byte[] buffer = new byte[512 * ROWS * 32 * 4];
             for (int i = 0; i < ROWS * 16 && this.scrollRow * 16 + i < ts.tiles.Count; i++)
             {
                 this.DrawTile16(ts.getTile(this.scrollRow * 16 + i), buffer, 512, i % 16 * 32, i / 16 * 32, 2);
@@ -235,7 +235,7 @@ namespace Ralrator
             this.tilesPicture.Image = b;
 
             Tile16 t = ts.getTile(this.selectedTile);
-            byte[] one = new byte[64 * 64 * 3];
+            byte[] one = new byte[64 * 64 * 4];
             this.DrawTile16(t, one, 64, 0, 0, 4);
             this.tilePicture.Image = Tileset8Editor.ToBitmap(one, 64, 64);
             this.selectedLabel.Text = "Tile " + this.selectedTile;

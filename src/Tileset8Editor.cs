@@ -162,8 +162,8 @@ namespace Ralrator
         }
 
         /// <summary>
-        /// Draws a slot of an 8x8 tileset into a 24-bit buffer (blue, green, red) that is width
-        /// pixels wide, at (x, y), each tile pixel as an m by m block. An 8-colour tile with b1
+        /// Draws a slot of an 8x8 tileset into a 32-bit buffer (blue, green, red, alpha) that is
+        /// width pixels wide, at (x, y), each tile pixel as an m by m block. An 8-colour tile with b1
         /// takes colours 8-15. An empty slot, or one whose raw tile does not exist, draws nothing.
         /// </summary>
         internal static void DrawTile8(TileManager tm, Tileset8 ts, int slot, SNESPalette p, bool hflip, bool vflip, byte[] buffer, int width, int x, int y, int m)
@@ -186,7 +186,7 @@ namespace Ralrator
                     int tx = hflip ? 7 - px / m : px / m;
                     int ty = vflip ? 7 - py / m : py / m;
                     int c = t.data[ty * 8 + tx] + plus;
-                    int i = ((y + py) * width + x + px) * 3;
+                    int i = ((y + py) * width + x + px) * 4;
                     buffer[i] = p.data[c, 2];
                     buffer[i + 1] = p.data[c, 1];
                     buffer[i + 2] = p.data[c, 0];
@@ -194,9 +194,17 @@ namespace Ralrator
             }
         }
 
+        /// <summary>
+        /// Mono shows no image for a 24-bit bitmap filled this way, hence 32 bits, all opaque:
+        /// what nothing was drawn on is black.
+        /// </summary>
         internal static Bitmap ToBitmap(byte[] buffer, int width, int height)
         {
-            Bitmap b = new Bitmap(width, height, System.Drawing.Imaging.PixelFormat.Format24bppRgb);
+            for (int i = 3; i < buffer.Length; i += 4)
+            {
+                buffer[i] = 255;
+            }
+            Bitmap b = new Bitmap(width, height, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
             Util.CopyBufferToImage(buffer, b);
             return b;
         }
@@ -230,7 +238,7 @@ namespace Ralrator
             }
             Tileset8 ts = this.tileManager.getTileset8((int)this.tilesetUpDown.Value);
             SNESPalette p = this.tileManager.getPalette((int)this.paletteSetUpDown.Value, (int)this.paletteUpDown.Value);
-            byte[] buffer = new byte[512 * 512 * 3];
+            byte[] buffer = new byte[512 * 512 * 4];
             for (int slot = 0; slot < 1024; slot++)
             {
                 Tileset8Editor.DrawTile8(this.tileManager, ts, slot, p, false, false, buffer, 512, slot % 32 * 16, slot / 32 * 16, 2);
@@ -239,7 +247,7 @@ namespace Ralrator
             Tileset8Editor.DrawSelection(b, this.selectedTile % 32 * 16, this.selectedTile / 32 * 16, 16);
             this.tilesPicture.Image = b;
 
-            byte[] one = new byte[64 * 64 * 3];
+            byte[] one = new byte[64 * 64 * 4];
             Tileset8Editor.DrawTile8(this.tileManager, ts, this.selectedTile, p, false, false, one, 64, 0, 0, 8);
             this.tilePicture.Image = Tileset8Editor.ToBitmap(one, 64, 64);
 

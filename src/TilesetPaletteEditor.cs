@@ -14,9 +14,9 @@ namespace Ralrator
     /// </summary>
     public class TilesetPaletteEditor : UserControl
     {
-        private const int SWATCH = 20;
-
         private TileManager tileManager;
+
+        private const int SWATCH = 20;
 
         private int selectedPalette;
         private int selectedColor;
