@@ -72,17 +72,20 @@ namespace Ralrator
 
         public void setTileManager(TileManager t)
         {
-            // TODO [project]
+            this.tileManager = t;
         }
 
         public void init()
         {
-            // TODO [project]
+            showPaletteSet(0);
         }
 
         public void SavePalettesToProject(ProjectFile p)
         {
-            // TODO [project]
+            if (tileManager.palettesModified)
+            {
+                p.addFile(new TilesetPalettesContainedFile(tileManager));
+            }
         }
 
         public void DrawPalette()
