@@ -178,7 +178,7 @@ namespace Ralrator.tile
 
 		public void ShowRawAnimatedTile(int tileNum, int paletteSet, int palette)
 		{
-			this.radioButton3.Select();
+			this.radioButton3.Checked = true;
 			this.numericUpDown4.Value = paletteSet;
 			this.numericUpDown3.Value = palette;
 			// The index is set after the mode and palette controls, whose change handlers redraw,
@@ -192,7 +192,7 @@ namespace Ralrator.tile
 		public void ShowRaw3BPPTile(int tileNum, int paletteSet, int palette, bool upperHalf)
 		{
 			this.checkBox1.Checked = upperHalf;
-			this.radioButton2.Select();
+			this.radioButton2.Checked = true;
 			this.numericUpDown4.Value = paletteSet;
 			this.numericUpDown3.Value = palette;
 			this.selected_raw_index = tileNum;
@@ -203,7 +203,7 @@ namespace Ralrator.tile
 
 		public void ShowRaw4BPPTile(int tileNum, int paletteSet, int palette)
 		{
-			this.radioButton1.Select();
+			this.radioButton1.Checked = true;
 			this.numericUpDown4.Value = paletteSet;
 			this.numericUpDown3.Value = palette;
 			this.selected_raw_index = tileNum;
