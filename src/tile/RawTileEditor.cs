@@ -100,6 +100,9 @@ namespace Ralrator.tile
 
 		public void paletteModified()
 		{
+			this.tileManager.palettesModified = true;
+			this.singleTileControl1.Draw();
+			this.DrawRawTiles();
 		}
 
 		public void workingColorModified(int r, int g, int b)

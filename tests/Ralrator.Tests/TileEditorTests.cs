@@ -136,6 +136,12 @@ namespace Ralrator.Tests
                 Assert.True(tm.tilesModified);
                 Assert.Equal(Grey(12), Pixel(raw, "pictureBox3", 16 + 2, 4));
 
+                // A colour edited here is drawn and saved with the palettes.
+                tm.palettesModified = false;
+                TestApp.Get<NumericUpDown[]>(G<PaletteControl>(raw, "paletteControl1"), "rgb")[2].Value = 0;
+                Assert.Equal(Color.FromArgb(96, 96, 0), Pixel(raw, "pictureBox3", 16 + 2, 4));
+                Assert.True(tm.palettesModified);
+
                 G<SomEditVScroll>(raw, "somEditVScroll1").StepDown();
                 Assert.Equal(16, G<int>(raw, "raw_vscroll"));
             });
