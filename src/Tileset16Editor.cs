@@ -110,7 +110,7 @@ namespace Ralrator
                 edit.Click += new EventHandler(this.edit_Click);
                 this.Controls.Add(edit);
             }
-            this.Size = new Size(880, 480);
+            this.Size = new Size(960, 480);
         }
 
         public void setTileManager(TileManager t)
