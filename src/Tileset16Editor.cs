@@ -181,7 +181,7 @@ namespace Ralrator
             }
             catch (Exception e)
             {
-                LoggingServer.log(string.Concat(e));
+                LoggingServer.log("Could not read the file: " + e.Message);
             }
         }
 

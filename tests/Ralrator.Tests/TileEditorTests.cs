@@ -18,9 +18,13 @@ namespace Ralrator.Tests
         {
             TestApp.UI(() =>
             {
+                // The Audio node empties the panel and leaves File, Help and Language.
+                TreeView tree = F<TreeView>("categoriesTree");
+                tree.SelectedNode = tree.Nodes.Find("audioNode", true)[0];
+                tree.SelectedNode = null;
                 Form1.currentProject = null;
                 Form1.currentRom = null;
-                F<TreeView>("categoriesTree").Enabled = false;
+                tree.Enabled = false;
                 TestApp.Call(TestApp.Form, "refreshWindowTitle");
             });
         }
