@@ -200,7 +200,7 @@ namespace Ralrator.Tests
         public void EditsSurviveSaveAndReopenAndReachTheExportedRomAndAnUnmodifiedMapIsNotSaved()
         {
             string path = TestApp.NewProject(TestRom.Build(), "worldmap");
-            TestApp.Click("saveProjectToolStripMenuItem");
+            TestApp.SaveProject();
             Assert.Null(Form1.currentProject.getFile("worldmap"));
 
             Map.map[5] = 1;
@@ -209,7 +209,7 @@ namespace Ralrator.Tests
             Map.tilePalettes[0] = 1;
             Map.landable[1] = true;
             Map.setModified(null);
-            TestApp.Click("saveProjectToolStripMenuItem");
+            TestApp.SaveProject();
             TestApp.OpenProject(path);
             Assert.True(Map.modified);
             byte[] rom = TestApp.ExportRom();
