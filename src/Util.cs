@@ -188,7 +188,7 @@ namespace Ralrator
 			{
 				length -= (xDraw + text.Length * 8) - b.Width;
 			}
-			int size = length * 3 * 8;
+			int size = length * 3;
 			byte[] buffer = new byte[size];
 
 			for (int y = 0; y < 12; y++)
@@ -225,7 +225,7 @@ namespace Ralrator
 				lock (b)
 				{
 					BitmapData bd = b.LockBits(new Rectangle(xDraw, yDraw + y, length, 1),
-							System.Drawing.Imaging.ImageLockMode.WriteOnly, b.PixelFormat);
+							System.Drawing.Imaging.ImageLockMode.WriteOnly, PixelFormat.Format24bppRgb);
 					System.Runtime.InteropServices.Marshal.Copy(buffer, 0, bd.Scan0, buffer.Length);
 					b.UnlockBits(bd);
 				}

@@ -2,7 +2,7 @@ namespace Ralrator.menufont {
     using System.IO;
 
     public class Somfont {
-        public static byte[,,] fontdata;
+        public byte[,,] fontdata;
 
         public Somfont() {
             fontdata = new byte[RegionSettings.getValue("menuFont.numCharacters"), 8, 12];
@@ -23,11 +23,11 @@ namespace Ralrator.menufont {
             return fontdata;
         }
         public byte[] Serialize() {
-            byte[] toret = new byte[83 * 8 * 12 + 1];
+            byte[] toret = new byte[fontdata.GetLength(0) * 8 * 12 + 1];
             MemoryStream stream = new MemoryStream(toret);
             BinaryWriter writer = new BinaryWriter(stream);
             writer.Write((byte)1); //version
-            for(int c = 0;c < 83;c++) {
+            for(int c = 0;c < fontdata.GetLength(0);c++) {
                 for(int x = 0;x < 8;x++) {
                     for(int y = 0;y < 12;y++) {
                         writer.Write(fontdata[c, x, y]);
@@ -38,12 +38,12 @@ namespace Ralrator.menufont {
         }
         public static Somfont DeSerialize(byte[] data) {
             Somfont toret = new Somfont();
-            byte[,,] fonttmp = new byte[83, 8, 12];
+            byte[,,] fonttmp = toret.getData();
             MemoryStream stream = new MemoryStream(data);
             BinaryReader reader = new BinaryReader(stream);
             byte version = reader.ReadByte();
             if(version == 1) {
-                for(int c = 0;c < 83;c++) {
+                for(int c = 0;c < fonttmp.GetLength(0) && c < (data.Length - 1) / (8 * 12);c++) {
                     for(int x = 0;x < 8;x++) {
                         for(int y = 0;y < 12;y++) {
                             fonttmp[c, x, y] = reader.ReadByte();
