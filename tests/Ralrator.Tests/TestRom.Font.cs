@@ -4,7 +4,7 @@ namespace Ralrator.Tests
 {
     public static partial class TestRom
     {
-        public const int GlyphsStart = 0x1C0200, IconTilesStart = 0x1C0600, IconPalettesStart = 0x1C1600;
+        public const int GlyphsStart = 0x1B8200, IconTilesStart = 0x1B8600, IconPalettesStart = 0x1B9600;
 
         // Glyph 1 ("A") and glyph 2 ("B"), 12 rows each, bit 7 the left pixel.
         public static readonly byte[][] Glyphs =
