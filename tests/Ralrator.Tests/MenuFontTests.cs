@@ -1,4 +1,6 @@
+using System;
 using System.Drawing;
+using System.Linq;
 using System.IO;
 using System.Windows.Forms;
 using Ralrator.menufont;
@@ -6,35 +8,22 @@ using Xunit;
 
 namespace Ralrator.Tests
 {
-    public class MenuFontTests
+    public class MenuFontTests : IDisposable
     {
         private static MenuFontEditor Editor
         {
             get { return TestApp.Get<MenuFontEditor>(TestApp.Form, "menufont"); }
         }
 
-        // Opens a project of the test ROM as OpenROM loads the font and the menus.
-        private static MenuFontEditor Open(ProjectFiles.ProjectFile p)
+        public void Dispose()
         {
-            MenuFontEditor ed = Editor;
             TestApp.UI(() =>
             {
-                Form1.currentProject = p;
-                Form1.currentRom = p.getRom();
-                ed.LoadFont(p);
-                ed.LoadMenus(p);
-                ed.DrawRingMenuTile();
-                ed.SetPalette();
-                ed.RenderFont();
+                Form1.currentProject = null;
+                Form1.currentRom = null;
+                TestApp.Get<TreeView>(TestApp.Form, "categoriesTree").Enabled = false;
+                TestApp.Call(TestApp.Form, "refreshWindowTitle");
             });
-            return ed;
-        }
-
-        private static ProjectFiles.ProjectFile NewProject(byte[] rom)
-        {
-            ProjectFiles.ProjectFile p = new ProjectFiles.ProjectFile(Path.Combine(TestApp.Dir, "font.som"));
-            p.addFile(new ProjectFiles.RomContainedFile("rom.smc", rom));
-            return p;
         }
 
         private static void ClickPixel(MenuFontEditor ed, string box, int x, int y)
@@ -50,7 +39,15 @@ namespace Ralrator.Tests
         [Fact]
         public void MenuShowsGlyphsAndIconsInTwoPalettesAndAClickTogglesAPixel()
         {
-            MenuFontEditor ed = Open(NewProject(TestRom.Build()));
+            TestApp.NewProject(TestRom.Build(), "font");
+            MenuFontEditor ed = Editor;
+            TestApp.UI(() =>
+            {
+                TreeView tree = TestApp.Get<TreeView>(TestApp.Form, "categoriesTree");
+                tree.SelectedNode = tree.Nodes.Find("menuNode", true)[0];
+                Assert.Contains(ed, TestApp.Get<Panel>(TestApp.Form, "panel2").Controls.Cast<Control>());
+                Assert.Contains(TestApp.Get<ToolStripMenuItem>(TestApp.Form, "menuFontToolStripMenuItem"), TestApp.Get<MenuStrip>(TestApp.Form, "menuStrip1").Items.Cast<ToolStripItem>());
+            });
             Assert.Equal(1, Ink(1, 3, 1));
             Assert.Equal(0, Ink(1, 0, 1));
             Bitmap all = TestApp.UI(() => (Bitmap)TestApp.Get<PictureBox>(ed, "glyphsBox").Image.Clone());
@@ -76,7 +73,8 @@ namespace Ralrator.Tests
         [Fact]
         public void AnExportedFontFileRestoresAnEditAndAnS_fFileImportsUnlessItsVersionIsBad()
         {
-            MenuFontEditor ed = Open(NewProject(TestRom.Build()));
+            TestApp.NewProject(TestRom.Build(), "fontfiles");
+            MenuFontEditor ed = Editor;
             string path = Path.Combine(TestApp.Dir, "font.properties");
             TestApp.UI(() => { using (BinaryWriter w = new BinaryWriter(File.Create(path))) ed.WriteToFile(w); });
             Assert.Contains("glyph.1=00182442427E424242000000\n", File.ReadAllText(path));
@@ -98,22 +96,21 @@ namespace Ralrator.Tests
         [Fact]
         public void AGlyphEditSurvivesSaveAndReopenAndReachesTheExportedRom()
         {
-            ProjectFiles.ProjectFile p = NewProject(TestRom.Build());
-            MenuFontEditor ed = Open(p);
+            string path = TestApp.NewProject(TestRom.Build(), "fontsave");
+            MenuFontEditor ed = Editor;
             ClickPixel(ed, "glyphBox", 5, 5);
-            TestApp.UI(() => ed.SaveMenuFontToProject(p));
-            p.write();
-            ProjectFiles.ProjectFile reopened = new ProjectFiles.ProjectFile(p.sourceFileName);
-            reopened.load();
-            Open(reopened);
+            TestApp.UI(() => TestApp.Form.SaveProject()); // File > Save project (TestApp.SaveProject finds two overloads)
+            TestApp.NewProject(TestRom.Build(), "fontother");
+            Assert.Equal(0, Ink(0, 0, 0));
+            TestApp.OpenProject(path);
             Assert.Equal(1, Ink(0, 0, 0));
-            Assert.True(ed.modified);
 
-            byte[] rom = (byte[])reopened.getRom().data.Clone();
-            MemoryStream ms = new MemoryStream(rom);
-            TestApp.UI(() => ed.SaveFont(new BinaryWriter(ms), reopened.getRom()));
+            byte[] rom = TestApp.ExportRom();
             Assert.Equal(0x80, rom[TestRom.GlyphsStart]);
-            Open(NewProject(rom));
+            // New project refuses an exported ROM (version 15): the loader reads it in place.
+            ProjectFiles.ProjectFile exported = new ProjectFiles.ProjectFile(Path.Combine(TestApp.Dir, "fontexported.som"));
+            exported.addFile(new ProjectFiles.RomContainedFile("rom.smc", rom));
+            TestApp.UI(() => ed.LoadFont(exported));
             Assert.Equal(1, Ink(0, 0, 0));
             Assert.Equal(1, Ink(1, 3, 1));
             Assert.False(ed.modified);
