@@ -272,7 +272,8 @@ namespace Ralrator
 
         /// <summary>
         /// Draws each character of the game's character set (the bytes charTranslate turns into
-        /// text) into its glyph, in black on white without smoothing; a dark pixel is ink.
+        /// text, not '_' for a non-text byte nor '>' for the name code) into its glyph, in black
+        /// on white without smoothing; a dark pixel is ink.
         /// </summary>
         public void ImportTTF(Font ttf)
         {
@@ -287,7 +288,7 @@ namespace Ralrator
             {
                 char ch = GlobalOffsetsAndStuff.charTranslate((byte)i);
                 int c = GlobalOffsetsAndStuff.charTranslateDisplay(ch);
-                if (ch == '_' || char.IsControl(ch) || c >= num)
+                if (ch == '_' || ch == '>' || char.IsControl(ch) || c >= num)
                     continue;
                 g.Clear(Color.White);
                 SizeF size = g.MeasureString(ch.ToString(), ttf, 8, format);
