@@ -94,12 +94,30 @@ namespace Ralrator.Tests
         }
 
         [Fact]
+        public void ATtfFontIsDrawnIntoTheGlyphsOfTheCharacterSet()
+        {
+            TestApp.NewProject(TestRom.Build(), "fontttf");
+            MenuFontEditor ed = Editor;
+            int a = GlobalOffsetsAndStuff.charTranslateDisplay('A'), space = GlobalOffsetsAndStuff.charTranslateDisplay(' ');
+            TestApp.UI(() => ed.ImportTTF(new Font("DejaVu Sans", 8)));
+            int ink = 0;
+            for (int x = 0; x < 8; x++)
+                for (int y = 0; y < 12; y++)
+                {
+                    ink += Ink(a, x, y);
+                    Assert.Equal(0, Ink(space, x, y));
+                }
+            Assert.InRange(ink, 10, 40);
+            Assert.True(ed.modified);
+        }
+
+        [Fact]
         public void AGlyphEditSurvivesSaveAndReopenAndReachesTheExportedRom()
         {
             string path = TestApp.NewProject(TestRom.Build(), "fontsave");
             MenuFontEditor ed = Editor;
             ClickPixel(ed, "glyphBox", 5, 5);
-            TestApp.UI(() => TestApp.Form.SaveProject()); // File > Save project (TestApp.SaveProject finds two overloads)
+            TestApp.SaveProject();
             TestApp.NewProject(TestRom.Build(), "fontother");
             Assert.Equal(0, Ink(0, 0, 0));
             TestApp.OpenProject(path);
