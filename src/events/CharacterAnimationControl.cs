@@ -3,18 +3,28 @@ using System.Windows.Forms;
 
 namespace Ralrator.events
 {
+    /// <summary>
+    /// Character animation {49}: the character and the animation.
+    /// </summary>
     public class CharacterAnimationControl : UserControl, EditorControlInterface
     {
+        private NumericUpDown[] fields;
+        private EventType type;
+
+        public CharacterAnimationControl()
+        {
+            fields = EventEditorControl.addNumbers(this, "Character", "Animation");
+        }
+
         public void setData(Event e)
         {
-            // TODO [events]
+            type = e.getType();
+            EventEditorControl.setNumbers(e, fields);
         }
 
         public Event getEvent()
         {
-            // TODO [events]
-            return null;
+            return new Event(type, EventEditorControl.getBytes(fields));
         }
-
     }
 }

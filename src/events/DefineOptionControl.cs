@@ -3,18 +3,28 @@ using System.Windows.Forms;
 
 namespace Ralrator.events
 {
+    /// <summary>
+    /// Define option {0x5a}: the option's position.
+    /// </summary>
     public class DefineOptionControl : UserControl, EditorControlInterface
     {
+        private NumericUpDown[] fields;
+        private EventType type;
+
+        public DefineOptionControl()
+        {
+            fields = EventEditorControl.addNumbers(this, "Position");
+        }
+
         public void setData(Event e)
         {
-            // TODO [events]
+            type = e.getType();
+            EventEditorControl.setNumbers(e, fields);
         }
 
         public Event getEvent()
         {
-            // TODO [events]
-            return null;
+            return new Event(type, EventEditorControl.getBytes(fields));
         }
-
     }
 }

@@ -3,23 +3,26 @@ using System.Windows.Forms;
 
 namespace Ralrator.events
 {
+    /// <summary>
+    /// A command without arguments, of the type its tree node names.
+    /// </summary>
     public class EmptyEditorControl : UserControl, EditorControlInterface
     {
+        private EventType type;
+
         public void setData(Event e)
         {
-            // TODO [events]
+            type = e.getType();
         }
 
         public Event getEvent()
         {
-            // TODO [events]
-            return null;
+            return new Event(type, new object[0]);
         }
 
         public void setEventType(EventType t)
         {
-            // TODO [events]
+            type = t;
         }
-
     }
 }

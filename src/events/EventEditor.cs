@@ -322,10 +322,12 @@ namespace Ralrator.events
             typeSelections["TypeSelectionPlaySound"] = new EventType[] { EventEditorControl.getEventByType(new[] { 64, 2 }) };
             typeControls["TypeSelectionPlaySound"] = playAudioEventControl1;
 
-            // Raw has a panel but no type list. selectType treats every name missing from
-            // typeSelections this way, including tree nodes with no entries here, such as
-            // TypeSelectionInvisibilityToggle and TypeSelectionEarthquake.
+            // Raw has a panel but no type list, as have TypeSelectionInvisibilityToggle and
+            // TypeSelectionEarthquake, whose bytes are entered raw. selectType treats every name
+            // missing from typeSelections this way.
             typeControls["TypeSelectionUnknownRaw"] = unknownEditorControl1;
+            typeControls["TypeSelectionInvisibilityToggle"] = unknownEditorControl1;
+            typeControls["TypeSelectionEarthquake"] = unknownEditorControl1;
 
             if (dialogueEditorControl1 == null)
             {

@@ -3,18 +3,28 @@ using System.Windows.Forms;
 
 namespace Ralrator.events
 {
+    /// <summary>
+    /// Set event flag {48}: the flag and its value.
+    /// </summary>
     public class SetEventFlagControl : UserControl, EditorControlInterface
     {
+        private NumericUpDown[] fields;
+        private EventType type;
+
+        public SetEventFlagControl()
+        {
+            fields = EventEditorControl.addNumbers(this, "Event flag", "Value");
+        }
+
         public void setData(Event e)
         {
-            // TODO [events]
+            type = e.getType();
+            EventEditorControl.setNumbers(e, fields);
         }
 
         public Event getEvent()
         {
-            // TODO [events]
-            return null;
+            return new Event(type, EventEditorControl.getBytes(fields));
         }
-
     }
 }

@@ -3,18 +3,28 @@ using System.Windows.Forms;
 
 namespace Ralrator.events
 {
+    /// <summary>
+    /// Shift text {0x59}: the characters to move the text right.
+    /// </summary>
     public class ShiftTextControl : UserControl, EditorControlInterface
     {
+        private NumericUpDown[] fields;
+        private EventType type;
+
+        public ShiftTextControl()
+        {
+            fields = EventEditorControl.addNumbers(this, "Characters");
+        }
+
         public void setData(Event e)
         {
-            // TODO [events]
+            type = e.getType();
+            EventEditorControl.setNumbers(e, fields);
         }
 
         public Event getEvent()
         {
-            // TODO [events]
-            return null;
+            return new Event(type, EventEditorControl.getBytes(fields));
         }
-
     }
 }
