@@ -176,6 +176,7 @@ namespace Ralrator
 
         public void init(int snum, bool loadFromRom) 
         {
+            sampleNum = snum;
             Form1.currentRom.Seek(offset);
             if (loadFromRom)
             {
@@ -200,6 +201,10 @@ namespace Ralrator
             uint lp = (uint)looppoint;
             uint lpe = (uint)loopendpoint;
             if(Form1.FSOUND_AVAILABLE) {
+                if (FSOUND_sample != 0)
+                {
+                    FSOUND_Sample_Free(FSOUND_sample);
+                }
                 FSOUND_sample = FSOUND_Sample_Load(-2, pcmdata, 0x18030u, 0, pcmdata.Length);
                 
                 // Enable looping mode.
@@ -236,8 +241,8 @@ namespace Ralrator
                     {
                         tempsample |= 0xFFF0;
                     }
-                    tempsample = (ushort)(tempsample << shiftnumber);
-                    short tempshort = (short)tempsample;
+                    tempsample = (ushort)(shiftnumber > 12 ? tempsample & 0xF000 : tempsample << shiftnumber);
+                    int tempshort = (short)tempsample;
 
                     switch(filter)
                     {
@@ -246,29 +251,29 @@ namespace Ralrator
                             break;
                         case 1:
                             if (j > 0 || k > 0)
-                                tempshort += (short)(samples[j + k * 2 - 1] * 15 / 16);
+                                tempshort += samples[j + k * 2 - 1] * 15 / 16;
                             break;
                         case 2:
-                            if (j > 0 || k > 1)
-                                tempshort += (short)(samples[j + k * 2 - 1] * 61 / 32 - samples[j + k * 2 - 2] * 15 / 16);
+                            if (j > 0 || k > 0)
+                                tempshort += samples[j + k * 2 - 1] * 61 / 32 - samples[j + k * 2 - 2] * 15 / 16;
                             break;
                         case 3:
-                            if (j > 0 || k > 1)
-                                tempshort += (short)(samples[j + k * 2 - 1] * 115 / 64 - samples[j + k * 2 - 2] * 13 / 15);
+                            if (j > 0 || k > 0)
+                                tempshort += samples[j + k * 2 - 1] * 115 / 64 - samples[j + k * 2 - 2] * 13 / 16;
                             break;
                         default:
                             break;
                     }
 
-                    samples[j + k * 2] = tempshort;
+                    samples[j + k * 2] = Clamp(tempshort);
                     tempsample = (ushort)(currbyte & 0x0F);
                     
                     if (tempsample > 7)
                     {
                         tempsample |= 0xFFF0;
                     }
-                    tempsample = (ushort)(tempsample << shiftnumber);
-                    short tempshort2 = (short) tempsample;
+                    tempsample = (ushort)(shiftnumber > 12 ? tempsample & 0xF000 : tempsample << shiftnumber);
+                    int tempshort2 = (short) tempsample;
 
                     switch (filter)
                     {
@@ -276,21 +281,21 @@ namespace Ralrator
                             //no filtering.
                             break;
                         case 1:
-                            tempshort2 += (short)(samples[j + k * 2] * 15 / 16);
+                            tempshort2 += samples[j + k * 2] * 15 / 16;
                             break;
                         case 2:
                             if (j > 0 || k > 0)
-                                tempshort2 += (short)(samples[j + k * 2] * 61 / 32 - samples[j + k * 2 - 1] * 15 / 16);
+                                tempshort2 += samples[j + k * 2] * 61 / 32 - samples[j + k * 2 - 1] * 15 / 16;
                             break;
                         case 3:
                             if (j > 0 || k > 0)
-                                tempshort2 += (short)(samples[j + k * 2] * 115 / 64 - samples[j + k * 2 - 1] * 13 / 15);
+                                tempshort2 += samples[j + k * 2] * 115 / 64 - samples[j + k * 2 - 1] * 13 / 16;
                             break;
                         default:
                             break;
                     }
 
-                    samples[j + k * 2 + 1] = tempshort2;
+                    samples[j + k * 2 + 1] = Clamp(tempshort2);
                 }
                 j += 16;
             }
@@ -304,6 +309,83 @@ namespace Ralrator
                 ret[i * 2 + 1] = (byte)((tempsample / 0x100) % 0x100);
             }
             return ret;
+        }
+
+        private static short Clamp(int v)
+        {
+            return (short)Math.Max(-32768, Math.Min(32767, v));
+        }
+
+        // The value SNESToRaw predicts from the two samples before.
+        private static int Predict(int filter, int p1, int p2)
+        {
+            switch (filter)
+            {
+                case 1: return p1 * 15 / 16;
+                case 2: return p1 * 61 / 32 - p2 * 15 / 16;
+                case 3: return p1 * 115 / 64 - p2 * 13 / 16;
+                default: return 0;
+            }
+        }
+
+        /// <summary>
+        /// Encodes rawdata to BRR blocks of 16 samples (the last one padded with silence) into
+        /// data and sizeinrom, as SNESToRaw decodes them: for each block the filter (0 for the
+        /// first block and the loop block) and shift that give the least error. The last block
+        /// carries the end flag, and the loop flag when looppoint lies inside the sample;
+        /// looppointinrom is the loop block's offset, or sizeinrom without a loop.
+        /// </summary>
+        public byte[] RawToSNES()
+        {
+            int blocks = (rawdata.Length + 15) / 16;
+            int loopblock = looppoint < rawdata.Length ? looppoint / 16 : -1;
+            data = new byte[blocks * 9];
+            int p1 = 0, p2 = 0;
+            for (int b = 0; b < blocks; b++)
+            {
+                long best = long.MaxValue;
+                byte[] bestblock = null;
+                int b1 = 0, b2 = 0;
+                for (int filter = 0; filter < (b == 0 || b == loopblock ? 1 : 4); filter++)
+                {
+                    for (int shift = 0; shift <= 12; shift++)
+                    {
+                        byte[] block = new byte[9];
+                        block[0] = (byte)(shift << 4 | filter << 2);
+                        int q1 = p1, q2 = p2;
+                        long error = 0;
+                        for (int i = 0; i < 16; i++)
+                        {
+                            int target = b * 16 + i < rawdata.Length ? rawdata[b * 16 + i] : 0;
+                            int predicted = Predict(filter, q1, q2);
+                            int nibble = (int)Math.Round((target - predicted) / (double)(1 << shift));
+                            nibble = Math.Max(-8, Math.Min(7, nibble));
+                            short decoded = Clamp((short)(ushort)(nibble << shift) + predicted);
+                            error += (long)(target - decoded) * (target - decoded);
+                            block[1 + i / 2] |= (byte)((nibble & 0x0F) << (i % 2 == 0 ? 4 : 0));
+                            q2 = q1;
+                            q1 = decoded;
+                        }
+                        if (error < best)
+                        {
+                            best = error;
+                            bestblock = block;
+                            b1 = q1;
+                            b2 = q2;
+                        }
+                    }
+                }
+                if (b == blocks - 1)
+                {
+                    bestblock[0] |= (byte)(loopblock >= 0 ? 3 : 1);
+                }
+                bestblock.CopyTo(data, b * 9);
+                p1 = b1;
+                p2 = b2;
+            }
+            sizeinrom = data.Length;
+            looppointinrom = loopblock >= 0 ? loopblock * 9 : sizeinrom;
+            return data;
         }
     }
 }

@@ -11,10 +11,24 @@ namespace Ralrator.ProjectFiles
             this.id = sampleNum;
         }
 
+        public SampleContainedFile(SNESSample s)
+        {
+            this.filename = "sample_" + s.sampleNum;
+            this.data = s.Serialize();
+            this.id = s.sampleNum;
+        }
+
+        /// <summary>
+        /// Null when the data has an unknown version.
+        /// </summary>
         public SNESSample decodeSample()
         {
-            // TODO [samples]
-            return null;
+            SNESSample s = SNESSample.DeSerialize(data);
+            if (s != null)
+            {
+                s.sampleNum = id;
+            }
+            return s;
         }
     }
 }
