@@ -104,6 +104,10 @@ namespace Ralrator
             List<MusicEvent>[] t = null;
             byte[] table = null;
             // TODO [samples]
+            if (effectSource != null && effectSource.getCurrentEffect() != null)
+            {
+                t = new List<MusicEvent>[] { effectSource.getCurrentEffect().events };
+            }
             if (t != null)
             {
                 lock (sync)

@@ -192,7 +192,7 @@ namespace Ralrator
 
         /// <summary>
         /// Reads an 8- or 16-bit PCM WAVE file (the left channel of a stereo one) into the
-        /// selected sample at the file's rate.
+        /// selected sample at the file's rate, without a loop.
         /// </summary>
         public void ReadWave(BinaryReader r)
         {
@@ -229,7 +229,7 @@ namespace Ralrator
                     s.rawdata = raw;
                     s.freq = rate;
                     s.freqinrom = (short)(rate * 4096 / 32000);
-                    s.looppoint = Math.Min(s.looppoint, raw.Length);
+                    s.looppoint = raw.Length;
                     Replaced(s);
                     return;
                 }
@@ -279,8 +279,8 @@ namespace Ralrator
                 {
                     int from = (int)((long)x * s.rawdata.Length / b.Width);
                     int to = Math.Max(from + 1, (int)((long)(x + 1) * s.rawdata.Length / b.Width));
-                    int min = 0, max = 0;
-                    for (int i = from; i < to; i++)
+                    int min = short.MaxValue, max = short.MinValue;
+                    for (int i = Math.Max(0, from - 1); i < to; i++)
                     {
                         min = Math.Min(min, s.rawdata[i]);
                         max = Math.Max(max, s.rawdata[i]);

@@ -96,7 +96,7 @@ namespace Ralrator.Tests
             File(sfile, true, (e, w) => e.WriteToSampleFile((BinaryWriter)w));
             Select(2);
             File(wav, false, (e, r) => e.ReadWave((BinaryReader)r));
-            Assert.Equal("16000 Hz, 32 samples, 9 bytes in ROM, loop at 0, sustain 2", info.Text);
+            Assert.Equal("16000 Hz, 32 samples, 9 bytes in ROM, no loop, sustain 2", info.Text);
             Assert.Equal(Editor.samples[1].rawdata, Editor.samples[2].rawdata);
             Select(3);
             File(sfile, false, (e, r) => e.ReadFromSampleFile((BinaryReader)r));
