@@ -18,9 +18,30 @@ namespace Ralrator
         private SOMMusicLoader loader;
         private SampleEditorControl sampleControl;
 
+        // [samples] the song that Play plays, and the Play and Stop buttons
+        public int currentsong;
+        private Button playButton = new Button();
+        private Button stopButton = new Button();
+
         public MusicEditorControl(MusicPlayer p)
         {
             this.player = p;
+            Panel top = new Panel();
+            top.Dock = DockStyle.Top;
+            top.Height = 32;
+            playButton.Text = "Play";
+            playButton.Location = new System.Drawing.Point(4, 4);
+            stopButton.Text = "Stop";
+            stopButton.Location = new System.Drawing.Point(84, 4);
+            top.Controls.AddRange(new Control[] { playButton, stopButton });
+            this.Controls.Add(top);
+            playButton.Click += delegate { player.Play(); };
+            stopButton.Click += delegate { player.Stop(); };
+        }
+
+        public Song getCurrentSong()
+        {
+            return currentsong < songs.Count ? songs[currentsong] : null;
         }
 
         public void setMusicLoader(SOMMusicLoader l)
@@ -61,6 +82,7 @@ namespace Ralrator
 
         public void SetChannelEnabled(int channel, bool enabled)
         {
+            player.SetChannelEnabled(channel, enabled);
             // TODO [music]
         }
 

@@ -103,7 +103,11 @@ namespace Ralrator
             }
             List<MusicEvent>[] t = null;
             byte[] table = null;
-            // TODO [samples]
+            if (songSource != null && songSource.getCurrentSong() != null)
+            {
+                t = songSource.getCurrentSong().channels.ToArray();
+                table = songSource.getCurrentSong().sampletable;
+            }
             if (effectSource != null && effectSource.getCurrentEffect() != null)
             {
                 t = new List<MusicEvent>[] { effectSource.getCurrentEffect().events };

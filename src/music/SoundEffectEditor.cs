@@ -26,6 +26,7 @@ namespace Ralrator.music
         {
             soundEffects.Clear();
             loader.LoadSoundEffects(p);
+            UpdateEffectList();
         }
 
         // The view: the effects, the selected one's events, Play and Stop.

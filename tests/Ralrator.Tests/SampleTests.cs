@@ -102,7 +102,7 @@ namespace Ralrator.Tests
             File(sfile, false, (e, r) => e.ReadFromSampleFile((BinaryReader)r));
             Assert.True(Editor.samples[3].modified);
 
-            TestApp.UI(() => Form.SaveProject());
+            TestApp.SaveProject();
             TestApp.OpenProject(som);
             Assert.Equal(Editor.samples[1].rawdata, Editor.samples[2].rawdata);
             Assert.Equal(Editor.samples[0].rawdata, Editor.samples[3].rawdata);
@@ -158,24 +158,56 @@ namespace Ralrator.Tests
             Assert.All(s.rawdata.Skip(100), v => Assert.InRange((int)v, -2048, 2048));
         }
 
+        /// <summary>Clicks a button of a view, waits and returns what the stand-in wrote meanwhile.</summary>
+        private static byte[] Click(Control view, string button, int wait = 300)
+        {
+            long start = new FileInfo("fmod-output.wav").Length;
+            TestApp.UI(() => TestApp.Get<Button>(view, button).PerformClick());
+            Thread.Sleep(wait);
+            return Heard(start);
+        }
+
         [Fact]
-        public void PlayingASampleIsHeardInTheStandInsWavUntilStopAndWithoutAudioPlaybackPlaySaysSo()
+        public void SoundEffectsNodeListsTheEffectsAndTheSelectedOnesEvents()
+        {
+            TestApp.NewProject(TestRom.Build(), "samples-effects");
+            music.SoundEffectEditor fx = TestApp.Get<music.SoundEffectEditor>(Form, "soundEffectEditor");
+            ListBox effects = TestApp.Get<ListBox>(fx, "effectList"), events = TestApp.Get<ListBox>(fx, "eventList");
+            TestApp.UI(() =>
+            {
+                TreeView tree = TestApp.Get<TreeView>(Form, "categoriesTree");
+                tree.SelectedNode = tree.Nodes.Find("soundEffectsNode", true)[0];
+                Assert.Contains(fx, TestApp.Get<Panel>(Form, "panel2").Controls.Cast<Control>());
+            });
+            Assert.Equal(511, effects.Items.Count);
+            Assert.Equal(new[] { "Sample 5", "D# octave 4, 36 ticks", "E octave 4, 24 ticks", "E octave 5, 36 ticks" }, events.Items.Cast<string>());
+            TestApp.UI(() => effects.SelectedIndex = 1);
+            Assert.Equal(new[] { "Volume 96", "Sample 6", "F octave 5, 12 ticks", "F octave 5, 6 ticks" }, events.Items.Cast<string>());
+        }
+
+        [Fact]
+        public void ASampleASongAndAnEffectAreHeardInTheStandInsWavUntilStopAndMutedChannelsAreNot()
         {
             TestApp.NewProject(TestRom.Build(), "samples-play");
-            long start = new FileInfo("fmod-output.wav").Length;
+            MusicEditorControl songs = TestApp.Get<MusicEditorControl>(Form, "musicEditor");
+            music.SoundEffectEditor fx = TestApp.Get<music.SoundEffectEditor>(Form, "soundEffectEditor");
             Select(2);
-            TestApp.UI(() => TestApp.Get<Button>(Editor, "playButton").PerformClick());
-            Thread.Sleep(300);
-            TestApp.UI(() => TestApp.Get<Button>(Editor, "stopButton").PerformClick());
-            Thread.Sleep(100);
-            byte[] heard = Heard(start);
-            Assert.InRange(heard.Length, 4 * 44100 / 5, 4 * 44100);
-            Assert.Contains(heard, b => b != 0);
-            Thread.Sleep(100);
-            Assert.Empty(Heard(start + heard.Length));
+            songs.currentsong = 1;
+            foreach (Control view in new Control[] { Editor, songs, fx })
+            {
+                byte[] heard = Click(view, "playButton");
+                Assert.InRange(heard.Length, 4 * 44100 / 5, 4 * 44100);
+                Assert.Contains(heard, b => b != 0);
+                Click(view, "stopButton", 100);
+                Assert.Empty(Click(view, "stopButton", 100));
+            }
+            TestApp.Click("toolStripMenuItem2");
+            Assert.Empty(Click(songs, "playButton"));
+            TestApp.Click("toolStripMenuItem2");
+            Click(songs, "stopButton", 0);
 
             TestApp.UI(() => Form1.FSOUND_AVAILABLE = false);
-            TestApp.UI(() => TestApp.Get<Button>(Editor, "playButton").PerformClick());
+            TestApp.UI(() => TestApp.Get<Button>(fx, "playButton").PerformClick());
             Said("Audio playback is not available.");
         }
     }
