@@ -1,28 +1,40 @@
+using System.Windows.Forms;
+
 namespace Ralrator
 {
     /// <summary>
-    /// The drawing switches of the music editor's view.
+    /// The scrolling surface the music editor draws a song on, and the drawing switches of its
+    /// View menu; the editor paints it (MusicEditorControl.DrawMusic).
     /// </summary>
-    public class MusicView
+    public class MusicView : Panel
     {
+        public bool effectsDrawn, octavesDrawn, cLinesDrawn, noteLinesDrawn;
+
+        public MusicView()
+        {
+            this.AutoScroll = true;
+            this.DoubleBuffered = true;
+            this.BackColor = System.Drawing.Color.White;
+        }
+
         public void setEffectsDrawn(bool drawn)
         {
-            // TODO [music]
+            effectsDrawn = drawn;
         }
 
         public void setOctavesDrawn(bool drawn)
         {
-            // TODO [music]
+            octavesDrawn = drawn;
         }
 
         public void setCLinesDrawn(bool drawn)
         {
-            // TODO [music]
+            cLinesDrawn = drawn;
         }
 
         public void setNoteLinesDrawn(bool drawn)
         {
-            // TODO [music]
+            noteLinesDrawn = drawn;
         }
 
     }
