@@ -198,10 +198,6 @@ namespace Ralrator
             {
                 int ch = (currentchannel + i) % 8;
                 Brush brush = new SolidBrush(channelsEnabled[ch] ? channelColors[ch] : Color.LightGray);
-                if (view.effectsDrawn)
-                {
-                    g.DrawString("" + (ch + 1), Font, brush, left + 2, ch * EFFECT_ROW_HEIGHT);
-                }
                 int octave = -1;
                 foreach (MusicEvent e in song.channels[ch])
                 {

@@ -442,8 +442,12 @@ namespace Ralrator
 				zgi++;
 			}
 			List<MusicEvent> finalEvents = new List<MusicEvent>();
+			currentposition = 0;
 			foreach (ParsingMusicEvent pEvent in evs)
 			{
+				// unrolled copies carry the xdraw read for their original: place them again
+				pEvent.mEvent.xdraw = currentposition;
+				currentposition += pEvent.mEvent.width;
 				finalEvents.Add(pEvent.mEvent);
 			}
 			return finalEvents;

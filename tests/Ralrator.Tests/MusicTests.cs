@@ -98,19 +98,19 @@ namespace Ralrator.Tests
             Assert.Equal(Color.Green.ToArgb(), b.GetPixel(10, 317).ToArgb());   // channel 2: 0x74, octave 2
             Assert.Equal(Color.White.ToArgb(), b.GetPixel(5, 240).ToArgb());
             TestApp.UI(() => TestApp.Get<NumericUpDown>(Editor, "songUpDown").Value = 0);
-            Assert.Equal(Color.Red.ToArgb(), Shot().GetPixel(10, 237).ToArgb());   // song 0: 0x02, octave 4
+            Assert.Equal(Color.Red.ToArgb(), Shot().GetPixel(110, 237).ToArgb());   // song 0: 0x02, octave 4, twice looped
 
             foreach (string o in options)
                 TestApp.Click(o);
             b = Shot();
             Assert.Equal(Color.Red.ToArgb(), b.GetPixel(10, 237 + 96).ToArgb());   // below the effect rows
             Assert.Equal(Color.Red.ToArgb(), b.GetPixel(1, 6).ToArgb());           // EA on channel 1's row
-            Assert.Equal(Color.DimGray.ToArgb(), b.GetPixel(300, 240 + 96).ToArgb()); // the line under C4
-            Assert.Equal(Color.Gainsboro.ToArgb(), b.GetPixel(300, 230 + 96).ToArgb());
+            Assert.Equal(Color.DimGray.ToArgb(), b.GetPixel(480, 240 + 96).ToArgb()); // the line under C4
+            Assert.Equal(Color.Gainsboro.ToArgb(), b.GetPixel(480, 230 + 96).ToArgb());
             Assert.Contains(Color.Red.ToArgb(), Enumerable.Range(0, 80).Select(i => b.GetPixel(i % 8, 221 + 96 + i / 8).ToArgb()));   // "4"
             foreach (string o in options)
                 TestApp.Click(o);
-            Assert.Equal(Color.White.ToArgb(), Shot().GetPixel(300, 240).ToArgb());
+            Assert.Equal(Color.White.ToArgb(), Shot().GetPixel(480, 240).ToArgb());
         }
 
         [Fact]
@@ -161,6 +161,8 @@ namespace Ralrator.Tests
             TestApp.UI(() => Editor.ReadFromMusicFile(new BinaryReader(new MemoryStream(file.ToArray()))));
             Assert.Equal(Types(1, 0), Types(2, 0));
             Assert.Equal(Editor.songs[1].sampletable, Editor.songs[2].sampletable);
+            TestApp.UI(() => Editor.ReadFromMusicFile(new BinaryReader(new MemoryStream(new byte[] { 9 }))));   // an unknown version
+            Assert.Equal(Types(1, 0), Types(2, 0));
 
             TestApp.Click("saveProjectToolStripMenuItem");
             TestApp.OpenProject(path);
