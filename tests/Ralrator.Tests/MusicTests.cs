@@ -33,9 +33,13 @@ namespace Ralrator.Tests
             {
                 foreach (string o in options.Where(o => TestApp.Get<ToolStripMenuItem>(TestApp.Form, o).Checked))
                     TestApp.Get<ToolStripMenuItem>(TestApp.Form, o).PerformClick();
+                // the Audio node empties the panel and takes the Music menu away
+                TreeView tree = TestApp.Get<TreeView>(TestApp.Form, "categoriesTree");
+                tree.SelectedNode = tree.Nodes.Find("audioNode", true)[0];
+                tree.SelectedNode = null;
                 Form1.currentProject = null;
                 Form1.currentRom = null;
-                TestApp.Get<TreeView>(TestApp.Form, "categoriesTree").Enabled = false;
+                tree.Enabled = false;
                 TestApp.Call(TestApp.Form, "refreshWindowTitle");
             });
         }
@@ -164,7 +168,7 @@ namespace Ralrator.Tests
             TestApp.UI(() => Editor.ReadFromMusicFile(new BinaryReader(new MemoryStream(new byte[] { 9 }))));   // an unknown version
             Assert.Equal(Types(1, 0), Types(2, 0));
 
-            TestApp.Click("saveProjectToolStripMenuItem");
+            TestApp.SaveProject();
             TestApp.OpenProject(path);
             Assert.Equal(new byte[] { 6, 5, 6, 5, 5, 5 }, Octaves(1, 0));
             byte[] exported = TestApp.ExportRom();
