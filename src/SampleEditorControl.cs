@@ -60,6 +60,12 @@ namespace Ralrator
 
         public void LoadSamples(ProjectFile p)
         {
+            // the last project's samples give their FMOD samples back
+            foreach (SNESSample old in samples)
+            {
+                if (old.FSOUND_sample != 0)
+                    SNESSample.FSOUND_Sample_Free(old.FSOUND_sample);
+            }
             samples.Clear();
             RomContainedFile rom = p.getRom();
             int directory = RegionSettings.getValue("samples.directoryStart");

@@ -201,8 +201,16 @@ unsigned int FSOUND_Sample_Load(int index, const unsigned char *data, unsigned i
     return i + 1;
 }
 
+/* A handle FSOUND_Sample_Load did not give (0 when it failed) is refused, as FMOD does. */
+static int bad(unsigned int sptr)
+{
+    return sptr == 0 || sptr > NSAMPLES || samples[sptr - 1].pcm == NULL;
+}
+
 signed char FSOUND_Sample_SetLoopPoints(unsigned int sptr, int start, int end)
 {
+    if (bad(sptr))
+        return 0;
     samples[sptr - 1].loopstart = start;
     samples[sptr - 1].loopend = end;
     return 1;
@@ -210,12 +218,16 @@ signed char FSOUND_Sample_SetLoopPoints(unsigned int sptr, int start, int end)
 
 signed char FSOUND_Sample_SetMode(unsigned int sptr, unsigned int mode)
 {
+    if (bad(sptr))
+        return 0;
     samples[sptr - 1].loop = (mode & LOOP_NORMAL) != 0;
     return 1;
 }
 
 int FSOUND_Sample_Free(unsigned int sptr)
 {
+    if (bad(sptr))
+        return 0;
     pthread_mutex_lock(&lock);
     for (int i = 0; i < NCHANNELS; i++)
         if (channels[i].playing && channels[i].stream < 0 && channels[i].sample == (int)sptr - 1)
@@ -245,6 +257,8 @@ static int start(int ch, int sample, int stream, int freq)
 
 int FSOUND_PlaySound(int ch, unsigned int sptr)
 {
+    if (bad(sptr))
+        return -1;
     return start(ch, sptr - 1, -1, samples[sptr - 1].freq);
 }
 
