@@ -1183,6 +1183,103 @@ namespace Ralrator
             }
             return cbitout;
         }
+
+        /// <summary>
+        /// [stats] The text of an event, as the composite map editor takes an enemy's name: the first
+        /// argument of its first command; "" while the events are not loaded or have no such text.
+        /// </summary>
+        public static string EventText(List<Ralrator.events.Events> events, int index)
+        {
+            if (events == null || index >= events.Count || events[index].numEvents() == 0 || events[index].getEvent(0).getArgs().Length == 0)
+                return "";
+            return events[index].getEvent(0).getArgs()[0] as string ?? "";
+        }
+
+        /// <summary>
+        /// [stats] Lays out an item editor: the items' list at the left; at the top the number boxes
+        /// of the item's icon and icon palette, the icon and a link to it in the menu editor; the
+        /// fields under them.
+        /// </summary>
+        public static void LayOutItemView(Control editor, ListBox list, FlowLayoutPanel fields, NumericUpDown tileRef, NumericUpDown paletteRef, PictureBox icon)
+        {
+            list.Dock = DockStyle.Left;
+            list.Width = 200;
+            Panel top = new Panel();
+            top.Dock = DockStyle.Top;
+            top.Height = 40;
+            string[] names = { "Icon", "Palette" };
+            NumericUpDown[] nums = { tileRef, paletteRef };
+            for (int i = 0; i < 2; i++)
+            {
+                Label label = new Label();
+                label.Text = names[i];
+                label.Location = new Point(8 + i * 130, 12);
+                label.Width = 50;
+                nums[i].Location = new Point(60 + i * 130, 8);
+                nums[i].Width = 60;
+                nums[i].Maximum = 255;
+                top.Controls.Add(label);
+                top.Controls.Add(nums[i]);
+            }
+            icon.Location = new Point(270, 4);
+            icon.Size = new Size(32, 32);
+            LinkLabel link = new LinkLabel();
+            link.Text = "Show in the menu editor";
+            link.Location = new Point(312, 12);
+            link.AutoSize = true;
+            link.Click += delegate { Form1.instance.ShowRingMenuIcon((int)tileRef.Value, (int)paletteRef.Value); };
+            top.Controls.Add(icon);
+            top.Controls.Add(link);
+            fields.Dock = DockStyle.Fill;
+            fields.FlowDirection = FlowDirection.TopDown;
+            fields.AutoScroll = true;
+            editor.Controls.Add(fields);
+            editor.Controls.Add(top);
+            editor.Controls.Add(list);
+        }
+
+        /// <summary>
+        /// [stats] Fills panel with an editor for each public bool, byte and int field of data: a
+        /// check box, or a number box after a label, named as the field; a change sets the field and
+        /// calls changed.
+        /// </summary>
+        public static void ShowFields(Control panel, object data, Action changed)
+        {
+            while (panel.Controls.Count > 0)
+                panel.Controls[0].Dispose();
+            foreach (FieldInfo f in data.GetType().GetFields())
+            {
+                if (f.FieldType == typeof(bool))
+                {
+                    CheckBox box = new CheckBox();
+                    box.Name = box.Text = f.Name;
+                    box.Width = 200;
+                    box.Checked = (bool)f.GetValue(data);
+                    box.CheckedChanged += delegate { f.SetValue(data, box.Checked); changed(); };
+                    panel.Controls.Add(box);
+                }
+                else if (f.FieldType == typeof(byte) || f.FieldType == typeof(int))
+                {
+                    Panel row = new Panel();
+                    row.Size = new Size(200, 26);
+                    Label label = new Label();
+                    label.Text = f.Name;
+                    label.Location = new Point(0, 4);
+                    label.Width = 125;
+                    NumericUpDown num = new NumericUpDown();
+                    num.Name = f.Name;
+                    num.Location = new Point(128, 0);
+                    num.Width = 64;
+                    num.Minimum = f.FieldType == typeof(int) ? -2048 : 0;
+                    num.Maximum = f.FieldType == typeof(int) ? 2047 : 255;
+                    num.Value = Convert.ToDecimal(f.GetValue(data));
+                    num.ValueChanged += delegate { f.SetValue(data, Convert.ChangeType(num.Value, f.FieldType)); changed(); };
+                    row.Controls.Add(label);
+                    row.Controls.Add(num);
+                    panel.Controls.Add(row);
+                }
+            }
+        }
     }
 
 
