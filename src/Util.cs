@@ -1186,11 +1186,11 @@ namespace Ralrator
 
         /// <summary>
         /// [stats] The text of an event, as the composite map editor takes an enemy's name: the first
-        /// argument of its first command; "" while the events are not loaded or have no such text.
+        /// argument of its first command; "" when that is no text.
         /// </summary>
         public static string EventText(List<Ralrator.events.Events> events, int index)
         {
-            if (events == null || index >= events.Count || events[index].numEvents() == 0 || events[index].getEvent(0).getArgs().Length == 0)
+            if (events[index].numEvents() == 0 || events[index].getEvent(0).getArgs().Length == 0)
                 return "";
             return events[index].getEvent(0).getArgs()[0] as string ?? "";
         }

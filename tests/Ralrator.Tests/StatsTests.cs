@@ -99,6 +99,7 @@ namespace Ralrator.Tests
                 Assert.Equal(128, grid.Rows.Count);
                 Assert.Equal(new object[] { 12, 300, 30, 40, 50, 60, 70, 80, 1000, 10000 }, grid.Rows[1].Cells.Cast<DataGridViewCell>().Select(c => c.Value));
                 Assert.Equal(40, grid.Rows[0].Cells[1].Value);
+                Assert.Equal(new object[] { "0 Goblin", "1 Bat", "2 " }, grid.Rows.Cast<DataGridViewRow>().Take(3).Select(r => r.HeaderCell.Value));
                 grid.Rows[0].Cells[9].Value = 513;
             });
             Assert.True(enemies.modified);
@@ -117,6 +118,7 @@ namespace Ralrator.Tests
                 Assert.True(Select("armorNode", armor));
                 Assert.Equal(5, Num(armor, "def").Value);
                 armor.ShowArmor(1);
+                Assert.Equal(new object[] { "0 Cap", "1 Mail", "2 " }, Field<ListBox>(armor, "itemList").Items.Cast<object>().Take(3));
                 Assert.Equal(12, Num(armor, "def").Value);
                 Assert.True(((CheckBox)armor.Controls.Find("char1CanWear", true)[0]).Checked);
                 Assert.False(armor.modified);
@@ -125,6 +127,7 @@ namespace Ralrator.Tests
 
                 Assert.True(Select("spellsNode", spells));
                 spells.ShowSpell(1);
+                Assert.Equal("1 Heal", Field<ListBox>(spells, "itemList").SelectedItem);
                 Num(spells, "mpCost").Value = 12;
                 Assert.True(spells.modified && spells.spells[1].mpCost == 12);
 
@@ -132,6 +135,7 @@ namespace Ralrator.Tests
                 Assert.Equal("weaponNode", Field<TreeView>(Form, "categoriesTree").SelectedNode.Name);
                 Assert.Contains(weapons, Field<Panel>(Form, "panel2").Controls.Cast<Control>());
                 Assert.Equal(99, Num(weapons, "hitRate").Value);
+                Assert.Equal("1 Spear", Field<ListBox>(weapons, "itemList").SelectedItem);
                 Assert.Equal(3, Num(weapons, "affectsAgi").Maximum);
                 ((CheckBox)weapons.Controls.Find("causeStone", true)[0]).Checked = true;
             });
