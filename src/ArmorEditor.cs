@@ -69,6 +69,7 @@ namespace Ralrator
 
         private void DrawIcon()
         {
+            icon.Image = menuFont.DrawIcon((int)tileRef.Value, (int)paletteRef.Value, 2);
         }
     }
 }

@@ -226,6 +226,25 @@ namespace Ralrator
             SetPalette();
         }
 
+        /// <summary>
+        /// [stats] Icon icon in palette palette, zoomed, for the item views; null when either is not
+        /// loaded.
+        /// </summary>
+        public Bitmap DrawIcon(int icon, int palette, int zoom)
+        {
+            if (icon * 4 + 3 >= iconTiles.Length || palette >= palettes.Length)
+                return null;
+            Bitmap b = new Bitmap(16 * zoom, 16 * zoom);
+            Graphics g = Graphics.FromImage(b);
+            g.Clear(Color.White);
+            for (int i = 0; i < 4; i++)
+            {
+                iconTiles[icon * 4 + i].Draw((i % 2) * 8, (i / 2) * 8, zoom, g, palettes[palette], false, false);
+            }
+            g.Dispose();
+            return b;
+        }
+
         public void SaveMenuFontToProject(ProjectFile p)
         {
             if (modified)

@@ -1197,8 +1197,8 @@ namespace Ralrator
 
         /// <summary>
         /// [stats] Lays out an item editor: the items' list at the left; at the top the number boxes
-        /// of the item's icon and icon palette, the icon and a link to it in the menu editor; the
-        /// fields under them.
+        /// of the item's icon and icon palette, the icon and a link to it in the menu editor (while
+        /// the icon is drawn); the fields under them.
         /// </summary>
         public static void LayOutItemView(Control editor, ListBox list, FlowLayoutPanel fields, NumericUpDown tileRef, NumericUpDown paletteRef, PictureBox icon)
         {
@@ -1227,7 +1227,11 @@ namespace Ralrator
             link.Text = "Show in the menu editor";
             link.Location = new Point(312, 12);
             link.AutoSize = true;
-            link.Click += delegate { Form1.instance.ShowRingMenuIcon((int)tileRef.Value, (int)paletteRef.Value); };
+            link.Click += delegate
+            {
+                if (icon.Image != null)
+                    Form1.instance.ShowRingMenuIcon((int)tileRef.Value, (int)paletteRef.Value);
+            };
             top.Controls.Add(icon);
             top.Controls.Add(link);
             fields.Dock = DockStyle.Fill;

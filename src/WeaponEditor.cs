@@ -72,6 +72,7 @@ namespace Ralrator
 
         private void DrawIcon()
         {
+            icon.Image = menuFont.DrawIcon((int)tileRef.Value, (int)paletteRef.Value, 2);
         }
     }
 }

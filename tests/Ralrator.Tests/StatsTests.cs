@@ -123,7 +123,11 @@ namespace Ralrator.Tests
                 Assert.True(((CheckBox)armor.Controls.Find("char1CanWear", true)[0]).Checked);
                 Assert.False(armor.modified);
                 Num(armor, "def").Value = 44;
-                Field<NumericUpDown>(armor, "paletteRef").Value = 3;
+                PictureBox icon = Field<PictureBox>(armor, "icon");
+                Assert.Null(icon.Image);
+                Field<NumericUpDown>(armor, "paletteRef").Value = 1;
+                Field<NumericUpDown>(armor, "tileRef").Value = 1;
+                Assert.Equal(Color.FromArgb(248, 128, 128), ((Bitmap)icon.Image).GetPixel(1, 1));
 
                 Assert.True(Select("spellsNode", spells));
                 spells.ShowSpell(1);
@@ -148,7 +152,7 @@ namespace Ralrator.Tests
             WeaponEditor w = TestApp.UI(() => new WeaponEditor(null, null));
             new som.SomWeaponLoader(w).LoadWeapons(Rom(rom));
             foreach (ArmorEditor e in new[] { armor, a })
-                Assert.Equal(new[] { 44, 3, 9 }, new int[] { e.armors[1].def, e.armorPaletteRefs[1], e.armorTileRefs[1] });
+                Assert.Equal(new[] { 44, 1, 1 }, new int[] { e.armors[1].def, e.armorPaletteRefs[1], e.armorTileRefs[1] });
             foreach (WeaponEditor e in new[] { weapons, w })
                 Assert.True(e.weapons[1].causeStone && e.weapons[1].causeDeath);
         }
