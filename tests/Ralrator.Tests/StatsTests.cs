@@ -77,7 +77,7 @@ namespace Ralrator.Tests
                 grid.EditingControl.Text = "77";
             });
             TestApp.Click("saveStatsToolStripMenuItem");
-            TestApp.Click("saveProjectToolStripMenuItem");
+            TestApp.SaveProject();
             TestApp.OpenProject(path);
             Assert.True(stats.modified);
             Assert.Equal(new byte[] { 0xFF, 0xFF, 6 }, stats.tables[1].Skip(11).Take(3));
@@ -144,7 +144,7 @@ namespace Ralrator.Tests
                 ((CheckBox)weapons.Controls.Find("causeStone", true)[0]).Checked = true;
             });
             Assert.True(armor.modified && weapons.modified);
-            TestApp.Click("saveProjectToolStripMenuItem");
+            TestApp.SaveProject();
             TestApp.OpenProject(path);
             byte[] rom = TestApp.ExportRom();
             ArmorEditor a = TestApp.UI(() => new ArmorEditor(null, null));
