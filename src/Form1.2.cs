@@ -139,6 +139,7 @@ namespace Ralrator
 			this.tile8.setTileManager(this.tileManager);
 			this.rawtile.setTileManager(this.tileManager);
 			this.collisionLoader.setTileManager(this.tileManager);
+			this.collisions.setTileManager(this.tileManager);
 
 			fullinfo.mapcontrol = mapEditor;
 

@@ -79,9 +79,150 @@ namespace Ralrator.fullmap
             }
         }
 
+        // The view: the 64 settings, and the selected one's layer and sprite switches, mosaic,
+        // transparency and background colour.
+        private ListBox settingsList = new ListBox();
+        private CheckBox[] layers = new CheckBox[5];
+        private NumericUpDown mosaicLevel = new NumericUpDown();
+        private CheckBox[] mosaicLayers = new CheckBox[3];
+        private ComboBox transparency = new ComboBox();
+        private CheckBox overSprites = new CheckBox();
+        private NumericUpDown transparencyMode = new NumericUpDown();
+        private NumericUpDown[] background = { new NumericUpDown(), new NumericUpDown(), new NumericUpDown() };
+        private Panel swatch = new Panel();
+        private bool showing;
+
+        public DisplaySettingsEditor()
+        {
+            Panel fields = new Panel();
+            fields.Dock = DockStyle.Fill;
+            fields.AutoScroll = true;
+            int y = 8;
+            for (int i = 0; i < 5; i++)
+            {
+                layers[i] = new CheckBox();
+                y = AddRow(fields, i < 4 ? "Layer " + (i + 1) + ":" : "Sprites:", layers[i], y);
+            }
+            y = AddRow(fields, "Mosaic level:", mosaicLevel, y);
+            for (int i = 0; i < 3; i++)
+            {
+                mosaicLayers[i] = new CheckBox();
+                y = AddRow(fields, "Mosaic on layer " + (i + 1) + ":", mosaicLayers[i], y);
+            }
+            transparency.DropDownStyle = ComboBoxStyle.DropDownList;
+            transparency.Items.AddRange(new object[] { "None", "Layer 1", "Layer 2", "Sprites over layer 1", "Sprites over layer 2" });
+            y = AddRow(fields, "Transparency:", transparency, y);
+            transparency.Width = 160;
+            y = AddRow(fields, "Transparent over sprites:", overSprites, y);
+            y = AddRow(fields, "Transparency mode:", transparencyMode, y);
+            string[] colours = { "Background red:", "Background green:", "Background blue:" };
+            for (int i = 0; i < 3; i++)
+            {
+                y = AddRow(fields, colours[i], background[i], y);
+            }
+            swatch.Location = new System.Drawing.Point(250, y - 84);
+            swatch.Size = new System.Drawing.Size(76, 76);
+            swatch.BorderStyle = BorderStyle.FixedSingle;
+            fields.Controls.Add(swatch);
+            settingsList.Dock = DockStyle.Left;
+            settingsList.Width = 160;
+            for (int i = 0; i < 64; i++)
+            {
+                settingsList.Items.Add("Display settings " + i);
+            }
+            settingsList.SelectedIndex = 0;
+            this.Controls.Add(fields);
+            this.Controls.Add(settingsList);
+            settingsList.SelectedIndexChanged += delegate { ShowFields(); };
+            // The settings may have been loaded since the view was last shown.
+            this.ParentChanged += delegate { ShowFields(); };
+        }
+
+        private int AddRow(Panel fields, string text, Control c, int y)
+        {
+            Label l = new Label();
+            l.Text = text;
+            l.Location = new System.Drawing.Point(8, y + 3);
+            l.AutoSize = true;
+            c.Location = new System.Drawing.Point(170, y);
+            c.Width = 70;
+            fields.Controls.Add(l);
+            fields.Controls.Add(c);
+            if (c is NumericUpDown)
+            {
+                ((NumericUpDown)c).Maximum = 255;
+                ((NumericUpDown)c).ValueChanged += delegate { Store(); };
+            }
+            else if (c is CheckBox)
+            {
+                ((CheckBox)c).CheckedChanged += delegate { Store(); };
+            }
+            else
+            {
+                ((ComboBox)c).SelectedIndexChanged += delegate { Store(); };
+            }
+            return y + 28;
+        }
+
         public void showDisplaySettings(int n)
         {
-            // TODO [doors]
+            settingsList.SelectedIndex = n;
+            ShowFields();
+        }
+
+        private void ShowFields()
+        {
+            int n = settingsList.SelectedIndex;
+            if (n < 0 || displaySettings[n] == null)
+            {
+                return;
+            }
+            DisplaySettings s = displaySettings[n];
+            showing = true;
+            bool[] on = { s.enableLayer1, s.enableLayer2, s.enableLayer3, s.enableLayer4, s.enableSprites };
+            for (int i = 0; i < 5; i++)
+            {
+                layers[i].Checked = on[i];
+            }
+            mosaicLevel.Value = s.mosaicLevel;
+            mosaicLayers[0].Checked = s.mosaicLayer1;
+            mosaicLayers[1].Checked = s.mosaicLayer2;
+            mosaicLayers[2].Checked = s.mosaicLayer3;
+            transparency.SelectedIndex = Array.IndexOf(transparencies, s.transparencySettings);
+            overSprites.Checked = s.transparentOverSprites;
+            transparencyMode.Value = s.transparencyMode;
+            background[0].Value = s.backgroundRed;
+            background[1].Value = s.backgroundGreen;
+            background[2].Value = s.backgroundBlue;
+            swatch.BackColor = System.Drawing.Color.FromArgb(s.backgroundRed, s.backgroundGreen, s.backgroundBlue);
+            showing = false;
+        }
+
+        private void Store()
+        {
+            int n = settingsList.SelectedIndex;
+            if (showing || n < 0)
+            {
+                return;
+            }
+            DisplaySettings s = displaySettings[n];
+            s.enableLayer1 = layers[0].Checked;
+            s.enableLayer2 = layers[1].Checked;
+            s.enableLayer3 = layers[2].Checked;
+            s.enableLayer4 = layers[3].Checked;
+            s.enableSprites = layers[4].Checked;
+            s.mosaicLevel = (byte)mosaicLevel.Value;
+            s.mosaicLayer1 = mosaicLayers[0].Checked;
+            s.mosaicLayer2 = mosaicLayers[1].Checked;
+            s.mosaicLayer3 = mosaicLayers[2].Checked;
+            s.transparencySettings = transparencies[transparency.SelectedIndex];
+            s.transparentOverSprites = overSprites.Checked;
+            s.transparencyMode = (byte)transparencyMode.Value;
+            s.backgroundRed = (byte)background[0].Value;
+            s.backgroundGreen = (byte)background[1].Value;
+            s.backgroundBlue = (byte)background[2].Value;
+            s.modified = true;
+            swatch.BackColor = System.Drawing.Color.FromArgb(s.backgroundRed, s.backgroundGreen, s.backgroundBlue);
         }
 
     }

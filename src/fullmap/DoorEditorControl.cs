@@ -64,9 +64,109 @@ namespace Ralrator.fullmap
             }
         }
 
+        // The view: the doors, and the selected one's target map, x and y, transition type and
+        // ignore-collision flag.
+        private ListBox doorList = new ListBox();
+        private NumericUpDown targetMap = new NumericUpDown();
+        private NumericUpDown targetX = new NumericUpDown();
+        private NumericUpDown targetY = new NumericUpDown();
+        private NumericUpDown transitionType = new NumericUpDown();
+        private CheckBox ignoreCollision = new CheckBox();
+        private LinkLabel mapLink = new LinkLabel();
+        private bool showing;
+
+        public DoorEditorControl()
+        {
+            Panel fields = new Panel();
+            fields.Dock = DockStyle.Fill;
+            int y = 8;
+            foreach (Control c in new Control[] { targetMap, targetX, targetY, transitionType, ignoreCollision })
+            {
+                Label l = new Label();
+                l.Text = c == targetMap ? "Target map:" : c == targetX ? "Target x:" : c == targetY ? "Target y:"
+                    : c == transitionType ? "Transition type:" : "Ignore collision:";
+                l.Location = new System.Drawing.Point(8, y + 3);
+                l.AutoSize = true;
+                c.Location = new System.Drawing.Point(130, y);
+                c.Width = 80;
+                fields.Controls.Add(l);
+                fields.Controls.Add(c);
+                y += 28;
+            }
+            targetMap.Maximum = ushort.MaxValue;
+            targetX.Maximum = targetY.Maximum = transitionType.Maximum = 255;
+            transitionType.Hexadecimal = true;
+            mapLink.Text = "View map";
+            mapLink.Location = new System.Drawing.Point(220, 11);
+            mapLink.AutoSize = true;
+            mapLink.Click += delegate { Form1.instance.ShowFullMap((int)targetMap.Value); };
+            fields.Controls.Add(mapLink);
+            doorList.Dock = DockStyle.Left;
+            doorList.Width = 220;
+            this.Controls.Add(fields);
+            this.Controls.Add(doorList);
+            doorList.SelectedIndexChanged += delegate { ShowFields(); };
+            foreach (NumericUpDown n in new[] { targetMap, targetX, targetY, transitionType })
+            {
+                n.ValueChanged += delegate { Store(); };
+            }
+            ignoreCollision.CheckedChanged += delegate { Store(); };
+            // The doors may have been loaded since the view was last shown.
+            this.ParentChanged += delegate { ShowDoor(Math.Max(doorList.SelectedIndex, 0)); };
+        }
+
+        private static string Describe(int n, Door d)
+        {
+            return "Door 0x" + n.ToString("X3") + ": map " + d.targetMap + " (" + d.targetX + ", " + d.targetY + ")";
+        }
+
         public void ShowDoor(int n)
         {
-            // TODO [doors]
+            doorList.BeginUpdate();
+            doorList.Items.Clear();
+            for (int i = 0; i < allDoors.Count; i++)
+            {
+                doorList.Items.Add(Describe(i, allDoors[i]));
+            }
+            doorList.EndUpdate();
+            if (n < allDoors.Count)
+            {
+                doorList.SelectedIndex = n;
+            }
+            ShowFields();
+        }
+
+        private void ShowFields()
+        {
+            int n = doorList.SelectedIndex;
+            showing = true;
+            if (n >= 0)
+            {
+                Door d = allDoors[n];
+                targetMap.Value = d.targetMap;
+                targetX.Value = d.targetX;
+                targetY.Value = d.targetY;
+                transitionType.Value = d.transitionType;
+                ignoreCollision.Checked = d.ignoreCollision;
+            }
+            showing = false;
+        }
+
+        private void Store()
+        {
+            int n = doorList.SelectedIndex;
+            if (showing || n < 0)
+            {
+                return;
+            }
+            Door d = allDoors[n];
+            d.targetMap = (ushort)targetMap.Value;
+            d.targetX = (byte)targetX.Value;
+            d.targetY = (byte)targetY.Value;
+            d.transitionType = (byte)transitionType.Value;
+            d.ignoreCollision = ignoreCollision.Checked;
+            modified = true;
+            doorList.Items[n] = Describe(n, d);
         }
 
     }
