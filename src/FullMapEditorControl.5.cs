@@ -11,6 +11,8 @@ namespace Ralrator {
 
 			hscroll = 0;
 			vscroll = 0;
+			somEditVScroll1.setValue(0);
+			somEditVScroll2.setValue(0);
 
 			int maxPanX = 0;
 
@@ -157,12 +159,14 @@ namespace Ralrator {
 				walkonTypeCombo.Items.Add(trigEnum);
 			}
 			walkonTypeCombo.SelectedItem = currentWalkonEventType;
+            NumericUpDown walkonValue = new NumericUpDown();
 			walkonTypeCombo.SelectedIndexChanged+=delegate {
 				allmaps[mapnum].walkOnEvent.data = (ushort)((fullmap.TriggerTypeEnum)walkonTypeCombo.SelectedItem).lowerBoundValue;
+				walkonValue.Value = 0;
+				walkonValue.Maximum = ((fullmap.TriggerTypeEnum)walkonTypeCombo.SelectedItem).upperBoundValue - ((fullmap.TriggerTypeEnum)walkonTypeCombo.SelectedItem).lowerBoundValue;
 				allmaps[mapnum].modified = true;
 				DrawMap();
 			};
-            NumericUpDown walkonValue = new NumericUpDown();
             walkonValue.Maximum = currentWalkonEventType.upperBoundValue - currentWalkonEventType.lowerBoundValue;
 			walkonValue.Value = allmaps[mapnum].walkOnEvent.data - currentWalkonEventType.lowerBoundValue;
 			walkonValue.Width = 100;
@@ -175,6 +179,7 @@ namespace Ralrator {
 			hasWalkonCombo.SelectedIndexChanged+=delegate {
 				walkonValue.Enabled = (string)hasWalkonCombo.SelectedItem == "Yes";
 				walkonTypeCombo.Enabled = (string)hasWalkonCombo.SelectedItem == "Yes";
+				allmaps[mapnum].hasWalkonEvent = (string)hasWalkonCombo.SelectedItem == "Yes";
 				allmaps[mapnum].modified = true;
 				DrawMap();
 			};
@@ -519,9 +524,10 @@ namespace Ralrator {
 				newP.x=0;
 				newP.y=0;
 				newP.visible = true;
+				allmaps[mapnum].modified=true;
 				allmaps[mapnum].fgpieces.Add(newP);
 				UpdateSelectedMap();
-				DrawMap();
+				GenerateEntireMap(); DrawMap();
 			};
 			customTreeView1.addControl(foregroundPiecesNode, addFPieceButton);
 
@@ -754,7 +760,7 @@ namespace Ralrator {
 				}
 				customTreeView1.addControl(graphicsSetNode, graphicsSetUpDown);
 				graphicsSetUpDown.ValueChanged+=delegate {
-					o.graphicSet = (short) graphicsSetUpDown.Value;
+					o.graphicSet = (short) (graphicsSetUpDown.Value + (o.objectType == fullmap.ObjectTypeEnum.MONSTER ? 0 : 128));
 					if (o.objectType == fullmap.ObjectTypeEnum.MONSTER) {
 						enemyNameLabel.Text = (string)Form1.getAllEvents()[2255+((int)o.graphicSet)].getEvent(0).getArgs()[0];
 					} else {
@@ -860,6 +866,8 @@ namespace Ralrator {
 						= (ushort) ((fullmap.TriggerTypeEnum)triggerTypeCombo.SelectedItem).lowerBoundValue;
 					doorValueUpDown.Enabled = ((fullmap.TriggerTypeEnum)triggerTypeCombo.SelectedItem).lowerBoundValue 
 						!= ((fullmap.TriggerTypeEnum)triggerTypeCombo.SelectedItem).upperBoundValue;
+					doorValueUpDown.Value = 0;
+					doorValueUpDown.Maximum = ((fullmap.TriggerTypeEnum)triggerTypeCombo.SelectedItem).upperBoundValue - ((fullmap.TriggerTypeEnum)triggerTypeCombo.SelectedItem).lowerBoundValue;
 					allmaps[mapnum].modified=true;
 				};
 				

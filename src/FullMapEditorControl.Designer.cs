@@ -562,6 +562,11 @@ namespace Ralrator
 				{
 					totalWidth = widthEnd;
 				}
+				int heightEnd = ppp.y + MapEditorControl.allmaps[pieceNum].height;
+				if (heightEnd > totalHeight)
+				{
+					totalHeight = heightEnd;
+				}
 			}
 
 			fullMapWidth = totalWidth * 16;
@@ -617,6 +622,11 @@ namespace Ralrator
 				{
 					totalWidth = widthEnd;
 				}
+				int heightEnd = ppp.y + MapEditorControl.allmaps[pieceNum].height;
+				if (heightEnd > totalHeight)
+				{
+					totalHeight = heightEnd;
+				}
 			}
 
 			fullMapWidth = totalWidth * 16;
@@ -640,11 +650,13 @@ namespace Ralrator
 			{
 
 				this.mapBuffer = new byte[fullMapWidth * fullMapHeight * 3];
+			}
 
-				//set map background
-				DisplaySettings dsp = this.dispSettings.displaySettings[(int)allmaps[mapnum].displaySettingsIndex];
-				int mapsize = fullMapWidth * fullMapHeight;
-				for (int i = 0; i < mapsize * 3; i += 3)
+			//set map background
+			DisplaySettings dsp = this.dispSettings.displaySettings[(int)allmaps[mapnum].displaySettingsIndex];
+			for (int y = Math.Max(startY, 0); y < Math.Min(endY, fullMapHeight); y++)
+			{
+				for (int i = (y * fullMapWidth + Math.Max(startX, 0)) * 3; i < (y * fullMapWidth + Math.Min(endX, fullMapWidth)) * 3; i += 3)
 				{
 					this.mapBuffer[i] = dsp.backgroundBlue;
 					this.mapBuffer[i + 1] = dsp.backgroundGreen;

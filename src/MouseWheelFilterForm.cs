@@ -17,10 +17,11 @@ namespace Ralrator
                     if(ctrls.Count > 0) {
                         Control c = ctrls[0];
                         if(c is MouseWheelControl) {
-                            Point mouse = new Point(m.LParam.ToInt32() & 0xffff, m.LParam.ToInt32() >> 16);
+                            // Mono gives LParam relative to the window under the mouse, Windows on screen.
+                            Point mouse = Control.MousePosition;
                             LoggingServer.logDebug("Mousewheel at point " + mouse.ToString(), "mousewheel");
 
-                            MouseWheelDir wheelDir = (m.WParam.ToInt32() > 0 ? MouseWheelDir.UP : MouseWheelDir.DOWN);
+                            MouseWheelDir wheelDir = ((int)m.WParam.ToInt64() > 0 ? MouseWheelDir.UP : MouseWheelDir.DOWN);
 
                             Point controlLoc = c.PointToScreen(c.Location);
                             Point controlCoord = new Point();

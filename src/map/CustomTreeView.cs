@@ -37,6 +37,8 @@ namespace Ralrator.map
             AfterCollapse += CustomTreeView_AfterCollapse;
             MouseDown += CustomTreeView_MouseWheel;
             Resize += resizeHandler;
+            VisibleChanged += resizeHandler;
+            AfterSelect += delegate { setControlLocations(); };
         }
 
         private void CustomTreeView_Resize(object sender, EventArgs e) {

@@ -81,6 +81,8 @@ namespace Ralrator.tile
         public SNESTile getTile(TileManager tileManager, Tileset8 tileset)
         {
             Tile8 tile8 = tileset.getTile(tile);
+            if (tile8 == null)
+                return null;
             int index = tile8.tileIndex;
             bool is3bpp = tile8.bpp == 3;
             bool isAnimated = this.tile >= 864;

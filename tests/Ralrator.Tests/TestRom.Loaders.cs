@@ -85,19 +85,25 @@ namespace Ralrator.Tests
             .Concat(new byte[] { 0x60 }).Concat(Text("e end.")).Concat(new byte[] { 0x28, 0, 0x51, 0 }).ToArray();
         public static readonly byte[] Event1 = new byte[] { 0x30, 0x12, 1, 0x40, 1, 5, 0, 0, 0x50 }.Concat(Text("Bye")).Concat(new byte[] { 0x51, 0 }).ToArray();
 
-        // Events 0 (an unknown command, text with a name, a line break and a DTE code) and 1 (commands and text);
-        // the others end at once. All are in table A; their data ends where table B starts.
+        private static byte[] EventData(int i)
+        {
+            return i == 0 ? Event0 : i == 1 ? Event1 : i == 2255 ? Text("Goblin").Concat(new byte[1]).ToArray()
+                : i == 2256 ? Text("Bat").Concat(new byte[1]).ToArray() : new byte[1];
+        }
+
+        // Events 0 (an unknown command, text with a name, a line break and a DTE code) and 1 (commands and text),
+        // 2255 and 2256 the names of monsters 0 and 1; the others end at once. All are in table A; their data
+        // ends where table B starts.
         static partial void AddEvents(byte[] rom)
         {
             PutUInt16(rom, 0x1E99B, 0x9FF);
-            int at = EventTableB - Event0.Length - Event1.Length - 0x9FE;
-            Event0.CopyTo(rom, at);
-            Event1.CopyTo(rom, at + Event0.Length);
+            int at = EventTableB - Enumerable.Range(0, 0xA00).Sum(i => EventData(i).Length);
             PutUInt16(rom, 0x91600, EventTableB - 512);
             for (int i = 0; i < 0xA00; i++)
             {
                 PutUInt16(rom, EventTableA + i * 2, at - EventTableA);
-                at += i == 0 ? Event0.Length : i == 1 ? Event1.Length : 1;
+                EventData(i).CopyTo(rom, at);
+                at += EventData(i).Length;
             }
             Put24(rom, 0x191A, Snes(DteTable));
             rom[0x18F6] = 0xD3;
@@ -141,14 +147,14 @@ namespace Ralrator.Tests
             byte[][][] maps = {
                 new[] {
                     new byte[] { 2, 0, 3, 0, 1, 0, 7, 0 },     // walk-on event 2, special event 3, triggers 1 and 7
-                    new byte[] { 0xFE, 0, 0, 1, 0, 0, 0, 0, 2, 10, 0, 0xFF, 3, 0x12, 1, 4, 6 },
+                    new byte[] { 0xFE, 0, 0, 1, 0, 0, 0, 0, 2, 10, 80, 0xFF, 3, 0x12, 1, 4, 6 },   // pieces 1 at 0,0 and 2 at 5,40; 1 at 2,3 on layer 2
                     new byte[] { 3, 4, 1, 5, 0x80, 1, 0, 5,    // tilesets 3 and 1, palette 4, walk-on, 1 special, flammie, display 1, npc palette 5
                         0, 0x0F, 10, 5, 0x85, 0x85, 1, 0,      // NPC at 10,5 facing down, event 1
-                        2, 0x13, 20, 0x86, 0x40, 0x10, 2, 8 } },  // monster at 20,6, immobile, event 2
+                        2, 0x13, 6, 0x84, 0x40, 0x00, 2, 8 } },  // monster 0 at 6,4, immobile, event 2
                 new[] {
                     new byte[] { 9, 0 },
-                    new byte[] { 0xFE, 0, 0, 2, 2, 4, 0xFF },
-                    new byte[] { 2, 1, 0, 0, 0, 0, 0, 0xFF, 1, 0x0F, 3, 4, 0, 0x20, 5, 0 } } };
+                    new byte[] { 0xFE, 0, 0, 2, 80, 4, 0xFF },   // piece 2 at 40,2
+                    new byte[] { 2, 4, 0, 0, 0, 0, 0, 0xFF, 1, 0x0F, 41, 3, 0, 0x01, 5, 0 } } };   // palette 4, monster 1 at 41,3
             int[] tables = { GlobalOffsetsAndStuff.fullMapTriggerDefinitionsStart, GlobalOffsetsAndStuff.fullMapPiecePlacementStart, GlobalOffsetsAndStuff.fullMapObjectsStart };
             int[] at = { MapTriggers, MapPieces, MapObjects };
             for (int t = 0; t < 3; t++)

@@ -44,17 +44,20 @@ namespace Ralrator.Tests
             {
                 PutUInt16(rom, Palettes + c * 2, c * 0x421);   // palettes 0 and 1 (stride 30)
             }
+            for (int c = 28 * 15; c < 36 * 15; c++)
+                PutUInt16(rom, Palettes + c * 2, c * 0x2B5 & 0x7FFF);   // palette set 4 (composite maps)
 
             // Tileset8 0: 4bpp 0-15, 3bpp 0-1, 4bpp 1 with b1; tileset8 1: 4bpp 5-7 and 3bpp 1;
-            // the others hold 4bpp tile 0.
+            // 2 and 3 (composite maps 1 and 0) 4bpp 0 and 1 in turn in slots 0-0x1BF; the others
+            // hold 4bpp tile 0.
             List<byte> t8 = new List<byte> { 0x00, 0xC8, 15, 0x00, 0x60, 1, 0x01, 0x08, 0, 0x05, 0xC8, 2, 0x01, 0x60, 0 };
             int[] starts = new int[38];
             starts[1] = 9;
             for (int i = 2; i < 38; i++)
             {
-                starts[i] = 15 + (i - 2) * 3;
-                if (i < 37)
-                    t8.AddRange(new byte[] { 0x00, 0xC8, 0 });
+                starts[i] = t8.Count;
+                for (int r = 0; i < 37 && r < (i < 4 ? 224 : 1); r++)
+                    t8.AddRange(new byte[] { 0x00, 0xC8, (byte)(i < 4 ? 1 : 0) });
             }
             t8.CopyTo(rom, Tileset8Data);
             for (int i = 0; i < 38; i++)
@@ -99,6 +102,7 @@ namespace Ralrator.Tests
             rom[CollisionTypes] = 10;          // tileset16 0, tile 0: a door
             rom[CollisionTypes + 1] = 2;       // tile 1: full
             rom[CollisionTypes + 384 + 5] = 16; // tileset16 1, tile 5: a sign
+            rom[CollisionTypes + 384 + 0x20] = 2; // tile 0x20: full (composite map 0)
             rom[CollisionTable] = 0x12;
             rom[CollisionTable + 1] = 0x80;
             rom[CollisionTable + 4] = 0x34;
