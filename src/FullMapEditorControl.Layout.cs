@@ -11,10 +11,9 @@ using Ralrator.map;
 namespace Ralrator
 {
     /// <summary>
-    /// The editor's controls: a top strip (map number, the map's tilesets and layer offsets shown
-    /// for reading, its header bytes, the tile under the mouse, the view switches and the
-    /// event-flag filter), the map picture with its two scroll bars, and the tree of the map's
-    /// properties on the right.
+    /// The editor's controls: a top strip (map number, the map's header bytes, the tile under the
+    /// mouse, the view switches and the event-flag filter), the map picture with its two scroll
+    /// bars, and the tree of the map's properties on the right.
     /// </summary>
     public partial class FullMapEditorControl
     {
@@ -92,15 +91,10 @@ namespace Ralrator
             this.numericUpDown1.ValueChanged += new EventHandler(this.numericUpDown1_ValueChanged);
             this.AddToTop(this.NewLabel("Map"), this.numericUpDown1);
 
+            // UpdateSelectedMap sets these from the map; the tree shows and edits the same values,
+            // so they stay out of sight.
             this.numericUpDown2.Maximum = 31;
             this.numericUpDown3.Maximum = 63;
-            this.numericUpDown2.Width = this.numericUpDown3.Width = 45;
-            this.numericUpDown2.Enabled = this.numericUpDown3.Enabled = false;
-            this.checkBox5.Text = "L1 fg tiles";
-            this.checkBox6.Text = "L2 fg tiles";
-            this.checkBox5.AutoSize = this.checkBox6.AutoSize = true;
-            this.checkBox5.Enabled = this.checkBox6.Enabled = false;
-            this.AddToTop(this.NewLabel("16x16"), this.numericUpDown2, this.NewLabel("8x8"), this.numericUpDown3, this.checkBox5, this.checkBox6);
 
             this.label9.AutoSize = true;
             this.label9.Margin = new Padding(3, 6, 3, 0);
