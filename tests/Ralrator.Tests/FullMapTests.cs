@@ -92,6 +92,14 @@ namespace Ralrator.Tests
                 Assert.Equal(0xFFFFFF, Pixel(ed, 5 * 16, 40 * 16 + 8));     // a piece border
                 Assert.Equal(0x00001F, Pixel(ed, 100, 100));
 
+                // A piece edit redraws the shown map if it places the piece (3 = piece 1).
+                Bitmap before = G<Bitmap>(ed, "fullMap");
+                MapEditorControl.allmaps[3].data[4] = 0x20;
+                TestApp.Form.MapPieceChanged(5);
+                Assert.Same(before, G<Bitmap>(ed, "fullMap"));
+                TestApp.Form.MapPieceChanged(3);
+                Assert.Equal(0xFF0000, Pixel(ed, 8, 24));
+
                 G<NumericUpDown>(ed, "numericUpDown1").Value = 1;
                 Assert.Equal(new Size(688, 64), G<Bitmap>(ed, "fullMap").Size);
                 PictureBox pb = G<PictureBox>(ed, "pictureBox1");
