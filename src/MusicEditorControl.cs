@@ -4,6 +4,9 @@ using System.Collections.Generic;
 using System;
 using System.Windows.Forms;
 using System.Drawing;
+using System.Text;
+using NAudio.Midi;
+using SharpMod.Loaders;
 
 namespace Ralrator
 {
@@ -447,14 +450,276 @@ namespace Ralrator
         {
         }
 
+        /// <summary>
+        /// Imports a MIDI file: the notes of its first eight tracks or channels that have notes
+        /// (by track, then channel) go to channels 0-7 of the current song, a beat to 48 ticks.
+        /// </summary>
         public void ReadMIDI(BinaryReader r)
         {
-            // TODO [music-import]
+            MidiFile midi;
+            try
+            {
+                midi = new MidiFile(r.BaseStream, false);
+            }
+            catch (Exception e)
+            {
+                Form1.instance.StatusMessage("Not a MIDI file (" + e.Message + "); the song was not changed.");
+                return;
+            }
+            SortedDictionary<int, List<int[]>> parts = new SortedDictionary<int, List<int[]>>();
+            for (int t = 0; t < midi.Tracks; t++)
+            {
+                foreach (MidiEvent e in midi.Events[t])
+                {
+                    NoteOnEvent on = e as NoteOnEvent;
+                    if (on != null && on.OffEvent != null)
+                    {
+                        int key = t * 16 + on.Channel;
+                        if (!parts.ContainsKey(key))
+                        {
+                            parts[key] = new List<int[]>();
+                        }
+                        parts[key].Add(new int[] { (int)(on.AbsoluteTime * 48 / midi.DeltaTicksPerQuarterNote), (int)(on.OffEvent.AbsoluteTime * 48 / midi.DeltaTicksPerQuarterNote), on.NoteNumber - 12 });
+                    }
+                }
+            }
+            importNotes(new List<List<int[]>>(parts.Values), "MIDI file");
         }
 
+        /// <summary>
+        /// Imports the patterns of a MOD, S3M or XM module in its order list: the notes of its
+        /// first eight channels, a row to 12 ticks (four rows a beat). A note lasts up to the next
+        /// note or note off of its channel.
+        /// </summary>
         public void ReadMOD(string path)
         {
-            // TODO [music-import]
+            List<int[]> rows;
+            try
+            {
+                rows = readModuleRows(File.ReadAllBytes(path));
+            }
+            catch (Exception e)
+            {
+                rows = null;
+                LoggingServer.logDebug("Module read failed: " + e, "music");
+            }
+            if (rows == null)
+            {
+                Form1.instance.StatusMessage(Path.GetFileName(path) + " is not a MOD, S3M or XM module; the song was not changed.");
+                return;
+            }
+            List<List<int[]>> notes = new List<List<int[]>>();
+            for (int c = 0; c < 8; c++)
+            {
+                notes.Add(new List<int[]>());
+            }
+            for (int i = 0; i <= rows.Count; i++)
+            {
+                for (int c = 0; c < 8; c++)
+                {
+                    int n = i < rows.Count ? rows[i][c] : -2;
+                    if (n != -1 && notes[c].Count > 0 && notes[c][notes[c].Count - 1][1] < 0)
+                    {
+                        notes[c][notes[c].Count - 1][1] = i * 12;
+                    }
+                    if (n >= 0)
+                    {
+                        notes[c].Add(new int[] { i * 12, -1, n });
+                    }
+                }
+            }
+            importNotes(notes, "module");
+        }
+
+        /// <summary>
+        /// The rows of a module in its order list, each the notes of channels 0-7 counted in
+        /// semitones from C-0 (-1 none, -2 note off); MOD's period 428 is C-4. Null for a file of
+        /// none of the three formats.
+        /// </summary>
+        private static List<int[]> readModuleRows(byte[] d)
+        {
+            List<int[]> rows = new List<int[]>();
+            string tag = d.Length >= 1084 ? Encoding.ASCII.GetString(d, 1080, 4) : "";
+            if (d.Length > 0x60 && Encoding.ASCII.GetString(d, 0x2C, 4) == "SCRM")
+            {
+                int ordNum = BitConverter.ToUInt16(d, 0x20), insNum = BitConverter.ToUInt16(d, 0x22);
+                for (int o = 0; o < ordNum && d[0x60 + o] != 255; o++)
+                {
+                    if (d[0x60 + o] == 254)
+                    {
+                        continue;
+                    }
+                    int at = BitConverter.ToUInt16(d, 0x60 + ordNum + insNum * 2 + d[0x60 + o] * 2) * 16 + 2;
+                    for (int row = 0; row < 64; row++)
+                    {
+                        int[] r = emptyRow();
+                        for (int what; (what = d[at++]) != 0; )
+                        {
+                            if ((what & 32) != 0 && (what & 31) < 8)
+                            {
+                                r[what & 31] = d[at] == 255 ? -1 : d[at] == 254 ? -2 : (d[at] >> 4) * 12 + (d[at] & 15);
+                            }
+                            at += ((what & 32) != 0 ? 2 : 0) + ((what & 64) != 0 ? 1 : 0) + ((what & 128) != 0 ? 2 : 0);
+                        }
+                        rows.Add(r);
+                    }
+                }
+                return rows;
+            }
+            if (d.Length > 336 && Encoding.ASCII.GetString(d, 0, 17) == "Extended Module: ")
+            {
+                XMHEADER h = new XMHEADER();
+                h.headersize = BitConverter.ToInt32(d, 60);
+                h.songlength = BitConverter.ToInt16(d, 64);
+                h.numchn = BitConverter.ToInt16(d, 68);
+                h.numpat = BitConverter.ToInt16(d, 70);
+                List<int> patternAt = new List<int>();
+                List<XMPATHEADER> patterns = new List<XMPATHEADER>();
+                for (int p = 0, at = 60 + h.headersize; p < h.numpat; p++)
+                {
+                    XMPATHEADER ph = new XMPATHEADER();
+                    ph.size = BitConverter.ToInt32(d, at);
+                    ph.numrows = BitConverter.ToInt16(d, at + 5);
+                    ph.packsize = BitConverter.ToUInt16(d, at + 7);
+                    patternAt.Add(at + ph.size);
+                    patterns.Add(ph);
+                    at += ph.size + ph.packsize;
+                }
+                for (int o = 0; o < h.songlength; o++)
+                {
+                    h.orders[o] = d[80 + o];
+                    XMPATHEADER ph = patterns[h.orders[o]];
+                    int at = patternAt[h.orders[o]];
+                    for (int row = 0; row < ph.numrows; row++)
+                    {
+                        int[] r = emptyRow();
+                        for (int c = 0; c < h.numchn && ph.packsize > 0; c++)
+                        {
+                            // a packed cell says by its bits which of note, instrument, volume,
+                            // effect and parameter follow; else the note is its first byte
+                            int mask = (d[at] & 0x80) != 0 ? d[at++] : 0x1F, note = (mask & 1) != 0 ? d[at] : 0;
+                            for (int k = 0; k < 5; k++)
+                            {
+                                at += mask >> k & 1;
+                            }
+                            if (c < 8 && note > 0)
+                            {
+                                r[c] = note == 97 ? -2 : note - 1;
+                            }
+                        }
+                        rows.Add(r);
+                    }
+                }
+                return rows;
+            }
+            int chn = tag == "M.K." || tag == "M!K!" || tag == "FLT4" ? 4 : tag.EndsWith("CHN") ? tag[0] - '0' : tag.EndsWith("CH") ? int.Parse(tag.Substring(0, 2)) : 0;
+            if (chn <= 0)
+            {
+                return null;
+            }
+            for (int o = 0; o < d[950]; o++)
+            {
+                for (int row = 0; row < 64; row++)
+                {
+                    int[] r = emptyRow();
+                    for (int c = 0; c < Math.Min(8, chn); c++)
+                    {
+                        int at = 1084 + ((d[952 + o] * 64 + row) * chn + c) * 4, period = (d[at] & 15) << 8 | d[at + 1];
+                        if (period > 0)
+                        {
+                            r[c] = (int)Math.Round(12 * Math.Log(428.0 / period, 2)) + 48;
+                        }
+                    }
+                    rows.Add(r);
+                }
+            }
+            return rows;
+        }
+
+        private static int[] emptyRow()
+        {
+            return new int[] { -1, -1, -1, -1, -1, -1, -1, -1 };
+        }
+
+        /// <summary>
+        /// Puts the notes of up to eight parts (start tick, end tick, semitones from C0) into
+        /// channels 0-7 of the current song in place of their notes and what follows them; each
+        /// channel keeps the commands before its first note. A part plays one note at a time: of
+        /// notes that start together the highest, up to the next start. Rests fill the gaps; each
+        /// event takes the note length nearest to what is left to its end, and a longer note goes
+        /// on in ties. Notes leave octaves 0-7 by whole octaves.
+        /// </summary>
+        private void importNotes(List<List<int[]>> parts, string what)
+        {
+            parts.RemoveAll(p => p.Count == 0);
+            if (parts.Count == 0)
+            {
+                Form1.instance.StatusMessage("The " + what + " holds no notes; the song was not changed.");
+                return;
+            }
+            int count = 0;
+            for (int ch = 0; ch < 8; ch++)
+            {
+                List<MusicEvent> channel = getCurrentSong().channels[ch];
+                int first = channel.FindIndex(e => e.type <= 0xD1 || e.type == 0xFA);
+                if (first >= 0)
+                {
+                    channel.RemoveRange(first, channel.Count - first);
+                }
+                List<int[]> notes = ch < parts.Count ? parts[ch] : new List<int[]>();
+                notes.Sort((a, b) => a[0] != b[0] ? a[0] - b[0] : b[2] - a[2]);
+                int pos = 0;
+                for (int i = 0; i < notes.Count; i++)
+                {
+                    if (i > 0 && notes[i][0] == notes[i - 1][0])
+                    {
+                        continue;
+                    }
+                    int next = notes.FindIndex(i, n => n[0] > notes[i][0]), end = next < 0 ? notes[i][1] : Math.Min(notes[i][1], notes[next][0]);
+                    int pitch = notes[i][2];
+                    while (pitch < 0)
+                    {
+                        pitch += 12;
+                    }
+                    while (pitch >= 96)
+                    {
+                        pitch -= 12;
+                    }
+                    addEvents(channel, ref pos, notes[i][0], 13, pitch / 12);
+                    addEvents(channel, ref pos, end, pitch % 12, pitch / 12);
+                    count++;
+                }
+            }
+            selection[0] = selection[1] = 0;
+            songChanged();
+            Form1.instance.StatusMessage("Imported " + count + " notes on " + Math.Min(8, parts.Count) + " channels from the " + what + " into song " + currentsong + ".");
+        }
+
+        /// <summary>
+        /// Appends events of a pitch (0-11 a note, 13 a rest) from tick 'pos' up to tick 'end':
+        /// each the length nearest to what is left, a note's after the first ones ties (12).
+        /// </summary>
+        private static void addEvents(List<MusicEvent> channel, ref int pos, int end, int pitch, int octave)
+        {
+            while (end - pos > 1)
+            {
+                int length = 0;
+                for (int l = 1; l < 14; l++)
+                {
+                    if (Math.Abs(GlobalOffsetsAndStuff.GetEventWidth((byte)l) - (end - pos)) < Math.Abs(GlobalOffsetsAndStuff.GetEventWidth((byte)length) - (end - pos)))
+                    {
+                        length = l;
+                    }
+                }
+                MusicEvent e = new MusicEvent();
+                e.type = (byte)(pitch * 14 + length);
+                e.args = new byte[] { (byte)octave };
+                e.xdraw = pos;
+                e.width = GlobalOffsetsAndStuff.GetEventWidth(e.type);
+                channel.Add(e);
+                pos += e.width;
+                pitch = pitch < 12 ? 12 : pitch;
+            }
         }
 
     }
