@@ -463,7 +463,7 @@ namespace Ralrator
             }
             catch (Exception e)
             {
-                Form1.instance.StatusMessage("Not a MIDI file (" + e.Message + "); the song was not changed.");
+                Form1.instance.StatusMessage("The file is not a MIDI file (" + e.Message + "); the song was not changed.");
                 return;
             }
             SortedDictionary<int, List<int[]>> parts = new SortedDictionary<int, List<int[]>>();

@@ -53,7 +53,7 @@ namespace Ralrator.Tests
             string path = Open("midi-import");
             int[] before = Events(2);
             Midi(Encoding.ASCII.GetBytes("not a midi file"));
-            Assert.Contains("Not a MIDI file", TestApp.Messages());
+            Assert.Contains("is not a MIDI file", TestApp.Messages());
             Assert.Equal(before, Events(2));
 
             // 96 ticks a beat; track 1: C4 a beat, then E4 for 500 ticks; track 2: a beat's rest,
