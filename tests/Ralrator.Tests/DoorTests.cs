@@ -18,20 +18,7 @@ namespace Ralrator.Tests
 
         public void Dispose()
         {
-            TestApp.UI(() =>
-            {
-                TreeView tree = Get<TreeView>(TestApp.Form, "categoriesTree");
-                tree.SelectedNode = null;
-                tree.Enabled = false;
-                Get<Panel>(TestApp.Form, "panel2").Controls.Clear();
-                ToolStripItemCollection menus = Get<MenuStrip>(TestApp.Form, "menuStrip1").Items;
-                menus.Clear();
-                foreach (string m in new[] { "fileToolStripMenuItem", "helpToolStripMenuItem", "languageMenuItemBase" })
-                    menus.Add(Get<ToolStripMenuItem>(TestApp.Form, m));
-                Form1.currentProject = null;
-                Form1.currentRom = null;
-                TestApp.Call(TestApp.Form, "refreshWindowTitle");
-            });
+            TestApp.Reset();
         }
 
         private static ProjectFile Rom(byte[] data)

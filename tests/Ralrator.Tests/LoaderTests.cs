@@ -23,13 +23,7 @@ namespace Ralrator.Tests
 
         public void Dispose()
         {
-            TestApp.UI(() =>
-            {
-                Form1.currentProject = null;
-                Form1.currentRom = null;
-                Field<TreeView>("categoriesTree").Enabled = false;
-                TestApp.Call(TestApp.Form, "refreshWindowTitle");
-            });
+            TestApp.Reset();
         }
 
         private static ProjectFile Rom(byte[] data)

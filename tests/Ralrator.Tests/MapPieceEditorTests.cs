@@ -14,16 +14,7 @@ namespace Ralrator.Tests
     {
         public void Dispose()
         {
-            TestApp.UI(() =>
-            {
-                TreeView tree = TestApp.Get<TreeView>(TestApp.Form, "categoriesTree");
-                tree.SelectedNode = tree.Nodes.Find("audioNode", true)[0];
-                tree.SelectedNode = null;
-                Form1.currentProject = null;
-                Form1.currentRom = null;
-                tree.Enabled = false;
-                TestApp.Call(TestApp.Form, "refreshWindowTitle");
-            });
+            TestApp.Reset();
         }
 
         private static MapEditorControl Editor

@@ -20,13 +20,7 @@ namespace Ralrator.Tests
 
         public void Dispose()
         {
-            TestApp.UI(() =>
-            {
-                Form1.currentProject = null;
-                Form1.currentRom = null;
-                TestApp.Get<TreeView>(TestApp.Form, "categoriesTree").Enabled = false;
-                TestApp.Call(TestApp.Form, "refreshWindowTitle");
-            });
+            TestApp.Reset();
         }
 
         private static string Open(string name)

@@ -33,15 +33,8 @@ namespace Ralrator.Tests
             {
                 foreach (string o in options.Where(o => TestApp.Get<ToolStripMenuItem>(TestApp.Form, o).Checked))
                     TestApp.Get<ToolStripMenuItem>(TestApp.Form, o).PerformClick();
-                // the Audio node empties the panel and takes the Music menu away
-                TreeView tree = TestApp.Get<TreeView>(TestApp.Form, "categoriesTree");
-                tree.SelectedNode = tree.Nodes.Find("audioNode", true)[0];
-                tree.SelectedNode = null;
-                Form1.currentProject = null;
-                Form1.currentRom = null;
-                tree.Enabled = false;
-                TestApp.Call(TestApp.Form, "refreshWindowTitle");
             });
+            TestApp.Reset();
         }
 
         private static string Open(string name, int song)

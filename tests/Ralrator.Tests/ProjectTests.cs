@@ -29,13 +29,7 @@ namespace Ralrator.Tests
         /// <summary>Leaves the window as the other tests expect it: no project, the tree off.</summary>
         public void Dispose()
         {
-            TestApp.UI(() =>
-            {
-                Form1.currentProject = null;
-                Form1.currentRom = null;
-                Field<TreeView>("categoriesTree").Enabled = false;
-                TestApp.Call(Form, "refreshWindowTitle");
-            });
+            TestApp.Reset();
         }
 
         /// <summary>The message box once it shows text (the log thread writes it late).</summary>

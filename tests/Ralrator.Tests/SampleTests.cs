@@ -59,14 +59,8 @@ namespace Ralrator.Tests
 
         public void Dispose()
         {
-            TestApp.UI(() =>
-            {
-                Form1.FSOUND_AVAILABLE = true;
-                Form1.currentProject = null;
-                Form1.currentRom = null;
-                TestApp.Get<TreeView>(Form, "categoriesTree").Enabled = false;
-                TestApp.Call(Form, "refreshWindowTitle");
-            });
+            Form1.FSOUND_AVAILABLE = true;
+            TestApp.Reset();
         }
 
         [Fact]

@@ -39,13 +39,7 @@ namespace Ralrator.Tests
 
         public void Dispose()
         {
-            TestApp.UI(() =>
-            {
-                Form1.currentProject = null;
-                Form1.currentRom = null;
-                TestApp.Get<TreeView>(Form, "categoriesTree").Enabled = false;
-                TestApp.Call(Form, "refreshWindowTitle");
-            });
+            TestApp.Reset();
         }
 
         [Fact]

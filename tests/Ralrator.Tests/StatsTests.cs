@@ -25,13 +25,7 @@ namespace Ralrator.Tests
 
         public void Dispose()
         {
-            TestApp.UI(() =>
-            {
-                Form1.currentProject = null;
-                Form1.currentRom = null;
-                Field<TreeView>(Form, "categoriesTree").Enabled = false;
-                TestApp.Call(Form, "refreshWindowTitle");
-            });
+            TestApp.Reset();
         }
 
         /// <summary>Selects a node of the tree, as a click does; true when its editor shows.</summary>

@@ -113,6 +113,24 @@ namespace Ralrator.Tests
             });
         }
 
+        /// <summary>
+        /// Leaves the window as a test found it: no node shown (the Audio node empties the panel
+        /// and leaves the File, Help and Language menus), no project, the tree off.
+        /// </summary>
+        public static void Reset()
+        {
+            UI(() =>
+            {
+                System.Windows.Forms.TreeView tree = Get<System.Windows.Forms.TreeView>(Form, "categoriesTree");
+                tree.SelectedNode = tree.Nodes.Find("audioNode", true)[0];
+                tree.SelectedNode = null;
+                Form1.currentProject = null;
+                Form1.currentRom = null;
+                tree.Enabled = false;
+                Call(Form, "refreshWindowTitle");
+            });
+        }
+
         /// <summary>The messages shown in the main window's message box.</summary>
         public static string Messages()
         {

@@ -16,17 +16,7 @@ namespace Ralrator.Tests
     {
         public void Dispose()
         {
-            TestApp.UI(() =>
-            {
-                // The Audio node empties the panel and leaves File, Help and Language.
-                TreeView tree = F<TreeView>("categoriesTree");
-                tree.SelectedNode = tree.Nodes.Find("audioNode", true)[0];
-                tree.SelectedNode = null;
-                Form1.currentProject = null;
-                Form1.currentRom = null;
-                tree.Enabled = false;
-                TestApp.Call(TestApp.Form, "refreshWindowTitle");
-            });
+            TestApp.Reset();
         }
 
         private static T F<T>(string name)

@@ -15,20 +15,7 @@ namespace Ralrator.Tests
         /// <summary>Leaves the window as the other tests expect it: no project, no node, the tree off.</summary>
         public void Dispose()
         {
-            TestApp.UI(() =>
-            {
-                TreeView tree = Editor<TreeView>("categoriesTree");
-                tree.SelectedNode = null;
-                tree.Enabled = false;
-                Editor<Panel>("panel2").Controls.Clear();
-                ToolStripItemCollection menus = Editor<MenuStrip>("menuStrip1").Items;
-                menus.Clear();
-                foreach (string m in new[] { "fileToolStripMenuItem", "helpToolStripMenuItem", "languageMenuItemBase" })
-                    menus.Add(Editor<ToolStripMenuItem>(m));
-                Form1.currentProject = null;
-                Form1.currentRom = null;
-                TestApp.Call(TestApp.Form, "refreshWindowTitle");
-            });
+            TestApp.Reset();
         }
 
         private static T Editor<T>(string field)
