@@ -23,6 +23,11 @@ namespace Ralrator.Tests
         {
             Directory.CreateDirectory(Dir);
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(Dir, "config"));
+            // Mono's file dialogs open in the last folder kept in ~/.mono/mwf_config, and stop at a
+            // message box when it is gone: they forget it and open in the current folder.
+            Type dialogConfig = typeof(Form).Assembly.GetType("System.Windows.Forms.MWFConfig");
+            if (dialogConfig != null)
+                dialogConfig.GetMethod("RemoveClassValue").Invoke(null, new object[] { "FileDialog", "LastFolder" });
         }
 
         public static Form1 Form
