@@ -1196,53 +1196,6 @@ namespace Ralrator
         }
 
         /// <summary>
-        /// [stats] Lays out an item editor: the items' list at the left; at the top the number boxes
-        /// of the item's icon and icon palette, the icon and a link to it in the menu editor (while
-        /// the icon is drawn); the fields under them.
-        /// </summary>
-        public static void LayOutItemView(Control editor, ListBox list, FlowLayoutPanel fields, NumericUpDown tileRef, NumericUpDown paletteRef, PictureBox icon)
-        {
-            list.Dock = DockStyle.Left;
-            list.Width = 200;
-            Panel top = new Panel();
-            top.Dock = DockStyle.Top;
-            top.Height = 40;
-            string[] names = { "Icon", "Palette" };
-            NumericUpDown[] nums = { tileRef, paletteRef };
-            for (int i = 0; i < 2; i++)
-            {
-                Label label = new Label();
-                label.Text = names[i];
-                label.Location = new Point(8 + i * 130, 12);
-                label.Width = 50;
-                nums[i].Location = new Point(60 + i * 130, 8);
-                nums[i].Width = 60;
-                nums[i].Maximum = 255;
-                top.Controls.Add(label);
-                top.Controls.Add(nums[i]);
-            }
-            icon.Location = new Point(270, 4);
-            icon.Size = new Size(32, 32);
-            LinkLabel link = new LinkLabel();
-            link.Text = "Show in the menu editor";
-            link.Location = new Point(312, 12);
-            link.AutoSize = true;
-            link.Click += delegate
-            {
-                if (icon.Image != null)
-                    Form1.instance.ShowRingMenuIcon((int)tileRef.Value, (int)paletteRef.Value);
-            };
-            top.Controls.Add(icon);
-            top.Controls.Add(link);
-            fields.Dock = DockStyle.Fill;
-            fields.FlowDirection = FlowDirection.TopDown;
-            fields.AutoScroll = true;
-            editor.Controls.Add(fields);
-            editor.Controls.Add(top);
-            editor.Controls.Add(list);
-        }
-
-        /// <summary>
         /// [stats] Fills panel with an editor for each public bool, byte and int field of data: a
         /// check box, or a number box after a label, named as the field; a change sets the field and
         /// calls changed.
