@@ -44,12 +44,7 @@ namespace Ralrator
 
         public MapEditorControl()
         {
-            Label title = new Label();
-            title.Text = "Map Pieces";
-            title.Font = new Font("Microsoft Sans Serif", 12f, FontStyle.Bold);
-            title.AutoSize = true;
-            title.Location = new Point(19, 9);
-            this.Controls.Add(title);
+            Tileset8Editor.AddTitle(this, "Map Pieces");
             EventHandler view = new EventHandler(this.view_Changed);
             Tileset8Editor.AddUpDown(this, "Piece", this.pieceUpDown, 20, 44, view);
             Tileset8Editor.AddUpDown(this, "Tileset16", this.tileset16UpDown, 160, 44, view);

@@ -48,12 +48,7 @@ namespace Ralrator
 
         public Tileset16Editor()
         {
-            Label title = new Label();
-            title.Text = "16x16 Tilesets";
-            title.Font = new Font("Microsoft Sans Serif", 12f, FontStyle.Bold);
-            title.AutoSize = true;
-            title.Location = new Point(19, 9);
-            this.Controls.Add(title);
+            Tileset8Editor.AddTitle(this, "16x16 Tilesets");
             EventHandler view = new EventHandler(this.view_Changed);
             Tileset8Editor.AddUpDown(this, "Tileset", this.tilesetUpDown, 20, 44, view);
             Tileset8Editor.AddUpDown(this, "8x8 tileset", this.tileset8UpDown, 160, 44, view);

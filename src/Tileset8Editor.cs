@@ -39,12 +39,7 @@ namespace Ralrator
 
         public Tileset8Editor()
         {
-            Label title = new Label();
-            title.Text = "8x8 Tilesets";
-            title.Font = new Font("Microsoft Sans Serif", 12f, FontStyle.Bold);
-            title.AutoSize = true;
-            title.Location = new Point(19, 9);
-            this.Controls.Add(title);
+            Tileset8Editor.AddTitle(this, "8x8 Tilesets");
             Tileset8Editor.AddUpDown(this, "Tileset", this.tilesetUpDown, 20, 44, new EventHandler(this.view_Changed));
             Tileset8Editor.AddUpDown(this, "Palette set", this.paletteSetUpDown, 160, 44, new EventHandler(this.view_Changed));
             Tileset8Editor.AddUpDown(this, "Palette", this.paletteUpDown, 300, 44, new EventHandler(this.view_Changed));
@@ -153,6 +148,19 @@ namespace Ralrator
             {
                 LoggingServer.log("Could not read the file: " + e.Message);
             }
+        }
+
+        /// <summary>
+        /// Adds the editor's bold title at its top left.
+        /// </summary>
+        internal static void AddTitle(Control parent, string text)
+        {
+            Label title = new Label();
+            title.Text = text;
+            title.Font = new Font("Microsoft Sans Serif", 12f, FontStyle.Bold);
+            title.AutoSize = true;
+            title.Location = new Point(19, 9);
+            parent.Controls.Add(title);
         }
 
         internal static void AddUpDown(Control parent, string text, NumericUpDown upDown, int x, int y, EventHandler changed)

@@ -34,24 +34,14 @@ namespace Ralrator
 
         public TilesetPaletteEditor()
         {
-            Label title = new Label();
-            title.Text = "Tileset Palettes";
-            title.Font = new Font("Microsoft Sans Serif", 12f, FontStyle.Bold);
-            title.AutoSize = true;
-            title.Location = new Point(19, 9);
-            Label setLabel = new Label();
-            setLabel.Text = "Palette set";
-            setLabel.AutoSize = true;
-            setLabel.Location = new Point(20, 44);
-            this.setUpDown.Location = new Point(100, 42);
-            this.setUpDown.Size = new Size(52, 20);
-            this.setUpDown.ValueChanged += new EventHandler(this.setUpDown_ValueChanged);
+            Tileset8Editor.AddTitle(this, "Tileset Palettes");
+            Tileset8Editor.AddUpDown(this, "Palette set", this.setUpDown, 20, 42, new EventHandler(this.setUpDown_ValueChanged));
             this.palettePicture.Location = new Point(20, 72);
             this.palettePicture.Size = new Size(16 * SWATCH, 8 * SWATCH);
             this.palettePicture.MouseDown += new MouseEventHandler(this.palettePicture_MouseDown);
             this.selectedLabel.AutoSize = true;
             this.selectedLabel.Location = new Point(20, 72 + 8 * SWATCH + 10);
-            this.Controls.AddRange(new Control[] { title, setLabel, this.setUpDown, this.palettePicture, this.selectedLabel });
+            this.Controls.AddRange(new Control[] { this.palettePicture, this.selectedLabel });
             string[] names = { "R", "G", "B" };
             for (int i = 0; i < 3; i++)
             {
