@@ -251,24 +251,9 @@ namespace Ralrator
                 {
                     Ralrator.ProjectFiles.ProjectSettingsContainedFile mapFile = project.getProjectSettings("compositemap" + i + ".properties");
                     mapFile.clear();
-                    mapFile.setProperty("numBgPieces", allmaps[i].bgpieces.Count.ToString());
-                    for (int j = 0; j < allmaps[i].bgpieces.Count; j++)
-                    {
-                        mapFile.setProperty("bgPiece" + j + ".pieceNum", ((PiecePlacement)allmaps[i].bgpieces[j]).piecenum.ToString());
-                        mapFile.setProperty("bgPiece" + j + ".x", ((PiecePlacement)allmaps[i].bgpieces[j]).x.ToString());
-                        mapFile.setProperty("bgPiece" + j + ".y", ((PiecePlacement)allmaps[i].bgpieces[j]).y.ToString());
-                        SavePlacementVisibility(mapFile, "bgPiece" + j, (PiecePlacement)allmaps[i].bgpieces[j]);
-                    }
                     Map m = allmaps[i];
-                    mapFile.setProperty("numFgPieces", m.fgpieces.Count.ToString());
-                    for (int j = 0; j < m.fgpieces.Count; j++)
-                    {
-                        PiecePlacement pp = (PiecePlacement)m.fgpieces[j];
-                        mapFile.setProperty("fgPiece" + j + ".pieceNum", pp.piecenum.ToString());
-                        mapFile.setProperty("fgPiece" + j + ".x", pp.x.ToString());
-                        mapFile.setProperty("fgPiece" + j + ".y", pp.y.ToString());
-                        SavePlacementVisibility(mapFile, "fgPiece" + j, pp);
-                    }
+                    SavePiecePlacements(mapFile, "numBgPieces", "bgPiece", m.bgpieces);
+                    SavePiecePlacements(mapFile, "numFgPieces", "fgPiece", m.fgpieces);
                     mapFile.setProperty("numObjects", m.objects.Count.ToString());
                     for (int j = 0; j < m.objects.Count; j++)
                     {
@@ -316,11 +301,23 @@ namespace Ralrator
             }
         }
 
-        private void SavePlacementVisibility(ProjectSettingsContainedFile mapFile, string key, PiecePlacement p)
+        /// <summary>
+        /// Writes the count of pieces under countKey and each piece under key + its index, as
+        /// LoadFullMaps reads them.
+        /// </summary>
+        private void SavePiecePlacements(ProjectSettingsContainedFile mapFile, string countKey, string key, ArrayList pieces)
         {
-            mapFile.setProperty(key + ".visFlag", p.visibilityFlag.ToString());
-            mapFile.setProperty(key + ".visMin", p.visMinimum.ToString());
-            mapFile.setProperty(key + ".visMax", p.visMaximum.ToString());
+            mapFile.setProperty(countKey, pieces.Count.ToString());
+            for (int j = 0; j < pieces.Count; j++)
+            {
+                PiecePlacement p = (PiecePlacement)pieces[j];
+                mapFile.setProperty(key + j + ".pieceNum", p.piecenum.ToString());
+                mapFile.setProperty(key + j + ".x", p.x.ToString());
+                mapFile.setProperty(key + j + ".y", p.y.ToString());
+                mapFile.setProperty(key + j + ".visFlag", p.visibilityFlag.ToString());
+                mapFile.setProperty(key + j + ".visMin", p.visMinimum.ToString());
+                mapFile.setProperty(key + j + ".visMax", p.visMaximum.ToString());
+            }
         }
 
         private void DrawBG()
