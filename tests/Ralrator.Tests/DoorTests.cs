@@ -21,13 +21,6 @@ namespace Ralrator.Tests
             TestApp.Reset();
         }
 
-        private static ProjectFile Rom(byte[] data)
-        {
-            ProjectFile p = new ProjectFile(System.IO.Path.Combine(TestApp.Dir, "none.som"));
-            p.addFile(new RomContainedFile("rom.smc", data));
-            return p;
-        }
-
         private static string Shown()
         {
             return Get<TreeView>(TestApp.Form, "categoriesTree").SelectedNode.Name;
@@ -58,7 +51,7 @@ namespace Ralrator.Tests
             TestApp.OpenProject(path);
             byte[] exported = TestApp.ExportRom();
             DoorEditorControl back = TestApp.UI(() => new DoorEditorControl());
-            back.LoadDoors(Rom(exported));
+            back.LoadDoors(TestApp.Rom(exported));
             foreach (DoorEditorControl d in new[] { Get<DoorEditorControl>(TestApp.Form, "doorEditor"), back })
                 Assert.True(d.allDoors[1].targetX == 9 && d.allDoors[1].ignoreCollision && d.allDoors[1].targetMap == 2);
         }

@@ -132,17 +132,14 @@ namespace Ralrator.Tests
                 Ctl<ComboBox>(ed, "Map triggers: ", "Trigger 2", "Trigger type: ").SelectedItem = TriggerTypeEnum.DOOR;
                 Ctl<NumericUpDown>(ed, "Map triggers: ", "Trigger 2", "Trigger value: ").Value = 0x123;
             });
-            TestApp.Click("saveProjectToolStripMenuItem");
-            TestApp.OpenProject(path);
-            byte[] exported = TestApp.ExportRom();
+            byte[] exported = TestApp.SaveReopenExport(path);
 
             FullMapEditorControl back = TestApp.UI(() =>
             {
                 FullMapEditorControl b = new FullMapEditorControl(F<DisplaySettingsEditor>("displaySettingsEditor"), F<DoorEditorControl>("doorEditor"));
                 b.setTileManager(F<TileManager>("tileManager"));
                 RomContainedFile old = Form1.currentRom;
-                ProjectFile p = new ProjectFile(Path.Combine(TestApp.Dir, "none.som"));
-                p.addFile(new RomContainedFile("rom.smc", exported));
+                ProjectFile p = TestApp.Rom(exported);
                 Form1.currentRom = p.getRom();
                 b.LoadFullMaps(p);
                 Form1.currentRom = old;

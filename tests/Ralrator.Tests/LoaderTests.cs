@@ -26,28 +26,13 @@ namespace Ralrator.Tests
             TestApp.Reset();
         }
 
-        private static ProjectFile Rom(byte[] data)
-        {
-            ProjectFile p = new ProjectFile(System.IO.Path.Combine(TestApp.Dir, "none.som"));
-            p.addFile(new RomContainedFile("rom.smc", data));
-            return p;
-        }
-
-        /// <summary>Save project, open it again, export: the exported ROM's bytes.</summary>
-        private static byte[] SaveReopenExport(string path)
-        {
-            TestApp.Click("saveProjectToolStripMenuItem");
-            TestApp.OpenProject(path);
-            return TestApp.ExportRom();
-        }
-
         /// <summary>Runs a loader on ROM bytes as the program's current ROM.</summary>
         private static void WithRom(byte[] data, Action<ProjectFile> load)
         {
             TestApp.UI(() =>
             {
                 RomContainedFile old = Form1.currentRom;
-                ProjectFile p = Rom(data);
+                ProjectFile p = TestApp.Rom(data);
                 Form1.currentRom = p.getRom();
                 try
                 {
@@ -117,11 +102,11 @@ namespace Ralrator.Tests
             music.songs[0].channels[0][3].args[0] = 5;   // one copy of the looped phrase, an octave up
             music.songs[1].channels[2][1].type = 0x75;
             music.songs[0].modified = music.songs[1].modified = true;
-            byte[] exported = SaveReopenExport(path);
+            byte[] exported = TestApp.SaveReopenExport(path);
 
             MusicEditorControl back = TestApp.UI(() => new MusicEditorControl(null));
             back.setMusicLoader(new SOMMusicLoader(back, null));
-            back.LoadMusic(Rom(exported));
+            back.LoadMusic(TestApp.Rom(exported));
             foreach (MusicEditorControl m in new[] { music, back })
             {
                 Assert.Equal(new byte[] { 0xEA, 2, 0x1E, 2, 0x1E, 2, 0x1E, 2, 0x1E, 0x2C, 5, 0xFA }, Types(m.songs[0].channels[0]));
@@ -141,7 +126,7 @@ namespace Ralrator.Tests
             int types = editor.getEventTypes().Count;
             Event text = editor.getEvents()[0].getEvent(2);
             editor.getEvents()[0].setEvent(2, new Event(text.getType(), new object[] { "Hello [GIRL]", 1 }));
-            byte[] exported = SaveReopenExport(path);
+            byte[] exported = TestApp.SaveReopenExport(path);
 
             Assert.Equal("Hello [GIRL]", editor.getEvents()[0].getEvent(2).getArgs()[0]);
             Assert.False(editor.getEvents()[1].modified);
@@ -161,7 +146,7 @@ namespace Ralrator.Tests
             MapEditorControl.allmaps[4].data[2] = 0x31;
             MapEditorControl.allmaps[4].data[3] = 0x30;
             MapEditorControl.allmaps[4].modified = true;
-            byte[] exported = SaveReopenExport(path);
+            byte[] exported = TestApp.SaveReopenExport(path);
 
             byte[] changed = { 0x30, 0x31, 0x31, 0x30, 0x30, 0x31 };
             Assert.Equal(changed, MapEditorControl.allmaps[4].data);
@@ -182,10 +167,10 @@ namespace Ralrator.Tests
             doors.allDoors[1].targetX = 9;
             doors.allDoors[1].ignoreCollision = true;
             doors.modified = true;
-            byte[] exported = SaveReopenExport(path);
+            byte[] exported = TestApp.SaveReopenExport(path);
 
             DoorEditorControl back = TestApp.UI(() => new DoorEditorControl());
-            back.LoadDoors(Rom(exported));
+            back.LoadDoors(TestApp.Rom(exported));
             foreach (DoorEditorControl d in new[] { doors, back })
             {
                 Assert.True(d.allDoors[1].targetX == 9 && d.allDoors[1].ignoreCollision && d.allDoors[1].targetMap == 2 && d.allDoors[1].targetY == 6);
@@ -201,10 +186,10 @@ namespace Ralrator.Tests
             settings.displaySettings[1].backgroundRed = 0x1A;
             settings.displaySettings[1].transparencySettings = TransparencySettingsEnum.SPRITES_OVER_LAYER2;
             settings.displaySettings[1].modified = true;
-            byte[] exported = SaveReopenExport(path);
+            byte[] exported = TestApp.SaveReopenExport(path);
 
             DisplaySettingsEditor back = TestApp.UI(() => new DisplaySettingsEditor());
-            back.loadDisplaySettings(Rom(exported));
+            back.loadDisplaySettings(TestApp.Rom(exported));
             foreach (DisplaySettingsEditor e in new[] { settings, back })
             {
                 DisplaySettings s = e.displaySettings[1];
@@ -225,7 +210,7 @@ namespace Ralrator.Tests
             ((Trigger)m.triggers[0]).data = 0x44;
             m.npcpal = 9;
             m.modified = true;
-            byte[] exported = SaveReopenExport(path);
+            byte[] exported = TestApp.SaveReopenExport(path);
 
             FullMapEditorControl back = TestApp.UI(() => new FullMapEditorControl(Field<DisplaySettingsEditor>("displaySettingsEditor"), Field<DoorEditorControl>("doorEditor")));
             back.setTileManager(Field<TileManager>("tileManager"));

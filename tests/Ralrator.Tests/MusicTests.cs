@@ -167,8 +167,7 @@ namespace Ralrator.Tests
             byte[] exported = TestApp.ExportRom();
             MusicEditorControl back = TestApp.UI(() => new MusicEditorControl(null));
             back.setMusicLoader(new SOMMusicLoader(back, null));
-            ProjectFile rom = new ProjectFile(Path.Combine(TestApp.Dir, "none.som"));
-            rom.addFile(new RomContainedFile("rom.smc", exported));
+            ProjectFile rom = TestApp.Rom(exported);
             back.LoadMusic(rom);
             foreach (int s in new[] { 1, 2 })
             {

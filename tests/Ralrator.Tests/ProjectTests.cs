@@ -78,22 +78,6 @@ namespace Ralrator.Tests
             return System.IO.Path.Combine(TestApp.Dir, name);
         }
 
-        /// <summary>A project over ROM bytes, for reading an exported ROM with the parts' loaders.</summary>
-        private static ProjectFile Rom(byte[] data)
-        {
-            ProjectFile p = new ProjectFile(Path("none.som"));
-            p.addFile(new RomContainedFile("rom.smc", data));
-            return p;
-        }
-
-        /// <summary>Save project, open it again, export: the exported ROM's bytes.</summary>
-        private static byte[] SaveReopenExport(string path)
-        {
-            TestApp.Click("saveProjectToolStripMenuItem");
-            TestApp.OpenProject(path);
-            return TestApp.ExportRom();
-        }
-
         [Fact]
         public void NewProjectWritesTheSomHoldingTheRomLoadsItAndEnablesTheTree()
         {
@@ -239,12 +223,12 @@ namespace Ralrator.Tests
             tm.tilesModified = true;
             tm.getPalette(1).data[3, 0] = 248;
             tm.palettesModified = true;
-            byte[] exported = SaveReopenExport(path);
+            byte[] exported = TestApp.SaveReopenExport(path);
 
             Assert.Equal(15, tm.get4BPPTile(1).data[9]);
             Assert.Equal(248, tm.getPalette(1).data[3, 0]);
             TileManager back = new TileManager();
-            back.LoadTilesets(Rom(exported));
+            back.LoadTilesets(TestApp.Rom(exported));
             Assert.Equal(15, back.get4BPPTile(1).data[9]);
             Assert.Equal(6, back.get3BPPTile(0).data[63]);
             Assert.Equal(3, back.getAnimatedTile(1).data[0]);
@@ -264,10 +248,10 @@ namespace Ralrator.Tests
             Assert.Equal(48 + 3 * 4, t.getTile(0x364 + 32 * 3).getTileIndex());
             t.addTile(4, new Tile8(9, 3) { b2 = true });
             t.modified = true;
-            byte[] exported = SaveReopenExport(path);
+            byte[] exported = TestApp.SaveReopenExport(path);
 
             TileManager back = new TileManager();
-            back.LoadTilesets(Rom(exported));
+            back.LoadTilesets(TestApp.Rom(exported));
             foreach (TileManager m in new[] { Field<TileManager>("tileManager"), back })
             {
                 Tileset8 r = m.getTileset8(1);
@@ -294,14 +278,14 @@ namespace Ralrator.Tests
             corner.setHFlip(true);
             tm.getTileset16(0).getTile(8).setCollision(new SomCollisionType(16));
             tm.getTileset16(0).modified = true;
-            byte[] exported = SaveReopenExport(path);
+            byte[] exported = TestApp.SaveReopenExport(path);
 
             Assert.Equal(CollisionTypeEnum.SIGN, tm.getTileset16(0).getTile(8).getCollisionType().getTypeEnum());
             Assert.Equal(16, exported[TestRom.CollisionTypes + 8]);
             Assert.Equal(10, exported[TestRom.CollisionTypes]);
             Assert.Equal(16, exported[TestRom.CollisionTypes + 384 + 5]);
             TileManager back = new TileManager();
-            back.LoadTilesets(Rom(exported));
+            back.LoadTilesets(TestApp.Rom(exported));
             foreach (TileManager m in new[] { tm, back })
             {
                 Tile8WithinTile16 c = m.getTileset16(0).getTile(7).getTile(2);
@@ -331,17 +315,17 @@ namespace Ralrator.Tests
             weapons.weapons[0].atk = 55;
             weapons.weaponPaletteRefs[1] = 66;
             weapons.modified = true;
-            byte[] exported = SaveReopenExport(path);
+            byte[] exported = TestApp.SaveReopenExport(path);
 
             Assert.Equal(62, armor.armorTileRefs.Count);
             Assert.Equal(190, weapons.weaponTileRefs.Count);
             Assert.Equal(42, Field<SpellEditor>("spellEditor").spellTileRefs.Count);
             ArmorEditor a = TestApp.UI(() => new ArmorEditor(null, null));
-            new som.SomArmorLoader(a).LoadArmor(Rom(exported));
+            new som.SomArmorLoader(a).LoadArmor(TestApp.Rom(exported));
             WeaponEditor w = TestApp.UI(() => new WeaponEditor(null, null));
-            new som.SomWeaponLoader(w).LoadWeapons(Rom(exported));
+            new som.SomWeaponLoader(w).LoadWeapons(TestApp.Rom(exported));
             SpellEditor s = TestApp.UI(() => new SpellEditor(null, null));
-            new som.SomSpellLoader(s).LoadSpells(Rom(exported));
+            new som.SomSpellLoader(s).LoadSpells(TestApp.Rom(exported));
             foreach (ArmorEditor e in new[] { armor, a })
             {
                 Assert.True(e.armors[1].def == 40 && e.armors[1].moogleResist && e.armorTileRefs[1] == 77);
@@ -372,7 +356,7 @@ namespace Ralrator.Tests
                 TestApp.Get<ListBox>(misc, "listBox1").SelectedIndex = 6;
                 TestApp.Get<NumericUpDown>(misc, "numericUpDown1").Value = 5;
             });
-            byte[] exported = SaveReopenExport(path);
+            byte[] exported = TestApp.SaveReopenExport(path);
 
             TestApp.UI(() =>
             {

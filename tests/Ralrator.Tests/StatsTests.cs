@@ -42,13 +42,6 @@ namespace Ralrator.Tests
             return (NumericUpDown)editor.Controls.Find(field, true)[0];
         }
 
-        private static ProjectFile Rom(byte[] data)
-        {
-            ProjectFile p = new ProjectFile("none.som");
-            p.addFile(new RomContainedFile("rom.smc", data));
-            return p;
-        }
-
         [Fact]
         public void CharacterStatEditsAreMarkedKeptBySaveStatsAndSavedAndExported()
         {
@@ -142,9 +135,9 @@ namespace Ralrator.Tests
             TestApp.OpenProject(path);
             byte[] rom = TestApp.ExportRom();
             ArmorEditor a = TestApp.UI(() => new ArmorEditor(null, null));
-            new som.SomArmorLoader(a).LoadArmor(Rom(rom));
+            new som.SomArmorLoader(a).LoadArmor(TestApp.Rom(rom));
             WeaponEditor w = TestApp.UI(() => new WeaponEditor(null, null));
-            new som.SomWeaponLoader(w).LoadWeapons(Rom(rom));
+            new som.SomWeaponLoader(w).LoadWeapons(TestApp.Rom(rom));
             foreach (ArmorEditor e in new[] { armor, a })
                 Assert.Equal(new[] { 44, 1, 1 }, new int[] { e.armors[1].def, e.armorPaletteRefs[1], e.armorTileRefs[1] });
             foreach (WeaponEditor e in new[] { weapons, w })

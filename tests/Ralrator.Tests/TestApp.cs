@@ -118,6 +118,22 @@ namespace Ralrator.Tests
             });
         }
 
+        /// <summary>Save project, open it again, export: the exported ROM's bytes.</summary>
+        public static byte[] SaveReopenExport(string path)
+        {
+            Click("saveProjectToolStripMenuItem");
+            OpenProject(path);
+            return ExportRom();
+        }
+
+        /// <summary>A project over ROM bytes, for reading an exported ROM with the parts' loaders.</summary>
+        public static Ralrator.ProjectFiles.ProjectFile Rom(byte[] data)
+        {
+            Ralrator.ProjectFiles.ProjectFile p = new Ralrator.ProjectFiles.ProjectFile(Path.Combine(Dir, "none.som"));
+            p.addFile(new Ralrator.ProjectFiles.RomContainedFile("rom.smc", data));
+            return p;
+        }
+
         /// <summary>
         /// Leaves the window as a test found it: no node shown (the Audio node empties the panel
         /// and leaves the File, Help and Language menus), no project, the tree off.
