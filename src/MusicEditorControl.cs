@@ -651,8 +651,8 @@ namespace Ralrator
         /// </summary>
         private void importNotes(List<List<int[]>> parts, string what)
         {
-            parts.RemoveAll(p => p.Count == 0);
-            if (parts.Count == 0)
+            int used = parts.FindAll(delegate(List<int[]> p) { return p.Count > 0; }).Count;
+            if (used == 0)
             {
                 Form1.instance.StatusMessage("The " + what + " holds no notes; the song was not changed.");
                 return;
@@ -692,7 +692,7 @@ namespace Ralrator
             }
             selection[0] = selection[1] = 0;
             songChanged();
-            Form1.instance.StatusMessage("Imported " + count + " notes on " + Math.Min(8, parts.Count) + " channels from the " + what + " into song " + currentsong + ".");
+            Form1.instance.StatusMessage("Imported " + count + " notes on " + Math.Min(8, used) + " channels from the " + what + " into song " + currentsong + ".");
         }
 
         /// <summary>

@@ -77,14 +77,14 @@ namespace Ralrator.Tests
         public void ModuleNotesArriveOnTheirChannels(string format)
         {
             Open("module-import");
-            // channel 0: C-4 at row 0, D-4 at row 4; channel 1: G-3 at row 2 (off at row 8)
+            // channel 0: C-4 at row 0, D-4 at row 4; channel 1 empty; channel 2: G-3 at row 2 (off at row 8)
             byte[] d;
             if (format == "mod")
             {
                 d = new byte[1084 + 1024];
                 Encoding.ASCII.GetBytes("M.K.").CopyTo(d, 1080);
                 d[950] = 1;
-                foreach (int[] c in new[] { new[] { 0, 0, 428 }, new[] { 4, 0, 381 }, new[] { 2, 1, 570 } })
+                foreach (int[] c in new[] { new[] { 0, 0, 428 }, new[] { 4, 0, 381 }, new[] { 2, 2, 570 } })
                 {
                     d[1084 + (c[0] * 4 + c[1]) * 4] = (byte)(c[2] >> 8);
                     d[1085 + (c[0] * 4 + c[1]) * 4] = (byte)c[2];
@@ -93,7 +93,7 @@ namespace Ralrator.Tests
             else if (format == "s3m")
             {
                 // orders 0, end; pattern 0 at paragraph 7
-                d = new byte[0x70].Concat(new byte[] { 0, 0, 0x20, 0x40, 1, 0, 0, 0x21, 0x37, 1, 0, 0, 0x20, 0x42, 1, 0, 0, 0, 0, 0x21, 254, 0 }).Concat(new byte[56]).ToArray();
+                d = new byte[0x70].Concat(new byte[] { 0, 0, 0x20, 0x40, 1, 0, 0, 0x22, 0x37, 1, 0, 0, 0x20, 0x42, 1, 0, 0, 0, 0, 0x22, 254, 0 }).Concat(new byte[56]).ToArray();
                 Encoding.ASCII.GetBytes("SCRM").CopyTo(d, 0x2C);
                 d[0x20] = 2;
                 d[0x24] = 1;
@@ -107,12 +107,12 @@ namespace Ralrator.Tests
                 d[60] = 20;
                 d[61] = 1;   // header of 276 bytes
                 d[64] = d[70] = 1;
-                d[68] = 2;
+                d[68] = 3;
                 d[336] = 9;
                 d[341] = 64;
-                for (int i = 0, k; i < 128; i++)   // cells: row * 2 + channel
+                for (int i = 0, k; i < 192; i++)   // cells: row * 3 + channel
                 {
-                    k = Array.IndexOf(new[] { 0, 5, 8, 17 }, i);
+                    k = Array.IndexOf(new[] { 0, 8, 12, 26 }, i);
                     d = d.Concat(k < 0 ? new byte[] { 0x80 } : new byte[] { 0x81, new byte[] { 49, 44, 51, 97 }[k] }).ToArray();
                 }
                 d[343] = (byte)(d.Length - 345);
@@ -122,14 +122,14 @@ namespace Ralrator.Tests
             TestApp.UI(() => Editor.ReadMOD(file));
             Func<int, int[]> notes = ch => Editor.songs[1].channels[ch].Where(e => e.type < 168).SelectMany(e => new[] { e.type / 14, e.args[0], e.xdraw }).ToArray();
             Assert.Equal(new[] { 0, 4, 0, 2, 4, 48 }, notes(0));
-            Assert.Equal(new[] { 7, 3, 24 }, notes(1));
-            Assert.Empty(notes(2));
+            Assert.Empty(notes(1));
+            Assert.Equal(new[] { 7, 3, 24 }, notes(2));
 
-            int[] before = Events(1);
+            int[] before = Events(2);
             File.WriteAllBytes(file, Encoding.ASCII.GetBytes("not a module"));
             TestApp.UI(() => Editor.ReadMOD(file));
             Assert.Contains("is not a MOD, S3M or XM module", TestApp.Messages());
-            Assert.Equal(before, Events(1));
+            Assert.Equal(before, Events(2));
         }
     }
 }
