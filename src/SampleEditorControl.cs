@@ -291,7 +291,8 @@ namespace Ralrator
                         min = Math.Min(min, s.rawdata[i]);
                         max = Math.Max(max, s.rawdata[i]);
                     }
-                    g.DrawLine(Pens.Lime, x, mid - max * mid / 32768, x, mid - min * mid / 32768);
+                    int top = mid - max * mid / 32768;
+                    g.FillRectangle(Brushes.Lime, x, top, 1, mid - min * mid / 32768 - top + 1);
                 }
                 if (s.looppoint < s.rawdata.Length)
                 {

@@ -81,6 +81,8 @@ namespace Ralrator.Tests
             Select(1);
             Assert.Equal("16000 Hz, 32 samples, 18 bytes in ROM, no loop, sustain 1", info.Text);
             Assert.Equal(Color.FromArgb(0, 0, 0), TestApp.UI(() => ((Bitmap)view.Image).GetPixel(view.Width / 2, 1)));
+            // the first 16 samples are silent: a flat line on the middle
+            Assert.Equal(Color.FromArgb(0, 255, 0), TestApp.UI(() => ((Bitmap)view.Image).GetPixel(view.Width / 4, view.Height / 2)));
             // filter 3 after two spikes of 4096: 4096 * 115/64 - 4096 * 13/16, then on
             Assert.Equal(new short[] { 4096, 4096, 4032, 3917 }, Editor.samples[1].rawdata.Skip(14).Take(4));
 
