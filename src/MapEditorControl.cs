@@ -66,6 +66,8 @@ namespace Ralrator
             this.tilesPicture.MouseDown += new MouseEventHandler(this.tilesPicture_MouseDown);
             this.Controls.AddRange(new Control[] { this.foregroundBox, this.selectedLabel, this.piecePanel, this.tilesPicture });
             this.Size = new Size(960, 600);
+            // The tiles may have been edited elsewhere since the view was last shown.
+            this.ParentChanged += delegate { this.DrawPiece(); };
         }
 
         public void setTileManager(TileManager t)
@@ -258,15 +260,6 @@ namespace Ralrator
             piece.data[e.Y / 32 * piece.width + e.X / 32] = this.selectedTile;
             this.SetPiece(n, piece);
             this.DrawPiece();
-        }
-
-        protected override void OnVisibleChanged(EventArgs e)
-        {
-            base.OnVisibleChanged(e);
-            if (this.Visible)
-            {
-                this.DrawPiece();
-            }
         }
 
     }

@@ -106,6 +106,8 @@ namespace Ralrator
                 this.Controls.Add(edit);
             }
             this.Size = new Size(960, 480);
+            // The tiles may have been edited elsewhere since the view was last shown.
+            this.ParentChanged += delegate { this.DrawTileset(); };
         }
 
         public void setTileManager(TileManager t)
@@ -294,15 +296,6 @@ namespace Ralrator
         {
             int q = (int)((Control)sender).Tag;
             Form1.instance.Show8x8Tile((int)this.tileset8UpDown.Value, (int)this.slotUpDowns[q].Value, (int)this.paletteSetUpDown.Value, (int)this.paletteUpDowns[q].Value);
-        }
-
-        protected override void OnVisibleChanged(EventArgs e)
-        {
-            base.OnVisibleChanged(e);
-            if (this.Visible)
-            {
-                this.DrawTileset();
-            }
         }
 
     }

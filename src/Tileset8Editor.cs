@@ -75,6 +75,8 @@ namespace Ralrator
             this.rawButton.Click += new EventHandler(this.rawButton_Click);
             this.Controls.Add(this.rawButton);
             this.Size = new Size(800, 600);
+            // The tiles may have been edited elsewhere since the view was last shown.
+            this.ParentChanged += delegate { this.DrawTileset(); };
         }
 
         public void setTileManager(TileManager t)
@@ -331,15 +333,6 @@ namespace Ralrator
             else
             {
                 Form1.instance.ShowRaw4BPPTile(t8.tileIndex, set, pal);
-            }
-        }
-
-        protected override void OnVisibleChanged(EventArgs e)
-        {
-            base.OnVisibleChanged(e);
-            if (this.Visible)
-            {
-                this.DrawTileset();
             }
         }
 

@@ -9,6 +9,7 @@
  */
 using Ralrator.ProjectFiles;
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
@@ -445,6 +446,8 @@ namespace Ralrator.tile
 		{
 			// The whole stream length is read as one tile file.
 			TileContainedFile tcf = new TileContainedFile("", b.ReadBytes((int)b.BaseStream.Length));
+			// A tile file holds no sprite tiles: those of the ROM stay.
+			List<SNESTile> sprites = new List<SNESTile>(this.tileManager.allCharSpriteTiles);
 			try
 			{
 				// The grid and editor are redrawn only when decoding reports success. A thrown
@@ -460,6 +463,8 @@ namespace Ralrator.tile
 			{
 				LoggingServer.log(string.Concat(e));
 			}
+			this.tileManager.allCharSpriteTiles.Clear();
+			this.tileManager.allCharSpriteTiles.AddRange(sprites);
 		}
 
 		private void checkBox1_CheckedChanged(object sender, EventArgs e)

@@ -145,6 +145,25 @@ namespace Ralrator.Tests
         }
 
         [Fact]
+        public void AfterATilesFileImportAPieceEditRedrawsThePieceAndTheMapsSprites()
+        {
+            TestApp.NewProject(TestRom.Build(), "piecetiles");
+            TestApp.UI(() =>
+            {
+                tile.RawTileEditor raw = TestApp.Get<tile.RawTileEditor>(TestApp.Form, "rawtile");
+                MemoryStream file = new MemoryStream();
+                raw.WriteToFile(new BinaryWriter(file));
+                raw.ReadFromFile(new BinaryReader(new MemoryStream(file.ToArray())));
+                Editor.ShowMap(4, true, 0, 0, 0);
+                Image before = TestApp.Get<PictureBox>(Editor, "piecePicture").Image;
+                Click("tilesPicture", 0, 0);
+                Click("piecePicture", 0, 0);
+                Assert.Equal(0, Piece(4)[0]);
+                Assert.NotSame(before, TestApp.Get<PictureBox>(Editor, "piecePicture").Image);
+            });
+        }
+
+        [Fact]
         public void SaveMapPiecesWritesThePiecesIntoTheLoadedRom()
         {
             TestApp.NewProject(TestRom.Build(), "piecesave");
