@@ -73,7 +73,7 @@ namespace Ralrator
             commandList.MeasureItem += commandList_MeasureItem;
             commandList.DrawItem += commandList_DrawItem;
             commandList.DoubleClick += delegate { editLine(); };
-            commandList.KeyDown += (s, e) =>
+            commandList.KeyDown += delegate(object s, KeyEventArgs e)
             {
                 if (e.KeyCode == Keys.Delete) deleteLine();
                 if (e.KeyCode == Keys.Enter) editLine();
@@ -85,7 +85,7 @@ namespace Ralrator
 
         public static EventType getEventByType(int[] code)
         {
-            return eventTypes.Find(t => System.Linq.Enumerable.SequenceEqual(t.getType(), code));
+            return eventTypes.Find(delegate(EventType t) { return System.Linq.Enumerable.SequenceEqual(t.getType(), code); });
         }
 
         public EventType addEventType(int[] code, int argsNum, string format, EventFontSettings fontSettings)

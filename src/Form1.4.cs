@@ -419,12 +419,7 @@ namespace Ralrator
                             return;
                         }
                     }
-                    else
-                    {
-                        filestream.Close();
-                        StatusMessage(TRANSLATION.getMessage("statusMessage.error.romSize", new string[] { romname }));
-                        return;
-                    }
+                    filestream = new FileStream(romname, FileMode.Open);
                 }
                 else
                 {

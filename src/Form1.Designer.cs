@@ -880,9 +880,9 @@ namespace Ralrator
             this.importTilesToolStripMenuItem.Text = "Import Tiles";
             this.bMPToolStripMenuItem1.Name = "bMPToolStripMenuItem1";
             this.bMPToolStripMenuItem1.Text = "BMP...";
-            this.englishLanguageMenuItem.Image = makeFlag(Color.White, Color.Red, Color.White, false);
-            this.frenchLanguageMenuItem.Image = makeFlag(Color.Blue, Color.White, Color.Red, false);
-            this.germanLanguageMenuItem.Image = makeFlag(Color.Black, Color.Red, Color.Gold, true);
+            this.englishLanguageMenuItem.Image = new Bitmap(16, 12);
+            this.frenchLanguageMenuItem.Image = new Bitmap(16, 12);
+            this.germanLanguageMenuItem.Image = new Bitmap(16, 12);
             // 
             // categoriesTree
             // 
@@ -1139,39 +1139,5 @@ namespace Ralrator
         }
 
         #endregion
-
-        /// <summary>
-        /// A small flag for a language item: three stripes, or a red cross on white when the
-        /// stripes would be white, red, white.
-        /// </summary>
-        private static Image makeFlag(Color a, Color b, Color c, bool horizontal)
-        {
-            Bitmap flag = new Bitmap(16, 12);
-            using (Graphics g = Graphics.FromImage(flag))
-            {
-                if (a == Color.White && b == Color.Red && c == Color.White)
-                {
-                    g.Clear(Color.White);
-                    g.FillRectangle(Brushes.Red, 0, 5, 16, 2);
-                    g.FillRectangle(Brushes.Red, 7, 0, 2, 12);
-                }
-                else
-                {
-                    Color[] stripes = { a, b, c };
-                    for (int i = 0; i < 3; i++)
-                    {
-                        using (Brush brush = new SolidBrush(stripes[i]))
-                        {
-                            if (horizontal)
-                                g.FillRectangle(brush, 0, i * 4, 16, 4);
-                            else
-                                g.FillRectangle(brush, i * 5, 0, i == 2 ? 6 : 5, 12);
-                        }
-                    }
-                }
-                g.DrawRectangle(Pens.Gray, 0, 0, 15, 11);
-            }
-            return flag;
-        }
     }
 }

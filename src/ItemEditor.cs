@@ -6,7 +6,7 @@ using System.Windows.Forms;
 namespace Ralrator
 {
     /// <summary>
-    /// [stats] The view that the armor, weapon and spell editors share: the items in a list at the
+    /// The view that the armor, weapon and spell editors share: the items in a list at the
     /// left, named from the event text; at the top the number boxes of the selected item's ring
     /// menu icon and icon palette (its tile and palette references), the icon and a link to it in
     /// the menu editor (while the icon is drawn); the item's fields under them. A change marks the

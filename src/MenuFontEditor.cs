@@ -56,14 +56,14 @@ namespace Ralrator
             iconLabel.AutoSize = true;
             iconNum.Location = new Point(400, 8);
             iconNum.Width = 60;
-            iconNum.ValueChanged += (s, e) => DrawRingMenuTile();
+            iconNum.ValueChanged += delegate { DrawRingMenuTile(); };
             Label paletteLabel = new Label();
             paletteLabel.Text = "Palette";
             paletteLabel.Location = new Point(300, 38);
             paletteLabel.AutoSize = true;
             paletteNum.Location = new Point(400, 36);
             paletteNum.Width = 60;
-            paletteNum.ValueChanged += (s, e) => SetPalette();
+            paletteNum.ValueChanged += delegate { SetPalette(); };
             iconBox.Location = new Point(300, 68);
             iconBox.Size = new Size(16 * ICON_ZOOM, 16 * ICON_ZOOM);
 
@@ -227,7 +227,7 @@ namespace Ralrator
         }
 
         /// <summary>
-        /// [stats] Icon icon in palette palette, zoomed, for the item views; null when either is not
+        /// Icon icon in palette palette, zoomed, for the item views; null when either is not
         /// loaded.
         /// </summary>
         public Bitmap DrawIcon(int icon, int palette, int zoom)

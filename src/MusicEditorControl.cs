@@ -38,7 +38,7 @@ namespace Ralrator
         private ComboBox channelBox = new ComboBox();
         private Label songLabel = new Label();
         private MusicView view = new MusicView();
-        // [samples] Play and Stop, in the tool bar
+        // Play and Stop, in the tool bar
         private Button playButton = new Button();
         private Button stopButton = new Button();
 
@@ -142,8 +142,8 @@ namespace Ralrator
         {
             List<MusicEvent> channel = currentChannel();
             int from = Math.Min(a, b), to = Math.Max(a, b);
-            selection[0] = channel.FindIndex(e => e.xdraw + e.width > from);
-            selection[1] = channel.FindIndex(e => e.xdraw > to);
+            selection[0] = channel.FindIndex(delegate(MusicEvent e) { return e.xdraw + e.width > from; });
+            selection[1] = channel.FindIndex(delegate(MusicEvent e) { return e.xdraw > to; });
             selection[0] = selection[0] < 0 ? channel.Count : selection[0];
             selection[1] = selection[1] < 0 ? channel.Count : selection[1];
             view.Invalidate();
@@ -165,7 +165,7 @@ namespace Ralrator
             {
                 int ch = (currentchannel + i) % 8;
                 bool onRow = y < rollTop() && y / EFFECT_ROW_HEIGHT == ch;
-                if (onRow || (y >= rollTop() && channelsEnabled[ch] && getCurrentSong().channels[ch].Exists(ev => ev.type < 12 * 14 && pitchOf(ev) == pitch && ev.xdraw <= tick && tick < ev.xdraw + ev.width)))
+                if (onRow || (y >= rollTop() && channelsEnabled[ch] && getCurrentSong().channels[ch].Exists(delegate(MusicEvent ev) { return ev.type < 12 * 14 && pitchOf(ev) == pitch && ev.xdraw <= tick && tick < ev.xdraw + ev.width; })))
                 {
                     currentchannel = ch;
                     channelBox.SelectedIndex = ch;
@@ -268,7 +268,7 @@ namespace Ralrator
 
         public List<Song> getModifiedSongs()
         {
-            return songs.FindAll(s => s.modified);
+            return songs.FindAll(delegate(Song s) { return s.modified; });
         }
 
         public void SaveMusicToProject(ProjectFile p)
@@ -286,14 +286,6 @@ namespace Ralrator
             channelsEnabled[channel] = enabled;
             player.SetChannelEnabled(channel, enabled);
             view.Invalidate();
-        }
-
-        /// <summary>
-        /// False for a channel muted or greyed through the Channels Enabled and Solo Channel menus.
-        /// </summary>
-        public bool isChannelEnabled(int channel)
-        {
-            return channelsEnabled[channel];
         }
 
         public MusicView getMusicView()
@@ -335,7 +327,7 @@ namespace Ralrator
                 Form1.instance.StatusMessage("Select notes to copy first.");
                 return;
             }
-            clipboard = currentChannel().GetRange(selStart(), selEnd() - selStart()).ConvertAll(e => e.copy());
+            clipboard = currentChannel().GetRange(selStart(), selEnd() - selStart()).ConvertAll(delegate(MusicEvent e) { return e.copy(); });
         }
 
         public void pasteAfter()
@@ -360,7 +352,7 @@ namespace Ralrator
                 return;
             }
             List<MusicEvent> channel = currentChannel();
-            channel.InsertRange(at, clipboard.ConvertAll(e => e.copy()));
+            channel.InsertRange(at, clipboard.ConvertAll(delegate(MusicEvent e) { return e.copy(); }));
             foreach (MusicEvent e in channel)
             {
                 int target = e.type == 0xFA ? e.args[0] + e.args[1] * 256 : -1;
@@ -402,9 +394,9 @@ namespace Ralrator
             List<MusicEvent> notes = new List<MusicEvent>();
             foreach (List<MusicEvent> channel in allChannels ? getCurrentSong().channels : new List<List<MusicEvent>> { currentChannel() })
             {
-                notes.AddRange(channel.FindAll(e => e.type < 12 * 14));
+                notes.AddRange(channel.FindAll(delegate(MusicEvent e) { return e.type < 12 * 14; }));
             }
-            if (notes.Exists(e => e.args[0] * 12 + e.type / 14 + semitones < 0 || e.args[0] * 12 + e.type / 14 + semitones >= 96))
+            if (notes.Exists(delegate(MusicEvent e) { return e.args[0] * 12 + e.type / 14 + semitones < 0 || e.args[0] * 12 + e.type / 14 + semitones >= 96; }))
             {
                 Form1.instance.StatusMessage("A note would leave octaves 0-7; nothing was moved.");
                 return;
@@ -661,13 +653,13 @@ namespace Ralrator
             for (int ch = 0; ch < 8; ch++)
             {
                 List<MusicEvent> channel = getCurrentSong().channels[ch];
-                int first = channel.FindIndex(e => e.type <= 0xD1 || e.type == 0xFA);
+                int first = channel.FindIndex(delegate(MusicEvent e) { return e.type <= 0xD1 || e.type == 0xFA; });
                 if (first >= 0)
                 {
                     channel.RemoveRange(first, channel.Count - first);
                 }
                 List<int[]> notes = ch < parts.Count ? parts[ch] : new List<int[]>();
-                notes.Sort((a, b) => a[0] != b[0] ? a[0] - b[0] : b[2] - a[2]);
+                notes.Sort(delegate(int[] a, int[] b) { return a[0] != b[0] ? a[0] - b[0] : b[2] - a[2]; });
                 int pos = 0;
                 for (int i = 0; i < notes.Count; i++)
                 {
@@ -675,7 +667,7 @@ namespace Ralrator
                     {
                         continue;
                     }
-                    int next = notes.FindIndex(i, n => n[0] > notes[i][0]), end = next < 0 ? notes[i][1] : Math.Min(notes[i][1], notes[next][0]);
+                    int next = notes.FindIndex(i, delegate(int[] n) { return n[0] > notes[i][0]; }), end = next < 0 ? notes[i][1] : Math.Min(notes[i][1], notes[next][0]);
                     int pitch = notes[i][2];
                     while (pitch < 0)
                     {

@@ -156,9 +156,12 @@ namespace Ralrator
                 {
                     playTracks(t, table, gen);
                 }
-                catch (Exception e) when (!(e is ThreadAbortException))
+                catch (Exception e)
                 {
-                    LoggingServer.log("Playback stopped: " + e.Message);
+                    if (!(e is ThreadAbortException))
+                    {
+                        LoggingServer.log("Playback stopped: " + e.Message);
+                    }
                 }
                 for (int c = 0; c < enabled.Length; c++)
                 {

@@ -53,7 +53,7 @@ namespace Ralrator
                 string value = line.Substring(eq + 1).Trim();
                 if (key == "name")
                 {
-                    patches.RemoveAll(p => p.name == value);
+                    patches.RemoveAll(delegate(Patch p) { return p.name == value; });
                     current = new Patch();
                     current.name = value;
                     patches.Add(current);

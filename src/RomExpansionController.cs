@@ -37,7 +37,7 @@ namespace Ralrator
         /// </summary>
         public uint getNextWriteOffset(List<ContiguousDataBlock> blocks, uint offset, int length)
         {
-            int current = blocks.FindIndex(b => offset >= b.startInclusive && offset <= b.endExclusive);
+            int current = blocks.FindIndex(delegate(ContiguousDataBlock b) { return offset >= b.startInclusive && offset <= b.endExclusive; });
             for (int i = Math.Max(current, 0); i < blocks.Count; i++)
             {
                 long start = (i == current) ? offset : Math.Max(blocks[i].startInclusive, current < 0 ? offset : 0);

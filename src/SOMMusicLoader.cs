@@ -445,7 +445,7 @@ namespace Ralrator
 			currentposition = 0;
 			foreach (ParsingMusicEvent pEvent in evs)
 			{
-				// unrolled copies carry the xdraw read for their original: place them again
+				// each event starts where the one before it ends
 				pEvent.mEvent.xdraw = currentposition;
 				currentposition += pEvent.mEvent.width;
 				finalEvents.Add(pEvent.mEvent);

@@ -496,16 +496,6 @@ namespace Ralrator
                     romFile.Write(b3);
                     tileset16Write += (uint)length;
                 }
-
-                //write the collision types, 384 per tileset, where SOMCollisionLoader reads them
-                romFile.BaseStream.Seek(0xB0600, SeekOrigin.Begin);
-                for (int tilesetIndex = 0; tilesetIndex < 32; tilesetIndex++)
-                {
-                    for (int x = 0; x < 0x180; x++)
-                    {
-                        romFile.Write(tileManager.getTileset16(tilesetIndex).getTile(x).getCollisionType().getSomType());
-                    }
-                }
             }
         }
 

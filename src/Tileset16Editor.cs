@@ -161,25 +161,17 @@ namespace Ralrator
         }
 
         /// <summary>
-        /// Replaces the shown tileset with the file's; a file that does not decode is logged and
-        /// changes nothing.
+        /// Replaces the shown tileset with the file's.
         /// </summary>
         public void ReadFromFile(BinaryReader r)
         {
             int index = (int)this.tilesetUpDown.Value;
             Tileset16ContainedFile file = new Tileset16ContainedFile("", r.ReadBytes((int)r.BaseStream.Length), index);
-            try
-            {
-                Tileset16 t = file.decodeTileset16();
-                t.tileset16Index = index;
-                t.modified = true;
-                this.tileManager.setTileset16(index, t);
-                this.DrawTileset();
-            }
-            catch (Exception e)
-            {
-                LoggingServer.log("Could not read the file: " + e.Message);
-            }
+            Tileset16 t = file.decodeTileset16();
+            t.tileset16Index = index;
+            t.modified = true;
+            this.tileManager.setTileset16(index, t);
+            this.DrawTileset();
         }
 
         public void vScrollChanged(SomEditVScroll s, int v)

@@ -132,24 +132,16 @@ namespace Ralrator
         }
 
         /// <summary>
-        /// Replaces the shown tileset with the file's; a file that does not decode is logged and
-        /// changes nothing.
+        /// Replaces the shown tileset with the file's.
         /// </summary>
         public void ReadFromFile(BinaryReader r)
         {
             int index = (int)this.tilesetUpDown.Value;
             Tileset8ContainedFile file = new Tileset8ContainedFile("", r.ReadBytes((int)r.BaseStream.Length), index);
-            try
-            {
-                Tileset8 t = file.decodeTileset8();
-                t.modified = true;
-                this.tileManager.setTileset8(index, t);
-                this.DrawTileset();
-            }
-            catch (Exception e)
-            {
-                LoggingServer.log("Could not read the file: " + e.Message);
-            }
+            Tileset8 t = file.decodeTileset8();
+            t.modified = true;
+            this.tileManager.setTileset8(index, t);
+            this.DrawTileset();
         }
 
         /// <summary>

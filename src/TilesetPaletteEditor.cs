@@ -180,17 +180,10 @@ namespace Ralrator
         public void ReadFromFile(BinaryReader r)
         {
             TilesetPalettesContainedFile file = new TilesetPalettesContainedFile("", r.ReadBytes((int)r.BaseStream.Length));
-            try
+            if (file.decodePalettes(this.tileManager))
             {
-                if (file.decodePalettes(this.tileManager))
-                {
-                    this.DrawPalette();
-                    this.GetColor();
-                }
-            }
-            catch (Exception e)
-            {
-                LoggingServer.log("Could not read the file: " + e.Message);
+                this.DrawPalette();
+                this.GetColor();
             }
         }
 

@@ -1185,7 +1185,7 @@ namespace Ralrator
         }
 
         /// <summary>
-        /// [stats] The text of an event, as the composite map editor takes an enemy's name: the first
+        /// The text of an event, as the composite map editor takes an enemy's name: the first
         /// argument of its first command; "" when that is no text.
         /// </summary>
         public static string EventText(List<Ralrator.events.Events> events, int index)
@@ -1196,7 +1196,7 @@ namespace Ralrator
         }
 
         /// <summary>
-        /// [stats] Fills panel with an editor for each public bool, byte and int field of data: a
+        /// Fills panel with an editor for each public bool, byte and int field of data: a
         /// check box, or a number box after a label, named as the field; a change sets the field and
         /// calls changed.
         /// </summary>

@@ -33,7 +33,7 @@ namespace Ralrator.events
                 Button b = new Button();
                 b.Text = names[i];
                 b.Location = new Point(412, 3 + i * 28);
-                b.Click += (s, e) =>
+                b.Click += delegate(object s, EventArgs e)
                 {
                     text.SelectedText = ((Button)s).Text;
                     text.Focus();

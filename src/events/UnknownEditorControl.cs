@@ -86,7 +86,7 @@ namespace Ralrator.events
             EventType t = EventEditorControl.getEventByType(code);
             if (t == null || t.getArgsNum() != 0)
             {
-                t = new EventType(code, 0, "UNKNOWN " + string.Join(" ", Array.ConvertAll(code, c => c.ToString("X"))), new EventFontSettings(FontStyle.Regular, Color.Red, false, false));
+                t = new EventType(code, 0, "UNKNOWN " + string.Join(" ", Array.ConvertAll(code, delegate(int c) { return c.ToString("X"); })), new EventFontSettings(FontStyle.Regular, Color.Red, false, false));
             }
             return new Event(t, new object[0]);
         }

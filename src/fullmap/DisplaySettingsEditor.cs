@@ -51,7 +51,7 @@ namespace Ralrator.fullmap
 
         public void SaveSettingsToProject(ProjectFile p)
         {
-            if (Array.Exists(displaySettings, s => s.modified))
+            if (Array.Exists(displaySettings, delegate(DisplaySettings s) { return s.modified; }))
             {
                 p.addFile(new DisplaySettingsContainedFile(new List<DisplaySettings>(displaySettings)));
             }

@@ -24,9 +24,7 @@ namespace Ralrator.som
                     byte defByte = rom.ReadByte();
                     SomCollisionType t = new SomCollisionType(defByte);
                     Tile16 fullTile = ts16.getTile(j);
-                    // A tileset from the project keeps its own collisions.
-                    if (!ts16.modified)
-                        fullTile.setCollision(t);
+                    fullTile.setCollision(t);
                 }
             }
             tManager.collisionTableEntries.Clear();

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Ralrator.Tests
 {
-    /// <summary>[doors]: the door, display settings and collision type views, reached as Form1 and the composite map reach them.</summary>
+    /// <summary>The door, display settings and collision type views, reached as Form1 and the composite map reach them.</summary>
     public class DoorTests : IDisposable
     {
         private static T Get<T>(object o, string name)

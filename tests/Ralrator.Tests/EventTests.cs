@@ -9,7 +9,7 @@ using Xunit;
 namespace Ralrator.Tests
 {
     /// <summary>
-    /// [events]: the Events node's view, the event dialog's panels, Save events, .s_e files and the
+    /// The Events node's view, the event dialog's panels, Save events, .s_e files and the
     /// jump from a composite map object.
     /// </summary>
     public class EventTests : IDisposable
@@ -113,21 +113,25 @@ namespace Ralrator.Tests
         public void SaveEventsKeepsTheEditsThroughSaveProjectReopenAndExport()
         {
             string path = TestApp.NewProject(TestRom.Build(), "events-save");
-            Show(1, 3);
+            int types = Editor.getEventTypes().Count;
+            Show(0, 2);
             Dialog("editLine", null, p => TestApp.Get<TextBox>(p, "text").Text = "So long");
-            Show(1, 1);
+            Show(0, 3);
             TestApp.UI(() => TestApp.Call(Editor, "deleteLine"));
             TestApp.Click("saveEventsToolStripMenuItem");
             TestApp.Click("saveProjectToolStripMenuItem");
             TestApp.OpenProject(path);
-            Show(1, 0);
-            string[] saved = { "Set event flag 0x12 to 0x01", "Open dialogue box", "So long", "Close dialogue box", "--End of Event--" };
+            Show(0, 0);
+            // the unknown command comes back from the project as the same type
+            string[] saved = { "Open dialogue box", "UNKNOWN B", "So long", "Close dialogue box", "--End of Event--" };
             Assert.Equal(saved, Lines());
+            Assert.Equal(types, Editor.getEventTypes().Count);
 
             byte[] rom = TestApp.ExportRom();
-            int[] at = Enumerable.Range(1, 2).Select(i => TestRom.EventTableA + rom[TestRom.EventTableA + i * 2] + (rom[TestRom.EventTableA + i * 2 + 1] << 8)).ToArray();
-            Events back = (Events)TestApp.Call(new SOMEventLoader(Editor), "getEvents", rom.Skip(at[0]).Take(at[1] - at[0]).ToArray(), 1);
+            int[] at = Enumerable.Range(0, 3).Select(i => TestRom.EventTableA + rom[TestRom.EventTableA + i * 2] + (rom[TestRom.EventTableA + i * 2 + 1] << 8)).ToArray();
+            Events back = (Events)TestApp.Call(new SOMEventLoader(Editor), "getEvents", rom.Skip(at[0]).Take(at[1] - at[0]).ToArray(), 0);
             Assert.Equal(saved, Enumerable.Range(0, back.numEvents()).Select(i => back.getEvent(i).getDescription()));
+            Assert.Equal(TestRom.Event1, rom.Skip(at[1]).Take(at[2] - at[1]));
         }
 
         [Fact]

@@ -150,7 +150,9 @@ namespace Ralrator.Tests
                 Assert.True(m.tileset8 == 2 && !m.hasWalkonEvent && ((PiecePlacement)m.bgpieces[1]).y == 10);
                 Assert.Equal(new[] { "2 6,4", "0 1,1" }, m.objects.Cast<ObjectPlacement>().Select(o => o.ev + " " + o.x + "," + o.y));
                 Assert.Equal(new[] { 1, 0x923 }, m.triggers.Cast<Trigger>().Select(t => (int)t.data));
+                Assert.True(m.specialEventType == SpecialEventTileNumberEnum.TILE_BF && m.specialEvents[0].data == 3 && m.npcpal == 5 && m.displaySettingsIndex == 1 && m.flammieAvailable);
             }
+            Assert.True(back.allmaps[1].hostile && back.allmaps[1].objects.Count == 1);
         }
 
         [Fact]

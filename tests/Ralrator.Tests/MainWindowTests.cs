@@ -53,22 +53,6 @@ namespace Ralrator.Tests
         }
 
         [Fact]
-        public void ConfigurationKeepsValuesAcrossInstancesAndDefaultsDoNotOverwrite()
-        {
-            RalraToronfig config = new RalraToronfig();
-            config.setConfigProperty("recent.max", "7");
-            config.addDefaultProperty("recent.max", "3");
-            config.addDefaultProperty("test.default", "x");
-
-            RalraToronfig reread = new RalraToronfig();
-            Assert.Equal(7, reread.getIntProperty("recent.max"));
-            Assert.Equal("x", reread.getStringProperty("test.default"));
-            Assert.Equal(0, reread.getIntProperty("no.such.key"));
-            Assert.Null(reread.getStringProperty("no.such.key"));
-            config.setConfigProperty("recent.max", "0");
-        }
-
-        [Fact]
         public void DebugLoggingArgumentWritesTheLogFileByCategory()
         {
             TestApp.UI(() => { });

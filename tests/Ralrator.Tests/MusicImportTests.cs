@@ -8,7 +8,7 @@ using Xunit;
 namespace Ralrator.Tests
 {
     /// <summary>
-    /// [music-import]: Load from song file > MIDI and > MOD/S3M/XM into song 1 of the test ROM,
+    /// Load from song file > MIDI and > MOD/S3M/XM into song 1 of the test ROM,
     /// on files built here; a file of another kind leaves the song as it was.
     /// </summary>
     public class MusicImportTests : IDisposable

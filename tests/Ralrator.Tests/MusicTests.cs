@@ -9,7 +9,7 @@ using Xunit;
 namespace Ralrator.Tests
 {
     /// <summary>
-    /// [music]: the Music node's view of the test ROM's songs, channels enabled and solo, copy and
+    /// The Music node's view of the test ROM's songs, channels enabled and solo, copy and
     /// paste, transposition, song files, and edits through Save project, reopening and Export.
     /// Song 1, channel 0: EA, notes 0x10 (octave 5), 0x3A, 0x62 (octave 4), at ticks 0, 96, 192.
     /// </summary>
@@ -114,20 +114,21 @@ namespace Ralrator.Tests
         public void ChannelsAreDisabledSoloedAndEnabledFromTheMenu()
         {
             Open("music-channels", 1);
+            bool[] enabled = TestApp.Get<bool[]>(Editor, "channelsEnabled");
             TestApp.Click("toolStripMenuItem2");
-            Assert.False(Editor.isChannelEnabled(0));
+            Assert.False(enabled[0]);
             Assert.Equal(Color.LightGray.ToArgb(), Shot().GetPixel(10, 172).ToArgb());
             TestApp.Click("toolStripMenuItem12");
-            Assert.Equal(new[] { 2 }, Enumerable.Range(0, 8).Where(Editor.isChannelEnabled));
+            Assert.Equal(new[] { 2 }, Enumerable.Range(0, 8).Where(c => enabled[c]));
             Mouse(10, 172);   // a note of a channel that is off is not picked
             Assert.Equal(0, Editor.currentchannel);
             Mouse(10, 317);
             Assert.Equal(2, Editor.currentchannel);
             TestApp.UI(() => TestApp.Get<ComboBox>(Editor, "channelBox").SelectedIndex = 5);
             TestApp.Click("currentToolStripMenuItem");
-            Assert.Equal(new[] { 5 }, Enumerable.Range(0, 8).Where(Editor.isChannelEnabled));
+            Assert.Equal(new[] { 5 }, Enumerable.Range(0, 8).Where(c => enabled[c]));
             TestApp.Click("allToolStripMenuItem");
-            Assert.Equal(8, Enumerable.Range(0, 8).Count(Editor.isChannelEnabled));
+            Assert.DoesNotContain(false, enabled);
             TestApp.UI(() => TestApp.Get<ComboBox>(Editor, "channelBox").SelectedIndex = 0);
         }
 

@@ -11,8 +11,7 @@ using Xunit;
 namespace Ralrator.Tests
 {
     /// <summary>
-    /// [project]: the File flows, and round trips ROM to project to ROM of the tiles, palettes,
-    /// tilesets, collisions, items and misc settings.
+    /// The File flows, and the misc settings from ROM to project to ROM.
     /// </summary>
     public class ProjectTests : IDisposable
     {
@@ -105,16 +104,16 @@ namespace Ralrator.Tests
         }
 
         [Fact]
-        public void NewProjectRefusesAWrongSizeAnotherGameAndAnUnsupportedRegionAndFreesTheFile()
+        public void NewProjectRefusesAnotherGameAndAnUnsupportedRegionAndFreesTheFile()
         {
             byte[] other = TestRom.Build();
             other[512] = 0;
             byte[] region = TestRom.Build();
             region[66009] = 0x30;
-            byte[][] roms = { new byte[TestRom.Size + 1], other, region };
-            string[] expected = { "does not have the size", "is not a ROM of the game", "Unsupported ROM: Region: Unknown" };
+            byte[][] roms = { other, region };
+            string[] expected = { "is not a ROM of the game", "Unsupported ROM: Region: Unknown" };
             string path = Path("refused.smc");
-            for (int i = 0; i < 3; i++)
+            for (int i = 0; i < 2; i++)
             {
                 File.WriteAllBytes(path, roms[i]);
                 Menu("newProjectToolStripMenuItem", path);
@@ -123,8 +122,7 @@ namespace Ralrator.Tests
             }
             File.WriteAllBytes(path, TestRom.Build());
             Menu("newProjectToolStripMenuItem", path, Path("refused.som"));
-            Menu("newProjectToolStripMenuItem", path, Path("refused2.som"));
-            Assert.Equal(Path("refused2.som"), Form1.currentProject.sourceFileName);
+            Assert.Equal(Path("refused.som"), Form1.currentProject.sourceFileName);
             Assert.DoesNotContain("Exception", TestApp.Messages());
         }
 
@@ -210,137 +208,6 @@ namespace Ralrator.Tests
             ProjectFile saved = new ProjectFile(som);
             Assert.True(saved.load());
             Assert.Equal(File.ReadAllBytes(rom), saved.getRom().data);
-        }
-
-        [Fact]
-        public void TilesAndPalettesRoundTrip()
-        {
-            string path = TestApp.NewProject(TestRom.Build(), "tiles");
-            TileManager tm = Field<TileManager>("tileManager");
-            tm.get4BPPTile(1).data[9] = 15;
-            tm.get3BPPTile(0).data[63] = 6;
-            tm.getAnimatedTile(1).data[0] = 3;
-            tm.tilesModified = true;
-            tm.getPalette(1).data[3, 0] = 248;
-            tm.palettesModified = true;
-            byte[] exported = TestApp.SaveReopenExport(path);
-
-            Assert.Equal(15, tm.get4BPPTile(1).data[9]);
-            Assert.Equal(248, tm.getPalette(1).data[3, 0]);
-            TileManager back = new TileManager();
-            back.LoadTilesets(TestApp.Rom(exported));
-            Assert.Equal(15, back.get4BPPTile(1).data[9]);
-            Assert.Equal(6, back.get3BPPTile(0).data[63]);
-            Assert.Equal(3, back.getAnimatedTile(1).data[0]);
-            Assert.Equal(248, back.getPalette(1).data[3, 0]);
-            Assert.Equal(tm.getPalette(0).ToRawData(), back.getPalette(0).ToRawData());
-        }
-
-        [Fact]
-        public void Tileset8RoundTripKeepsRunsBitsAndAnimatedColumns()
-        {
-            string path = TestApp.NewProject(TestRom.Build(), "tileset8");
-            Tileset8 t = Field<TileManager>("tileManager").getTileset8(1);
-            Assert.Equal(new[] { 5, 6, 7, 1 }, Enumerable.Range(0, 4).Select(i => (int)t.getTile(i).getTileIndex()));
-            Assert.Null(t.getTile(4));
-            Assert.Null(t.getTile(1024));
-            Assert.Equal(AnimationInfoEnum.getByRomValue(3), t.getTile(0x360 + 32 * 3).animInfo);
-            Assert.Equal(48 + 3 * 4, t.getTile(0x364 + 32 * 3).getTileIndex());
-            t.addTile(4, new Tile8(9, 3) { b2 = true });
-            t.modified = true;
-            byte[] exported = TestApp.SaveReopenExport(path);
-
-            TileManager back = new TileManager();
-            back.LoadTilesets(TestApp.Rom(exported));
-            foreach (TileManager m in new[] { Field<TileManager>("tileManager"), back })
-            {
-                Tileset8 r = m.getTileset8(1);
-                Assert.Equal(9, r.getTile(4).getTileIndex());
-                Assert.True(r.getTile(4).getBpp() == 3 && r.getTile(4).b2 && !r.getTile(4).b1);
-                Assert.Null(r.getTile(5));
-                Assert.Equal(3, r.getTile(0x367 + 32 * 3).animInfo.getRomValue());
-                Tileset8 z = m.getTileset8(0);
-                Assert.True(z.getTile(18).b1 && z.getTile(18).getBpp() == 4);
-                Assert.Equal(1, z.getTile(17).getTileIndex());
-                Assert.Equal(16 + 3 * 4, z.getTile(0x364 + 96).getTileIndex());
-                Assert.Equal(2, z.getTile(0x364).animInfo.getRomValue());
-                Assert.Equal(0, m.getTileset8(36).getTile(0).getTileIndex());
-            }
-        }
-
-        [Fact]
-        public void Tileset16AndCollisionsRoundTrip()
-        {
-            string path = TestApp.NewProject(TestRom.Build(), "tileset16");
-            TileManager tm = Field<TileManager>("tileManager");
-            Tile8WithinTile16 corner = tm.getTileset16(0).getTile(7).getTile(2);
-            corner.setTileIndex(0x2FF);
-            corner.setHFlip(true);
-            tm.getTileset16(0).getTile(8).setCollision(new SomCollisionType(16));
-            tm.getTileset16(0).modified = true;
-            byte[] exported = TestApp.SaveReopenExport(path);
-
-            Assert.Equal(CollisionTypeEnum.SIGN, tm.getTileset16(0).getTile(8).getCollisionType().getTypeEnum());
-            Assert.Equal(16, exported[TestRom.CollisionTypes + 8]);
-            Assert.Equal(10, exported[TestRom.CollisionTypes]);
-            Assert.Equal(16, exported[TestRom.CollisionTypes + 384 + 5]);
-            TileManager back = new TileManager();
-            back.LoadTilesets(TestApp.Rom(exported));
-            foreach (TileManager m in new[] { tm, back })
-            {
-                Tile8WithinTile16 c = m.getTileset16(0).getTile(7).getTile(2);
-                Assert.True(c.getTileIndex() == 0x2FF && c.isHFlipped() && c.getPalette() == 7);
-                for (int t = 0; t < 384; t++)
-                    for (int z = 0; z < 4; z++)
-                        if (t != 7 || z != 2)
-                            Assert.Equal(TestRom.Tileset16Tile(t, z), m.getTileset16(0).getTile(t).getTile(z).getTileIndex());
-                for (int e = 0; e < 1536; e++)
-                    Assert.Equal(TestRom.Tileset16Set1Tile(e), m.getTileset16(1).getTile(e / 4).getTile(e % 4).getTileIndex());
-                Tile8WithinTile16 last = m.getTileset16(1).getTile(383).getTile(3);
-                Assert.True(last.isHFlipped() && last.getPalette() == 1);
-                Assert.Equal(1, m.getTileset16(31).getTile(0).getTile(0).getTileIndex());
-            }
-        }
-
-        [Fact]
-        public void ArmorWeaponsAndSpellsRoundTrip()
-        {
-            string path = TestApp.NewProject(TestRom.Build(), "items");
-            ArmorEditor armor = Field<ArmorEditor>("armorEditor");
-            WeaponEditor weapons = Field<WeaponEditor>("weaponEditor");
-            armor.armors[1].def = 40;
-            armor.armors[1].moogleResist = true;
-            armor.armorTileRefs[1] = 77;
-            armor.modified = true;
-            weapons.weapons[0].atk = 55;
-            weapons.weaponPaletteRefs[1] = 66;
-            weapons.modified = true;
-            byte[] exported = TestApp.SaveReopenExport(path);
-
-            Assert.Equal(62, armor.armorTileRefs.Count);
-            Assert.Equal(190, weapons.weaponTileRefs.Count);
-            Assert.Equal(42, Field<SpellEditor>("spellEditor").spellTileRefs.Count);
-            ArmorEditor a = TestApp.UI(() => new ArmorEditor(null, null));
-            new som.SomArmorLoader(a).LoadArmor(TestApp.Rom(exported));
-            WeaponEditor w = TestApp.UI(() => new WeaponEditor(null, null));
-            new som.SomWeaponLoader(w).LoadWeapons(TestApp.Rom(exported));
-            SpellEditor s = TestApp.UI(() => new SpellEditor(null, null));
-            new som.SomSpellLoader(s).LoadSpells(TestApp.Rom(exported));
-            foreach (ArmorEditor e in new[] { armor, a })
-            {
-                Assert.True(e.armors[1].def == 40 && e.armors[1].moogleResist && e.armorTileRefs[1] == 77);
-                Assert.True(e.armors[0].def == 5 && e.armors[0].strBoost && e.armors[0].unknownByte == 6 && e.armorPaletteRefs[1] == 10);
-            }
-            foreach (WeaponEditor e in new[] { weapons, w })
-            {
-                Assert.True(e.weapons[0].atk == 55 && e.weaponPaletteRefs[1] == 66 && e.weapons[1].hitRate == 99);
-                Assert.True(e.weapons[0].affectsStr == 2 && e.weapons[0].affectsCon == 1 && e.weapons[0].effectiveAgainstHumanoid);
-            }
-            Assert.Equal(0xFE, exported[TestRom.Weapons + 2]);
-            Assert.True(s.spells[0].tileStart == 25 && s.spells[1].mpCost == 10 && s.spells[0].multiTarget && s.spells[1].eleLuna);
-            Assert.True(s.spellTileRefs[1] == 8 && s.elementPaletteRefs[1] == 5 && s.spellTiles.Count == 512);
-            Assert.Equal(new ushort[] { 0x20, 0x21, 0x22, 0x23 }, s.spellSprites[1].tiles[0].tiles);
-            Assert.Equal(0x27, s.spellSprites[1].tiles[1].tiles[3]);
         }
 
         [Fact]

@@ -10,7 +10,7 @@ using Xunit;
 namespace Ralrator.Tests
 {
     /// <summary>
-    /// [samples]: the Samples node's view, .wav and .s_s export and import, samples kept through
+    /// The Samples node's view, .wav and .s_s export and import, samples kept through
     /// the project and the exported ROM, BRR encoding, and playback through the FMOD stand-in.
     /// </summary>
     public class SampleTests : IDisposable

@@ -9,7 +9,7 @@ using Xunit;
 namespace Ralrator.Tests
 {
     /// <summary>
-    /// [sprites]: the Sprites node's view, a character drawn as composite maps draw objects, and
+    /// The Sprites node's view, a character drawn as composite maps draw objects, and
     /// changed parts in the exported ROM.
     /// </summary>
     public class SpriteTests : IDisposable

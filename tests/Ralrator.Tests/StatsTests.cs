@@ -8,7 +8,7 @@ using Xunit;
 namespace Ralrator.Tests
 {
     /// <summary>
-    /// [stats]: the character and enemy stats, armor, weapon and spell views; their edits through
+    /// The character and enemy stats, armor, weapon and spell views; their edits through
     /// Save project, reopen and Export.
     /// </summary>
     public class StatsTests : IDisposable
@@ -117,6 +117,11 @@ namespace Ralrator.Tests
                 Assert.Equal(Color.FromArgb(248, 128, 128), ((Bitmap)icon.Image).GetPixel(1, 1));
 
                 Assert.True(Select("spellsNode", spells));
+                Assert.True(spells.spells[0].tileStart == 25 && spells.spells[1].mpCost == 10 && spells.spells[0].multiTarget && spells.spells[1].eleLuna);
+                Assert.True(spells.spellTileRefs[1] == 8 && spells.elementPaletteRefs[1] == 5 && spells.spellTiles.Count == 512);
+                Assert.Equal(new ushort[] { 0x20, 0x21, 0x22, 0x23 }, spells.spellSprites[1].tiles[0].tiles);
+                Assert.Equal(0x27, spells.spellSprites[1].tiles[1].tiles[3]);
+                Assert.Equal(new[] { 62, 190, 42 }, new[] { armor.armorTileRefs.Count, weapons.weaponTileRefs.Count, spells.spellTileRefs.Count });
                 spells.ShowSpell(1);
                 Assert.Equal("1 Heal", Field<ListBox>(spells, "itemList").SelectedItem);
                 Num(spells, "mpCost").Value = 12;
@@ -139,9 +144,13 @@ namespace Ralrator.Tests
             WeaponEditor w = TestApp.UI(() => new WeaponEditor(null, null));
             new som.SomWeaponLoader(w).LoadWeapons(TestApp.Rom(rom));
             foreach (ArmorEditor e in new[] { armor, a })
+            {
                 Assert.Equal(new[] { 44, 1, 1 }, new int[] { e.armors[1].def, e.armorPaletteRefs[1], e.armorTileRefs[1] });
+                Assert.True(e.armors[0].def == 5 && e.armors[0].strBoost && e.armors[0].unknownByte == 6);
+            }
             foreach (WeaponEditor e in new[] { weapons, w })
-                Assert.True(e.weapons[1].causeStone && e.weapons[1].causeDeath);
+                Assert.True(e.weapons[1].causeStone && e.weapons[1].causeDeath && e.weapons[0].affectsStr == 2 && e.weapons[0].affectsCon == 1 && e.weapons[0].effectiveAgainstHumanoid);
+            Assert.Equal(0xFE, rom[TestRom.Weapons + 2]);
         }
     }
 }

@@ -5,7 +5,7 @@ using System.Linq;
 namespace Ralrator.Tests
 {
     /// <summary>
-    /// [loaders] parts of the test ROM: songs, sound effects, events, map pieces, doors, display
+    /// Parts of the test ROM: songs, sound effects, events, map pieces, doors, display
     /// settings and composite maps. Offsets are file offsets.
     /// </summary>
     public static partial class TestRom

@@ -1,7 +1,7 @@
 namespace Ralrator.Tests
 {
     /// <summary>
-    /// [misc] title screen and tree graphic, at the offsets of offsets1_0.properties: tiles 1 (all
+    /// Title screen and tree graphic, at the offsets of offsets1_0.properties: tiles 1 (all
     /// colour 1) and 2 (left half colour 2, right half colour 3), a map whose first two entries are
     /// tile 1 and tile 2 in palette 1 flipped in x, two palettes, and a tree of tile 1.
     /// </summary>

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 namespace Ralrator.Tests
 {
     /// <summary>
-    /// [project] parts of the test ROM: tiles, palettes, tilesets 8 and 16, animated columns,
+    /// Parts of the test ROM: tiles, palettes, tilesets 8 and 16, animated columns,
     /// collisions, armor, weapons, spells and the start door. Offsets are file offsets.
     /// </summary>
     public static partial class TestRom

@@ -1,7 +1,7 @@
 namespace Ralrator.Tests
 {
     /// <summary>
-    /// [samples]: sample 0 is two blocks of a wave (the second at half height) looping from the
+    /// Sample 0 is two blocks of a wave (the second at half height) looping from the
     /// second, at 32000 Hz; sample 1 is two spikes of 4096 that filter 3 lets die away, without a
     /// loop, at 16000 Hz; the others share a one-block looping square at 8000 Hz.
     /// </summary>

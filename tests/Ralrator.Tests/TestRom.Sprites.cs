@@ -1,7 +1,7 @@
 namespace Ralrator.Tests
 {
     /// <summary>
-    /// [sprites]: characters 0 and 1 with two frames each, the other characters without frames.
+    /// Characters 0 and 1 with two frames each, the other characters without frames.
     /// Tile t of the sprite tiles is all colour t + 1; character 0's palette is a red ramp,
     /// character 1's a green one.
     /// </summary>

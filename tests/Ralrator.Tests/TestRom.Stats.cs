@@ -4,7 +4,7 @@ using System.Linq;
 namespace Ralrator.Tests
 {
     /// <summary>
-    /// [stats] parts of the test ROM: character stats by level, two enemies, and the names of two
+    /// Parts of the test ROM: character stats by level, two enemies, and the names of two
     /// spells, armors, weapons and enemies in the event text.
     /// </summary>
     public static partial class TestRom

@@ -42,13 +42,12 @@ namespace Ralrator.Tests
             return rom;
         }
 
-        // [project]: 8x8 tiles, tilesets 8 and 16, palettes, animated tiles, collisions.
+        // 8x8 tiles, tilesets 8 and 16, palettes, animated tiles, collisions.
         static partial void AddTiles(byte[] rom);
-        // [project]: armor, weapons, spells.
+        // Armor, weapons, spells.
         static partial void AddItems(byte[] rom);
-        // [project]: MiscSettings' values.
+        // MiscSettings' values.
         static partial void AddMisc(byte[] rom);
-        // [loaders]
         static partial void AddSongs(byte[] rom);
         static partial void AddSoundEffects(byte[] rom);
         static partial void AddEvents(byte[] rom);
@@ -56,17 +55,15 @@ namespace Ralrator.Tests
         static partial void AddDoors(byte[] rom);
         static partial void AddDisplaySettings(byte[] rom);
         static partial void AddFullMaps(byte[] rom);
-        // [samples]
         static partial void AddSamples(byte[] rom);
-        // [worldmap]
         static partial void AddWorldMap(byte[] rom);
-        // [font]: glyphs and ring menu icons.
+        // Glyphs and ring menu icons.
         static partial void AddFont(byte[] rom);
-        // [sprites]: two characters with two frames each.
+        // Two characters with two frames each.
         static partial void AddSprites(byte[] rom);
-        // [stats]: character and enemy stats.
+        // Character and enemy stats.
         static partial void AddStats(byte[] rom);
-        // [misc]: title screen and tree graphic.
+        // Title screen and tree graphic.
         static partial void AddTitle(byte[] rom);
 
         public static void PutUInt16(byte[] rom, int offset, int value)

@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.IO;
+using System.Linq;
 using System.Windows.Forms;
 using Ralrator.tile;
 using Xunit;
@@ -308,7 +309,7 @@ namespace Ralrator.Tests
                 Assert.Equal(1, tm.getTileset8(1).tileset8Index);
 
                 // A cut file changes nothing.
-                t16.ReadFromFile(new BinaryReader(new MemoryStream(set16, 0, 100)));
+                Assert.ThrowsAny<Exception>(() => t16.ReadFromFile(new BinaryReader(new MemoryStream(set16, 0, 100))));
                 Assert.Equal(TestRom.Tileset16Set1Tile(0), tm.getTileset16(1).getTile(0).getTile(0).getTileIndex());
             });
         }
@@ -317,6 +318,8 @@ namespace Ralrator.Tests
         public void EditsInTheFourNodesSurviveSaveAndReopenAndReachTheExportedRom()
         {
             string path = TestApp.NewProject(TestRom.Build(), "tilesave");
+            TileManager tm = F<TileManager>("tileManager");
+            byte[][] kept = { tm.get3BPPTile(0).data, tm.getAnimatedTile(1).data, tm.getPalette(0).ToRawData() };
             TestApp.UI(() =>
             {
                 RawTileEditor raw = F<RawTileEditor>("rawtile");
@@ -341,23 +344,42 @@ namespace Ralrator.Tests
             });
             TestApp.UI(() => TestApp.Form.SaveProject());
             TestApp.OpenProject(path);
-            CheckEdits();
+            CheckEdits(kept);
 
             byte[] rom = TestApp.ExportRom();
             rom[66011] = 0; // export marks the ROM version 15, which has no offsets file
             TestApp.NewProject(rom, "tileexported");
-            CheckEdits();
+            CheckEdits(kept);
         }
 
-        private static void CheckEdits()
+        /// <summary>The edits, and what the encoders must keep: runs, bits, animated columns, page lines.</summary>
+        private static void CheckEdits(byte[][] kept)
         {
             TestApp.UI(() =>
             {
                 TileManager tm = F<TileManager>("tileManager");
                 Assert.Equal(12, tm.get4BPPTile(1).data[17]);
                 Assert.Equal(248, tm.getPalette(1).data[2, 0]);
-                Assert.Equal(9, tm.getTileset8(1).getTile(1).tileIndex);
+                Assert.Equal(kept, new[] { tm.get3BPPTile(0).data, tm.getAnimatedTile(1).data, tm.getPalette(0).ToRawData() });
+
+                Tileset8 t8 = tm.getTileset8(1), z = tm.getTileset8(0);
+                Assert.Equal(new[] { 5, 9, 7, 1 }, Enumerable.Range(0, 4).Select(i => (int)t8.getTile(i).getTileIndex()));
+                Assert.Null(t8.getTile(4));
+                Assert.Equal(3, t8.getTile(0x367 + 32 * 3).animInfo.getRomValue());
+                Assert.True(z.getTile(18).b1 && z.getTile(18).getBpp() == 4 && z.getTile(17).getTileIndex() == 1);
+                Assert.Equal(16 + 3 * 4, z.getTile(0x364 + 96).getTileIndex());
+                Assert.Equal(2, z.getTile(0x364).animInfo.getRomValue());
+                Assert.Equal(0, tm.getTileset8(36).getTile(0).getTileIndex());
+
                 Assert.Equal(6, tm.getTileset16(0).getTile(4).getTile(2).getPalette());
+                for (int t = 0; t < 384; t++)
+                    for (int c = 0; c < 4; c++)
+                        Assert.Equal(TestRom.Tileset16Tile(t, c), tm.getTileset16(0).getTile(t).getTile(c).getTileIndex());
+                for (int e = 0; e < 1536; e++)
+                    Assert.Equal(TestRom.Tileset16Set1Tile(e), tm.getTileset16(1).getTile(e / 4).getTile(e % 4).getTileIndex());
+                Tile8WithinTile16 last = tm.getTileset16(1).getTile(383).getTile(3);
+                Assert.True(last.isHFlipped() && last.getPalette() == 1);
+                Assert.Equal(1, tm.getTileset16(31).getTile(0).getTile(0).getTileIndex());
             });
         }
 
