@@ -97,13 +97,16 @@ namespace Ralrator
 						{
 							b.SetPixel(x, y, toUse);
 						}else{
-							gf.FillRectangle(new SolidBrush(toUse),x*m,y*m,m,m);
+							using (SolidBrush brush = new SolidBrush(toUse))
+								gf.FillRectangle(brush,x*m,y*m,m,m);
 						}
 					}
 
 				}
 			}
 			g.DrawImage(b,xpos*m,ypos*m);
+			gf.Dispose();
+			b.Dispose();
 		}
 
 		public void Draw(int xpos, int ypos, int m, Graphics g, SNESPalette p,int noDrawIndex,bool highlight)
@@ -140,12 +143,15 @@ namespace Ralrator
 
 						Color toUse = Color.FromArgb((byte)r, (byte)gg, (byte)bb);
 						
-						gf.FillRectangle(new SolidBrush(toUse),x*m,y*m,m,m);
+						using (SolidBrush brush = new SolidBrush(toUse))
+							gf.FillRectangle(brush,x*m,y*m,m,m);
 					}
 
 				}
 			}
 			g.DrawImage(b,xpos*m,ypos*m);
+			gf.Dispose();
+			b.Dispose();
 		}
 
 		/// <summary>
@@ -231,12 +237,15 @@ namespace Ralrator
 							setY = m*7 - y*m;
 						}
 						
-						gf.FillRectangle(new SolidBrush(toUse),setX,setY,m,m);
+						using (SolidBrush brush = new SolidBrush(toUse))
+							gf.FillRectangle(brush,setX,setY,m,m);
 					}
 					
 				}
 			}
 			g.DrawImage(b,xpos*m,ypos*m);
+			gf.Dispose();
+			b.Dispose();
 
 		}
 		
@@ -274,12 +283,15 @@ namespace Ralrator
 						
 						Color toUse = Color.FromArgb((byte)r, (byte)gg, (byte)bb);
 
-						gf.FillRectangle(new SolidBrush(toUse),m*7-x*m,y*m,m,m);
+						using (SolidBrush brush = new SolidBrush(toUse))
+							gf.FillRectangle(brush,m*7-x*m,y*m,m,m);
 					}
 					
 				}
 			}
 			g.DrawImage(b,xpos*m,ypos*m);
+			gf.Dispose();
+			b.Dispose();
 		}
 
 		public static SNESTile[] LoadTileRow4bpp(int offset)

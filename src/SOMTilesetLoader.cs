@@ -686,8 +686,8 @@ namespace Ralrator
                     DecodeBSNew(compressed, uncompressedData);
 
                     int osomadeLength = byteNum;
-                    if (bitNum == 0)
-                        osomadeLength--;
+                    if (bitNum != 0)
+                        osomadeLength++;
                     t16.originalData = new byte[osomadeLength];
                     for (int x = 0; x < osomadeLength; x++)
                     {

@@ -163,10 +163,16 @@ namespace Ralrator.tile
 			int scr_x = e.X / 16;
 			int scr_y = e.Y / 16;
 			this.selected_raw_index = scr_y * 16 + scr_x + this.raw_vscroll;
-			// This runs before the clamp below, but `RefreshTile` ignores an index at or past the
-			// set's end, so the editor keeps its previous tile.
-			this.RefreshTile();
-			if (this.draw_16color)
+			// A click past the set's end selects its last tile, which the editor then shows and
+			// the Ok button writes.
+			if (this.draw_animated)
+			{
+				if (this.selected_raw_index > this.tileManager.numAnimatedTiles() - 1)
+				{
+					this.selected_raw_index = this.tileManager.numAnimatedTiles() - 1;
+				}
+			}
+			else if (this.draw_16color)
 			{
 				if (this.selected_raw_index > this.tileManager.num4BPPTiles() - 1)
 				{
@@ -177,6 +183,7 @@ namespace Ralrator.tile
 			{
 				this.selected_raw_index = this.tileManager.num3BPPTiles() - 1;
 			}
+			this.RefreshTile();
 			this.DrawRawTiles();
 		}
 
@@ -344,8 +351,9 @@ namespace Ralrator.tile
 				Graphics g2 = Graphics.FromImage(this.b2);
 				// A black outer box with a white inner box stays visible over both light and dark
 				// tiles.
-				g2.DrawRectangle(new Pen(Color.Black), new Rectangle(sel_box_x, sel_box_y, 16, 16));
-				g2.DrawRectangle(new Pen(Color.White), new Rectangle(sel_box_x + 1, sel_box_y + 1, 14, 14));
+				g2.DrawRectangle(Pens.Black, new Rectangle(sel_box_x, sel_box_y, 16, 16));
+				g2.DrawRectangle(Pens.White, new Rectangle(sel_box_x + 1, sel_box_y + 1, 14, 14));
+				g2.Dispose();
 			}
 			this.pictureBox3.Image = this.b2;
 			this.pictureBox3.Refresh();
@@ -397,7 +405,7 @@ namespace Ralrator.tile
 		{
 			this.raw_vscroll = 0;
 			this.somEditVScroll1.setValue(0);
-			this.somEditVScroll1.setTotalHeight(this.tileManager.num3BPPTiles() + 16);
+			this.somEditVScroll1.setTotalHeight(this.tileManager.numAnimatedTiles() + 16);
 			this.draw_animated = this.radioButton3.Checked;
 			this.checkBox1.Visible = (!this.draw_16color && !this.draw_animated);
 			this.UpdatePalette();

@@ -139,6 +139,19 @@ namespace Ralrator.Tests
 
                 G<SomEditVScroll>(raw, "somEditVScroll1").StepDown();
                 Assert.Equal(16, G<int>(raw, "raw_vscroll"));
+
+                // The animated set's bar ends at its own last row; a click past its last tile
+                // selects that tile and shows it, so Ok writes it back unchanged.
+                raw.ShowRawAnimatedTile(0, 0, 0);
+                G<SomEditVScroll>(raw, "somEditVScroll1").StepDown(5000);
+                int h = G<PictureBox>(raw, "pictureBox3").Height;
+                Assert.Equal((tm.numAnimatedTiles() + 16 - h) / 16 * 16, G<int>(raw, "raw_vscroll"));
+                TestApp.Call(raw, "pictureBox3_MouseUp", null, At(250, h - 4));
+                byte[] last = (byte[])tm.getAnimatedTile(tm.numAnimatedTiles() - 1).data.Clone();
+                Assert.NotEqual(tm.getAnimatedTile(0).data, last);
+                Assert.Equal(last, single.getTile().data);
+                G<Button>(raw, "button1").PerformClick();
+                Assert.Equal(last, tm.getAnimatedTile(tm.numAnimatedTiles() - 1).data);
             });
         }
 
