@@ -263,7 +263,7 @@ namespace Ralrator
 
 		private void Form1_KeyDown(object sender, KeyEventArgs e)
 		{
-			if((e.KeyCode == Keys.Z)&&(e.Control))
+			if((e.KeyCode == Keys.Z)&&(e.Control)&&(categoriesTree.SelectedNode != null))
 			{
 				String strippedName = categoriesTree.SelectedNode.Name.Trim().ToLower();
 
@@ -618,6 +618,7 @@ namespace Ralrator
 				BinaryReader br = new BinaryReader(strm);
 				char[] data = new char[br.BaseStream.Length];
 				br.Read(data, 0, (int)br.BaseStream.Length);
+				br.Close();
 				String s = new String(data);
 
 				int i = s.IndexOf("%%");
@@ -641,6 +642,7 @@ namespace Ralrator
 						else
 						{
 							String base64 = ImageToBase64(img);
+							img.Close();
 							s = s.Replace(fullStr, "<img src=\"data:image/png;base64," + base64 + "\">");
 						}
 					}

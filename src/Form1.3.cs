@@ -151,7 +151,7 @@ namespace Ralrator
                     FileStream fsb;
                     try
                     {
-                        fsb = new FileStream(romname, FileMode.Open);
+                        fsb = new FileStream(romname, FileMode.Open, FileAccess.Read);
                     }
                     catch (Exception)
                     {
@@ -304,7 +304,7 @@ namespace Ralrator
             if (openresult == DialogResult.OK)
             {
                 string openpath = opendialog.FileName;
-                FileStream fs = new FileStream(openpath, FileMode.Open);
+                FileStream fs = new FileStream(openpath, FileMode.Open, FileAccess.Read);
                 if (fs.CanRead)
                 {
                     BinaryReader br = new BinaryReader(fs);
@@ -392,7 +392,7 @@ namespace Ralrator
             if (openresult == DialogResult.OK)
             {
                 string openpath = opendialog.FileName;
-                FileStream fs = new FileStream(openpath, FileMode.Open);
+                FileStream fs = new FileStream(openpath, FileMode.Open, FileAccess.Read);
                 if (fs.CanRead)
                 {
                     BinaryReader br = new BinaryReader(fs);
@@ -436,7 +436,7 @@ namespace Ralrator
             if (openresult == DialogResult.OK)
             {
                 string openpath = opendialog.FileName;
-                FileStream fs = new FileStream(openpath, FileMode.Open);
+                FileStream fs = new FileStream(openpath, FileMode.Open, FileAccess.Read);
                 if (fs.CanRead)
                 {
                     BinaryReader br = new BinaryReader(fs);
@@ -955,7 +955,7 @@ namespace Ralrator
             if (openresult == DialogResult.OK)
             {
                 string openpath = opendialog.FileName;
-                FileStream fs = new FileStream(openpath, FileMode.Open);
+                FileStream fs = new FileStream(openpath, FileMode.Open, FileAccess.Read);
                 if (fs.CanRead)
                 {
                     BinaryReader br = new BinaryReader(fs);

@@ -378,7 +378,7 @@ namespace Ralrator
                     FileStream filestream;
                     try
                     {
-                        filestream = new FileStream(romname, FileMode.Open);
+                        filestream = new FileStream(romname, FileMode.Open, FileAccess.Read);
                     }
                     catch (Exception)
                     {
@@ -419,7 +419,14 @@ namespace Ralrator
                             return;
                         }
                     }
-                    filestream = new FileStream(romname, FileMode.Open);
+                    else
+                    {
+                        filestream.Close();
+                        StatusMessage(TRANSLATION.getMessage("statusMessage.error.notSom", new string[] { romname }));
+                        return;
+                    }
+                    filestream = new FileStream(romname, FileMode.Open, FileAccess.Read);
+                    filestream.Close();
                 }
                 else
                 {
@@ -754,7 +761,7 @@ namespace Ralrator
             if (res == DialogResult.OK)
             {
                 String name = loadDlg.FileName;
-                FileStream fstream = new FileStream(name, FileMode.Open);
+                FileStream fstream = new FileStream(name, FileMode.Open, FileAccess.Read);
                 if (fstream.CanRead)
                 {
                     BinaryReader reader = new BinaryReader(fstream);
@@ -800,7 +807,7 @@ namespace Ralrator
             if (res == DialogResult.OK)
             {
                 String name = loadDlg.FileName;
-                FileStream fstream = new FileStream(name, FileMode.Open);
+                FileStream fstream = new FileStream(name, FileMode.Open, FileAccess.Read);
                 if (fstream.CanRead)
                 {
                     BinaryReader reader = new BinaryReader(fstream);
@@ -851,7 +858,7 @@ namespace Ralrator
             if (res == DialogResult.OK)
             {
                 String name = loadDlg.FileName;
-                FileStream fstream = new FileStream(name, FileMode.Open);
+                FileStream fstream = new FileStream(name, FileMode.Open, FileAccess.Read);
                 if (fstream.CanRead)
                 {
                     BinaryReader reader = new BinaryReader(fstream);
@@ -897,7 +904,7 @@ namespace Ralrator
             if (res == DialogResult.OK)
             {
                 String name = loadDlg.FileName;
-                FileStream fstream = new FileStream(name, FileMode.Open);
+                FileStream fstream = new FileStream(name, FileMode.Open, FileAccess.Read);
                 if (fstream.CanRead)
                 {
                     BinaryReader reader = new BinaryReader(fstream);
@@ -943,7 +950,7 @@ namespace Ralrator
             if (res == DialogResult.OK)
             {
                 String name = loadDlg.FileName;
-                FileStream fstream = new FileStream(name, FileMode.Open);
+                FileStream fstream = new FileStream(name, FileMode.Open, FileAccess.Read);
                 if (fstream.CanRead)
                 {
                     BinaryReader reader = new BinaryReader(fstream);

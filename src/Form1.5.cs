@@ -18,7 +18,7 @@ namespace Ralrator
             if (result == DialogResult.OK)
             {
                 string fileToOpen = ofd.FileName;
-                FileStream fileWriter = new FileStream(fileToOpen, FileMode.Open);
+                FileStream fileWriter = new FileStream(fileToOpen, FileMode.Open, FileAccess.Read);
                 if (fileWriter.CanRead)
                 {
                     BinaryReader readStream = new BinaryReader(fileWriter);
@@ -60,7 +60,7 @@ namespace Ralrator
             if (result == DialogResult.OK)
             {
                 string fileToOpen = ofd.FileName;
-                FileStream fileWriter = new FileStream(fileToOpen, FileMode.Open);
+                FileStream fileWriter = new FileStream(fileToOpen, FileMode.Open, FileAccess.Read);
                 if (fileWriter.CanRead)
                 {
                     BinaryReader readStream = new BinaryReader(fileWriter);
@@ -104,7 +104,7 @@ namespace Ralrator
             if (result == DialogResult.OK)
             {
                 string fileToOpen = ofd.FileName;
-                FileStream fileWriter = new FileStream(fileToOpen, FileMode.Open);
+                FileStream fileWriter = new FileStream(fileToOpen, FileMode.Open, FileAccess.Read);
                 if (fileWriter.CanRead)
                 {
                     BinaryReader readStream = new BinaryReader(fileWriter);
@@ -222,8 +222,9 @@ namespace Ralrator
                 }
             } catch (Exception e)
             {
-                //Too lazy, just displaying the error in the log.
+                //Displaying the error in the log, and passing it on so that no partial ROM is written.
                 LoggingServer.log("" + e);
+                throw;
             }
 			}
 			else
@@ -312,7 +313,7 @@ namespace Ralrator
             if (result == DialogResult.OK)
             {
                 string fileToOpen = ofd.FileName;
-                FileStream fileWriter = new FileStream(fileToOpen, FileMode.Open);
+                FileStream fileWriter = new FileStream(fileToOpen, FileMode.Open, FileAccess.Read);
                 if (fileWriter.CanRead)
                 {
                     BinaryReader readStream = new BinaryReader(fileWriter);

@@ -21,7 +21,7 @@ namespace Ralrator
             if (result == DialogResult.OK)
             {
                 string fileName = dialog.FileName;
-                FileStream stream = new FileStream(fileName, FileMode.Open);
+                FileStream stream = new FileStream(fileName, FileMode.Open, FileAccess.Read);
                 if (stream.CanRead)
                 {
                     BinaryReader reader = new BinaryReader(stream);

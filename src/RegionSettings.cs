@@ -77,7 +77,7 @@ namespace Ralrator
             public static RegionEnum INDONESIA = new RegionEnum(12, "Indonesia");
             public static RegionEnum KOREA = new RegionEnum(13, "Korea");
 
-            public static RegionEnum[] values = new RegionEnum[]{UNKNOWN,JAPAN, USA, AUS_EURO, SWEDEN, FINLAND, DENMARK, FRANCE, HOLLAND, SPAIN, GERM_AUS_SWIT, ITALY, INDONESIA, KOREA };
+            public static RegionEnum[] values = new RegionEnum[]{UNKNOWN,JAPAN, USA, AUS_EURO, SWEDEN, FINLAND, DENMARK, FRANCE, HOLLAND, SPAIN, GERM_AUS_SWIT, ITALY, CHINA, INDONESIA, KOREA };
             /// <summary>
             /// Searches values in order by ROM byte; a byte that matches no entry yields UNKNOWN.
             /// </summary>

@@ -14,7 +14,7 @@ namespace Ralrator.ProjectFiles {
         public bool load() {
             bool validRom = true;
             if(File.Exists(sourceFileName)) {
-                FileStream fs = new FileStream(sourceFileName, FileMode.Open);
+                FileStream fs = new FileStream(sourceFileName, FileMode.Open, FileAccess.Read);
                 BinaryReader d = new BinaryReader(fs);
                 int num = d.ReadInt32();
                 LoggingServer.logDebug("Num files = " + num, "project");

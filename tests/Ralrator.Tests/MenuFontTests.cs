@@ -75,6 +75,11 @@ namespace Ralrator.Tests
             MenuFontEditor.font.setData(1, 3, 1, 0);
             TestApp.UI(() => { using (BinaryReader r = new BinaryReader(File.OpenRead(path))) ed.ReadFromFileNew(r); });
             Assert.Equal(1, Ink(1, 3, 1));
+            // From the menu, while another program reads the file.
+            MenuFontEditor.font.setData(1, 3, 1, 0);
+            using (File.Open(path, FileMode.Open, FileAccess.Read, FileShare.Read))
+                ProjectTests.Menu("sOMEditPropertiesFileToolStripMenuItem", path);
+            Assert.Equal(1, Ink(1, 3, 1));
 
             Somfont f = new Somfont();
             f.setData(5, 2, 2, 1);

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
 using Ralrator.ProjectFiles;
+using Ralrator.menufont;
 using Ralrator.tile;
 using Xunit;
 
@@ -48,7 +49,7 @@ namespace Ralrator.Tests
         /// Clicks a menu item and answers the dialogs it opens, in turn, as a user does: a file
         /// dialog gets the path typed as its file name, a message box the button of that text.
         /// </summary>
-        private static void Menu(string item, params string[] answers)
+        internal static void Menu(string item, params string[] answers)
         {
             IAsyncResult done = Form.BeginInvoke(new Action(() => TestApp.Get<ToolStripMenuItem>(Form, item).PerformClick()));
             List<Form> answered = new List<Form>();
@@ -110,19 +111,25 @@ namespace Ralrator.Tests
             other[512] = 0;
             byte[] region = TestRom.Build();
             region[66009] = 0x30;
-            byte[][] roms = { other, region };
-            string[] expected = { "is not a ROM of the game", "Unsupported ROM: Region: Unknown" };
+            byte[][] roms = { other, region, new byte[TestRom.Size + 1] };
+            string[] expected = { "is not a ROM of the game", "Unsupported ROM: Region: Unknown", "is not a ROM of the game" };
             string path = Path("refused.smc");
-            for (int i = 0; i < 2; i++)
+            for (int i = 0; i < 3; i++)
             {
+                TestApp.UI(() => Field<TextBox>("textBox1").Clear());
                 File.WriteAllBytes(path, roms[i]);
                 Menu("newProjectToolStripMenuItem", path);
                 Assert.Contains(expected[i], WaitForMessage(expected[i]));
                 Assert.Null(Form1.currentProject);
             }
             File.WriteAllBytes(path, TestRom.Build());
-            Menu("newProjectToolStripMenuItem", path, Path("refused.som"));
+            // Another program reading the ROM does not keep it from being read.
+            using (File.Open(path, FileMode.Open, FileAccess.Read, FileShare.Read))
+                Menu("newProjectToolStripMenuItem", path, Path("refused.som"));
             Assert.Equal(Path("refused.som"), Form1.currentProject.sourceFileName);
+            Menu("newProjectToolStripMenuItem", path, Path("refused2.som"));
+            Assert.Equal(Path("refused2.som"), Form1.currentProject.sourceFileName);
+            File.Open(path, FileMode.Open, FileAccess.ReadWrite, FileShare.None).Close();
             Assert.DoesNotContain("Exception", TestApp.Messages());
         }
 
@@ -169,6 +176,22 @@ namespace Ralrator.Tests
             Assert.Equal(0x0D, exported[0x101D7]);
             Assert.Equal(exported.Skip(0x8200).Take(0x8000), exported.Skip(0x408200).Take(0x8000));
             Assert.Equal(rom.Take(0x8200), exported.Take(0x8200));
+
+            // A save step that fails writes no ROM and reports no success.
+            Somfont font = MenuFontEditor.font;
+            TestApp.UI(() => { MenuFontEditor.font = null; Field<MenuFontEditor>("menufont").modified = true; });
+            try
+            {
+                Menu("exportToROMToolStripMenuItem", Path("export-failed.smc"));
+            }
+            finally
+            {
+                TestApp.UI(() => { MenuFontEditor.font = font; Field<MenuFontEditor>("menufont").modified = false; });
+            }
+            Assert.False(File.Exists(Path("export-failed.smc")));
+            Assert.Contains("Could not write to file", WaitForMessage("Could not write to file"));
+            Assert.DoesNotContain("export-failed.smc successfully", TestApp.Messages());
+            TestApp.UI(() => Field<TextBox>("textBox1").Clear());
 
             byte[] headerless = rom.Skip(512).Take(0x200000).ToArray();
             TestApp.UI(() => Form1.currentRom = new RomContainedFile("rom.smc", headerless));
