@@ -23,7 +23,7 @@ namespace Ralrator
         {
 
             Type type = typeof(T);
-            MethodInfo method = type.GetMethod("DeSerialize", BindingFlags.Static);
+            MethodInfo method = type.GetMethod("DeSerialize", BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);
             return (T) method.Invoke(null, new object[] { data});
         }
     }

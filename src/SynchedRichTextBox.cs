@@ -107,18 +107,22 @@ namespace Ralrator
         private void syncOthers()
         {
             ScrollInfo lInfo = new ScrollInfo();
+            lInfo.cbSize = (uint)Marshal.SizeOf(typeof(ScrollInfo));
+            lInfo.fMask = (uint)ScrollBarInfo.Pos;
 
             int result = GetScrollInfo(this.Handle, (int)ScrollBarType.SbVert, ref lInfo);
 
-            result = result << 16;
+            result = lInfo.nPos << 16;
 
             foreach (SynchedRichTextBox s in synchs)
             {
                 ScrollInfo lInfo0 = new ScrollInfo();
+                lInfo0.cbSize = (uint)Marshal.SizeOf(typeof(ScrollInfo));
+                lInfo0.fMask = (uint)ScrollBarInfo.Pos;
 
-                int result0 = GetScrollInfo(this.Handle, (int)ScrollBarType.SbVert, ref lInfo0);
+                int result0 = GetScrollInfo(s.Handle, (int)ScrollBarType.SbVert, ref lInfo0);
 
-                result0 = result0 << 16;
+                result0 = lInfo0.nPos << 16;
                 if (result != result0)
                 {
                     uint scrollcommand = (uint)((int)ScrollBarCommands.ThumbPosition | result);

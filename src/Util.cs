@@ -252,7 +252,8 @@ namespace Ralrator
 
         //WPF supports DispatcherPriority queued method invokers that the Windows Forms implementation 
         //lacks, at least the brute force methods I know of.  Introducing a new delegate type to pass
-        //additional DispatcherPriority information.
+        //additional DispatcherPriority information.  The call is queued on the form's own thread, in turn, as
+        //a background thread's dispatcher is never run.
         private delegate void MethodInvoker(Control formInstance, System.Windows.Threading.DispatcherPriority priority, string attributeName, object[] prm);
         private delegate void MethodInvokerSimple(Control formInstance, string attributeName, object[] prm);
         public static void CallFormMethod(Control formInstance, System.Windows.Threading.DispatcherPriority priority, string methodName, object[] prm)
@@ -260,7 +261,7 @@ namespace Ralrator
                 if (formInstance.InvokeRequired)
                 {
                     //without this the Invoke function will just run forever.  How to prevent: http://msdn.microsoft.com/en-us/library/windows/forms/ms171728.aspx
-                    System.Windows.Threading.Dispatcher.CurrentDispatcher.BeginInvoke(new MethodInvoker(CallFormMethod), priority, new object[] { formInstance, priority, methodName, prm });
+                    formInstance.BeginInvoke(new MethodInvoker(CallFormMethod), new object[] { formInstance, priority, methodName, prm });
                     return;
                 }
                 Type t = formInstance.GetType();
@@ -781,15 +782,15 @@ namespace Ralrator
                         int xPos = (p.X + x);
                         int yPos = (p.Y + y);
                         Color temp = image.GetPixel(xPos, yPos);
-                        buffer[x * 3] = (byte)(c.R + temp.R >> 1);
+                        buffer[x * 3] = (byte)(c.B + temp.B >> 1);
                         buffer[x * 3 + 1] = (byte)(c.G + temp.G >> 1);
-                        buffer[x * 3 + 2] = (byte)(c.B + temp.B >> 1);
+                        buffer[x * 3 + 2] = (byte)(c.R + temp.R >> 1);
                     }
                     else
                     {
-                        buffer[x * 3] = c.R;
+                        buffer[x * 3] = c.B;
                         buffer[x * 3 + 1] = c.G;
-                        buffer[x * 3 + 2] = c.B;
+                        buffer[x * 3 + 2] = c.R;
                     }
                 }
 
@@ -863,15 +864,15 @@ namespace Ralrator
                         int xPos = (p.X + x);
                         int yPos = (p.Y + y);
                         Color temp = image.GetPixel(xPos, yPos);
-                        buffer[x * 3] = (byte)(c.R + temp.R >> 1);
+                        buffer[x * 3] = (byte)(c.B + temp.B >> 1);
                         buffer[x * 3 + 1] = (byte)(c.G + temp.G >> 1);
-                        buffer[x * 3 + 2] = (byte)(c.B + temp.B >> 1);
+                        buffer[x * 3 + 2] = (byte)(c.R + temp.R >> 1);
                     }
                     else
                     {
-                        buffer[x * 3] = c.R;
+                        buffer[x * 3] = c.B;
                         buffer[x * 3 + 1] = c.G;
-                        buffer[x * 3 + 2] = c.B;
+                        buffer[x * 3 + 2] = c.R;
                     }
 
                 }
@@ -898,15 +899,15 @@ namespace Ralrator
                         int xPos = (p.X);
                         int yPos = (p.Y + y);
                         Color temp = image.GetPixel(xPos, yPos);
-                        buffer[0] = (byte)(c.R + temp.R >> 1);
+                        buffer[0] = (byte)(c.B + temp.B >> 1);
                         buffer[1] = (byte)(c.G + temp.G >> 1);
-                        buffer[2] = (byte)(c.B + temp.B >> 1);
+                        buffer[2] = (byte)(c.R + temp.R >> 1);
                     }
                     else
                     {
-                        buffer[0] = c.R;
+                        buffer[0] = c.B;
                         buffer[1] = c.G;
-                        buffer[2] = c.B;
+                        buffer[2] = c.R;
                     }
 
                 }
@@ -927,15 +928,15 @@ namespace Ralrator
                         int xPos = (p.X + lengthX - 1);
                         int yPos = (p.Y + y);
                         Color temp = image.GetPixel(xPos, yPos);
-                        buffer[0] = (byte)(c.R + temp.R >> 1);
+                        buffer[0] = (byte)(c.B + temp.B >> 1);
                         buffer[1] = (byte)(c.G + temp.G >> 1);
-                        buffer[2] = (byte)(c.B + temp.B >> 1);
+                        buffer[2] = (byte)(c.R + temp.R >> 1);
                     }
                     else
                     {
-                        buffer[0] = c.R;
+                        buffer[0] = c.B;
                         buffer[1] = c.G;
-                        buffer[2] = c.B;
+                        buffer[2] = c.R;
                     }
 
                 }
@@ -979,15 +980,15 @@ namespace Ralrator
                     int pos = yPos * 3 * sourceWidth + xPos * 3;
                     if (transparent)
                     {
-                        imageBuffer[pos] = (byte)(c.R + imageBuffer[pos] >> 1);
+                        imageBuffer[pos] = (byte)(c.B + imageBuffer[pos] >> 1);
                         imageBuffer[pos + 1] = (byte)(c.G + imageBuffer[pos + 1] >> 1);
-                        imageBuffer[pos + 2] = (byte)(c.B + imageBuffer[pos + 2] >> 1);
+                        imageBuffer[pos + 2] = (byte)(c.R + imageBuffer[pos + 2] >> 1);
                     }
                     else
                     {
-                        imageBuffer[pos] = c.R;
+                        imageBuffer[pos] = c.B;
                         imageBuffer[pos + 1] = c.G;
-                        imageBuffer[pos + 2] = c.B;
+                        imageBuffer[pos + 2] = c.R;
                     }
                 }
             }
@@ -998,29 +999,29 @@ namespace Ralrator
                 int pos = yPos * 3 * sourceWidth + xPos * 3;
                 if (transparent)
                 {
-                    imageBuffer[pos] = (byte)(c.R + imageBuffer[pos] >> 1);
+                    imageBuffer[pos] = (byte)(c.B + imageBuffer[pos] >> 1);
                     imageBuffer[pos + 1] = (byte)(c.G + imageBuffer[pos + 1] >> 1);
-                    imageBuffer[pos + 2] = (byte)(c.B + imageBuffer[pos + 2] >> 1);
+                    imageBuffer[pos + 2] = (byte)(c.R + imageBuffer[pos + 2] >> 1);
                 }
                 else
                 {
-                    imageBuffer[pos] = c.R;
+                    imageBuffer[pos] = c.B;
                     imageBuffer[pos + 1] = c.G;
-                    imageBuffer[pos + 2] = c.B;
+                    imageBuffer[pos + 2] = c.R;
                 }
                 xPos = (p.X + lengthX - 1);
                 pos = yPos * 3 * sourceWidth + xPos * 3;
                 if (transparent)
                 {
-                    imageBuffer[pos] = (byte)(c.R + imageBuffer[pos] >> 1);
+                    imageBuffer[pos] = (byte)(c.B + imageBuffer[pos] >> 1);
                     imageBuffer[pos + 1] = (byte)(c.G + imageBuffer[pos + 1] >> 1);
-                    imageBuffer[pos + 2] = (byte)(c.B + imageBuffer[pos + 2] >> 1);
+                    imageBuffer[pos + 2] = (byte)(c.R + imageBuffer[pos + 2] >> 1);
                 }
                 else
                 {
-                    imageBuffer[pos] = c.R;
+                    imageBuffer[pos] = c.B;
                     imageBuffer[pos + 1] = c.G;
-                    imageBuffer[pos + 2] = c.B;
+                    imageBuffer[pos + 2] = c.R;
                 }
             }
 
@@ -1159,13 +1160,15 @@ namespace Ralrator
         public static bool ByteRotate(ref int source, ref int dest, bool left, bool cbit)
         {
             bool cbitout = false;
+            // dest changes with source only when both name the same variable: it is then shifted once.
+            int destBefore = dest;
 
             if (left)
             {
                 if ((source & 0x80) == 0x80)
                     cbitout = true;
                 source = source << 1;
-                if (source != dest) dest = dest << 1;
+                if (dest == destBefore) dest = dest << 1;
                 if (cbit) dest = dest | 0x01;
                 dest = dest & 0xFF;
                 source = source & 0xFF;
@@ -1176,7 +1179,7 @@ namespace Ralrator
                 if ((source & 0x01) == 0x01)
                     cbitout = true;
                 source = source >> 1;
-                if (source != dest) dest = dest >> 1;
+                if (dest == destBefore) dest = dest >> 1;
                 if (cbit) dest = dest | 0x80;
                 dest = dest & 0xFF;
                 source = source & 0xFF;

@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using Ralrator.ProjectFiles;
 using Xunit;
@@ -175,6 +176,30 @@ namespace Ralrator.Tests
                 Assert.Same(editor, Select(editors[i, 0]));
                 TestApp.UI(() => Assert.Same(Field<MenuStrip>("menuStrip1"), menu.Owner));
             }
+        }
+
+        [Fact]
+        public void HelpersFindAStaticDeSerializeRotateIntoAnotherVariableAndCallTheFormFromAnotherThread()
+        {
+            Ralrator.menufont.Somfont font = new Ralrator.menufont.Somfont(2);
+            font.setData(1, 2, 3, 1);
+            MethodInfo helper = typeof(Serializable<Ralrator.menufont.Somfont>).GetMethod("DeSerialize", BindingFlags.NonPublic | BindingFlags.Static);
+            Ralrator.menufont.Somfont read = (Ralrator.menufont.Somfont)helper.Invoke(null, new object[] { font.Serialize() });
+            Assert.Equal(1, read.getData()[1, 2, 3]);
+
+            int source = 1, dest = 2;
+            Assert.False(Util.ByteRotate(ref source, ref dest, true, true));
+            Assert.Equal(new[] { 2, 5 }, new[] { source, dest });
+            source = 4;
+            dest = 2;
+            Util.ByteRotate(ref source, ref dest, false, false);
+            Assert.Equal(new[] { 2, 1 }, new[] { source, dest });
+            int same = 0x81;
+            Assert.True(Util.ByteRotate(ref same, ref same, true, true));
+            Assert.Equal(3, same);
+
+            Util.CallFormMethod(Form, System.Windows.Threading.DispatcherPriority.Normal, "StatusMessage", new object[] { "queued from a worker" });
+            Assert.Contains("queued from a worker", TestApp.Messages());
         }
     }
 }
