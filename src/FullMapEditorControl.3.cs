@@ -74,7 +74,7 @@ namespace Ralrator
 						bytes1[3] &= 252;
 						bytes1[3] |= m.specialEventType.RomValue;
 
-						
+						bytes1[4] &= 95;
 						if (m.flammieAvailable)
 						{
 							bytes1[4] |= 128;
@@ -532,7 +532,7 @@ namespace Ralrator
 						if (allmaps[i].hasWalkonEvent)
 							num++;
 						if (allmaps[i].specialEventType != SpecialEventTileNumberEnum.NO_SPECIAL_EVENT)
-							num++;
+							num += allmaps[i].specialEventType.RomValue;
 						romFile.Write(num);
 					}
 

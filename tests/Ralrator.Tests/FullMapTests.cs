@@ -134,17 +134,7 @@ namespace Ralrator.Tests
             });
             byte[] exported = TestApp.SaveReopenExport(path);
 
-            FullMapEditorControl back = TestApp.UI(() =>
-            {
-                FullMapEditorControl b = new FullMapEditorControl(F<DisplaySettingsEditor>("displaySettingsEditor"), F<DoorEditorControl>("doorEditor"));
-                b.setTileManager(F<TileManager>("tileManager"));
-                RomContainedFile old = Form1.currentRom;
-                ProjectFile p = TestApp.Rom(exported);
-                Form1.currentRom = p.getRom();
-                b.LoadFullMaps(p);
-                Form1.currentRom = old;
-                return b;
-            });
+            FullMapEditorControl back = Load(exported);
             foreach (Map m in new[] { ed.allmaps[0], back.allmaps[0] })
             {
                 Assert.True(m.tileset8 == 2 && !m.hasWalkonEvent && ((PiecePlacement)m.bgpieces[1]).y == 10);
@@ -153,6 +143,76 @@ namespace Ralrator.Tests
                 Assert.True(m.specialEventType == SpecialEventTileNumberEnum.TILE_BF && m.specialEvents[0].data == 3 && m.npcpal == 5 && m.displaySettingsIndex == 1 && m.flammieAvailable);
             }
             Assert.True(back.allmaps[1].hostile && back.allmaps[1].objects.Count == 1);
+        }
+
+        [Fact]
+        public void TreeEditsKeepTheKindOfWhatTheyChange()
+        {
+            FullMapEditorControl ed = Show("fullmapkinds");
+            TestApp.UI(() =>
+            {
+                // Object 1 is an NPC of graphic set 0x85, shown as 5.
+                Ctl<NumericUpDown>(ed, "Map objects:", "Object 1", "Graphics Set: ").Value = 6;
+                Assert.Equal(0x86, ((ObjectPlacement)ed.allmaps[0].objects[0]).graphicSet);
+
+                // A new type starts at its lowest value, and the value box takes that type's range.
+                Ctl<ComboBox>(ed, "Walk-on trigger type: ").SelectedItem = TriggerTypeEnum.SOMEDIT_RETURN_DOOR;
+                NumericUpDown walkon = Ctl<NumericUpDown>(ed, "Walk-on trigger value: ");
+                Assert.True(walkon.Maximum == 0 && walkon.Value == 0 && ed.allmaps[0].walkOnEvent.data == 0x1000);
+                Ctl<ComboBox>(ed, "Map triggers: ", "Trigger 2", "Trigger type: ").SelectedItem = TriggerTypeEnum.DOOR;
+                NumericUpDown trigger = Ctl<NumericUpDown>(ed, "Map triggers: ", "Trigger 2", "Trigger value: ");
+                Assert.True(trigger.Maximum == 0x3FF && trigger.Value == 0 && ((Trigger)ed.allmaps[0].triggers[1]).data == 0x800);
+
+                // A piece added on layer 2 marks the map for saving, as one on layer 1 does.
+                G<NumericUpDown>(ed, "numericUpDown1").Value = 1;
+                Assert.False(ed.allmaps[1].modified);
+                TestApp.Call(Ctl<Button>(ed, "Layer 2 map pieces:"), "OnClick", EventArgs.Empty);
+                Assert.True(ed.allmaps[1].modified && ed.allmaps[1].fgpieces.Count == 1);
+            });
+        }
+
+        /// <summary>A new editor with the maps of ROM bytes.</summary>
+        private static FullMapEditorControl Load(byte[] rom)
+        {
+            return TestApp.UI(() =>
+            {
+                FullMapEditorControl b = new FullMapEditorControl(F<DisplaySettingsEditor>("displaySettingsEditor"), F<DoorEditorControl>("doorEditor"));
+                b.setTileManager(F<TileManager>("tileManager"));
+                RomContainedFile old = Form1.currentRom;
+                ProjectFile p = TestApp.Rom(rom);
+                Form1.currentRom = p.getRom();
+                b.LoadFullMaps(p);
+                Form1.currentRom = old;
+                return b;
+            });
+        }
+
+        [Fact]
+        public void ExportClearsUnsetFlagsAndCountsEveryTriggerOfAMap()
+        {
+            FullMapEditorControl ed = Show("fullmapflags");
+            FieldInfo fix = typeof(FullMapEditorControl).GetField("fixTriggers", BindingFlags.Instance | BindingFlags.NonPublic);
+            byte[] exported;
+            try
+            {
+                TestApp.UI(() =>
+                {
+                    Ctl<ComboBox>(ed, "Flammie available: ").SelectedItem = "No";
+                    Ctl<ComboBox>(ed, "Special event location: ").SelectedItem = SpecialEventTileNumberEnum.TILE_BD;
+                    fix.SetValue(ed, true);
+                });
+                exported = TestApp.ExportRom();
+            }
+            finally
+            {
+                fix.SetValue(ed, false);
+            }
+            Assert.False(Load(exported).allmaps[0].flammieAvailable);
+
+            // The trigger count list is read by the code a jump at 47174 leads to: 2 triggers, the
+            // walk-on trigger and 3 special events.
+            Func<int, int> file = at => (exported[at] | exported[at + 1] << 8 | exported[at + 2] << 16) - 0xC00000 + 512;
+            Assert.Equal(6, exported[file(file(47175) + 57)]);
         }
 
         [Fact]
