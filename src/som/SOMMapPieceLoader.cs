@@ -772,9 +772,10 @@ namespace Ralrator.som
                     int tempcount = i;
                     int indexOfGain = 0;
                     int indexOfGainGain = 0;
-                    // For each distance q + 1 from 1 to 15, counts how many tiles from i all equal
-                    // the single tile at i - (q + 1), up to 127, and keeps the distance with the
-                    // longest run. Ties go to the smaller distance.
+                    // For each distance q + 1 from 1 to 15, counts how many tiles from i each equal
+                    // the tile q + 1 before them, that is repeat the q + 1 tiles before i, up to
+                    // 127, and keeps the distance with the longest run. Ties go to the smaller
+                    // distance.
                     for (int q = 0; q < 15; q++)
                     {
                         tempcount = i;
@@ -785,7 +786,7 @@ namespace Ralrator.som
                             tempbyte = m.data[i - (q + 1)];
                             while (tempcount < composit)
                             {
-                                if (m.data[tempcount] == tempbyte)
+                                if (m.data[tempcount] == m.data[tempcount - (q + 1)])
                                 {
                                     tempgain++;
                                     tempcount++;
@@ -866,10 +867,10 @@ namespace Ralrator.som
                     if (modded)
                     {
                         // The distance goes into the command's low bits (q / 2) and into bit 7 of
-                        // the argument (q odd). The run length itself is the argument, so q = 3
-                        // with 10 tiles gives 0xE9 0x8A.
+                        // the argument (q odd). The run length - 1 is the argument, so q = 3
+                        // with 10 tiles gives 0xE9 0x89.
                         byte toInsert = (byte)(0xe8 + (indexOfGain) / 2);
-                        byte tempMult = (byte)indexOfGainGain;
+                        byte tempMult = (byte)(indexOfGainGain - 1);
                         if (indexOfGain % 2 == 1)
                             tempMult += 0x80;
                         nums.Add((byte)toInsert);
@@ -911,20 +912,20 @@ namespace Ralrator.som
                 int cmd = 0, arg = -1;
                 int gain = 0;
 
-                //i number of tiles from i+1 are sequential incrementals.  
+                //i number of tiles from i are sequential incrementals.  
                 //  the potential problem with this is that the incremental
                 //  and the general increment will be confused in the actual command.
                 //  so just don't do it for those.
                 int runningTotal = 0;
-                // Counts the tiles after i that continue an ascending-by-one sequence starting at
-                // data[i].
-                while ((i + runningTotal + 1) < (width * height) && m.data[i + runningTotal + 1] == m.data[i] + runningTotal + 1)
+                // Counts the tiles from i on, at most 128, that continue an ascending-by-one
+                // sequence after data[i - 1], the tile the decoder counts up from.
+                while (i > 0 && (i + runningTotal) < (width * height) && runningTotal < 128 && m.data[i + runningTotal] == m.data[i - 1] + runningTotal + 1)
                     runningTotal++;
 
                 if (runningTotal > 1 && runningTotal > gain)
                 {
-                    // Runs longer than 8 use 0xF0 with argument run - 1. Shorter ones use 0xF0 +
-                    // run, so a run of 5 gives 0xF5.
+                    // Runs longer than 8 use 0xF0 with argument run - 1. Shorter ones use 0xEF +
+                    // run, so a run of 5 gives 0xF4.
                     if (runningTotal > 8)
                     {
                         cmd = 0xf0;
@@ -933,20 +934,21 @@ namespace Ralrator.som
                     }
                     else
                     {
-                        cmd = 0xf1 + runningTotal - 1;
+                        cmd = 0xef + runningTotal;
                         gain = runningTotal;
                         arg = -1;
                     }
                 }
-                // Tries patterns of length 1–16, taken from the tiles before i nearest first and
-                // cycled over the tiles from i on, with at most 128 tiles.
+                // Tries patterns of length 1–16, taken from the tiles before i oldest first, as
+                // the decoder replays them, and cycled over the tiles from i on, with at most 128
+                // tiles.
                 for (int this_nybble = 0x0; this_nybble <= 0xF; this_nybble++)
                 {
                     if (i >= (this_nybble + 1))
                     {
                         byte[] stackers = new byte[this_nybble + 1];
                         for (int e = 0; e < this_nybble + 1; e++)
-                            stackers[e] = m.data[i - (e + 1)];
+                            stackers[e] = m.data[i - (this_nybble + 1) + e];
 
                         int tempgain = 0;
                         while ((i + tempgain) < (m.width * m.height) &&

@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.IO;
+using System.Linq;
 using System.Windows.Forms;
 using Xunit;
 
@@ -161,6 +162,36 @@ namespace Ralrator.Tests
                 Assert.Equal(0, Piece(4)[0]);
                 Assert.NotSame(before, TestApp.Get<PictureBox>(Editor, "piecePicture").Image);
             });
+        }
+
+        [Fact]
+        public void EachEncoderWritesWhatTheDecoderReads()
+        {
+            byte[] mixed = new byte[] { 1, 2, 2, 1, 2, 1, 2, 1, 3, 4, 3, 4, 3, 4, 3, 4, 3, 4, 3, 4, 5, 6, 7, 8, 50, 51, 52, 53, 54, 60, 61, 62, 7, 8 }
+                .Concat(Enumerable.Repeat((byte)7, 14)).Concat(Enumerable.Range(8, 16).Select(b => (byte)b)).ToArray();
+            byte[] ascending = Enumerable.Range(0, 192).Select(b => (byte)b).ToArray();
+            foreach (byte[] tiles in new[] { mixed, ascending })
+            {
+                map.MapPiece piece = new map.MapPiece();
+                piece.width = 16;
+                piece.height = tiles.Length / 16;
+                piece.data = tiles;
+                piece.modified = true;
+                Type loader = typeof(MapEditorControl).Assembly.GetType("Ralrator.som.SOMMapPieceLoader");
+                foreach (string encoder in new[] { "EncodeMapOld", "EncodeMap", "EncodeMapExperimental" })
+                {
+                    byte[] encoded = (byte[])loader.GetMethod(encoder).Invoke(null, new object[] { piece });
+                    map.MapPiece back = TestApp.UI(() =>
+                    {
+                        ProjectFiles.RomContainedFile old = Form1.currentRom;
+                        Form1.currentRom = new ProjectFiles.RomContainedFile("rom.smc", encoded);
+                        map.MapPiece decoded = (map.MapPiece)TestApp.Call(Activator.CreateInstance(loader), "DecodeMap", 0u, 0);
+                        Form1.currentRom = old;
+                        return decoded;
+                    });
+                    Assert.True(tiles.SequenceEqual(back.data), encoder);
+                }
+            }
         }
 
         [Fact]
