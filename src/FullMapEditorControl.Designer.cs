@@ -589,8 +589,10 @@ namespace Ralrator
 					Font f = new Font(FontFamily.GenericSansSerif, 15, FontStyle.Regular);
 					SizeF s = smoke.MeasureString("Rendering...", f);
 					
-					smoke.FillRectangle(new SolidBrush(Color.FromArgb(127,0,0,0)), 0, 0, this.pictureBox1.Width, this.pictureBox1.Height);
-					smoke.DrawString("Rendering...", f, new SolidBrush(Color.White), new Point((int)(pictureBox1.Width / 2 - s.Width / 2f), pictureBox1.Height / 2 - 7));
+					SolidBrush shade = new SolidBrush(Color.FromArgb(127,0,0,0));
+					smoke.FillRectangle(shade, 0, 0, this.pictureBox1.Width, this.pictureBox1.Height);
+					smoke.DrawString("Rendering...", f, Brushes.White, new Point((int)(pictureBox1.Width / 2 - s.Width / 2f), pictureBox1.Height / 2 - 7));
+					shade.Dispose(); f.Dispose(); smoke.Dispose();
 					pictureBox1.Refresh();
 				}
 			}
@@ -987,6 +989,7 @@ namespace Ralrator
 				GenerateEntireMap();
 			}
 			g.DrawImage(fullMap, new Point(-hscroll, -vscroll));	
+			g.Dispose();
 			
 			Util.SetFormField(this.pictureBox1, "Image", capture);
 		}

@@ -630,7 +630,7 @@ namespace Ralrator
                     return;
                 }
 
-                if (selectedPiece.Count != -1)
+                if (selectedPiece.Count > 0)
                 {
                     DrawMap();
                     return;
