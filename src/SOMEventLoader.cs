@@ -595,7 +595,7 @@ namespace Ralrator
                         args[0] = romData[i + 1];
                         args[1] = (byte)(romData[i + 2] >> 4);
                         args[2] = (byte)(romData[i + 2] & 0xf);
-                        short thirdarg = (short)((romData[i + 3] << 8) + (romData[i + 4]));
+                        short thirdarg = (short)((romData[i + 3] << 8) + (i + 4 < romData.Length ? romData[i + 4] : 0));
                         args[3] = (thirdarg & 0xf800) >> 10;
                         args[4] = thirdarg & 0x7ff;
                         addedEvent = new Event(e, args);

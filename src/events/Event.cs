@@ -79,6 +79,10 @@ namespace Ralrator.events
                     bw.Write((byte)3); // byte
                     bw.Write((byte)arg);
                 }
+                else
+                {
+                    bw.Write((byte)0); // none: DeSerialize reads it back as null
+                }
             }
 
             bw.Flush();

@@ -190,6 +190,8 @@ namespace Ralrator.events
                     this.treeView1.SelectedNode = tn;
                 }
             }
+            // Closing the window without Ok makes getEvent return null, as for a new event.
+            this.FormClosing += EventEditor_FormClosing;
         }
 
         /// <summary>
@@ -352,8 +354,8 @@ namespace Ralrator.events
             try
             {
                 // All panels start hidden, so only the one chosen below is visible; group nodes
-                // such as Node0 return right after this with nothing shown and the label
-                // unchanged.
+                // such as Node0 return right after this with nothing shown, the label unchanged
+                // and Ok off.
                 foreach (EditorControlInterface control in typeControls.Values)
                 {
                     ((UserControl)control).Visible = false;
@@ -362,6 +364,7 @@ namespace Ralrator.events
                 LoggingServer.logDebug("New selection " + sel, "event");
                 if (sel == null || sel.Length == 0 || !sel.StartsWith("TypeSelection"))
                 {
+                    button1.Enabled = false;
                     return;
                 }
                 string desc;
@@ -391,13 +394,13 @@ namespace Ralrator.events
                         unknownEditorControl1.setData(editEvent);
                     }
                     unknownEditorControl1.Visible = true;
+                    button1.Enabled = true;
                     // Widens the form to the 370-pixel tree column plus the panel; for example,
                     // 370 + 184 = 554 for the raw panel.
                     this.Width = 370 + unknownEditorControl1.Width;
                     return;
                 }
-                // Ok is enabled only on the way to a typed panel; the raw branch above returns
-                // without touching it.
+                // Ok is enabled again on the way to a typed panel, as in the raw branch above.
                 button1.Enabled = true;
 
                 EventType type = null;

@@ -41,9 +41,9 @@ namespace Ralrator.Tests
 
         /// <summary>
         /// Runs the view's method that opens the event dialog; 'fill' picks the dialog's node and
-        /// panel values before Ok is pressed.
+        /// panel values before Ok is pressed, or the window is closed when 'ok' is false.
         /// </summary>
-        private static void Dialog(string method, string node, Action<Control> fill)
+        private static void Dialog(string method, string node, Action<Control> fill, bool ok = true)
         {
             TestApp.UI(() =>
             {
@@ -58,7 +58,10 @@ namespace Ralrator.Tests
                     if (node != null)
                         tree.SelectedNode = tree.Nodes.Find(node, true)[0];
                     fill(TestApp.Get<Dictionary<string, EditorControlInterface>>(d, "typeControls")[tree.SelectedNode.Name] as Control);
-                    TestApp.Get<Button>(d, "button1").PerformClick();
+                    if (ok)
+                        TestApp.Get<Button>(d, "button1").PerformClick();
+                    else
+                        d.Close();
                 };
                 t.Start();
                 TestApp.Call(Editor, method);
@@ -97,8 +100,18 @@ namespace Ralrator.Tests
             Show(1, 1);
             Dialog("insertLine", "TypeSelectionJumpToEvent", p => TestApp.Get<NumericUpDown>(p, "target").Value = 0x123);
             Dialog("editLine", null, p => TestApp.Get<NumericUpDown>(p, "target").Value = 0x2FF);
-            Dialog("insertLine", "TypeSelectionSleep", p => Number(p, 0, 0x3C));
+            bool okOnGroup = true;
+            Dialog("insertLine", "TypeSelectionSleep", p =>
+            {
+                TreeView tree = TestApp.Get<TreeView>(p.FindForm(), "treeView1");
+                tree.SelectedNode = tree.Nodes.Find("Node0", true)[0];
+                okOnGroup = TestApp.Get<Button>(p.FindForm(), "button1").Enabled;
+                tree.SelectedNode = tree.Nodes.Find("TypeSelectionSleep", true)[0];
+                Number(p, 0, 0x3C);
+            });
+            Assert.False(okOnGroup);
             Dialog("editLine", null, p => Number(p, 0, 0x10));
+            Dialog("editLine", "TypeSelectionSetEventFlag", p => Number(p, 0, 0x20), false);
             Dialog("insertLine", "TypeSelectionEarthquake", p => TestApp.Get<TextBox>(p, "bytes").Text = "2D 02");
             Show(1, 4);
             TestApp.UI(() => TestApp.Call(Editor, "deleteLine"));
@@ -217,6 +230,11 @@ namespace Ralrator.Tests
             Events back = (Events)TestApp.Call(new SOMEventLoader(Editor), "getEvents", data, 1);
             Assert.Equal(Enumerable.Range(0, list.numEvents()).Select(i => list.getEvent(i).getDescription()),
                 Enumerable.Range(0, back.numEvents()).Select(i => back.getEvent(i).getDescription()));
+
+            // a conditional right before the end of the data; an argument with no value
+            back = (Events)TestApp.Call(new SOMEventLoader(Editor), "getEvents", new byte[] { 0x42, 7, 0x13, 0 }, 1);
+            Assert.Equal(new[] { 66, 0 }, Enumerable.Range(0, back.numEvents()).Select(i => back.getEvent(i).getType().getType()[0]));
+            Assert.Equal(new object[] { (byte)1, null, (byte)5 }, Event.DeSerialize(E(new[] { 50 }, (byte)1, null, (byte)5).Serialize()).getArgs());
         }
     }
 }
