@@ -138,6 +138,8 @@ namespace Ralrator.Tests
             Assert.True(armor.modified && weapons.modified);
             TestApp.SaveProject();
             TestApp.OpenProject(path);
+            Assert.Equal(new[] { 62, 62, 190, 190, 42, 42, 8 }, new[] { armor.armorTileRefs.Count, armor.armorPaletteRefs.Count, weapons.weaponTileRefs.Count,
+                weapons.weaponPaletteRefs.Count, spells.spellTileRefs.Count, spells.spellPaletteRefs.Count, spells.elementTileRefs.Count });
             byte[] rom = TestApp.ExportRom();
             ArmorEditor a = TestApp.UI(() => new ArmorEditor(null, null));
             new som.SomArmorLoader(a).LoadArmor(TestApp.Rom(rom));
