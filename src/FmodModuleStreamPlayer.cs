@@ -81,7 +81,8 @@ namespace Ralrator
 
 		public void PlayStart()
 		{
-
+			// A stream from an earlier PlayStart is stopped and closed first.
+			PlayStop();
 			mStream = FSOUND_Stream_Create(callback, 32768, 0x4136, 44100, 12345);
 			FSOUND_Stream_SetEndCallback(mStream, callback, 12345);
 			try

@@ -291,7 +291,7 @@ namespace Ralrator
 
 					if (musevpos < evs.Count)
 					{
-						evs[(musevpos)].jumpsourcetemp = evs[(musevpos)].jumpsourcetemp + jumpnum.ToString("X"); // jumpnum is in hexadecimal
+						evs[(musevpos)].jumpsourcetemp = evs[(musevpos)].jumpsourcetemp + "," + jumpnum.ToString("X") + ","; // jumpnum is in hexadecimal, between commas
 					}
 					jumpnum++;
 				}
@@ -428,12 +428,11 @@ namespace Ralrator
 						if (mEvent.type == 0xFA)
 						{
 
-							if (pEvent.jumpsourcetemp.Contains(t.ToString("X"))) // convert jumpnum to hexidecimal
+							if (pEvent.jumpsourcetemp.Contains("," + t.ToString("X") + ",")) // convert jumpnum to hexidecimal
 							{
 								LoggingServer.logDebug("---- Fixing jump from jumpsrc " + t + " to event index " + zgi, "music");
 								mEvent.args[0] = ((byte)((zgi) % 256));
 								mEvent.args[1] = ((byte)((zgi >> 8) % 256));
-								break;
 							}
 							t++;
 						}
@@ -707,6 +706,7 @@ namespace Ralrator
 				ParsingMusicEvent pEvent = new ParsingMusicEvent();
 				pEvent.mEvent = mEvent;
 				pEvent.jumpsourcetemp = "";
+				jumpnum = 0; // jumps are numbered in stream order, as the replacement below counts them
 				foreach (MusicEvent qEvent in srcEvents)
 				{
 					if (qEvent.type == 0xFA)
@@ -718,9 +718,9 @@ namespace Ralrator
 							{
 								LoggingServer.logDebug("---- Event #" + iterator + " jumps to index " + num + "; marking as jump point #" + jumpnum, "music");
 							}
-							pEvent.jumpsourcetemp += jumpnum.ToString("X"); // since it's internal bullshit, it uses hex instead of straight integers
-							jumpnum++;
+							pEvent.jumpsourcetemp += "," + jumpnum.ToString("X") + ","; // since it's internal bullshit, it uses hex instead of straight integers
 						}
+						jumpnum++;
 					}
 				}
 				evs.Add(pEvent);
@@ -995,7 +995,7 @@ namespace Ralrator
 						if (qEvent.mEvent.type == 0xFA)
 						{
 							// need to convert tempprogress into RELATIVE OFFSET - so remove beginning
-							if (pEvent.jumpsourcetemp.Contains(jumpIndex.ToString("X"))) // since it's internal bullshit, it uses hex instead of straight integers
+							if (pEvent.jumpsourcetemp.Contains("," + jumpIndex.ToString("X") + ",")) // since it's internal bullshit, it uses hex instead of straight integers
 							{
 								int num = ((ushort)((channelStart + tempprogress - 512) % 0x10000));
 								qEvent.mEvent.args[0] = ((byte)(num % 0x100));
@@ -1005,10 +1005,7 @@ namespace Ralrator
 									LoggingServer.logDebug("---- Event at position " + j + " jumps to ROM offset " + num.ToString("X") + " (event " + i + ")", "music");
 								}
 							}
-							else
-							{
-								jumpIndex++;
-							}
+							jumpIndex++;
 						}
 					}
 				}

@@ -145,8 +145,8 @@ namespace SharpMod
 				sampleLoader.Write(Samples[handle].Length);
 
 				// Disposing the writer at the end of the using block closes the first stream, so a
-				// new stream over the same buffer, starting at position 0, is returned instead.
-				stream = new MemoryStream(stream.GetBuffer());
+				// new stream over its bytes, starting at position 0, is returned instead.
+				stream = new MemoryStream(stream.ToArray());
 			}
 
 			return stream;

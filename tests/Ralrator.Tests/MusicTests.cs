@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Linq;
@@ -176,6 +177,26 @@ namespace Ralrator.Tests
                 Assert.Equal(new byte[] { 6, 5, 6, 5, 5, 5 }, back.songs[s].channels[0].Where(e => e.type < 168).Select(e => e.args[0]));
                 Assert.Equal(new byte[] { 3, 3 }, back.songs[s].channels[2].Where(e => e.type < 168).Select(e => e.args[0]));
             }
+        }
+
+        [Fact]
+        public void JumpsKeepTheirTargetsThroughExportAndLoad()
+        {
+            Open("music-jumps", 1);
+            Func<byte, byte, MusicEvent> note = (t, octave) => new MusicEvent { type = t, args = new[] { octave }, width = GlobalOffsetsAndStuff.GetEventWidth(t) };
+            Func<byte, MusicEvent> jump = n => new MusicEvent { type = 0xFA, args = new byte[] { n, 0 } };
+            // the first jump goes past the second; two jumps go to event 3, after an octave change
+            TestApp.UI(() =>
+            {
+                Editor.songs[1].channels[0] = new List<MusicEvent> { Editor.songs[1].channels[0][0], note(0x10, 5), note(0x3A, 4), note(0x62, 4),
+                    jump(3), note(0x1E, 5), jump(1), note(0x2C, 5), jump(3) };
+                Editor.songs[1].modified = true;
+            });
+            MusicEditorControl back = TestApp.UI(() => new MusicEditorControl(null));
+            back.setMusicLoader(new SOMMusicLoader(back, null));
+            back.LoadMusic(TestApp.Rom(TestApp.ExportRom()));
+            Assert.Equal(Types(1, 0), back.songs[1].channels[0].Select(e => e.type));
+            Assert.Equal(new[] { 3, 1, 3 }, back.songs[1].channels[0].Where(e => e.type == 0xFA).Select(e => (int)e.args[0]));
         }
 
         [Fact]
