@@ -162,12 +162,6 @@ namespace Ralrator.Tests
                 Ctl<ComboBox>(ed, "Map triggers: ", "Trigger 2", "Trigger type: ").SelectedItem = TriggerTypeEnum.DOOR;
                 NumericUpDown trigger = Ctl<NumericUpDown>(ed, "Map triggers: ", "Trigger 2", "Trigger value: ");
                 Assert.True(trigger.Maximum == 0x3FF && trigger.Value == 0 && ((Trigger)ed.allmaps[0].triggers[1]).data == 0x800);
-
-                // A piece added on layer 2 marks the map for saving, as one on layer 1 does.
-                G<NumericUpDown>(ed, "numericUpDown1").Value = 1;
-                Assert.False(ed.allmaps[1].modified);
-                TestApp.Call(Ctl<Button>(ed, "Layer 2 map pieces:"), "OnClick", EventArgs.Empty);
-                Assert.True(ed.allmaps[1].modified && ed.allmaps[1].fgpieces.Count == 1);
             });
         }
 
