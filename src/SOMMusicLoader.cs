@@ -700,13 +700,12 @@ namespace Ralrator
 				LoggingServer.logDebug("--- Marking song event jump destinations.", "music");
 			}
 			int iterator = 0;
-			int jumpnum = 0;
 			foreach (MusicEvent mEvent in srcEvents)
 			{
 				ParsingMusicEvent pEvent = new ParsingMusicEvent();
 				pEvent.mEvent = mEvent;
 				pEvent.jumpsourcetemp = "";
-				jumpnum = 0; // jumps are numbered in stream order, as the replacement below counts them
+				int jumpnum = 0; // jumps are numbered in stream order, as the replacement below counts them
 				foreach (MusicEvent qEvent in srcEvents)
 				{
 					if (qEvent.type == 0xFA)

@@ -779,11 +779,9 @@ namespace Ralrator.som
                     for (int q = 0; q < 15; q++)
                     {
                         tempcount = i;
-                        byte tempbyte;
                         int tempgain = 0;
                         if (i >= (q + 1))
                         {
-                            tempbyte = m.data[i - (q + 1)];
                             while (tempcount < composit)
                             {
                                 if (m.data[tempcount] == m.data[tempcount - (q + 1)])
