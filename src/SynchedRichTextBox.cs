@@ -66,16 +66,16 @@ namespace Ralrator
         {
             WmVScroll = 0x0115
         }
-        private EventHandler<MyScrollEventArgs> ca;
+        private EventHandler<MyScrollEventArgs> myVScrollHandlers;
         public event EventHandler<MyScrollEventArgs> MyVScroll
         {
             add
             {
-                ca += value;
+                myVScrollHandlers += value;
             }
             remove
             {
-                ca -= value;
+                myVScrollHandlers -= value;
             }
         }
 
