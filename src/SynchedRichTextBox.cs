@@ -171,7 +171,7 @@ namespace Ralrator
                         if (scrollPos != ScrollPos1)
                         {
                             //Update destination Scroll position.
-                            uint scrollcommand = (uint)((uint)ScrollBarCommands.ThumbPosition | (uint)(scrollPos << 16));
+                            uint scrollcommand = (uint)ScrollBarCommands.ThumbPosition | (uint)(scrollPos << 16);
                             SendMessage(s.Handle, (uint)Message.WmVScroll, new IntPtr(scrollcommand), new IntPtr(0));
                         }
                     }
