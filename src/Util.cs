@@ -254,8 +254,8 @@ namespace Ralrator
         //lacks, at least the brute force methods I know of.  Introducing a new delegate type to pass
         //additional DispatcherPriority information.  The call is queued on the form's own thread, in turn, as
         //a background thread's dispatcher is never run.
-        private delegate void MethodInvoker(Control formInstance, System.Windows.Threading.DispatcherPriority priority, string attributeName, object[] prm);
-        private delegate void MethodInvokerSimple(Control formInstance, string attributeName, object[] prm);
+        private delegate void MethodInvoker(Control formInstance, System.Windows.Threading.DispatcherPriority priority, string methodName, object[] prm);
+        private delegate void MethodInvokerSimple(Control formInstance, string methodName, object[] prm);
         public static void CallFormMethod(Control formInstance, System.Windows.Threading.DispatcherPriority priority, string methodName, object[] prm)
         {
                 if (formInstance.InvokeRequired)
