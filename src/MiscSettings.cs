@@ -115,7 +115,7 @@ namespace Ralrator
             {
                 // A single byte is read here, so this fallback gives a door from 0 to 255.
                 romFile.Seek(0x753FD);
-                startDoor = (byte)romFile.ReadByte();
+                startDoor = romFile.ReadByte();
             }
 
             if (projectSettingsFile != null && projectSettingsFile.containsKey(settingNames[1]))
@@ -310,7 +310,7 @@ namespace Ralrator
                 numericUpDown1.Maximum = new decimal(0x03FF);
                 numericUpDown1.Width = 60;
                 // Set after Maximum, so a door up to 0x3FF fits and is not clamped.
-                numericUpDown1.Value = (decimal)startDoor;
+                numericUpDown1.Value = startDoor;
                 numericUpDown1.Visible = true;
                     break;
             case "mode7CornersFix":
@@ -325,7 +325,7 @@ namespace Ralrator
                 numericUpDown1.Hexadecimal = false;
                 numericUpDown1.Maximum = new decimal(0xFF);
                 numericUpDown1.Width = 60;
-                numericUpDown1.Value = (decimal)maxItemCount;
+                numericUpDown1.Value = maxItemCount;
                 // Shown but not editable.
                 numericUpDown1.Enabled = false;
                 numericUpDown1.Visible = true;
@@ -345,7 +345,7 @@ namespace Ralrator
                 numericUpDown1.Maximum = new decimal(0x7F);
                 numericUpDown1.Minimum = new decimal(0x1);
                 numericUpDown1.Width = 60;
-                numericUpDown1.Value = (decimal)walkPixels;
+                numericUpDown1.Value = walkPixels;
                 numericUpDown1.Visible = true;
                 break;
             case "runPixels":
@@ -353,7 +353,7 @@ namespace Ralrator
                 numericUpDown1.Maximum = new decimal(0x7F);
                 numericUpDown1.Minimum = new decimal(0x2);
                 numericUpDown1.Width = 60;
-                numericUpDown1.Value = (decimal)runPixels;
+                numericUpDown1.Value = runPixels;
                 numericUpDown1.Visible = true;
                 break;
             }
