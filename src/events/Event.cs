@@ -34,9 +34,7 @@ namespace Ralrator.events
 
         public String getDescription()
         {
-            string typeDesc = type.getDescription();
-
-            desc = string.Format(typeDesc, args);
+            desc = string.Format(type.getDescription(), args);
 
             return desc;
         }
@@ -69,7 +67,7 @@ namespace Ralrator.events
                     bw.Write((byte)1); // string
                     bw.Write((string)arg);
                 }
-                else if (arg is int || arg is int)
+                else if (arg is int)
                 {
                     bw.Write((byte)2); // int
                     bw.Write((int)arg);
@@ -86,8 +84,7 @@ namespace Ralrator.events
             }
 
             bw.Flush();
-            byte[] b = outStream.ToArray();
-            return b;
+            return outStream.ToArray();
         }
 
         public static Event DeSerialize(byte[] data)
@@ -115,20 +112,17 @@ namespace Ralrator.events
                 {
                     case 1:
                         {
-                            string s = br.ReadString();
-                            args[i] = s;
+                            args[i] = br.ReadString();
                             break;
                         }
                     case 2:
                         {
-                            int s = br.ReadInt32();
-                            args[i] = s;
+                            args[i] = br.ReadInt32();
                             break;
                         }
                     case 3:
                         {
-                            byte s = br.ReadByte();
-                            args[i] = s;
+                            args[i] = br.ReadByte();
                             break;
                         }
                     default:
@@ -136,8 +130,7 @@ namespace Ralrator.events
                 }
             }
 
-            Event e = new Event(t, args);
-            return e; 
+            return new Event(t, args);
         }
     }
 }
