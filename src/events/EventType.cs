@@ -24,10 +24,10 @@ namespace Ralrator.events
 
         public Boolean match(byte[] data, int startIndex)
         {
-            // Logické vysvětlení:
-            // -v type jsou bajty typu
-            // -ve for cyklu postupně procházím data od startIndex dokud nenarazím buď na konec bajtů typu a argumentů, nebo na konec dat
-            // -pokud na konci, to znamená že od index v datech typ odpovídá -> return true
+            // How it works:
+            // -type holds the type's bytes
+            // -the for loop walks the data from startIndex until it reaches either the end of the type and argument bytes, or the end of the data
+            // -if it reaches the end of the type and argument bytes, the type matches the data from that index -> return true
 
             for (int i = startIndex; i < startIndex + type.Length + argsNum; i++)
             {
