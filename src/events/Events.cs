@@ -89,16 +89,16 @@ namespace Ralrator.events
             if (version == 1)
             {
                 int numEvents = r.ReadInt32();
-                List<Event> csList = new List<Event>();
+                List<Event> eventList = new List<Event>();
                 for (int i = 0; i < numEvents; i++)
                 {
-                    int events2Sz = r.ReadInt32();
-                    LoggingServer.logDebug("Unserializing event total size = " + events2Sz, "project");
-                    byte[] eventArray = r.ReadBytes(events2Sz);
+                    int eventSize = r.ReadInt32();
+                    LoggingServer.logDebug("Unserializing event total size = " + eventSize, "project");
+                    byte[] eventArray = r.ReadBytes(eventSize);
                     Event e = Event.DeSerialize(eventArray);
-                    csList.Add(e);
+                    eventList.Add(e);
                 }
-                return new Events() { modified = true, events = csList };
+                return new Events() { modified = true, events = eventList };
             }
             return null;
         }
