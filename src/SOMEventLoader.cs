@@ -442,7 +442,7 @@ namespace Ralrator
                     {
                         object[] args = new object[]
                         {
-                            (int)(romData[i + 1] + 0x100)
+                            romData[i + 1] + 0x100
                         };
                         addedEvent = new Event(e, args);
                         i += e.getType().Length + e.getArgsNum();
@@ -451,7 +451,7 @@ namespace Ralrator
                     {
                         object[] args = new object[]
                         {
-                            (int)(romData[i + 1] + 0x200)
+                            romData[i + 1] + 0x200
                         };
                         addedEvent = new Event(e, args);
                         i += e.getType().Length + e.getArgsNum();
@@ -460,7 +460,7 @@ namespace Ralrator
                     {
                         object[] args = new object[]
                         {
-                            (int)(romData[i + 1] + 0x300)
+                            romData[i + 1] + 0x300
                         };
                         addedEvent = new Event(e, args);
                         i += e.getType().Length + e.getArgsNum();
@@ -469,7 +469,7 @@ namespace Ralrator
                     {
                         object[] args = new object[]
                         {
-                            (int)(romData[i + 1] + 0x400)
+                            romData[i + 1] + 0x400
                         };
                         addedEvent = new Event(e, args);
                         i += e.getType().Length + e.getArgsNum();
@@ -478,7 +478,7 @@ namespace Ralrator
                     {
                         object[] args = new object[]
                         {
-                            (int)(romData[i + 1] + 0x500)
+                            romData[i + 1] + 0x500
                         };
                         addedEvent = new Event(e, args);
                         i += e.getType().Length + e.getArgsNum();
@@ -487,7 +487,7 @@ namespace Ralrator
                     {
                         object[] args = new object[]
                         {
-                            (int)(romData[i + 1] + 0x600)
+                            romData[i + 1] + 0x600
                         };
                         addedEvent = new Event(e, args);
                         i += e.getType().Length + e.getArgsNum();
@@ -496,7 +496,7 @@ namespace Ralrator
                     {
                         object[] args = new object[]
                         {
-                            (int)(romData[i + 1] + 0x700)
+                            romData[i + 1] + 0x700
                         };
                         addedEvent = new Event(e, args);
                         i += e.getType().Length + e.getArgsNum();
@@ -514,7 +514,7 @@ namespace Ralrator
                     {
                         object[] args = new object[]
                         {
-                            (int)(romData[i + 1] + 0x100)
+                            romData[i + 1] + 0x100
                         };
                         addedEvent = new Event(e, args);
                         i += e.getType().Length + e.getArgsNum();
@@ -523,7 +523,7 @@ namespace Ralrator
                     {
                         object[] args = new object[]
                         {
-                            (int)(romData[i + 1] + 0x200)
+                            romData[i + 1] + 0x200
                         };
                         addedEvent = new Event(e, args);
                         i += e.getType().Length + e.getArgsNum();
@@ -532,7 +532,7 @@ namespace Ralrator
                     {
                         object[] args = new object[]
                         {
-                            (int)(romData[i + 1] + 0x300)
+                            romData[i + 1] + 0x300
                         };
                         addedEvent = new Event(e, args);
                         i += e.getType().Length + e.getArgsNum();
@@ -583,7 +583,7 @@ namespace Ralrator
                     else if (e.getType()[0] == 0x36 || e.getType()[0] == 0x37)
                     {
                         object[] args = new object[2];
-                        args[0] = (int)(romData[i + 1] + (romData[i + 2]) * 256);
+                        args[0] = romData[i + 1] + romData[i + 2] * 256;
                         args[1] = romData[i + 3];
                         addedEvent = new Event(e, args);
 
