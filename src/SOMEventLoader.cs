@@ -228,7 +228,7 @@ namespace Ralrator
                     String dialogue = (String)args[0];
                     char[] dialogueChars = dialogue.ToCharArray();
                     int j = 0;
-                    int k = 0;
+                    int column = 0;
                     while (j < dialogueChars.Length)
                     {
                         if (dialogue.Substring(j).StartsWith("[BOY]"))
@@ -236,50 +236,50 @@ namespace Ralrator
                             data.Add(0x57);
                             data.Add(0x0);
                             j += 5;
-                            k += 6;
+                            column += 6;
                         }
                         else if (dialogue.Substring(j).StartsWith("[GIRL]"))
                         {
                             data.Add(0x57);
                             data.Add(0x1);
                             j += 6;
-                            k += 6;
+                            column += 6;
                         }
                         else if (dialogue.Substring(j).StartsWith("[SPRITE]"))
                         {
                             data.Add(0x57);
                             data.Add(0x2);
                             j += 8;
-                            k += 6;
+                            column += 6;
                         }
                         else
                         {
                             Boolean isValidDte = false;
-                            if (events.eventIndex < 0x800 && dteRomValues.Count > 0 && j < dialogueChars.Length - 1 && k != 27)
+                            if (events.eventIndex < 0x800 && dteRomValues.Count > 0 && j < dialogueChars.Length - 1 && column != 27)
                             {
                                 String str = dialogue.Substring(j, 2);
                                 if (dteRomValues.ContainsKey(str))
                                 {
                                     data.Add(dteRomValues[str]);
                                     j += 2;
-                                    k += 2;
+                                    column += 2;
                                     isValidDte = true;
                                 }
                             }
                             if (!isValidDte)
                             {
                                 data.Add(GlobalOffsetsAndStuff.byteTranslate(dialogueChars[j]));
-                                k++;
+                                column++;
                                 if (dialogueChars[j] == '\r')
                                 {
-                                    k = 0;
+                                    column = 0;
                                 }
                                 j++;
                             }
                         }
-                        if (k >= 28)
+                        if (column >= 28)
                         {
-                            k -= 28;
+                            column -= 28;
                         }
                     }
                 }
@@ -729,17 +729,17 @@ namespace Ralrator
             relatedBlocks.Add(new ContiguousDataBlock(0x91602, RegionSettings.getValue("events.endOfOriginalEventsBlock1")));
             relatedBlocks.Add(new ContiguousDataBlock(EVENT_LOCATION_DEFINITIONS_START_B, RegionSettings.getValue("events.endOfOriginalEventsBlock2")));
             uint eventEndPointer = (uint)relatedBlocks[0].startInclusive;
-            Dictionary<int, uint> specialWriting = new Dictionary<int, uint>();
-            Dictionary<int, uint> specialWriting2 = new Dictionary<int, uint>();
+            Dictionary<int, uint> bankStarts = new Dictionary<int, uint>();
+            Dictionary<int, uint> bankStarts2 = new Dictionary<int, uint>();
             uint prevEventEndPointer = 0;
             int totalNumMappable = 74;
             int orig = RegionSettings.getValue("menuFont.numCharacters");
             int usa = RegionSettings.getValue("menuFont.numCharacters", RegionSettings.RegionEnum.USA);
             totalNumMappable -= orig - usa;
-            List<String> eventMapping = new List<String>();
+            List<String> dteMapping = new List<String>();
             for (int cscount = 0; doDteStuff && cscount < totalNumMappable; cscount++)
             {
-                Dictionary<String, int> countStringNumbers = new Dictionary<String, int>();
+                Dictionary<String, int> pairCounts = new Dictionary<String, int>();
                 for (int k = 0; k < 0x800; k++)
                 {
                     Events e = editControl.getEvents()[k];
@@ -767,18 +767,18 @@ namespace Ralrator
                                 }
                                 else
                                 {
-                                    String extraString = dialogueCopy.Substring(kLoop, 2);
-                                    if (extraString[0] != '\r' && extraString[1] != '\r')
+                                    String pair = dialogueCopy.Substring(kLoop, 2);
+                                    if (pair[0] != '\r' && pair[1] != '\r')
                                     {
-                                        if (!eventMapping.Contains(extraString))
+                                        if (!dteMapping.Contains(pair))
                                         {
-                                            if (countStringNumbers.ContainsKey(extraString))
+                                            if (pairCounts.ContainsKey(pair))
                                             {
-                                                countStringNumbers[extraString]++;
+                                                pairCounts[pair]++;
                                             }
                                             else
                                             {
-                                                countStringNumbers.Add(extraString, 1);
+                                                pairCounts.Add(pair, 1);
                                             }
                                         }
                                         else
@@ -793,49 +793,49 @@ namespace Ralrator
                 }
                 int maxCount = 0;
                 String maxString = "";
-                foreach (String key in countStringNumbers.Keys)
+                foreach (String key in pairCounts.Keys)
                 {
-                    if (countStringNumbers[key] > maxCount)
+                    if (pairCounts[key] > maxCount)
                     {
-                        maxCount = countStringNumbers[key];
+                        maxCount = pairCounts[key];
                         maxString = key;
                     }
                 }
                 if (maxString.Length > 0)
                 {
-                    eventMapping.Add(maxString);
+                    dteMapping.Add(maxString);
                 }
             }
             Dictionary<String, byte> dteRomValues = new Dictionary<string, byte>();
-            if (eventMapping.Count == totalNumMappable)
+            if (dteMapping.Count == totalNumMappable)
             {
                 eventEndPointer = RomExpansionController.getInstance().getNextWriteOffset(relatedBlocks, eventEndPointer, totalNumMappable * 2);
                 stream.Seek((int)eventEndPointer, SeekOrigin.Begin);
-                uint prevEventEndPointer2 = eventEndPointer;
+                uint dteTableStart = eventEndPointer;
                 for (int mappingCounter = 0; mappingCounter < totalNumMappable; mappingCounter++)
                 {
-                    char c1 = eventMapping[mappingCounter][0];
+                    char c1 = dteMapping[mappingCounter][0];
                     byte b1 = GlobalOffsetsAndStuff.byteTranslate(c1);
-                    char c2 = eventMapping[mappingCounter][1];
+                    char c2 = dteMapping[mappingCounter][1];
                     byte b2 = GlobalOffsetsAndStuff.byteTranslate(c2);
                     stream.Write(b1);
                     stream.Write(b2);
                     if (mappingCounter <= 28) {
-                        LoggingServer.logDebug("MAPPING STRING [" + eventMapping[mappingCounter] + "] to ROM string " + b1.ToString("X") + " " + b2.ToString("X") + " EVENT VALUE " + (mappingCounter + 0x60).ToString("X"), "event");
-                        dteRomValues.Add(eventMapping[mappingCounter], (byte)(mappingCounter + 0x60));
+                        LoggingServer.logDebug("MAPPING STRING [" + dteMapping[mappingCounter] + "] to ROM string " + b1.ToString("X") + " " + b2.ToString("X") + " EVENT VALUE " + (mappingCounter + 0x60).ToString("X"), "event");
+                        dteRomValues.Add(dteMapping[mappingCounter], (byte)(mappingCounter + 0x60));
                     } else {
-                        LoggingServer.logDebug("MAPPING STRING [" + eventMapping[mappingCounter] + "] to ROM string " + b1.ToString("X") + " " + b2.ToString("X") + " EVENT VALUE " + (mappingCounter + 0xB6).ToString("X"), "event");
-                        dteRomValues.Add(eventMapping[mappingCounter], (byte)(mappingCounter + (0xB6 + (74-totalNumMappable))));
+                        LoggingServer.logDebug("MAPPING STRING [" + dteMapping[mappingCounter] + "] to ROM string " + b1.ToString("X") + " " + b2.ToString("X") + " EVENT VALUE " + (mappingCounter + 0xB6).ToString("X"), "event");
+                        dteRomValues.Add(dteMapping[mappingCounter], (byte)(mappingCounter + (0xB6 + (74-totalNumMappable))));
                     }
                 }
                 stream.Seek(0x1915, SeekOrigin.Begin);
                 stream.Write((byte)(0xB6 + (74 - totalNumMappable)));
 
-                uint normalEventStart2 = prevEventEndPointer2 + 0xC00000 - 512;
+                uint dteTableAddress = dteTableStart + 0xC00000 - 512;
                 stream.Seek(DTE_SOURCE, SeekOrigin.Begin);
-                stream.Write((byte)normalEventStart2);
-                stream.Write((byte)(normalEventStart2 >> 8));
-                stream.Write((byte)(normalEventStart2 >> 16));
+                stream.Write((byte)dteTableAddress);
+                stream.Write((byte)(dteTableAddress >> 8));
+                stream.Write((byte)(dteTableAddress >> 16));
                 eventEndPointer += (uint)(totalNumMappable * 2);
             }
 
@@ -847,8 +847,8 @@ namespace Ralrator
                 eventEndPointer = RomExpansionController.getInstance().getNextWriteOffset(relatedBlocks, eventEndPointer, data.Length);
                 if (eventEndPointer - 512 >> 16 != prevEventEndPointer - 512 >> 16)
                 {
-                    specialWriting.Add(i2, (eventEndPointer - 512) >> 16);
-                    specialWriting2.Add(i2, (eventEndPointer - 512) >> 16);
+                    bankStarts.Add(i2, (eventEndPointer - 512) >> 16);
+                    bankStarts2.Add(i2, (eventEndPointer - 512) >> 16);
                 }
                 //seeks to the next write location
                 stream.Seek(EVENT_LOCATION_DEFINITIONS_START_A + i2 * 2, SeekOrigin.Begin);
@@ -865,7 +865,7 @@ namespace Ralrator
 
             LoggingServer.log("Wrote events: " + totalBytesWritten + " bytes total.");
 
-            int expandedEventExecutionSpot = RomExpansionController.getInstance().requestSpace(5 + specialWriting.Count * (2 + 8 + 12));
+            int expandedEventExecutionSpot = RomExpansionController.getInstance().requestSpace(5 + bankStarts.Count * (2 + 8 + 12));
             {
                 int expandedEventExecutionSpotLog = expandedEventExecutionSpot;
                 expandedEventExecutionSpot -= 512;
@@ -888,18 +888,18 @@ namespace Ralrator
                 stream.Write((byte)(0xAA)); //TAX
                 stream.Write((byte)(0x4A)); //LSR
 
-                while (specialWriting.Count > 1)
+                while (bankStarts.Count > 1)
                 {
                     int maxKey = 0;
-                    foreach (int i2 in specialWriting.Keys)
+                    foreach (int i2 in bankStarts.Keys)
                     {
                         if (i2 > maxKey)
                         {
                             maxKey = i2;
                         }
                     }
-                    uint num = specialWriting[maxKey];
-                    specialWriting.Remove(maxKey);
+                    uint bank = bankStarts[maxKey];
+                    bankStarts.Remove(maxKey);
                     stream.Write((byte)(0xC9)); //CMP
                     stream.Write((byte)maxKey);
                     stream.Write((byte)(maxKey >> 8));
@@ -908,7 +908,7 @@ namespace Ralrator
                     stream.Write((byte)(0xE2)); //SEP
                     stream.Write((byte)0x20);
                     stream.Write((byte)(0xA9)); //LDA
-                    stream.Write((byte)(num + 0xC0));
+                    stream.Write((byte)(bank + 0xC0));
                     stream.Write((byte)(0x85)); //STA
                     stream.Write((byte)0xD3);
                     stream.Write((byte)(0xC2)); //REP
@@ -923,15 +923,15 @@ namespace Ralrator
                     stream.Write((byte)0x20);
                     stream.Write((byte)(0x6B)); //RTL
                 }
-                uint useNum2 = 0;
-                foreach (int key2 in specialWriting.Keys)
+                uint firstBank = 0;
+                foreach (int key2 in bankStarts.Keys)
                 {
-                    useNum2 = specialWriting[key2];
+                    firstBank = bankStarts[key2];
                 }
                 stream.Write((byte)(0xE2)); //SEP
                 stream.Write((byte)0x20);
                 stream.Write((byte)(0xA9)); //LDA
-                stream.Write((byte)(useNum2 + 0xC0));
+                stream.Write((byte)(firstBank + 0xC0));
                 stream.Write((byte)(0x85)); //STA
                 stream.Write((byte)0xD3);
                 stream.Write((byte)(0xC2)); //REP
@@ -946,7 +946,7 @@ namespace Ralrator
                 stream.Write((byte)0x20);
                 stream.Write((byte)(0x6B)); //RTL
 
-                int expandedEventExecutionSpot2 = RomExpansionController.getInstance().requestSpace(5 + specialWriting2.Count * 10);
+                int expandedEventExecutionSpot2 = RomExpansionController.getInstance().requestSpace(5 + bankStarts2.Count * 10);
                 {
                     int expandedEventExecutionSpotLog2 = expandedEventExecutionSpot2;
                     expandedEventExecutionSpot2 -= 512;
@@ -962,18 +962,18 @@ namespace Ralrator
                     stream.Write((byte)(0x69)); //ADC
                     stream.Write((byte)0x00);
                     stream.Write((byte)0x04);
-                    while (specialWriting2.Count > 1)
+                    while (bankStarts2.Count > 1)
                     {
                         int maxKey = 0;
-                        foreach (int i2 in specialWriting2.Keys)
+                        foreach (int i2 in bankStarts2.Keys)
                         {
                             if (i2 > maxKey)
                             {
                                 maxKey = i2;
                             }
                         }
-                        uint num = specialWriting2[maxKey];
-                        specialWriting2.Remove(maxKey);
+                        uint bank = bankStarts2[maxKey];
+                        bankStarts2.Remove(maxKey);
                         stream.Write((byte)(0xC9)); //CMP
                         stream.Write((byte)maxKey);
                         stream.Write((byte)(maxKey >> 8));
@@ -982,18 +982,18 @@ namespace Ralrator
                         stream.Write((byte)(0xE2)); //SEP
                         stream.Write((byte)0x20);
                         stream.Write((byte)(0xA9)); //LDA
-                        stream.Write((byte)(num + 0xC0));
+                        stream.Write((byte)(bank + 0xC0));
                         stream.Write((byte)(0x6B)); //RTL
                     }
-                    useNum2 = 0;
-                    foreach (int key2 in specialWriting2.Keys)
+                    firstBank = 0;
+                    foreach (int key2 in bankStarts2.Keys)
                     {
-                        useNum2 = specialWriting2[key2];
+                        firstBank = bankStarts2[key2];
                     }
                     stream.Write((byte)(0xE2)); //SEP
                     stream.Write((byte)0x20);
                     stream.Write((byte)(0xA9)); //LDA
-                    stream.Write((byte)(useNum2 + 0xC0));
+                    stream.Write((byte)(firstBank + 0xC0));
                     stream.Write((byte)(0x6B)); //RTL
 
                     int expandedEventExecutionSpot3 = RomExpansionController.getInstance().requestSpace(18);
