@@ -345,8 +345,7 @@ namespace Ralrator.events
 
         private void listBox1_SelectedIndexChanged(object sender, EventArgs e)
         {
-            String sel2 = (String)listBox1.SelectedItem;
-            selectType(sel2);
+            selectType((String)listBox1.SelectedItem);
         }
 
         private void selectType(string sel)
@@ -419,8 +418,7 @@ namespace Ralrator.events
                 {
                     type = typeSelections[sel][0];
                     editEvent.setType(type);
-                    object[] args = new object[type.getArgsNum()];
-                    editEvent.setArgs(args);
+                    editEvent.setArgs(new object[type.getArgsNum()]);
                 }
                 else
                 {
