@@ -38,7 +38,7 @@ namespace Ralrator
             LoadMopsPatches();
 
             LoggingServer.logDebug("Loading names of things", "general");
-            GlobalOffsetsAndStuff.LoadThingNames();
+            GlobalOffsetsAndStuff.LoadOffsets();
 
             LoggingServer.logDebug("Loading SPC Samples", "general");
             sampleEditor.LoadSamples(currentProject);

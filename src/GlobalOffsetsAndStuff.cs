@@ -34,13 +34,13 @@ namespace Ralrator
         static GlobalOffsetsAndStuff()
         {
             // Editors size their arrays from these counts when they are built, before any ROM.
-            LoadThingNames();
+            LoadOffsets();
         }
 
         /// <summary>
         /// Reads every value for the region and version that RegionSettings holds now.
         /// </summary>
-        public static void LoadThingNames()
+        public static void LoadOffsets()
         {
             numFullMaps = RegionSettings.getValue("numFullMaps");
             fullMapTriggerDefinitionsStart = RegionSettings.getValue("fullMapTriggerDefinitionsStart");
