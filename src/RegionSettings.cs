@@ -228,8 +228,8 @@ namespace Ralrator
         private static void parseFile(RomVersion version)
         {
             // Example: USA version 0 reads offsets1_0.properties.
-            String intInternalPath = "offsets" + version.region.RomValue + "_" + version.version+".properties";
-            Dictionary<String, String> values = new PropertyFileReader().readPropertyResourceFile(intInternalPath);
+            String resourceName = "offsets" + version.region.RomValue + "_" + version.version+".properties";
+            Dictionary<String, String> values = new PropertyFileReader().readPropertyResourceFile(resourceName);
 
             Dictionary<String, int> parsed = new Dictionary<string, int>();
             foreach (String key in values.Keys)

@@ -36,7 +36,7 @@ namespace Ralrator.ProjectFiles {
         private List<Door> DeSerialize() {
             MemoryStream ms = new MemoryStream(this.data);
             BinaryReader reader = new BinaryReader(ms);
-            List<Door> defaultDoor = new List<Door>();
+            List<Door> doors = new List<Door>();
             byte header = reader.ReadByte();
             // Each door takes 6 bytes (bool 1, UInt16 2, three single bytes), so 1 + 1024 × 6 =
             // 6145; the field order must match generateData exactly.
@@ -48,14 +48,14 @@ namespace Ralrator.ProjectFiles {
                     newDoor.targetX = reader.ReadByte();
                     newDoor.targetY = reader.ReadByte();
                     newDoor.transitionType = reader.ReadByte();
-                    defaultDoor.Add(newDoor);
+                    doors.Add(newDoor);
                 }
             } else {
                 // Any other version byte gives null instead of an exception, so callers must check
                 // for null.
                 return null;
             }
-            return defaultDoor;
+            return doors;
         }
         private void generateData(List<Door> ds) {
             LoggingServer.logDebug("Writing doors."  , "project");
@@ -68,12 +68,12 @@ namespace Ralrator.ProjectFiles {
             for (int i = 0; i < 1024; i++) {
                 // ds must hold at least 1,024 doors or indexing throws; any doors past 1,024 are
                 // never written.
-                Door t = ds[i];
-                writer.Write(t.ignoreCollision);
-                writer.Write(t.targetMap);
-                writer.Write(t.targetX);
-                writer.Write(t.targetY);
-                writer.Write(t.transitionType);
+                Door door = ds[i];
+                writer.Write(door.ignoreCollision);
+                writer.Write(door.targetMap);
+                writer.Write(door.targetX);
+                writer.Write(door.targetY);
+                writer.Write(door.transitionType);
             }
         }
     }

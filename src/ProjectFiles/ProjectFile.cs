@@ -15,17 +15,17 @@ namespace Ralrator.ProjectFiles {
             bool validRom = true;
             if(File.Exists(sourceFileName)) {
                 FileStream fs = new FileStream(sourceFileName, FileMode.Open, FileAccess.Read);
-                BinaryReader d = new BinaryReader(fs);
-                int num = d.ReadInt32();
+                BinaryReader reader = new BinaryReader(fs);
+                int num = reader.ReadInt32();
                 LoggingServer.logDebug("Num files = " + num, "project");
                 List<int> sizes = new List<int>();
                 List<string> names = new List<string>();
                 for(int i = 0;i < num;i++) {
-                    int pathLength = d.ReadInt32();
+                    int pathLength = reader.ReadInt32();
                     LoggingServer.logDebug("filename length = " + pathLength, "project");
-                    string path = new string(d.ReadChars(pathLength));
+                    string path = new string(reader.ReadChars(pathLength));
                     LoggingServer.logDebug("filename = " + path, "project");
-                    int length = d.ReadInt32();
+                    int length = reader.ReadInt32();
                     sizes.Add(length);
                     names.Add(path);
                 }
@@ -33,71 +33,71 @@ namespace Ralrator.ProjectFiles {
                 for(int i = 0;i < num;i++) {
                     int length = sizes[i];
                     string path = names[i];
-                    byte[] data = d.ReadBytes(length);
+                    byte[] data = reader.ReadBytes(length);
 
                     if(path.StartsWith("song_")) {
                         string[] sp = path.Split('_');
                         int songNum = int.Parse(sp[1]);
-                        SongContainedFile compressed = new SongContainedFile(path, data, songNum);
-                        containedFiles.Add(compressed);
+                        SongContainedFile file = new SongContainedFile(path, data, songNum);
+                        containedFiles.Add(file);
                     } else if(path.StartsWith("event_")) {
                         string[] sp = path.Split('_');
                         int eventNum = int.Parse(sp[1]);
-                        EventContainedFile compressed = new EventContainedFile(path, data, eventNum);
-                        containedFiles.Add(compressed);
+                        EventContainedFile file = new EventContainedFile(path, data, eventNum);
+                        containedFiles.Add(file);
                     } else if(path.StartsWith("tileset8_")) {
                         string[] sp = path.Split('_');
                         int tilesetNum = int.Parse(sp[1]);
-                        Tileset8ContainedFile compressed = new Tileset8ContainedFile(path, data, tilesetNum);
-                        containedFiles.Add(compressed);
+                        Tileset8ContainedFile file = new Tileset8ContainedFile(path, data, tilesetNum);
+                        containedFiles.Add(file);
                     } else if(path.StartsWith("tileset16_")) {
                         string[] sp = path.Split('_');
                         int tilesetNum = int.Parse(sp[1]);
-                        Tileset16ContainedFile compressed = new Tileset16ContainedFile(path, data, tilesetNum);
-                        containedFiles.Add(compressed);
+                        Tileset16ContainedFile file = new Tileset16ContainedFile(path, data, tilesetNum);
+                        containedFiles.Add(file);
                     } else if(path.StartsWith("sample_")) {
                         string[] sp = path.Split('_');
                         int sampleNum = int.Parse(sp[1]);
-                        SampleContainedFile compressed = new SampleContainedFile(path, data, sampleNum);
-                        containedFiles.Add(compressed);
+                        SampleContainedFile file = new SampleContainedFile(path, data, sampleNum);
+                        containedFiles.Add(file);
                     } else if(path.StartsWith("mappiece_")) {
                         string[] sp = path.Split('_');
                         int mappieceNum = int.Parse(sp[1]);
-                        MapPieceContainedFile compressed = new MapPieceContainedFile(path, data, mappieceNum);
-                        containedFiles.Add(compressed);
+                        MapPieceContainedFile file = new MapPieceContainedFile(path, data, mappieceNum);
+                        containedFiles.Add(file);
                     } else if(path.StartsWith("fullmap_")) {
                         string[] sp = path.Split('_');
                         int mapNum = int.Parse(sp[1]);
-                        FullMapContainedFile compressed = new FullMapContainedFile(path, data, mapNum);
-                        containedFiles.Add(compressed);
+                        FullMapContainedFile file = new FullMapContainedFile(path, data, mapNum);
+                        containedFiles.Add(file);
                     } else if(path.Equals("worldmap")) {
-                        WorldMapContainedFile compressed = new WorldMapContainedFile(path, data);
-                        containedFiles.Add(compressed);
+                        WorldMapContainedFile file = new WorldMapContainedFile(path, data);
+                        containedFiles.Add(file);
                     } else if(path.Equals("font")) {
-                        FontContainedFile compressed = new FontContainedFile(path, data);
-                        containedFiles.Add(compressed);
+                        FontContainedFile file = new FontContainedFile(path, data);
+                        containedFiles.Add(file);
                     } else if(path.Equals("tile")) {
-                        TileContainedFile compressed = new TileContainedFile(path, data);
-                        containedFiles.Add(compressed);
+                        TileContainedFile file = new TileContainedFile(path, data);
+                        containedFiles.Add(file);
                     } else if(path.Equals("tilesetpalettes")) {
-                        TilesetPalettesContainedFile compressed = new TilesetPalettesContainedFile(path, data);
-                        containedFiles.Add(compressed);
+                        TilesetPalettesContainedFile file = new TilesetPalettesContainedFile(path, data);
+                        containedFiles.Add(file);
                     } else if(path.Equals("doors")) {
-                        DoorContainedFile compressed = new DoorContainedFile(path, data);
-                        containedFiles.Add(compressed);
+                        DoorContainedFile file = new DoorContainedFile(path, data);
+                        containedFiles.Add(file);
                     } else if(path.Equals("displaysettings")) {
-                        DisplaySettingsContainedFile compressed = new DisplaySettingsContainedFile(path, data);
-                        containedFiles.Add(compressed);
+                        DisplaySettingsContainedFile file = new DisplaySettingsContainedFile(path, data);
+                        containedFiles.Add(file);
                     } else if(path.Equals("rom.smc")) {
-                        RomContainedFile compressed = new RomContainedFile("rom.smc", data);
-                        validRom = compressed.readRomRegionAndStuff();
-                        containedFiles.Add(compressed);
+                        RomContainedFile file = new RomContainedFile("rom.smc", data);
+                        validRom = file.readRomRegionAndStuff();
+                        containedFiles.Add(file);
                     } else {
-                        ProjectSettingsContainedFile compressed = new ProjectSettingsContainedFile(path, data);
-                        containedFiles.Add(compressed);
+                        ProjectSettingsContainedFile file = new ProjectSettingsContainedFile(path, data);
+                        containedFiles.Add(file);
                     }
                 }
-                d.Close();
+                reader.Close();
                 fs.Close();
             }
             return validRom;
@@ -151,20 +151,20 @@ namespace Ralrator.ProjectFiles {
         }
         public void write(string outFileName) {
             FileStream fs = new FileStream(outFileName, FileMode.Create);
-            BinaryWriter d = new BinaryWriter(fs);
-            d.Write(containedFiles.Count);
+            BinaryWriter writer = new BinaryWriter(fs);
+            writer.Write(containedFiles.Count);
             foreach(ContainedFile f in containedFiles) {
-                d.Write(f.filename.Length);
-                d.Write(f.filename.ToCharArray());
-                d.Write(f.data.Length);
+                writer.Write(f.filename.Length);
+                writer.Write(f.filename.ToCharArray());
+                writer.Write(f.data.Length);
             }
 
             foreach(ContainedFile f in containedFiles) {
 
-                d.Write(f.data);
+                writer.Write(f.data);
             }
-            d.Flush();
-            d.Close();
+            writer.Flush();
+            writer.Close();
             fs.Close();
         }
         public byte[] getFile(string filename) {

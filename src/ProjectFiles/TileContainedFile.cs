@@ -45,27 +45,27 @@ namespace Ralrator.ProjectFiles
                     // ReadBytes returns a shorter array instead of throwing if the data ends
                     // early, so a truncated file yields short tiles.
                     byte[] buffer = br.ReadBytes(64);
-                    SNESTile gbit = new SNESTile();
-                    gbit.data = buffer;
-                    t.add4BPPTile(gbit);
+                    SNESTile tile = new SNESTile();
+                    tile.data = buffer;
+                    t.add4BPPTile(tile);
                 }
 
                 tilecount = br.ReadInt32();
                 for (int i = 0; i < tilecount; i++)
                 {
                     byte[] buffer = br.ReadBytes(64);
-                    SNESTile gbit = new SNESTile();
-                    gbit.data = buffer;
-                    t.add3BPPTile(gbit);
+                    SNESTile tile = new SNESTile();
+                    tile.data = buffer;
+                    t.add3BPPTile(tile);
                 }
 
                 tilecount = br.ReadInt32();
                 for (int i = 0; i < tilecount; i++)
                 {
                     byte[] buffer = br.ReadBytes(64);
-                    SNESTile gbit = new SNESTile();
-                    gbit.data = buffer;
-                    t.add4BPPAnimatedTile(gbit);
+                    SNESTile tile = new SNESTile();
+                    tile.data = buffer;
+                    t.add4BPPAnimatedTile(tile);
                 }
 
                 t.tilesModified = true;
