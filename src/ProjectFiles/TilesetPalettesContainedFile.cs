@@ -67,10 +67,6 @@ namespace Ralrator.ProjectFiles {
 
 
 		private void generateData(TileManager tm) {
-			tm.num4BPPTiles();
-			tm.num3BPPTiles();
-			tm.numAnimatedTiles();
-
 			// Sized exactly as 64 bytes per record plus the format byte; the stream over this
 			// array cannot grow, so Serialize must yield 48 bytes.
 			data = new byte[(GlobalOffsetsAndStuff.numPalettesPerTileset
