@@ -39,8 +39,7 @@ namespace Ralrator.ProjectFiles
         /// </summary>
         public List<DisplaySettings> decodeSettings()
         {
-            List<DisplaySettings> ds = DeSerialize();
-            return ds;
+            return DeSerialize();
         }
 
         private List<DisplaySettings> DeSerialize()

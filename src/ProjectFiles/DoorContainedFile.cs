@@ -27,8 +27,7 @@ namespace Ralrator.ProjectFiles {
         /// Converts this contained file into a list of doors.
         /// </summary>
         public List<Door> decodeDoors() {
-            List<Door> ds = DeSerialize();
-            return ds;
+            return DeSerialize();
         }
         /// <summary>
         /// Processes a serialized set of doors

@@ -26,8 +26,7 @@ namespace Ralrator.ProjectFiles
 
         public Somfont decodeFont()
         {
-            Somfont f = Somfont.DeSerialize(data);
-            return f;
+            return Somfont.DeSerialize(data);
         }
 
         private void generateData(Somfont f) {

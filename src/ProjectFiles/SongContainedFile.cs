@@ -124,7 +124,7 @@ namespace Ralrator.ProjectFiles
 
                                     // Version 1 stores no width, so it is looked up from the event
                                     // type.
-                                    int xwidth = (int)GlobalOffsetsAndStuff.GetEventWidth(type);
+                                    int xwidth = GlobalOffsetsAndStuff.GetEventWidth(type);
 
                                     evt.xdraw = xpos;
                                     evt.width = xwidth;

@@ -18,7 +18,7 @@ namespace Ralrator.ProjectFiles {
         /// </summary>
         public Tileset8ContainedFile(Tileset8 t) {
             filename = "tileset8_" + t.tileset8Index;
-            id = (int)t.tileset8Index;
+            id = t.tileset8Index;
             generateData(t);
         }
         /// <summary>
