@@ -77,7 +77,7 @@ namespace Ralrator.ProjectFiles
                         }
                         for (int i = 0; i < 8; i++) //read each channel
                         {
-                            List<MusicEvent> currentSong = new List<MusicEvent>(); //current song being read
+                            List<MusicEvent> currentChannel = new List<MusicEvent>(); //current channel being read
                             int pcount = 0; //count progress against song length to know when to exit
                             // Events sit side by side, each starting where the previous one ended,
                             // so widths 4, 2 and 6 give xdraw values 0, 4 and 6.
@@ -94,7 +94,7 @@ namespace Ralrator.ProjectFiles
                                     evt.xdraw = xpos;
                                     xpos += evt.width;
 
-                                    currentSong.Add(evt);
+                                    currentChannel.Add(evt);
                                 }
                                 else
                                 {
@@ -130,11 +130,11 @@ namespace Ralrator.ProjectFiles
                                     evt.width = xwidth;
 
                                     xpos += xwidth;
-                                    currentSong.Add(evt);
+                                    currentChannel.Add(evt);
                                 }
                             }
                             LoggingServer.logDebug("Done!","music");
-                            s.channels.Add(currentSong);
+                            s.channels.Add(currentChannel);
                         }
                         break;
                     }
