@@ -12,47 +12,43 @@ namespace Ralrator
         {
             public int framenum;
             public byte controlbyte;
-
-            public AnimationFrame()
-            {
-                return;
-            }
         }
 
         public ArrayList frames = new ArrayList();  // stores the AnimationFrames
 
-        public SpriteAnimation LoadAnim(int _offset)
+        public SpriteAnimation LoadAnim(int offset)
         {
-            SpriteAnimation tempanim = new SpriteAnimation();
+            SpriteAnimation anim = new SpriteAnimation();
 
-            // the first 2 bytes are the ptr to the frame pointer table
-            Form1.currentRom.Seek(_offset);
-            UInt16 FPTptr = Form1.currentRom.ReadUInt16();
+            // the first 2 bytes are the ptr to the animation's list of frames in the animation bank
+            Form1.currentRom.Seek(offset);
+            UInt16 frameListPtr = Form1.currentRom.ReadUInt16();
 
-            Form1.currentRom.Seek(1114112 + FPTptr + 512);
-            byte test = Form1.currentRom.ReadByte();
+            Form1.currentRom.Seek(SpriteEditor.animationBank + frameListPtr);
+            // the list's first byte is skipped
+            Form1.currentRom.ReadByte();
 
-            ArrayList FramePointers;  // stores the frame pointers for each frame
-            ArrayList ControlBytes;
+            ArrayList framePointers;  // stores the frame pointers for each frame
+            ArrayList controlBytes;
 
-            FramePointers = new ArrayList();
-            ControlBytes = new ArrayList();
+            framePointers = new ArrayList();
+            controlBytes = new ArrayList();
 
-            byte temp = new byte();
+            byte control;
 
             // go thru until we hit 0x80, which signals the end of the list
             while (true)
             {
                 // read the next byte, this is the control byte
-                temp = Form1.currentRom.ReadByte();
+                control = Form1.currentRom.ReadByte();
 
                 // if its an 0xFE, it's a special code and we need to read the next byte instead
-                if (temp == 0xFE)
+                if (control == 0xFE)
                 {
-                    temp = Form1.currentRom.ReadByte();
+                    control = Form1.currentRom.ReadByte();
                 }
                 // else if its a 0x80 next its a common special code, which labels the end of the list as well
-                else if (temp >= 0x80)
+                else if (control >= 0x80)
                 {
                     break;
                 }
@@ -61,19 +57,19 @@ namespace Ralrator
                 byte framenumber = Form1.currentRom.ReadByte();
 
                 // calculate the location of the frame pointer this points to
-                int framepointer = framenumber * 2 + 8768 + 1114624;
+                int framepointer = framenumber * 2 + SpriteEditor.framePointerTable;
 
                 // store that in the arraylists
-                FramePointers.Add(framepointer);
-                ControlBytes.Add(temp);
+                framePointers.Add(framepointer);
+                controlBytes.Add(control);
             }
 
             // now that we've gathered the frame pointers and control bytes, let's load all the frames for this animation
-            for (int i = 0; i < FramePointers.Count; i++)
+            for (int i = 0; i < framePointers.Count; i++)
             {
                 // load this frame's pointer and control byte
-                int thisframe = (int)(FramePointers[i]);
-                byte thiscontrol = (byte)(ControlBytes[i]);
+                int thisframe = (int)framePointers[i];
+                byte thiscontrol = (byte)controlBytes[i];
                 
                 // seek to the frame
                 Form1.currentRom.Seek(thisframe);
@@ -85,17 +81,17 @@ namespace Ralrator
                 gfxptr = (UInt16)((gfxptr >> 8) + ((gfxptr & 0xFF) << 8));
 
                 // create a new frame object
-                AnimationFrame tframe = new AnimationFrame();
+                AnimationFrame frame = new AnimationFrame();
 
                 // load the gfx ptr and control byte we got before into the object
-                tframe.framenum = (int)gfxptr;
-                tframe.controlbyte = thiscontrol;
+                frame.framenum = gfxptr;
+                frame.controlbyte = thiscontrol;
 
                 // add this frame to the animation array
-                tempanim.frames.Add(tframe);
+                anim.frames.Add(frame);
             }
 
-            return tempanim;
+            return anim;
         }
 
     }

@@ -30,8 +30,8 @@ namespace Ralrator
         }
 
         // the bank of the frame pointer table; frame pointers are offsets into it
-        private const int animationBank = 1114624;
-        private const int framePointerTable = animationBank + 8768;
+        internal const int animationBank = 1114624;
+        internal const int framePointerTable = animationBank + 8768;
 
         private TileManager tileManager;
         public List<SpriteAnimation> animations = new List<SpriteAnimation>();
