@@ -47,7 +47,7 @@ namespace Ralrator
         private NumericUpDown yUpDown = new NumericUpDown();
         private NumericUpDown tileUpDown = new NumericUpDown();
         private Label infoLabel = new Label();
-        private PictureBox pictureBox1 = new PictureBox();
+        private PictureBox framePicture = new PictureBox();
         private bool updating;
 
         public SpriteEditor()
@@ -71,11 +71,11 @@ namespace Ralrator
             yUpDown.Minimum = -128;
             infoLabel.AutoSize = true;
             infoLabel.Location = new Point(8, 180);
-            pictureBox1.Location = new Point(170, 8);
-            pictureBox1.Size = new Size(256, 256);
-            pictureBox1.BackColor = Color.Gray;
+            framePicture.Location = new Point(170, 8);
+            framePicture.Size = new Size(256, 256);
+            framePicture.BackColor = Color.Gray;
             this.Controls.Add(infoLabel);
-            this.Controls.Add(pictureBox1);
+            this.Controls.Add(framePicture);
             characterUpDown.ValueChanged += delegate { ShowCharacter(); };
             frameUpDown.ValueChanged += delegate { ShowFrame(); };
             partUpDown.ValueChanged += delegate { ShowPart(); };
@@ -228,9 +228,9 @@ namespace Ralrator
                     g.DrawRectangle(Pens.Yellow, (32 + (sbyte)selected.x) * 4, (32 + (sbyte)selected.y) * 4, 63, 63);
             }
             g.Dispose();
-            if (pictureBox1.Image != null)
-                pictureBox1.Image.Dispose();
-            pictureBox1.Image = image;
+            if (framePicture.Image != null)
+                framePicture.Image.Dispose();
+            framePicture.Image = image;
         }
 
         /// <summary>

@@ -53,7 +53,7 @@ namespace Ralrator.Tests
                 tree.SelectedNode = tree.Nodes.Find("spritesNode", true)[0];
                 Assert.Contains(Editor, TestApp.Get<Panel>(Form, "panel2").Controls.Cast<Control>());
             });
-            PictureBox view = TestApp.Get<PictureBox>(Editor, "pictureBox1");
+            PictureBox view = TestApp.Get<PictureBox>(Editor, "framePicture");
             // character 0, frame 0: tile 1 (colour 2, red) at the right of the upper part
             Assert.Equal(Color.FromArgb(16, 0, 0), TestApp.UI(() => ((Bitmap)view.Image).GetPixel(162, 66)));
             Set("frameUpDown", 1);
