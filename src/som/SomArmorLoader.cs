@@ -283,7 +283,7 @@ namespace Ralrator.som
                 {
                     rom.Seek(0x1040D0 + i * 10);
 
-                    ArmorData thisArmor = new som.ArmorData();
+                    ArmorData thisArmor = new ArmorData();
 
                     for (int j = 0; j < 10; j++)
                         thisArmor.origData[j] = rom.ReadByte();

@@ -52,9 +52,9 @@ namespace Ralrator.som
                 // Marks the data as modified so that SaveToProject and SaveToRom write it out
                 // again; without this, values loaded from settings would never reach the ROM.
                 editor.modified = true;
-                ProjectSettingsContainedFile cfile = project.getProjectSettings("weapons");
+                ProjectSettingsContainedFile settings = project.getProjectSettings("weapons");
 
-                int numweapons = int.Parse(cfile.getProperty("numweapons"));
+                int numweapons = int.Parse(settings.getProperty("numweapons"));
 
                 // The count is fixed at 190, the same number of records the ROM branch reads, so
                 // keys for weapon0 through weapon189 are read for every field.
@@ -68,54 +68,54 @@ namespace Ralrator.som
                     // Numbers are stored as decimal strings; Byte.Parse throws for text that is
                     // not a number or lies outside 0–255, which stops the load with the lists
                     // partly filled.
-                    data.graphic1 = Byte.Parse(cfile.getProperty("weapon" + i + ".graphic1"));
-                    data.affectsAgi = Byte.Parse(cfile.getProperty("weapon" + i + ".affectsAgi"));
-                    data.affectsCon = Byte.Parse(cfile.getProperty("weapon" + i + ".affectsCon"));
-                    data.affectsInt = Byte.Parse(cfile.getProperty("weapon" + i + ".affectsInt"));
-                    data.affectsWis = Byte.Parse(cfile.getProperty("weapon" + i + ".affectsWis"));
-                    data.affectsStr = Byte.Parse(cfile.getProperty("weapon" + i + ".affectsStr"));
-                    data.graphic2 = Byte.Parse(cfile.getProperty("weapon" + i + ".graphic2"));
-                    data.palette = Byte.Parse(cfile.getProperty("weapon" + i + ".palette"));
+                    data.graphic1 = Byte.Parse(settings.getProperty("weapon" + i + ".graphic1"));
+                    data.affectsAgi = Byte.Parse(settings.getProperty("weapon" + i + ".affectsAgi"));
+                    data.affectsCon = Byte.Parse(settings.getProperty("weapon" + i + ".affectsCon"));
+                    data.affectsInt = Byte.Parse(settings.getProperty("weapon" + i + ".affectsInt"));
+                    data.affectsWis = Byte.Parse(settings.getProperty("weapon" + i + ".affectsWis"));
+                    data.affectsStr = Byte.Parse(settings.getProperty("weapon" + i + ".affectsStr"));
+                    data.graphic2 = Byte.Parse(settings.getProperty("weapon" + i + ".graphic2"));
+                    data.palette = Byte.Parse(settings.getProperty("weapon" + i + ".palette"));
                     // Flags are stored as "yes" or "no"; any other text, including a different
                     // capitalisation, reads as false.
-                    data.effectiveAgainstDragon = cfile.getProperty("weapon" + i + ".effectiveAgainstDragon") == "yes";
-                    data.effectiveAgainstGhost = cfile.getProperty("weapon" + i + ".effectiveAgainstGhost") == "yes";
-                    data.effectiveAgainstEvil = cfile.getProperty("weapon" + i + ".effectiveAgainstEvil") == "yes";
-                    data.effectiveAgainstLizard = cfile.getProperty("weapon" + i + ".effectiveAgainstLizard") == "yes";
-                    data.effectiveAgainstAnimal = cfile.getProperty("weapon" + i + ".effectiveAgainstAnimal") == "yes";
-                    data.effectiveAgainstInsect = cfile.getProperty("weapon" + i + ".effectiveAgainstInsect") == "yes";
-                    data.effectiveAgainstPlants = cfile.getProperty("weapon" + i + ".effectiveAgainstPlants") == "yes";
-                    data.effectiveAgainstHumanoid = cfile.getProperty("weapon" + i + ".effectiveAgainstHumanoid") == "yes";
-                    data.critRate = Byte.Parse(cfile.getProperty("weapon" + i + ".critRate"));
-                    data.hitRate = Byte.Parse(cfile.getProperty("weapon" + i + ".hitRate"));
-                    data.atk = Byte.Parse(cfile.getProperty("weapon" + i + ".atk"));
-                    data.causeConfusion = cfile.getProperty("weapon" + i + ".causeConfusion") == "yes";
-                    data.causeStone = cfile.getProperty("weapon" + i + ".causeStone") == "yes";
-                    data.causeFreeze = cfile.getProperty("weapon" + i + ".causeFreeze") == "yes";
-                    data.causeStun = cfile.getProperty("weapon" + i + ".causeStun") == "yes";
-                    data.causeUnknown1 = cfile.getProperty("weapon" + i + ".causeUnknown1") == "yes";
-                    data.causeSlow = cfile.getProperty("weapon" + i + ".causeSlow") == "yes";
-                    data.causeUnknown2 = cfile.getProperty("weapon" + i + ".causeUnknown2") == "yes";
-                    data.causeUnknown3 = cfile.getProperty("weapon" + i + ".causeUnknown3") == "yes";
-                    data.causeDeath = cfile.getProperty("weapon" + i + ".causeDeath") == "yes";
-                    data.causeEngulf = cfile.getProperty("weapon" + i + ".causeEngulf") == "yes";
-                    data.causePoison = cfile.getProperty("weapon" + i + ".causePoison") == "yes";
-                    data.causeMoogle = cfile.getProperty("weapon" + i + ".causeMoogle") == "yes";
-                    data.causeTransform = cfile.getProperty("weapon" + i + ".causeTransform") == "yes";
-                    data.causeBarrel = cfile.getProperty("weapon" + i + ".causeBarrel") == "yes";
-                    data.causeMidget = cfile.getProperty("weapon" + i + ".causeMidget") == "yes";
-                    data.causeBalloon = cfile.getProperty("weapon" + i + ".causeBalloon") == "yes";
-                    data.additionalEffectRate = Byte.Parse(cfile.getProperty("weapon" + i + ".additionalEffectRate"));
+                    data.effectiveAgainstDragon = settings.getProperty("weapon" + i + ".effectiveAgainstDragon") == "yes";
+                    data.effectiveAgainstGhost = settings.getProperty("weapon" + i + ".effectiveAgainstGhost") == "yes";
+                    data.effectiveAgainstEvil = settings.getProperty("weapon" + i + ".effectiveAgainstEvil") == "yes";
+                    data.effectiveAgainstLizard = settings.getProperty("weapon" + i + ".effectiveAgainstLizard") == "yes";
+                    data.effectiveAgainstAnimal = settings.getProperty("weapon" + i + ".effectiveAgainstAnimal") == "yes";
+                    data.effectiveAgainstInsect = settings.getProperty("weapon" + i + ".effectiveAgainstInsect") == "yes";
+                    data.effectiveAgainstPlants = settings.getProperty("weapon" + i + ".effectiveAgainstPlants") == "yes";
+                    data.effectiveAgainstHumanoid = settings.getProperty("weapon" + i + ".effectiveAgainstHumanoid") == "yes";
+                    data.critRate = Byte.Parse(settings.getProperty("weapon" + i + ".critRate"));
+                    data.hitRate = Byte.Parse(settings.getProperty("weapon" + i + ".hitRate"));
+                    data.atk = Byte.Parse(settings.getProperty("weapon" + i + ".atk"));
+                    data.causeConfusion = settings.getProperty("weapon" + i + ".causeConfusion") == "yes";
+                    data.causeStone = settings.getProperty("weapon" + i + ".causeStone") == "yes";
+                    data.causeFreeze = settings.getProperty("weapon" + i + ".causeFreeze") == "yes";
+                    data.causeStun = settings.getProperty("weapon" + i + ".causeStun") == "yes";
+                    data.causeUnknown1 = settings.getProperty("weapon" + i + ".causeUnknown1") == "yes";
+                    data.causeSlow = settings.getProperty("weapon" + i + ".causeSlow") == "yes";
+                    data.causeUnknown2 = settings.getProperty("weapon" + i + ".causeUnknown2") == "yes";
+                    data.causeUnknown3 = settings.getProperty("weapon" + i + ".causeUnknown3") == "yes";
+                    data.causeDeath = settings.getProperty("weapon" + i + ".causeDeath") == "yes";
+                    data.causeEngulf = settings.getProperty("weapon" + i + ".causeEngulf") == "yes";
+                    data.causePoison = settings.getProperty("weapon" + i + ".causePoison") == "yes";
+                    data.causeMoogle = settings.getProperty("weapon" + i + ".causeMoogle") == "yes";
+                    data.causeTransform = settings.getProperty("weapon" + i + ".causeTransform") == "yes";
+                    data.causeBarrel = settings.getProperty("weapon" + i + ".causeBarrel") == "yes";
+                    data.causeMidget = settings.getProperty("weapon" + i + ".causeMidget") == "yes";
+                    data.causeBalloon = settings.getProperty("weapon" + i + ".causeBalloon") == "yes";
+                    data.additionalEffectRate = Byte.Parse(settings.getProperty("weapon" + i + ".additionalEffectRate"));
 
                     // Added before the two reference values so all three lists grow together and
                     // index i names the same weapon in each.
                     editor.weapons.Add(data);
 
                     // Parsed as int, although the ROM keeps each reference in a single byte.
-                    int tileRef = int.Parse(cfile.getProperty("weapon" + i + ".tileRef"));
+                    int tileRef = int.Parse(settings.getProperty("weapon" + i + ".tileRef"));
                     editor.weaponTileRefs.Add(tileRef);
 
-                    int palRef = int.Parse(cfile.getProperty("weapon" + i + ".palRef"));
+                    int palRef = int.Parse(settings.getProperty("weapon" + i + ".palRef"));
                     editor.weaponPaletteRefs.Add(palRef);
                 }
 
@@ -217,54 +217,54 @@ namespace Ralrator.som
                 // Clearing first drops every old key, so the section ends up holding exactly the
                 // entries written below.
                 settings.clear();
-                List<WeaponData> datas = editor.weapons;
+                List<WeaponData> weapons = editor.weapons;
 
-                settings.setProperty("numweapons", "" + datas.Count);
+                settings.setProperty("numweapons", "" + weapons.Count);
                 // Indexes weaponTileRefs and weaponPaletteRefs with the same i as weapons, so
                 // those lists need at least as many entries as weapons or the indexer throws
                 // ArgumentOutOfRangeException.
-                for(int i = 0; i < datas.Count; i++)
+                for(int i = 0; i < weapons.Count; i++)
                 {
                     // byte.ToString gives plain decimal text, e.g. 200 becomes "200", the form
                     // Byte.Parse expects on load.
-                    settings.setProperty("weapon" + i + ".graphic1", datas[i].graphic1.ToString());
-                    settings.setProperty("weapon" + i + ".affectsAgi", datas[i].affectsAgi.ToString());
-                    settings.setProperty("weapon" + i + ".affectsCon", datas[i].affectsCon.ToString());
-                    settings.setProperty("weapon" + i + ".affectsInt", datas[i].affectsInt.ToString());
-                    settings.setProperty("weapon" + i + ".affectsWis", datas[i].affectsWis.ToString());
-                    settings.setProperty("weapon" + i + ".affectsStr", datas[i].affectsStr.ToString());
-                    settings.setProperty("weapon" + i + ".graphic2", datas[i].graphic2.ToString());
-                    settings.setProperty("weapon" + i + ".palette", datas[i].palette.ToString());
+                    settings.setProperty("weapon" + i + ".graphic1", weapons[i].graphic1.ToString());
+                    settings.setProperty("weapon" + i + ".affectsAgi", weapons[i].affectsAgi.ToString());
+                    settings.setProperty("weapon" + i + ".affectsCon", weapons[i].affectsCon.ToString());
+                    settings.setProperty("weapon" + i + ".affectsInt", weapons[i].affectsInt.ToString());
+                    settings.setProperty("weapon" + i + ".affectsWis", weapons[i].affectsWis.ToString());
+                    settings.setProperty("weapon" + i + ".affectsStr", weapons[i].affectsStr.ToString());
+                    settings.setProperty("weapon" + i + ".graphic2", weapons[i].graphic2.ToString());
+                    settings.setProperty("weapon" + i + ".palette", weapons[i].palette.ToString());
                     // Booleans are written as "yes" or "no"; LoadWeapons treats only "yes" as
                     // true, so every flag comes back the same after a round trip.
-                    settings.setProperty("weapon" + i + ".effectiveAgainstDragon", (datas[i].effectiveAgainstDragon) ? "yes" : "no");
-                    settings.setProperty("weapon" + i + ".effectiveAgainstGhost", (datas[i].effectiveAgainstGhost) ? "yes" : "no");
-                    settings.setProperty("weapon" + i + ".effectiveAgainstEvil", (datas[i].effectiveAgainstEvil) ? "yes" : "no");
-                    settings.setProperty("weapon" + i + ".effectiveAgainstLizard", (datas[i].effectiveAgainstLizard) ? "yes" : "no");
-                    settings.setProperty("weapon" + i + ".effectiveAgainstAnimal", (datas[i].effectiveAgainstAnimal) ? "yes" : "no");
-                    settings.setProperty("weapon" + i + ".effectiveAgainstInsect", (datas[i].effectiveAgainstInsect) ? "yes" : "no");
-                    settings.setProperty("weapon" + i + ".effectiveAgainstPlants", (datas[i].effectiveAgainstPlants) ? "yes" : "no");
-                    settings.setProperty("weapon" + i + ".effectiveAgainstHumanoid", (datas[i].effectiveAgainstHumanoid) ? "yes" : "no");
-                    settings.setProperty("weapon" + i + ".critRate", datas[i].critRate.ToString());
-                    settings.setProperty("weapon" + i + ".hitRate", datas[i].hitRate.ToString());
-                    settings.setProperty("weapon" + i + ".atk", datas[i].atk.ToString());
-                    settings.setProperty("weapon" + i + ".causeConfusion", (datas[i].causeConfusion) ? "yes" : "no");
-                    settings.setProperty("weapon" + i + ".causeStone", (datas[i].causeStone) ? "yes" : "no");
-                    settings.setProperty("weapon" + i + ".causeFreeze", (datas[i].causeFreeze) ? "yes" : "no");
-                    settings.setProperty("weapon" + i + ".causeStun", (datas[i].causeStun) ? "yes" : "no");
-                    settings.setProperty("weapon" + i + ".causeUnknown1", (datas[i].causeUnknown1) ? "yes" : "no");
-                    settings.setProperty("weapon" + i + ".causeSlow", (datas[i].causeSlow) ? "yes" : "no");
-                    settings.setProperty("weapon" + i + ".causeUnknown2", (datas[i].causeUnknown2) ? "yes" : "no");
-                    settings.setProperty("weapon" + i + ".causeUnknown3", (datas[i].causeUnknown3) ? "yes" : "no");
-                    settings.setProperty("weapon" + i + ".causeDeath", (datas[i].causeDeath) ? "yes" : "no");
-                    settings.setProperty("weapon" + i + ".causeEngulf", (datas[i].causeEngulf) ? "yes" : "no");
-                    settings.setProperty("weapon" + i + ".causePoison", (datas[i].causePoison) ? "yes" : "no");
-                    settings.setProperty("weapon" + i + ".causeMoogle", (datas[i].causeMoogle) ? "yes" : "no");
-                    settings.setProperty("weapon" + i + ".causeTransform", (datas[i].causeTransform) ? "yes" : "no");
-                    settings.setProperty("weapon" + i + ".causeBarrel", (datas[i].causeBarrel) ? "yes" : "no");
-                    settings.setProperty("weapon" + i + ".causeMidget", (datas[i].causeMidget) ? "yes" : "no");
-                    settings.setProperty("weapon" + i + ".causeBalloon", (datas[i].causeBalloon) ? "yes" : "no");
-                    settings.setProperty("weapon" + i + ".additionalEffectRate", datas[i].additionalEffectRate.ToString());
+                    settings.setProperty("weapon" + i + ".effectiveAgainstDragon", (weapons[i].effectiveAgainstDragon) ? "yes" : "no");
+                    settings.setProperty("weapon" + i + ".effectiveAgainstGhost", (weapons[i].effectiveAgainstGhost) ? "yes" : "no");
+                    settings.setProperty("weapon" + i + ".effectiveAgainstEvil", (weapons[i].effectiveAgainstEvil) ? "yes" : "no");
+                    settings.setProperty("weapon" + i + ".effectiveAgainstLizard", (weapons[i].effectiveAgainstLizard) ? "yes" : "no");
+                    settings.setProperty("weapon" + i + ".effectiveAgainstAnimal", (weapons[i].effectiveAgainstAnimal) ? "yes" : "no");
+                    settings.setProperty("weapon" + i + ".effectiveAgainstInsect", (weapons[i].effectiveAgainstInsect) ? "yes" : "no");
+                    settings.setProperty("weapon" + i + ".effectiveAgainstPlants", (weapons[i].effectiveAgainstPlants) ? "yes" : "no");
+                    settings.setProperty("weapon" + i + ".effectiveAgainstHumanoid", (weapons[i].effectiveAgainstHumanoid) ? "yes" : "no");
+                    settings.setProperty("weapon" + i + ".critRate", weapons[i].critRate.ToString());
+                    settings.setProperty("weapon" + i + ".hitRate", weapons[i].hitRate.ToString());
+                    settings.setProperty("weapon" + i + ".atk", weapons[i].atk.ToString());
+                    settings.setProperty("weapon" + i + ".causeConfusion", (weapons[i].causeConfusion) ? "yes" : "no");
+                    settings.setProperty("weapon" + i + ".causeStone", (weapons[i].causeStone) ? "yes" : "no");
+                    settings.setProperty("weapon" + i + ".causeFreeze", (weapons[i].causeFreeze) ? "yes" : "no");
+                    settings.setProperty("weapon" + i + ".causeStun", (weapons[i].causeStun) ? "yes" : "no");
+                    settings.setProperty("weapon" + i + ".causeUnknown1", (weapons[i].causeUnknown1) ? "yes" : "no");
+                    settings.setProperty("weapon" + i + ".causeSlow", (weapons[i].causeSlow) ? "yes" : "no");
+                    settings.setProperty("weapon" + i + ".causeUnknown2", (weapons[i].causeUnknown2) ? "yes" : "no");
+                    settings.setProperty("weapon" + i + ".causeUnknown3", (weapons[i].causeUnknown3) ? "yes" : "no");
+                    settings.setProperty("weapon" + i + ".causeDeath", (weapons[i].causeDeath) ? "yes" : "no");
+                    settings.setProperty("weapon" + i + ".causeEngulf", (weapons[i].causeEngulf) ? "yes" : "no");
+                    settings.setProperty("weapon" + i + ".causePoison", (weapons[i].causePoison) ? "yes" : "no");
+                    settings.setProperty("weapon" + i + ".causeMoogle", (weapons[i].causeMoogle) ? "yes" : "no");
+                    settings.setProperty("weapon" + i + ".causeTransform", (weapons[i].causeTransform) ? "yes" : "no");
+                    settings.setProperty("weapon" + i + ".causeBarrel", (weapons[i].causeBarrel) ? "yes" : "no");
+                    settings.setProperty("weapon" + i + ".causeMidget", (weapons[i].causeMidget) ? "yes" : "no");
+                    settings.setProperty("weapon" + i + ".causeBalloon", (weapons[i].causeBalloon) ? "yes" : "no");
+                    settings.setProperty("weapon" + i + ".additionalEffectRate", weapons[i].additionalEffectRate.ToString());
 
                     settings.setProperty("weapon" + i + ".tileRef", editor.weaponTileRefs[i].ToString());
                     settings.setProperty("weapon" + i + ".palRef", editor.weaponPaletteRefs[i].ToString());
@@ -282,8 +282,8 @@ namespace Ralrator.som
             //write the weapons
             if (editor.modified)
             {
-                List<WeaponData> datas = editor.weapons;
-                for(int i = 0; i < datas.Count; i++)
+                List<WeaponData> weapons = editor.weapons;
+                for(int i = 0; i < weapons.Count; i++)
                 {
                     // A fresh buffer for each weapon, seeded from origData below instead of being
                     // built from scratch.
@@ -292,134 +292,134 @@ namespace Ralrator.som
                     for(int j = 0; j  < 12; j++)
                     {
                         //so that unused bytes are undisturbed
-                        data[j] = datas[i].origData[j];
+                        data[j] = weapons[i].origData[j];
                     }
 
-                    data[0x00] = datas[i].graphic1;
+                    data[0x00] = weapons[i].graphic1;
                     // Each 2-bit field is cleared with its inverted mask before the shifted value
                     // is ORed in. Without the clear, new bits would merge with old ones: old con 1
                     // and new con 2 would give 3. Values must be 0–3, since a larger one would
                     // spill into a neighbouring field's bits or be cut off by the byte cast.
                     data[0x01] &= 0x3F;
-                    data[0x01] |= (byte)(datas[i].affectsAgi << 6);
+                    data[0x01] |= (byte)(weapons[i].affectsAgi << 6);
                     data[0x01] &= 0xCF;
-                    data[0x01] |= (byte)(datas[i].affectsCon << 4);
+                    data[0x01] |= (byte)(weapons[i].affectsCon << 4);
                     data[0x01] &= 0xF3;
-                    data[0x01] |= (byte)(datas[i].affectsInt << 2);
+                    data[0x01] |= (byte)(weapons[i].affectsInt << 2);
                     data[0x01] &= 0xFC;
-                    data[0x01] |= (byte)(datas[i].affectsWis);
+                    data[0x01] |= (byte)(weapons[i].affectsWis);
                     // Only the low two bits of byte 0x02 are replaced; the other six keep their
                     // origData values.
                     data[0x02] &= 0xFC;
-                    data[0x02] |= (byte)(datas[i].affectsStr);
-                    data[0x03] = datas[i].graphic2;
-                    data[0x04] = datas[i].palette;
+                    data[0x02] |= (byte)(weapons[i].affectsStr);
+                    data[0x03] = weapons[i].graphic2;
+                    data[0x04] = weapons[i].palette;
                     // Each flag sets its bit with OR or clears it with AND of the inverted mask
                     // (0x80 and 0x7F, and so on), so the other seven bits of byte 0x05 are left as
                     // they were.
-                    if (datas[i].effectiveAgainstDragon)
+                    if (weapons[i].effectiveAgainstDragon)
                         data[0x05] |= 0x80;
                     else
                         data[0x05] &= 0x7F;
-                    if (datas[i].effectiveAgainstGhost)
+                    if (weapons[i].effectiveAgainstGhost)
                         data[0x05] |= 0x40;
                     else
                         data[0x05] &= 0xBF;
-                    if (datas[i].effectiveAgainstEvil)
+                    if (weapons[i].effectiveAgainstEvil)
                         data[0x05] |= 0x20;
                     else
                         data[0x05] &= 0xDF;
-                    if (datas[i].effectiveAgainstLizard)
+                    if (weapons[i].effectiveAgainstLizard)
                         data[0x05] |= 0x10;
                     else
                         data[0x05] &= 0xEF;
-                    if (datas[i].effectiveAgainstAnimal)
+                    if (weapons[i].effectiveAgainstAnimal)
                         data[0x05] |= 0x08;
                     else
                         data[0x05] &= 0xF7;
-                    if (datas[i].effectiveAgainstInsect)
+                    if (weapons[i].effectiveAgainstInsect)
                         data[0x05] |= 0x04;
                     else
                         data[0x05] &= 0xFB;
-                    if (datas[i].effectiveAgainstPlants)
+                    if (weapons[i].effectiveAgainstPlants)
                         data[0x05] |= 0x02;
                     else
                         data[0x05] &= 0xFD;
-                    if (datas[i].effectiveAgainstHumanoid)
+                    if (weapons[i].effectiveAgainstHumanoid)
                         data[0x05] |= 0x01;
                     else
                         data[0x05] &= 0xFE;
                     // Whole-byte values simply overwrite their slot.
-                    data[0x06] = datas[i].critRate;
-                    data[0x07] = datas[i].hitRate;
-                    data[0x08] = datas[i].atk;
+                    data[0x06] = weapons[i].critRate;
+                    data[0x07] = weapons[i].hitRate;
+                    data[0x08] = weapons[i].atk;
                     // Same set-or-clear pattern for the two status-effect bytes 0x09 and 0x0A, one
                     // bit per flag, in the same order LoadWeapons reads them.
-                    if (datas[i].causeConfusion)
+                    if (weapons[i].causeConfusion)
                         data[0x09] |= 0x80;
                     else
                         data[0x09] &= 0x7F;
-                    if (datas[i].causeStone)
+                    if (weapons[i].causeStone)
                         data[0x09] |= 0x40;
                     else
                         data[0x09] &= 0xBF;
-                    if (datas[i].causeFreeze)
+                    if (weapons[i].causeFreeze)
                         data[0x09] |= 0x20;
                     else
                         data[0x09] &= 0xDF;
-                    if (datas[i].causeStun)
+                    if (weapons[i].causeStun)
                         data[0x09] |= 0x10;
                     else
                         data[0x09] &= 0xEF;
-                    if (datas[i].causeUnknown1)
+                    if (weapons[i].causeUnknown1)
                         data[0x09] |= 0x08;
                     else
                         data[0x09] &= 0xF7;
-                    if (datas[i].causeSlow)
+                    if (weapons[i].causeSlow)
                         data[0x09] |= 0x04;
                     else
                         data[0x09] &= 0xFB;
-                    if (datas[i].causeUnknown2)
+                    if (weapons[i].causeUnknown2)
                         data[0x09] |= 0x02;
                     else
                         data[0x09] &= 0xFD;
-                    if (datas[i].causeUnknown3)
+                    if (weapons[i].causeUnknown3)
                         data[0x09] |= 0x01;
                     else
                         data[0x09] &= 0xFE;
-                    if (datas[i].causeDeath)
+                    if (weapons[i].causeDeath)
                         data[0x0A] |= 0x80;
                     else
                         data[0x0A] &= 0x7F;
-                    if (datas[i].causeEngulf)
+                    if (weapons[i].causeEngulf)
                         data[0x0A] |= 0x40;
                     else
                         data[0x0A] &= 0xBF;
-                    if (datas[i].causePoison)
+                    if (weapons[i].causePoison)
                         data[0x0A] |= 0x20;
                     else
                         data[0x0A] &= 0xDF;
-                    if (datas[i].causeMoogle)
+                    if (weapons[i].causeMoogle)
                         data[0x0A] |= 0x10;
                     else
                         data[0x0A] &= 0xEF;
-                    if (datas[i].causeTransform)
+                    if (weapons[i].causeTransform)
                         data[0x0A] |= 0x08;
                     else
                         data[0x0A] &= 0xF7;
-                    if (datas[i].causeBarrel)
+                    if (weapons[i].causeBarrel)
                         data[0x0A] |= 0x04;
                     else
                         data[0x0A] &= 0xFB;
-                    if (datas[i].causeMidget)
+                    if (weapons[i].causeMidget)
                         data[0x0A] |= 0x02;
                     else
                         data[0x0A] &= 0xFD;
-                    if (datas[i].causeBalloon)
+                    if (weapons[i].causeBalloon)
                         data[0x0A] |= 0x01;
                     else
                         data[0x0A] &= 0xFE;
-                    data[0x0B] = datas[i].additionalEffectRate;
+                    data[0x0B] = weapons[i].additionalEffectRate;
 
                     // Same offset formula as LoadWeapons, so record i lands where it was read;
                     // SeekOrigin.Begin makes the offset count from the start of the file.
