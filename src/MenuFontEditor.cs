@@ -18,7 +18,7 @@ namespace Ralrator
     /// </summary>
     public class MenuFontEditor : UserControl
     {
-        public static Ralrator.menufont.Somfont font;
+        public static Somfont font;
 
         // True when the font differs from the ROM's (edited, imported or taken from the project).
         public bool modified;
@@ -76,10 +76,10 @@ namespace Ralrator
             FontContainedFile f = p.getFileById<FontContainedFile>(typeof(FontContainedFile), 1);
             if (f != null)
             {
-                Somfont n = f.decodeFont();
-                if (n != null)
+                Somfont decoded = f.decodeFont();
+                if (decoded != null)
                 {
-                    font = n;
+                    font = decoded;
                     // Kept modified, so that the export writes it to the ROM again.
                     modified = true;
                     return;

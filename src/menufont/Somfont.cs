@@ -23,8 +23,8 @@ namespace Ralrator.menufont {
             return fontdata;
         }
         public byte[] Serialize() {
-            byte[] toret = new byte[fontdata.GetLength(0) * 8 * 12 + 1];
-            MemoryStream stream = new MemoryStream(toret);
+            byte[] bytes = new byte[fontdata.GetLength(0) * 8 * 12 + 1];
+            MemoryStream stream = new MemoryStream(bytes);
             BinaryWriter writer = new BinaryWriter(stream);
             writer.Write((byte)1); //version
             for(int c = 0;c < fontdata.GetLength(0);c++) {
@@ -34,24 +34,24 @@ namespace Ralrator.menufont {
                     }
                 }
             }
-            return toret;
+            return bytes;
         }
         public static Somfont DeSerialize(byte[] data) {
-            Somfont toret = new Somfont();
-            byte[,,] fonttmp = toret.getData();
+            Somfont font = new Somfont();
+            byte[,,] glyphs = font.getData();
             MemoryStream stream = new MemoryStream(data);
             BinaryReader reader = new BinaryReader(stream);
             byte version = reader.ReadByte();
             if(version == 1) {
-                for(int c = 0;c < fonttmp.GetLength(0) && c < (data.Length - 1) / (8 * 12);c++) {
+                for(int c = 0;c < glyphs.GetLength(0) && c < (data.Length - 1) / (8 * 12);c++) {
                     for(int x = 0;x < 8;x++) {
                         for(int y = 0;y < 12;y++) {
-                            fonttmp[c, x, y] = reader.ReadByte();
+                            glyphs[c, x, y] = reader.ReadByte();
                         }
                     }
                 }
-                toret.setData(fonttmp);
-                return toret;
+                font.setData(glyphs);
+                return font;
             } else {
                 LoggingServer.log("Bad version in font file: " + version);
                 return null;
