@@ -64,13 +64,13 @@ namespace Ralrator.som
             for (int i =0;i<GlobalOffsetsAndStuff.numSpellSprites;i++)
             {
                 rom.Seek(GlobalOffsetsAndStuff.spellSpriteStartOffset + i * 2);
-                int l = rom.ReadUInt16() + 1245696;
+                int spriteStart = rom.ReadUInt16() + 1245696;
                 rom.ReadUInt16();
                 
 
                 // MakeSpellSprite reads from the current position of rom, so this seek must come
                 // before the call.
-                rom.Seek(l);
+                rom.Seek(spriteStart);
                 editor.spellSprites[i] = Ralrator.Util.MakeSpellSprite(rom);
             }
             
