@@ -104,7 +104,7 @@ namespace Ralrator
 
 			LoggingServer.logDebug("Creating new configuration if non-existent", "general");
 			if (CONFIG == null)
-				CONFIG = new RalraToronfig();
+				CONFIG = new RalratorConfig();
 
 			LoggingServer.logDebug("Creating new translation settings if non-existent", "general");
 			if (TRANSLATION == null)

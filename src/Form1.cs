@@ -62,7 +62,7 @@ namespace Ralrator {
 		/// Static with no initializer, so it is null until assigned; code that reads a member of it
 		/// before then will throw.
 		/// </summary>
-		public static RalraToronfig CONFIG;
+		public static RalratorConfig CONFIG;
 		/// <summary>
 		/// Also static and null until set; despite the uppercase name it is neither readonly nor
 		/// const, so it can be replaced at runtime, and later reads see the replacement.

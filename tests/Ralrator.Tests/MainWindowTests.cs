@@ -49,7 +49,7 @@ namespace Ralrator.Tests
 
             TestApp.Click("englishLanguageMenuItem");
             Assert.Equal("File", TestApp.UI(() => Item(form, "fileToolStripMenuItem").Text));
-            Assert.Equal("english", new RalraToronfig().getStringProperty("language"));
+            Assert.Equal("english", new RalratorConfig().getStringProperty("language"));
         }
 
         [Fact]

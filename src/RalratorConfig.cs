@@ -9,12 +9,12 @@ namespace Ralrator
     /// The user's settings: key=value lines in a file in the application-data folder, read when
     /// created and written again on each change.
     /// </summary>
-    public class RalraToronfig
+    public class RalratorConfig
     {
         private string fileName;
         private Dictionary<string, string> properties;
 
-        public RalraToronfig()
+        public RalratorConfig()
         {
             string dir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Ralrator");
             fileName = Path.Combine(dir, "config.properties");
