@@ -1015,7 +1015,7 @@ namespace Ralrator
             this.categoriesTree.HideSelection = false;
             this.categoriesTree.Name = "categoriesTree";
             this.categoriesTree.TabIndex = 1;
-            this.categoriesTree.AfterSelect += new TreeViewEventHandler(this.treeView1_AfterSelect);
+            this.categoriesTree.AfterSelect += new TreeViewEventHandler(this.categoriesTree_AfterSelect);
             // 
             // button2
             // 

@@ -562,67 +562,67 @@ namespace Ralrator
                         newForm.Controls.Add(this.miscSettingsEditor);
                         break;
                     case "8x8tilehelpnode":
-                        HelpControl helpCon = new HelpControl();
-                        helpCon.setFile("help_8x8tile");
-                        helpCon.Dock = DockStyle.Fill;
+                        HelpControl tile8Help = new HelpControl();
+                        tile8Help.setFile("help_8x8tile");
+                        tile8Help.Dock = DockStyle.Fill;
                         newForm = new MouseWheelFilterForm();
                         newForm.Text = "Help - 8x8 Tiles";
                         newForm.Controls.Clear();
-                        newForm.Controls.Add(helpCon);
+                        newForm.Controls.Add(tile8Help);
                         break;
                     case "16x16tilehelpnode":
-                        HelpControl helpCon2 = new HelpControl();
-                        helpCon2.setFile("help_16x16tile");
-                        helpCon2.Dock = DockStyle.Fill;
+                        HelpControl tile16Help = new HelpControl();
+                        tile16Help.setFile("help_16x16tile");
+                        tile16Help.Dock = DockStyle.Fill;
                         newForm = new MouseWheelFilterForm();
                         newForm.Text = "Help - 16x16 Tiles";
                         newForm.Controls.Clear();
-                        newForm.Controls.Add(helpCon2);
+                        newForm.Controls.Add(tile16Help);
                         break;
                     case "doorshelpnode":
-                        HelpControl helpCon3 = new HelpControl();
-                        helpCon3.setFile("help_doors");
-                        helpCon3.Dock = DockStyle.Fill;
+                        HelpControl doorsHelp = new HelpControl();
+                        doorsHelp.setFile("help_doors");
+                        doorsHelp.Dock = DockStyle.Fill;
                         newForm = new MouseWheelFilterForm();
                         newForm.Text = "Help - Doors";
                         newForm.Controls.Clear();
-                        newForm.Controls.Add(helpCon3);
+                        newForm.Controls.Add(doorsHelp);
                         break;
                     case "displaysettingshelpnode":
-                        HelpControl helpCon4 = new HelpControl();
-                        helpCon4.setFile("help_displaysettings");
-                        helpCon4.Dock = DockStyle.Fill;
+                        HelpControl displaySettingsHelp = new HelpControl();
+                        displaySettingsHelp.setFile("help_displaysettings");
+                        displaySettingsHelp.Dock = DockStyle.Fill;
                         newForm = new MouseWheelFilterForm();
                         newForm.Text = "Help - Display Settings";
                         newForm.Controls.Clear();
-                        newForm.Controls.Add(helpCon4);
+                        newForm.Controls.Add(displaySettingsHelp);
                         break;
                     case "eventshelpnode":
-                        HelpControl helpCon5 = new HelpControl();
-                        helpCon5.setFile("help_events");
-                        helpCon5.Dock = DockStyle.Fill;
+                        HelpControl eventsHelp = new HelpControl();
+                        eventsHelp.setFile("help_events");
+                        eventsHelp.Dock = DockStyle.Fill;
                         newForm = new MouseWheelFilterForm();
                         newForm.Text = "Help - Events";
                         newForm.Controls.Clear();
-                        newForm.Controls.Add(helpCon5);
+                        newForm.Controls.Add(eventsHelp);
                         break;
                     case "mapshelpnode":
-                        HelpControl helpCon6 = new HelpControl();
-                        helpCon6.setFile("help_maps");
-                        helpCon6.Dock = DockStyle.Fill;
+                        HelpControl mapsHelp = new HelpControl();
+                        mapsHelp.setFile("help_maps");
+                        mapsHelp.Dock = DockStyle.Fill;
                         newForm = new MouseWheelFilterForm();
                         newForm.Text = "Help - Maps";
                         newForm.Controls.Clear();
-                        newForm.Controls.Add(helpCon6);
+                        newForm.Controls.Add(mapsHelp);
                         break;
                     case "palettesethelpnode":
-                        HelpControl helpCon7 = new HelpControl();
-                        helpCon7.setFile("help_paletteset");
-                        helpCon7.Dock = DockStyle.Fill;
+                        HelpControl paletteSetHelp = new HelpControl();
+                        paletteSetHelp.setFile("help_paletteset");
+                        paletteSetHelp.Dock = DockStyle.Fill;
                         newForm = new MouseWheelFilterForm();
                         newForm.Text = "Help - Palette Set";
                         newForm.Controls.Clear();
-                        newForm.Controls.Add(helpCon7);
+                        newForm.Controls.Add(paletteSetHelp);
                        break;
                 }
                 if (newForm != null)

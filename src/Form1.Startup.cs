@@ -366,7 +366,7 @@ namespace Ralrator
 		{
 		}
 
-		private void treeView1_AfterSelect(object sender, TreeViewEventArgs e)
+		private void categoriesTree_AfterSelect(object sender, TreeViewEventArgs e)
 		{
 			String strippedName = categoriesTree.SelectedNode.Name.Trim().ToLower();
 
@@ -524,46 +524,46 @@ namespace Ralrator
 						panel2.Controls.Add(miscSettingsEditor);
 						break;
 					case "8x8tilehelpnode":
-						HelpControl hc16 = new HelpControl();
-						hc16.setFile("help_8x8tile");
-						hc16.Dock = DockStyle.Fill;
-						panel2.Controls.Add(hc16);
+						HelpControl tile8Help = new HelpControl();
+						tile8Help.setFile("help_8x8tile");
+						tile8Help.Dock = DockStyle.Fill;
+						panel2.Controls.Add(tile8Help);
 						break;
 					case "16x16tilehelpnode":
-						HelpControl hc17 = new HelpControl();
-						hc17.setFile("help_16x16tile");
-						hc17.Dock = DockStyle.Fill;
-						panel2.Controls.Add(hc17);
+						HelpControl tile16Help = new HelpControl();
+						tile16Help.setFile("help_16x16tile");
+						tile16Help.Dock = DockStyle.Fill;
+						panel2.Controls.Add(tile16Help);
 						break;
 					case "doorshelpnode":
-						HelpControl hc18 = new HelpControl();
-						hc18.setFile("help_doors");
-						hc18.Dock = DockStyle.Fill;
-						panel2.Controls.Add(hc18);
+						HelpControl doorsHelp = new HelpControl();
+						doorsHelp.setFile("help_doors");
+						doorsHelp.Dock = DockStyle.Fill;
+						panel2.Controls.Add(doorsHelp);
 						break;
 					case "displaysettingshelpnode":
-						HelpControl hc19 = new HelpControl();
-						hc19.setFile("help_displaysettings");
-						hc19.Dock = DockStyle.Fill;
-						panel2.Controls.Add(hc19);
+						HelpControl displaySettingsHelp = new HelpControl();
+						displaySettingsHelp.setFile("help_displaysettings");
+						displaySettingsHelp.Dock = DockStyle.Fill;
+						panel2.Controls.Add(displaySettingsHelp);
 						break;
 					case "eventshelpnode":
-						HelpControl hc20 = new HelpControl();
-						hc20.setFile("help_events");
-						hc20.Dock = DockStyle.Fill;
-						panel2.Controls.Add(hc20);
+						HelpControl eventsHelp = new HelpControl();
+						eventsHelp.setFile("help_events");
+						eventsHelp.Dock = DockStyle.Fill;
+						panel2.Controls.Add(eventsHelp);
 						break;
 					case "mapshelpnode":
-						HelpControl hc21 = new HelpControl();
-						hc21.setFile("help_maps");
-						hc21.Dock = DockStyle.Fill;
-						panel2.Controls.Add(hc21);
+						HelpControl mapsHelp = new HelpControl();
+						mapsHelp.setFile("help_maps");
+						mapsHelp.Dock = DockStyle.Fill;
+						panel2.Controls.Add(mapsHelp);
 						break;
 					case "palettesethelpnode":
-						HelpControl hc22 = new HelpControl();
-						hc22.setFile("help_paletteset");
-						hc22.Dock = DockStyle.Fill;
-						panel2.Controls.Add(hc22);
+						HelpControl paletteSetHelp = new HelpControl();
+						paletteSetHelp.setFile("help_paletteset");
+						paletteSetHelp.Dock = DockStyle.Fill;
+						panel2.Controls.Add(paletteSetHelp);
 						break;
 					default:
 						panel2.Controls.Add(this.unfinishedSection);
