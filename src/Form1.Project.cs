@@ -331,12 +331,12 @@ namespace Ralrator
                 this.title.SaveToProject(currentProject);
 
                 LoggingServer.logDebug("Saving armor (if modified) to project", "general");
-                SomArmorLoader Ar = new SomArmorLoader(this.armorEditor);
-                Ar.SaveArmorToProject(currentProject);
+                SomArmorLoader armorLoader = new SomArmorLoader(this.armorEditor);
+                armorLoader.SaveArmorToProject(currentProject);
 
                 LoggingServer.logDebug("Saving weapons (if modified) to project", "general");
-                SomWeaponLoader Wp = new SomWeaponLoader(this.weaponEditor);
-                Wp.SaveToProject(currentProject);
+                SomWeaponLoader weaponLoader = new SomWeaponLoader(this.weaponEditor);
+                weaponLoader.SaveToProject(currentProject);
 
                 currentProject.write();
             }
@@ -406,9 +406,9 @@ namespace Ralrator
                         rom.Read(jmpBuffer, 0, 4);
                         filestream.Close();
                         bool isSomRom = true;
-                        for (int bits = 0; bits < 4; bits++)
+                        for (int i = 0; i < 4; i++)
                         {
-                            if (jmpBuffer[bits] != jmpCheck[bits])
+                            if (jmpBuffer[i] != jmpCheck[i])
                             {
                                 isSomRom = false;
                             }
@@ -672,11 +672,11 @@ namespace Ralrator
                         TabControl tabs = (TabControl)f.GetValue(c);
                         for (int i = 0; i < tabs.TabPages.Count; i++)
                         {
-                            TabPage paf = tabs.TabPages[i];
+                            TabPage page = tabs.TabPages[i];
                             String setting = TRANSLATION.getMessage(namePrefix + f.Name + ".item" + i);
                             if (setting != "<<NULL>>")
                             {
-                                paf.Text = setting;
+                                page.Text = setting;
                             }
                         }
                     }

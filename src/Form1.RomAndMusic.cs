@@ -110,18 +110,18 @@ namespace Ralrator
             enemystats.LoadEnemies();
 
             LoggingServer.logDebug("Loading Armor", "general");
-            som.SomArmorLoader at = new som.SomArmorLoader(armorEditor);
-            at.LoadArmor(currentProject);
+            som.SomArmorLoader armorLoader = new som.SomArmorLoader(armorEditor);
+            armorLoader.LoadArmor(currentProject);
             armorEditor.ShowArmor(0);
 
             LoggingServer.logDebug("Loading Spells", "general");
-            som.SomSpellLoader sp = new som.SomSpellLoader(spellEditor);
-            sp.LoadSpells(currentProject);
+            som.SomSpellLoader spellLoader = new som.SomSpellLoader(spellEditor);
+            spellLoader.LoadSpells(currentProject);
             spellEditor.ShowSpell(0);
 
             LoggingServer.logDebug("Loading Weapons", "general");
-            som.SomWeaponLoader wl = new som.SomWeaponLoader(weaponEditor);
-            wl.LoadWeapons(currentProject);
+            som.SomWeaponLoader weaponLoader = new som.SomWeaponLoader(weaponEditor);
+            weaponLoader.LoadWeapons(currentProject);
             weaponEditor.ShowWeapon(0);
 
             LoggingServer.logDebug("Initializing Menu/Font Editor", "general");
@@ -824,91 +824,91 @@ namespace Ralrator
         {
             unCheckAllFlavors();
             plainToolStripMenuItem.Checked = true;
-            Color aux1, aux2;
-            aux1 = SystemColors.Control;
-            aux2 = SystemColors.Window;
-            instance.BackColor = aux1;
-            this.categoriesTree.BackColor = aux2;
-            this.menuStrip1.BackColor = aux1;
-            textBox1.BackColor = aux1;
+            Color formColor, treeColor;
+            formColor = SystemColors.Control;
+            treeColor = SystemColors.Window;
+            instance.BackColor = formColor;
+            this.categoriesTree.BackColor = treeColor;
+            this.menuStrip1.BackColor = formColor;
+            textBox1.BackColor = formColor;
         }
 
         private void mintToolStripMenuItem_Click(object sender, EventArgs e)
         {
             unCheckAllFlavors();
             mintToolStripMenuItem.Checked = true;
-            Color aux1, aux2;
-            aux1 = Color.FromArgb(225, 245, 245);
-            aux2 = Color.FromArgb(240, 245, 245);
-            instance.BackColor = aux1;
-            this.categoriesTree.BackColor = aux2;
-            this.menuStrip1.BackColor = aux1;
-            textBox1.BackColor = aux1;
+            Color formColor, treeColor;
+            formColor = Color.FromArgb(225, 245, 245);
+            treeColor = Color.FromArgb(240, 245, 245);
+            instance.BackColor = formColor;
+            this.categoriesTree.BackColor = treeColor;
+            this.menuStrip1.BackColor = formColor;
+            textBox1.BackColor = formColor;
         }
 
         private void strawberryToolStripMenuItem_Click(object sender, EventArgs e)
         {
             unCheckAllFlavors();
             strawberryToolStripMenuItem.Checked = true;
-            Color aux1, aux2;
-            aux1 = Color.FromArgb(245, 225, 225);
-            aux2 = Color.FromArgb(245, 240, 240);
-            instance.BackColor = aux1;
-            this.categoriesTree.BackColor = aux2;
-            this.menuStrip1.BackColor = aux1;
-            textBox1.BackColor = aux1;
+            Color formColor, treeColor;
+            formColor = Color.FromArgb(245, 225, 225);
+            treeColor = Color.FromArgb(245, 240, 240);
+            instance.BackColor = formColor;
+            this.categoriesTree.BackColor = treeColor;
+            this.menuStrip1.BackColor = formColor;
+            textBox1.BackColor = formColor;
         }
 
         private void bananaToolStripMenuItem_Click(object sender, EventArgs e)
         {
             unCheckAllFlavors();
             bananaToolStripMenuItem.Checked = true;
-            Color aux1, aux2;
-            aux1 = Color.FromArgb(245, 245, 225);
-            aux2 = Color.FromArgb(245, 245, 240);
-            instance.BackColor = aux1;
-            this.categoriesTree.BackColor = aux2;
-            this.menuStrip1.BackColor = aux1;
-            textBox1.BackColor = aux1;
+            Color formColor, treeColor;
+            formColor = Color.FromArgb(245, 245, 225);
+            treeColor = Color.FromArgb(245, 245, 240);
+            instance.BackColor = formColor;
+            this.categoriesTree.BackColor = treeColor;
+            this.menuStrip1.BackColor = formColor;
+            textBox1.BackColor = formColor;
         }
 
         private void blueberryToolStripMenuItem_Click(object sender, EventArgs e)
         {
             unCheckAllFlavors();
             blueberryToolStripMenuItem.Checked = true;
-            Color aux1, aux2;
-            aux1 = Color.FromArgb(215, 215, 245);
-            aux2 = Color.FromArgb(230, 230, 245);
-            instance.BackColor = aux1;
-            this.categoriesTree.BackColor = aux2;
-            this.menuStrip1.BackColor = aux1;
-            textBox1.BackColor = aux1;
+            Color formColor, treeColor;
+            formColor = Color.FromArgb(215, 215, 245);
+            treeColor = Color.FromArgb(230, 230, 245);
+            instance.BackColor = formColor;
+            this.categoriesTree.BackColor = treeColor;
+            this.menuStrip1.BackColor = formColor;
+            textBox1.BackColor = formColor;
         }
 
         private void grapeToolStripMenuItem_Click(object sender, EventArgs e)
         {
             unCheckAllFlavors();
             grapeToolStripMenuItem.Checked = true;
-            Color aux1, aux2;
-            aux1 = Color.FromArgb(225, 215, 245);
-            aux2 = Color.FromArgb(235, 230, 245);
-            instance.BackColor = aux1;
-            this.categoriesTree.BackColor = aux2;
-            this.menuStrip1.BackColor = aux1;
-            textBox1.BackColor = aux1;
+            Color formColor, treeColor;
+            formColor = Color.FromArgb(225, 215, 245);
+            treeColor = Color.FromArgb(235, 230, 245);
+            instance.BackColor = formColor;
+            this.categoriesTree.BackColor = treeColor;
+            this.menuStrip1.BackColor = formColor;
+            textBox1.BackColor = formColor;
         }
 
         private void limeToolStripMenuItem_Click(object sender, EventArgs e)
         {
             unCheckAllFlavors();
             limeToolStripMenuItem.Checked = true;
-            Color aux1, aux2;
-            aux1 = Color.FromArgb(215, 245, 215);
-            aux2 = Color.FromArgb(225, 245, 225);
-            instance.BackColor = aux1;
-            this.categoriesTree.BackColor = aux2;
-            this.menuStrip1.BackColor = aux1;
-            textBox1.BackColor = aux1;
+            Color formColor, treeColor;
+            formColor = Color.FromArgb(215, 245, 215);
+            treeColor = Color.FromArgb(225, 245, 225);
+            instance.BackColor = formColor;
+            this.categoriesTree.BackColor = treeColor;
+            this.menuStrip1.BackColor = formColor;
+            textBox1.BackColor = formColor;
         }
 
         private void pasteAfterToolStripMenuItem_Click(object sender, EventArgs e)
