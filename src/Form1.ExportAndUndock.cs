@@ -18,10 +18,10 @@ namespace Ralrator
             if (result == DialogResult.OK)
             {
                 string fileToOpen = ofd.FileName;
-                FileStream fileWriter = new FileStream(fileToOpen, FileMode.Open, FileAccess.Read);
-                if (fileWriter.CanRead)
+                FileStream fileReader = new FileStream(fileToOpen, FileMode.Open, FileAccess.Read);
+                if (fileReader.CanRead)
                 {
-                    BinaryReader readStream = new BinaryReader(fileWriter);
+                    BinaryReader readStream = new BinaryReader(fileReader);
                     tile16.ReadFromFile(readStream);
                     readStream.Close();
                 } else
@@ -60,10 +60,10 @@ namespace Ralrator
             if (result == DialogResult.OK)
             {
                 string fileToOpen = ofd.FileName;
-                FileStream fileWriter = new FileStream(fileToOpen, FileMode.Open, FileAccess.Read);
-                if (fileWriter.CanRead)
+                FileStream fileReader = new FileStream(fileToOpen, FileMode.Open, FileAccess.Read);
+                if (fileReader.CanRead)
                 {
-                    BinaryReader readStream = new BinaryReader(fileWriter);
+                    BinaryReader readStream = new BinaryReader(fileReader);
                     worldMapEditor.ReadFromFile(readStream);
                     readStream.Close();
                 }
@@ -104,10 +104,10 @@ namespace Ralrator
             if (result == DialogResult.OK)
             {
                 string fileToOpen = ofd.FileName;
-                FileStream fileWriter = new FileStream(fileToOpen, FileMode.Open, FileAccess.Read);
-                if (fileWriter.CanRead)
+                FileStream fileReader = new FileStream(fileToOpen, FileMode.Open, FileAccess.Read);
+                if (fileReader.CanRead)
                 {
-                    BinaryReader readStream = new BinaryReader(fileWriter);
+                    BinaryReader readStream = new BinaryReader(fileReader);
                     rawtile.ReadFromFile(readStream);
                     readStream.Close();
                 }
@@ -187,7 +187,7 @@ namespace Ralrator
 				LoggingServer.logDebug("Writing Weapons (if modified) to ROM", "general");
                 som.SomWeaponLoader weaponWriter = new som.SomWeaponLoader(this.weaponEditor);
                 weaponWriter.SaveToRom(writer);
-                long fileSize = (long)writer.BaseStream.Length;
+                long fileSize = writer.BaseStream.Length;
                 //automatically handle file-size expansions.
                 if (fileSize > 0x200100 && fileSize < 0x300100)
                 {
@@ -249,9 +249,9 @@ namespace Ralrator
                     byte[] outFileData = ms.ToArray();
                     tempWriter.Close();
                     postProcessOutputRom(outFileData);
-                    FileStream fileWriter2 = new FileStream(fileToSave, FileMode.Create);
-                    fileWriter2.Write(outFileData, 0, outFileData.Length);
-                    fileWriter2.Close();
+                    FileStream fileWriter = new FileStream(fileToSave, FileMode.Create);
+                    fileWriter.Write(outFileData, 0, outFileData.Length);
+                    fileWriter.Close();
                     LoggingServer.log("Exported to " + fileToSave + " successfully.");
                 }
                
@@ -313,10 +313,10 @@ namespace Ralrator
             if (result == DialogResult.OK)
             {
                 string fileToOpen = ofd.FileName;
-                FileStream fileWriter = new FileStream(fileToOpen, FileMode.Open, FileAccess.Read);
-                if (fileWriter.CanRead)
+                FileStream fileReader = new FileStream(fileToOpen, FileMode.Open, FileAccess.Read);
+                if (fileReader.CanRead)
                 {
-                    BinaryReader readStream = new BinaryReader(fileWriter);
+                    BinaryReader readStream = new BinaryReader(fileReader);
                     tilesetpal.ReadFromFile(readStream);
                     readStream.Close();
                 }
@@ -340,11 +340,9 @@ namespace Ralrator
             this.menuStrip1.Items.Add(this.helpToolStripMenuItem);
             this.menuStrip1.Items.Add(this.languageMenuItemBase);
             this.categoriesTree.SelectedNode = null;
-            string edName = nodeName;
-            if(otherWindows.ContainsKey(edName))
+            if(otherWindows.ContainsKey(nodeName))
             {
-                var existingWindow = otherWindows[edName];
-                existingWindow.Focus();
+                otherWindows[nodeName].Focus();
             } else
             {
                 MouseWheelFilterForm newForm = null;
@@ -628,7 +626,7 @@ namespace Ralrator
                 if (newForm != null)
                 {
                     newForm.Icon = this.Icon;
-                    otherWindows.Add(edName, newForm);
+                    otherWindows.Add(nodeName, newForm);
                     newForm.Size = new System.Drawing.Size(640, 480);
                     Application.AddMessageFilter(newForm);
                     try
@@ -651,7 +649,7 @@ namespace Ralrator
             string toDelete = null;
             foreach(var pairwise in otherWindows)
             {
-                if((object)pairwise.Value == sender)
+                if(pairwise.Value == sender)
                 {
                     toDelete = pairwise.Key;
                 }

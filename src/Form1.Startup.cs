@@ -25,7 +25,6 @@ namespace Ralrator
 			List<String> msgs = new List<String>();
 			lock (pendingLogMessages)
 			{
-				int i = 0;
 				msgs.Clear();
 				while (pendingLogMessages.Count > 0)
 				{
@@ -33,7 +32,6 @@ namespace Ralrator
 					pendingLogMessages.RemoveAt(0);
 
 					msgs.Add(msg);
-					i++;
 				}
 			}
 
@@ -668,9 +666,7 @@ namespace Ralrator
 				byte[] imageBytes = new byte[image.Length];
 				image.Read(imageBytes, 0, (int)image.Length);
 
-				// Convert byte[] to Base64 String
-				string base64String = Convert.ToBase64String(imageBytes);
-				return base64String;
+				return Convert.ToBase64String(imageBytes);
 			}
 		}
 

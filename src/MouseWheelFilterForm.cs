@@ -23,11 +23,6 @@ namespace Ralrator
 
                             MouseWheelDir wheelDir = ((int)m.WParam.ToInt64() > 0 ? MouseWheelDir.UP : MouseWheelDir.DOWN);
 
-                            Point controlLoc = c.PointToScreen(c.Location);
-                            Point controlCoord = new Point();
-                            controlCoord.X = mouse.X - controlLoc.X;
-                            controlCoord.Y = mouse.Y - controlLoc.Y;
-
                             result = ((MouseWheelControl)c).MouseWheel(wheelDir, mouse);
                         }
                     }
