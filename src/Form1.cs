@@ -99,10 +99,6 @@ namespace Ralrator {
 
         #region Windows Form Designer generated code
 
-        /// <summary>
-        /// These types are written fully qualified, while later fields use the short names; both
-        /// forms name the same System.Windows.Forms types because that namespace is imported.
-        /// </summary>
         private System.Windows.Forms.MenuStrip menuStrip1;
         private System.Windows.Forms.ToolStripMenuItem fileToolStripMenuItem;
         private System.Windows.Forms.ToolStripMenuItem openROMToolStripMenuItem;
@@ -124,11 +120,6 @@ namespace Ralrator {
         private System.Windows.Forms.ToolStripMenuItem saveToSongFileToolStripMenuItem;
         private System.Windows.Forms.ToolStripMenuItem loadFromSongFileToolStripMenuItem;
         private System.Windows.Forms.ToolStripMenuItem channelsEnabledToolStripMenuItem;
-        /// <summary>
-        /// The numbered names say nothing about each item's purpose, so identify an item by its
-        /// displayed text before changing it; renaming one means updating every reference to the
-        /// field.
-        /// </summary>
         private System.Windows.Forms.ToolStripMenuItem toolStripMenuItem2;
         private System.Windows.Forms.ToolStripMenuItem toolStripMenuItem3;
         private System.Windows.Forms.ToolStripMenuItem toolStripMenuItem4;
@@ -139,11 +130,6 @@ namespace Ralrator {
         private System.Windows.Forms.ToolStripMenuItem toolStripMenuItem9;
         private System.Windows.Forms.ToolStripMenuItem allToolStripMenuItem;
         private System.Windows.Forms.ToolStripMenuItem soloChannelToolStripMenuItem;
-        /// <summary>
-        /// The numbering continues from toolStripMenuItem9 without a gap, but toolStripMenuItem18
-        /// to toolStripMenuItem21 are declared much further down, so the numbers do not match
-        /// declaration order.
-        /// </summary>
         private System.Windows.Forms.ToolStripMenuItem toolStripMenuItem10;
         private System.Windows.Forms.ToolStripMenuItem toolStripMenuItem11;
         private System.Windows.Forms.ToolStripMenuItem toolStripMenuItem12;
@@ -156,11 +142,6 @@ namespace Ralrator {
         private System.Windows.Forms.ToolStripMenuItem sOMEditSampleFileToolStripMenuItem;
         private System.Windows.Forms.ToolStripMenuItem wAVToolStripMenuItem;
         private System.Windows.Forms.ToolStripMenuItem importToolStripMenuItem;
-        /// <summary>
-        /// The trailing 1 marks a second field with the same base name;
-        /// sOMEditSampleFileToolStripMenuItem and this one are distinct items, so check which one
-        /// is meant before editing.
-        /// </summary>
         private System.Windows.Forms.ToolStripMenuItem sOMEditSampleFileToolStripMenuItem1;
         private System.Windows.Forms.ToolStripMenuItem wAVToolStripMenuItem1;
         private System.Windows.Forms.ToolStripMenuItem sOMEditMusicFormatToolStripMenuItem;
@@ -177,11 +158,6 @@ namespace Ralrator {
         private System.Windows.Forms.ToolStripMenuItem importMapToolStripMenuItem;
         private System.Windows.Forms.ToolStripMenuItem sOMEditMapFormatToolStripMenuItem1;
         private System.Windows.Forms.ToolStripMenuItem exportTilesToolStripMenuItem;
-        /// <summary>
-        /// The bMP items are numbered out of order: bMPToolStripMenuItem2 and bMPToolStripMenuItem3
-        /// are declared earlier and this unnumbered one and bMPToolStripMenuItem1 come here, so the
-        /// number says nothing about position.
-        /// </summary>
         private System.Windows.Forms.ToolStripMenuItem bMPToolStripMenuItem;
         private System.Windows.Forms.ToolStripMenuItem importTilesToolStripMenuItem;
         private System.Windows.Forms.ToolStripMenuItem bMPToolStripMenuItem1;
@@ -280,10 +256,6 @@ namespace Ralrator {
         private CharStatEditor charstats;
         private EnemyStatsEditor enemystats;
 
-        /// <summary>
-        /// Declared with the qualified System.Windows.Forms.ToolStripMenuItem while the next field
-        /// uses the short name; both are the same type.
-        /// </summary>
         private System.Windows.Forms.ToolStripMenuItem languageMenuItemBase;
         private ToolStripMenuItem menuFontToolStripMenuItem;
 
@@ -375,10 +347,6 @@ namespace Ralrator {
         ToolStripMenuItem sOMEditFormatToolStripMenuItem4;
         ToolStripMenuItem importToolStripMenuItem4;
         ToolStripMenuItem sOMEditFormatToolStripMenuItem5;
-        /// <summary>
-        /// button1 and button2 are Buttons declared among menu item fields, and their names give no
-        /// hint of what they do, so find their displayed text before changing either.
-        /// </summary>
         Button button1;
         ToolStripMenuItem eToolStripMenuItem;
         Button button2;
