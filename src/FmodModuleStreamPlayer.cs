@@ -51,7 +51,7 @@ namespace Ralrator
 				byte* bPtr = (byte*)bufferPtr;
 				// When the player is stopped or returns no bytes, the native buffer is left as
 				// FMOD passed it.
-				if (Player.IsPlaying==true && Player.GetBytes(_buffer, bufferLength) > 0)
+				if (Player.IsPlaying && Player.GetBytes(_buffer, bufferLength) > 0)
 				{
 					
 					for (int i = 0; i < bufferLength; i++)

@@ -78,10 +78,9 @@ namespace Ralrator
 				{ // no data exists if that eventoffset doesn't exist
 					rom.Seek(offset);
 
-					List<MusicEvent> musicEvents_t = processChannel(rom, offset, nextOffset, 0);
+					fx.events = processChannel(rom, offset, nextOffset, 0);
 					
-					ushort trash2 = rom.ReadUInt16();
-					fx.events = musicEvents_t;
+					rom.ReadUInt16();
 				}
 				else
 				{
@@ -180,8 +179,7 @@ namespace Ralrator
 						song.channels.Add(musicEvents);
 					}
 					musicEditor.addSong(song);
-					int nextsongLocation = song.nextsongoffset;
-					thistempoffset = nextsongLocation;
+					thistempoffset = song.nextsongoffset;
 					rom.Seek(thistempoffset);
 					numberMusic++;
 				}
@@ -203,7 +201,7 @@ namespace Ralrator
 				byte eventtype = rom.ReadByte();
 				LoggingServer.logDebug("---- Music event type " + eventtype.ToString("X"), "music");
 				mEvent.type = eventtype;
-				int width = (int)GlobalOffsetsAndStuff.GetEventWidth(eventtype);
+				int width = GlobalOffsetsAndStuff.GetEventWidth(eventtype);
 				mEvent.xdraw = currentposition;
 				currentposition += width;
 				mEvent.width = width;
@@ -268,8 +266,7 @@ namespace Ralrator
 				{
 					byte low = mEvent.args[0];
 					byte high = mEvent.args[1];
-					int pos = startoffset;
-					int currentpos = pos - 512;
+					int currentpos = startoffset - 512;
 					int musevpos = 0;
 					while (currentpos < nextchanneloffset && musevpos < evs.Count)
 					{
@@ -309,8 +306,7 @@ namespace Ralrator
 					byte numreps = mEvent.args[0];
 					byte addrlow = mEvent.args[1];
 					byte addrhigh = mEvent.args[2];
-					int pos = startoffset;
-					int currentpos = pos - 512;
+					int currentpos = startoffset - 512;
 					int musevpos = 0;
 					while (currentpos < nextchanneloffset && musevpos < evs.Count)
 					{
@@ -552,7 +548,7 @@ namespace Ralrator
 			bool shouldWriteMusic = false;
 			foreach (Song song in songs)
 			{
-				if (song.modified == true)
+				if (song.modified)
 				{
 					shouldWriteMusic = true; // "modified after the fact!
 				}
@@ -710,7 +706,7 @@ namespace Ralrator
 				{
 					if (qEvent.type == 0xFA)
 					{
-						int num = (int)((byte)(qEvent.args[0]) + (byte)(qEvent.args[1]) * 256);
+						int num = qEvent.args[0] + qEvent.args[1] * 256;
 						if (num == iterator)
 						{
 							if (logDetails)
@@ -754,7 +750,7 @@ namespace Ralrator
 						mEvent.args = new byte[1];
 						mEvent.args[0] = ((byte)oct);
 						octsetter.jumpsourcetemp = ev.jumpsourcetemp;
-						mEvent.type = (byte)0xE4; // set octave
+						mEvent.type = 0xE4; // set octave
 						ev.jumpsourcetemp = "";
 						evs.Insert(i, octsetter);
 						if (logDetails)
@@ -780,7 +776,7 @@ namespace Ralrator
 						ParsingMusicEvent jumper = new ParsingMusicEvent();
 						MusicEvent mEvent = new MusicEvent();
 						jumper.mEvent = mEvent;
-						mEvent.type = (byte)0xE4;
+						mEvent.type = 0xE4;
 						mEvent.args = new byte[1];
 						mEvent.args[0] = pEvent.mEvent.args[0];
 						curoctave = mEvent.args[0];
@@ -800,7 +796,7 @@ namespace Ralrator
 								ParsingMusicEvent jumpup = new ParsingMusicEvent();
 								MusicEvent mEvent = new MusicEvent();
 								jumpup.mEvent = mEvent;
-								mEvent.type = (byte)0xE5;
+								mEvent.type = 0xE5;
 								curoctave++;
 								newevs.Add(jumpup);
 								if (logDetails)
@@ -813,7 +809,7 @@ namespace Ralrator
 								ParsingMusicEvent jumpdown = new ParsingMusicEvent();
 								MusicEvent mEvent = new MusicEvent();
 								jumpdown.mEvent = mEvent;
-								mEvent.type = (byte)0xE6;
+								mEvent.type = 0xE6;
 								curoctave--;
 								newevs.Add(jumpdown);
 								if (logDetails)
@@ -826,7 +822,7 @@ namespace Ralrator
 								ParsingMusicEvent setter = new ParsingMusicEvent();
 								MusicEvent mEvent = new MusicEvent();
 								setter.mEvent = mEvent;
-								mEvent.type = (byte)0xE4;
+								mEvent.type = 0xE4;
 								mEvent.args = new byte[1];
 								mEvent.args[0] = pEvent.mEvent.args[0];
 								curoctave = mEvent.args[0];
@@ -942,11 +938,11 @@ namespace Ralrator
 							ParsingMusicEvent closeloop = new ParsingMusicEvent();
 							MusicEvent mEvent = new MusicEvent();
 							closeloop.mEvent = mEvent;
-							mEvent.type = (byte)0xF1; // close loop
+							mEvent.type = 0xF1; // close loop
 							ParsingMusicEvent openloop = new ParsingMusicEvent();
 							MusicEvent mEvent2 = new MusicEvent();
 							openloop.mEvent = mEvent2;
-							mEvent2.type = (byte)0xF0; // open loop!
+							mEvent2.type = 0xF0; // open loop!
 							mEvent2.args = new byte[1];
 							mEvent2.args[0] = ((byte)(iter));
 							newevs.Insert(j, closeloop);

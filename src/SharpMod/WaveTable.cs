@@ -98,7 +98,7 @@ namespace SharpMod
 				sampleLoader.Write(new char[] { 'f', 'm', 't', ' ' });
 
 				//Size of WAVE header
-				sampleLoader.Write((int)18);
+				sampleLoader.Write(18);
 
 				//Microsoft WAVE code: 1 -> PCM
 				sampleLoader.Write((short)1);

@@ -4,7 +4,7 @@ namespace Ralrator.music
 {
     public class NoteMusicEvent : MusicEvent
     {
-        private static Byte romDataRangeLow = (Byte)0, romDataRangeHigh = (Byte)0xd1;
+        private static Byte romDataRangeLow = 0, romDataRangeHigh = 0xd1;
 
         private NotePitchEnum pitch;
 
