@@ -302,7 +302,7 @@ namespace Ralrator
 				MusicEvent mEvent = pEvent.mEvent;
 				if (mEvent.type == 0xF9)
 				{
-					ArrayList f0datal = new ArrayList();
+					ArrayList repeated = new ArrayList();
 					byte numreps = mEvent.args[0];
 					byte addrlow = mEvent.args[1];
 					byte addrhigh = mEvent.args[2];
@@ -323,14 +323,14 @@ namespace Ralrator
 					for (int j = musevpos; j < evs.Count; j++)
 					{
 						ParsingMusicEvent evtemp = evs[(j)];
-						f0datal.Add(evtemp);
+						repeated.Add(evtemp);
 					}
 					ArrayList newdata = new ArrayList();
 					for (int j = 0; j < numreps; j++)
 					{
-						for (int k = 0; k < f0datal.Count; k++)
+						for (int k = 0; k < repeated.Count; k++)
 						{
-							ParsingMusicEvent newun = ((ParsingMusicEvent)f0datal[(k)]).copy();
+							ParsingMusicEvent newun = ((ParsingMusicEvent)repeated[(k)]).copy();
 							newun.f9temp = 1;
 							newdata.Add(newun);
 						}
@@ -391,32 +391,32 @@ namespace Ralrator
 			// I found that some not-music offsets are being marked as music (two instances so far)
 			// and I just need to strip tailing 0's and 0xFFFF's, because those don't imply loops anyway.
 			List<ParsingMusicEvent> fixed_evs = UnwindF0F1Loops(evs);
-			int zgi = 0;
-			for (zgi = 0; zgi < fixed_evs.Count; zgi++)
+			int eventIndex = 0;
+			for (eventIndex = 0; eventIndex < fixed_evs.Count; eventIndex++)
 			{
-				ParsingMusicEvent pEvent = fixed_evs[(zgi)];
+				ParsingMusicEvent pEvent = fixed_evs[(eventIndex)];
 				if (pEvent.jumpsourcetemp != "")
 				{
-					for (int zgi2 = zgi + 1; zgi2 < fixed_evs.Count; zgi2++)
+					for (int laterIndex = eventIndex + 1; laterIndex < fixed_evs.Count; laterIndex++)
 					{
-						ParsingMusicEvent pEvent2 = fixed_evs[(zgi2)];
+						ParsingMusicEvent pEvent2 = fixed_evs[(laterIndex)];
 						if (pEvent2.jumpsourcetemp.Equals(pEvent.jumpsourcetemp))
 						{
 							pEvent2.jumpsourcetemp = ""; // prevent duplicate jump entries of one offset
 						}
-						fixed_evs[(zgi2)] = pEvent2;
+						fixed_evs[(laterIndex)] = pEvent2;
 					}
 				}
 			}
 			evs = fixed_evs; // done with the fixing
 
-			zgi = 0;
+			eventIndex = 0;
 			LoggingServer.logDebug("--- Fixing jump targets", "music");
 			foreach (ParsingMusicEvent pEvent in evs)
 			{
 				if (pEvent.jumpsourcetemp != "")
 				{
-					int t = 0;
+					int jumpIndex = 0;
 					foreach (ParsingMusicEvent pEvent2 in evs)
 					{
 
@@ -424,17 +424,17 @@ namespace Ralrator
 						if (mEvent.type == 0xFA)
 						{
 
-							if (pEvent.jumpsourcetemp.Contains("," + t.ToString("X") + ",")) // convert jumpnum to hexidecimal
+							if (pEvent.jumpsourcetemp.Contains("," + jumpIndex.ToString("X") + ",")) // convert jumpnum to hexidecimal
 							{
-								LoggingServer.logDebug("---- Fixing jump from jumpsrc " + t + " to event index " + zgi, "music");
-								mEvent.args[0] = ((byte)((zgi) % 256));
-								mEvent.args[1] = ((byte)((zgi >> 8) % 256));
+								LoggingServer.logDebug("---- Fixing jump from jumpsrc " + jumpIndex + " to event index " + eventIndex, "music");
+								mEvent.args[0] = ((byte)((eventIndex) % 256));
+								mEvent.args[1] = ((byte)((eventIndex >> 8) % 256));
 							}
-							t++;
+							jumpIndex++;
 						}
 					}
 				}
-				zgi++;
+				eventIndex++;
 			}
 			List<MusicEvent> finalEvents = new List<MusicEvent>();
 			currentposition = 0;
@@ -454,7 +454,7 @@ namespace Ralrator
 		{
 			List<ParsingMusicEvent> fixed_evs = new List<ParsingMusicEvent>();
 			int depth = 0;
-			int indx = 0;
+			int index = 0;
 			foreach (ParsingMusicEvent pEvent in evs)
 			{
 				MusicEvent mEvent = pEvent.mEvent;
@@ -462,21 +462,21 @@ namespace Ralrator
 				{ // openloop
 					int count = mEvent.args[0];
 
-					int startpos = indx;
-					int endpos = indx; // just init it
+					int startpos = index;
+					int endpos = index; // just init it
 
-					LoggingServer.logDebug("---- Found F0 openloop at position " + indx + "; seeking ahead for matching F1 closeloop (accounting for nested loops).", "music");
-					for (int zi = indx; zi < evs.Count; zi++)
+					LoggingServer.logDebug("---- Found F0 openloop at position " + index + "; seeking ahead for matching F1 closeloop (accounting for nested loops).", "music");
+					for (int j = index; j < evs.Count; j++)
 					{
-						if (evs[(zi)].mEvent.type == 0xF0)
+						if (evs[(j)].mEvent.type == 0xF0)
 						{
 							depth++;
-							LoggingServer.logDebug("----- Found F0 openloop at position " + indx + "; current depth = " + depth, "music");
+							LoggingServer.logDebug("----- Found F0 openloop at position " + index + "; current depth = " + depth, "music");
 						}
-						if (evs[(zi)].mEvent.type == 0xF1)
+						if (evs[(j)].mEvent.type == 0xF1)
 						{
 							depth--;
-							LoggingServer.logDebug("----- Found F1 closeloop at position " + indx + "; current depth = " + depth, "music");
+							LoggingServer.logDebug("----- Found F1 closeloop at position " + index + "; current depth = " + depth, "music");
 							if (depth == 0)
 							{
 								LoggingServer.logDebug("----- This was the F1 we were looking for; ending loop", "music");
@@ -528,7 +528,7 @@ namespace Ralrator
 						pEvent.f9temp = -1;
 					}
 				} // avoid adding remaining F1's to the fixed list.
-				indx++;
+				index++;
 			}
 			return fixed_evs;
 		}
@@ -584,8 +584,8 @@ namespace Ralrator
 				int songSize = 22;
 				int songBeginningOffset = songoffset + 22;
 
-				int[] threeoffset = new int[9];
-				threeoffset[0] = songBeginningOffset; // special case for first channel
+				int[] channelStarts = new int[9];
+				channelStarts[0] = songBeginningOffset; // special case for first channel
 
 				Dictionary<int, List<ParsingMusicEvent>> encodedMusicEvents = new Dictionary<int, List<ParsingMusicEvent>>();
 				LoggingServer.logDebug("- First encode pass on song " + numberSongsDone, "music");
@@ -594,7 +594,7 @@ namespace Ralrator
 				for (int channelIndex = 0; channelIndex < 8; channelIndex++)
 				{
 					LoggingServer.logDebug("-- Processing channel " + channelIndex, "music");
-					List<ParsingMusicEvent> newevs = encodeChannel(song.channels[channelIndex], threeoffset[channelIndex], false);
+					List<ParsingMusicEvent> newevs = encodeChannel(song.channels[channelIndex], channelStarts[channelIndex], false);
 					int bytes_written = 0;
 
 					foreach (ParsingMusicEvent pEvent in newevs)
@@ -602,19 +602,19 @@ namespace Ralrator
 						bytes_written += GlobalOffsetsAndStuff.GetMusicEventLength(pEvent.mEvent.type);
 					}
 					songSize += bytes_written;
-					threeoffset[(channelIndex + 1)] = threeoffset[(channelIndex)] + bytes_written;
+					channelStarts[(channelIndex + 1)] = channelStarts[(channelIndex)] + bytes_written;
 					LoggingServer.logDebug("--- Channel " + channelIndex + "'s total length in bytes: " + bytes_written, "music");
 				}
 				LoggingServer.logDebug("-- Song's total length in bytes (without 22 byte header): " + songSize, "music");
 				LoggingServer.logDebug("Requesting space for song " + song.songIndex, "music");
 				songoffset = (int)RomExpansionController.getInstance().getNextWriteOffset(blocks, (uint)songoffset, songSize);
-				threeoffset[0] = songoffset + 22;
+				channelStarts[0] = songoffset + 22;
 
 				// second pass encodes again with the final offsets
 				for (int channelIndex = 0; channelIndex < 8; channelIndex++)
 				{
 					LoggingServer.logDebug("-- Processing channel " + channelIndex, "music");
-					List<ParsingMusicEvent> newevs = encodeChannel(song.channels[channelIndex], threeoffset[channelIndex], true);
+					List<ParsingMusicEvent> newevs = encodeChannel(song.channels[channelIndex], channelStarts[channelIndex], true);
 					int bytes_written = 0;
 
 					foreach (ParsingMusicEvent pEvent in newevs)
@@ -622,25 +622,25 @@ namespace Ralrator
 						bytes_written += GlobalOffsetsAndStuff.GetMusicEventLength(pEvent.mEvent.type);
 					}
 					LoggingServer.logDebug("--- Total channel length in bytes: " + bytes_written, "music");
-					threeoffset[(channelIndex + 1)] = threeoffset[(channelIndex)] + bytes_written;
+					channelStarts[(channelIndex + 1)] = channelStarts[(channelIndex)] + bytes_written;
 					encodedMusicEvents.Add(channelIndex, newevs);
 				}
 				LoggingServer.logDebug("-- Starting song write at file offset: " + songoffset.ToString("X"), "music");
 				stream.BaseStream.Seek(songoffset, SeekOrigin.Begin);
 				LoggingServer.logDebug("-- Writing song total size (2 bytes): " + songSize, "music");
 				stream.Write((ushort)(songSize - 2));
-				LoggingServer.logDebug("-- Writing channel 0 16bit ROM offset (dup): " + ((ushort)((threeoffset[0] - 512) % 0x10000)).ToString("X"), "music");
-				stream.Write((ushort)((threeoffset[0] - 512) % 0x10000));
+				LoggingServer.logDebug("-- Writing channel 0 16bit ROM offset (dup): " + ((ushort)((channelStarts[0] - 512) % 0x10000)).ToString("X"), "music");
+				stream.Write((ushort)((channelStarts[0] - 512) % 0x10000));
 				for (int i = 0; i < 9; i++)
 				{
-					LoggingServer.logDebug("-- Writing channel " + i + " 16bit ROM offset: " + ((ushort)((threeoffset[i] - 512) % 0x10000)).ToString("X"), "music");
-					stream.Write((ushort)((threeoffset[i] - 512) % 0x10000)); // beginning words to threeoffset are 16bit offsets to threeoffset
+					LoggingServer.logDebug("-- Writing channel " + i + " 16bit ROM offset: " + ((ushort)((channelStarts[i] - 512) % 0x10000)).ToString("X"), "music");
+					stream.Write((ushort)((channelStarts[i] - 512) % 0x10000)); // beginning words to channelStarts are 16bit offsets to channelStarts
 				}
 				LoggingServer.logDebug("-- Writing channel data", "music");
 				for (int i = 0; i < 8; i++)
 				{
-					LoggingServer.logDebug("--- Writing channel " + i + " data at file offset " + threeoffset[(i)].ToString("X"), "music");
-					stream.Seek(threeoffset[(i)], SeekOrigin.Begin);
+					LoggingServer.logDebug("--- Writing channel " + i + " data at file offset " + channelStarts[(i)].ToString("X"), "music");
+					stream.Seek(channelStarts[(i)], SeekOrigin.Begin);
 					List<ParsingMusicEvent> events = encodedMusicEvents[(i)];
 					foreach (ParsingMusicEvent pEvent in events)
 					{
