@@ -114,8 +114,8 @@ namespace Ralrator
 
         public byte[] Serialize()
         {
-            byte[] thing = new byte[0x18 + rawdata.Length * 2];
-            MemoryStream ms = new MemoryStream(thing);
+            byte[] bytes = new byte[0x18 + rawdata.Length * 2];
+            MemoryStream ms = new MemoryStream(bytes);
             BinaryWriter writer = new BinaryWriter(ms);
             writer.Write((byte)0x01);
             // Sample format
@@ -139,7 +139,7 @@ namespace Ralrator
             {
                 writer.Write(rawdata[i]);
             }
-            return thing;
+            return bytes;
         }
 
         // Deserializes a sample file into a SNESSample
@@ -227,9 +227,9 @@ namespace Ralrator
             int j = 0;
             for (int i = 0; i < sizeinrom - 8; i+=9)
             {
-                byte filterhack = data[i];
-                int shiftnumber = (filterhack >> 4) & 0x0F;
-                int filter = (filterhack >> 2) & 0x03;
+                byte header = data[i];
+                int shiftnumber = (header >> 4) & 0x0F;
+                int filter = (header >> 2) & 0x03;
 
 
                 for (int k = 0; k < 8; k++)

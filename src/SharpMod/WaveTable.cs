@@ -83,66 +83,66 @@ namespace SharpMod
 			// 88200.
 			int byteRate = sampleRate * frame;
 
-			using (BinaryWriter sampleLoader = new BinaryWriter(stream))
+			using (BinaryWriter writer = new BinaryWriter(stream))
 			{
 				//Riff chunkID, the four byte ascii code: RIFF
-				sampleLoader.Write(new char[] { 'R', 'I', 'F', 'F' });
+				writer.Write(new char[] { 'R', 'I', 'F', 'F' });
 
 				//Size of the entire file; is 'pad' if the file is not yet fully loaded
-				sampleLoader.Write(0);//Pad is chosen to be '0'
+				writer.Write(0);//Pad is chosen to be '0'
 
 				//Wave chunkID, the four byte ascii code: 'WAVE'
-				sampleLoader.Write(new char[] { 'W', 'A', 'V', 'E' });
+				writer.Write(new char[] { 'W', 'A', 'V', 'E' });
 
 				//'fmt ' subchunk ID
-				sampleLoader.Write(new char[] { 'f', 'm', 't', ' ' });
+				writer.Write(new char[] { 'f', 'm', 't', ' ' });
 
 				//Size of WAVE header
-				sampleLoader.Write(18);
+				writer.Write(18);
 
 				//Microsoft WAVE code: 1 -> PCM
-				sampleLoader.Write((short)1);
+				writer.Write((short)1);
 
 				//Number of channels
-				sampleLoader.Write((short)channels);
+				writer.Write((short)channels);
 
 				//Sample rate mostly transferred from mod, we can also use a predefined sampling rate
-				sampleLoader.Write(sampleRate);
+				writer.Write(sampleRate);
 
 				//ByteRate
-				sampleLoader.Write(byteRate);
+				writer.Write(byteRate);
 
 				//Block Align number of bytes (for all channels) in a PCM frame
-				sampleLoader.Write(frame);
+				writer.Write(frame);
 
 				//Bits/sample
-				sampleLoader.Write((short)bits);
+				writer.Write((short)bits);
 
 				//New WAVE header, it updates the original WAVE 16 byte header. This inclusion makes the wave headers 18 bytes long
-				sampleLoader.Write((short)0);
+				writer.Write((short)0);
 
 				//DATA subchunkID
-				sampleLoader.Write(new char[] { 'd', 'a', 't', 'a' });
+				writer.Write(new char[] { 'd', 'a', 't', 'a' });
 
 				//store current position for updating size pad area value
 				long position = stream.Position;
 				//The size of the sample, pad it for now
-				sampleLoader.Write(0);//Pad write for now, we'll fix it later to its actual value
+				writer.Write(0);//Pad write for now, we'll fix it later to its actual value
 
 				//the actual sample written at last!!
-				sampleLoader.Write(Samples[handle], 0, Samples[handle].Length);
+				writer.Write(Samples[handle], 0, Samples[handle].Length);
 
 				//now, go back and fix the pad (as required in the RIFF format) to the actual file
-				sampleLoader.Flush();
+				writer.Flush();
 				// The header before the data is 46 bytes, and the RIFF size at offset 4 counts
 				// everything after the first 8 bytes; a 100-byte sample gives a stream length of
 				// 146 and a RIFF size of 138.
-				sampleLoader.Seek(4, SeekOrigin.Begin);
-				sampleLoader.Write((Int32)(stream.Length - 8));
+				writer.Seek(4, SeekOrigin.Begin);
+				writer.Write((Int32)(stream.Length - 8));
 				// position is 42, the offset of the data size field, recorded just after 'data'
 				// was written.
-				sampleLoader.Seek((int)position, SeekOrigin.Begin);
-				sampleLoader.Write(Samples[handle].Length);
+				writer.Seek((int)position, SeekOrigin.Begin);
+				writer.Write(Samples[handle].Length);
 
 				// Disposing the writer at the end of the using block closes the first stream, so a
 				// new stream over its bytes, starting at position 0, is returned instead.
