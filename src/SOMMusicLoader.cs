@@ -46,7 +46,7 @@ namespace Ralrator
 		{
 			int numberFx = 512;
 			RomContainedFile rom = project.getRom();
-			int[] channeloffset = new int[numberFx];
+			int[] effectOffsets = new int[numberFx];
 
 			for (int fxID = 0; fxID < numberFx; fxID++)
 			{
@@ -54,24 +54,23 @@ namespace Ralrator
 				ushort offsetInsideSpcRam = rom.ReadUInt16();
 				if (offsetInsideSpcRam != 0)
 				{
-					int mostOffsetOfSpcRam = 0x32339; // start of table = start of sound data
-					int thistempoffset = mostOffsetOfSpcRam + offsetInsideSpcRam - 0x2C00; // the offset is treated as startoftable + (ushort16)(offsetinspcram) - 0x2c00
-					channeloffset[fxID] = thistempoffset;
+					int tableStart = 0x32339; // start of table = start of sound data
+					effectOffsets[fxID] = tableStart + offsetInsideSpcRam - 0x2C00; // the offset is treated as startoftable + (ushort16)(offsetinspcram) - 0x2c00
 				}
 				else
 				{
-					channeloffset[fxID] = 0;
+					effectOffsets[fxID] = 0;
 				}
 			}
 
 			for (int fxID = 0; fxID < numberFx - 1; fxID++)
 			{
 				SoundEffect fx = new SoundEffect();
-				int offset = channeloffset[fxID];
-				int nextOffset = channeloffset[fxID + 1];
+				int offset = effectOffsets[fxID];
+				int nextOffset = effectOffsets[fxID + 1];
 				for (int i = fxID + 2; nextOffset == 0 && i < numberFx; i++)
 				{
-					nextOffset = channeloffset[(i)]; // skip empty entries to find where this sound effect ends
+					nextOffset = effectOffsets[(i)]; // skip empty entries to find where this sound effect ends
 				}
 
 				if (offset != 0 && nextOffset != 0)
@@ -101,12 +100,12 @@ namespace Ralrator
 			while (numberMusic < 59)
 			{
 				// try to open an open file
-				SongContainedFile oFile = project.getFileById<SongContainedFile>(typeof(SongContainedFile), numberMusic);
+				SongContainedFile songFile = project.getFileById<SongContainedFile>(typeof(SongContainedFile), numberMusic);
 
 				bool isOpenedFromFile = false;
-				if (oFile != null)
+				if (songFile != null)
 				{
-					Song song = oFile.decodeSong();
+					Song song = songFile.decodeSong();
 					if (song != null)
 					{
 						song.songIndex = numberMusic;
@@ -196,7 +195,7 @@ namespace Ralrator
 			LoggingServer.logDebug("--- Reading initial song data", "music");
 			while (tempoffset < nextchanneloffset)
 			{
-				ParsingMusicEvent temp = new ParsingMusicEvent();
+				ParsingMusicEvent pEvent = new ParsingMusicEvent();
 				MusicEvent mEvent = new MusicEvent();
 				byte eventtype = rom.ReadByte();
 				LoggingServer.logDebug("---- Music event type " + eventtype.ToString("X"), "music");
@@ -217,8 +216,8 @@ namespace Ralrator
 					LoggingServer.logDebug("----- Parameter [" + i + "]: " + mEvent.args[i].ToString("X"), "music");
 				}
 				tempoffset += eventlength;
-				temp.mEvent = mEvent;
-				evs.Add(temp);
+				pEvent.mEvent = mEvent;
+				evs.Add(pEvent);
 			}
 
 			 // octave tracking; assume 5th octave default
@@ -695,7 +694,7 @@ namespace Ralrator
 			{
 				LoggingServer.logDebug("--- Marking song event jump destinations.", "music");
 			}
-			int iterator = 0;
+			int index = 0;
 			foreach (MusicEvent mEvent in srcEvents)
 			{
 				ParsingMusicEvent pEvent = new ParsingMusicEvent();
@@ -707,11 +706,11 @@ namespace Ralrator
 					if (qEvent.type == 0xFA)
 					{
 						int num = qEvent.args[0] + qEvent.args[1] * 256;
-						if (num == iterator)
+						if (num == index)
 						{
 							if (logDetails)
 							{
-								LoggingServer.logDebug("---- Event #" + iterator + " jumps to index " + num + "; marking as jump point #" + jumpnum, "music");
+								LoggingServer.logDebug("---- Event #" + index + " jumps to index " + num + "; marking as jump point #" + jumpnum, "music");
 							}
 							pEvent.jumpsourcetemp += "," + jumpnum.ToString("X") + ","; // since it's internal bullshit, it uses hex instead of straight integers
 						}
@@ -719,7 +718,7 @@ namespace Ralrator
 					}
 				}
 				evs.Add(pEvent);
-				iterator++;
+				index++;
 			}
 			if (logDetails)
 			{
@@ -773,15 +772,15 @@ namespace Ralrator
 				{
 					if (beginning)
 					{
-						ParsingMusicEvent jumper = new ParsingMusicEvent();
+						ParsingMusicEvent firstSetter = new ParsingMusicEvent();
 						MusicEvent mEvent = new MusicEvent();
-						jumper.mEvent = mEvent;
+						firstSetter.mEvent = mEvent;
 						mEvent.type = 0xE4;
 						mEvent.args = new byte[1];
 						mEvent.args[0] = pEvent.mEvent.args[0];
 						curoctave = mEvent.args[0];
 						beginning = false;
-						newevs.Add(jumper);
+						newevs.Add(firstSetter);
 						if (logDetails)
 						{
 							LoggingServer.logDebug("---- First note in song: adding octave setter; octave " + mEvent.args[0], "music");
