@@ -163,7 +163,6 @@ namespace Ralrator
 					for (int channelIndex = 0; channelIndex < 8; channelIndex++)
 					{
 						rom.Seek(song.channeloffsets[channelIndex]);
-						int tempoffset = song.channeloffsets[channelIndex];
 						int nextchanneloffset;
 						if (channelIndex < 7)
 						{
@@ -174,8 +173,7 @@ namespace Ralrator
 							nextchanneloffset = song.nextsongoffset;
 						}
 						LoggingServer.logDebug("-- Song " + numberMusic + " channel " + channelIndex + " reading in music data", "music");
-						List<MusicEvent> musicEvents = processChannel(rom, tempoffset, nextchanneloffset, 32);
-						song.channels.Add(musicEvents);
+						song.channels.Add(processChannel(rom, song.channeloffsets[channelIndex], nextchanneloffset, 32));
 					}
 					musicEditor.addSong(song);
 					thistempoffset = song.nextsongoffset;
@@ -275,8 +273,7 @@ namespace Ralrator
 						{
 							break;
 						}
-						MusicEvent measr = evs[(musevpos)].mEvent;
-						currentpos += GlobalOffsetsAndStuff.GetMusicEventLength(measr.type);
+						currentpos += GlobalOffsetsAndStuff.GetMusicEventLength(evs[(musevpos)].mEvent.type);
 						musevpos++;
 					}
 					mEvent.args[0] = ((byte)((musevpos) % 256));
@@ -315,14 +312,12 @@ namespace Ralrator
 						{
 							break;
 						}
-						MusicEvent measr = evs[(musevpos)].mEvent;
-						currentpos += GlobalOffsetsAndStuff.GetMusicEventLength(measr.type);
+						currentpos += GlobalOffsetsAndStuff.GetMusicEventLength(evs[(musevpos)].mEvent.type);
 						musevpos++;
 					}
 					for (int j = musevpos; j < evs.Count; j++)
 					{
-						ParsingMusicEvent evtemp = evs[(j)];
-						repeated.Add(evtemp);
+						repeated.Add(evs[(j)]);
 					}
 					ArrayList newdata = new ArrayList();
 					for (int j = 0; j < numreps; j++)
@@ -378,8 +373,7 @@ namespace Ralrator
 					evs.RemoveAt(i);
 					for (int j = replacement.Count - 1; j >= 0; j--)
 					{// have to insert these things in reverse order!
-						ParsingMusicEvent toins = (ParsingMusicEvent)replacement[(j)];
-						evs.Insert(i, toins);
+						evs.Insert(i, (ParsingMusicEvent)replacement[(j)]);
 					}
 					replacementloop++;
 				}
@@ -537,8 +531,7 @@ namespace Ralrator
 			List<Song> songs = musicEditor.getModifiedSongs();
 			foreach (Song s in songs)
 			{
-				SongContainedFile sFile = new SongContainedFile(s);
-				project.addFile(sFile);
+				project.addFile(new SongContainedFile(s));
 			}
 		}
 
@@ -581,10 +574,9 @@ namespace Ralrator
 			foreach (Song song in songs)
             {
 				int songSize = 22;
-				int songBeginningOffset = songoffset + 22;
 
 				int[] channelStarts = new int[9];
-				channelStarts[0] = songBeginningOffset; // special case for first channel
+				channelStarts[0] = songoffset + 22; // special case for first channel
 
 				Dictionary<int, List<ParsingMusicEvent>> encodedMusicEvents = new Dictionary<int, List<ParsingMusicEvent>>();
 				LoggingServer.logDebug("- First encode pass on song " + numberSongsDone, "music");
