@@ -278,7 +278,7 @@ namespace Ralrator
                 part.setPalette((byte)this.paletteUpDowns[q].Value);
                 part.setHFlip(this.hflipBoxes[q].Checked);
                 part.setVFlip(this.vflipBoxes[q].Checked);
-                part.setOddBit(this.fgBoxes[q].Checked);
+                part.setDrawFgLayer(this.fgBoxes[q].Checked);
             }
             ts.modified = true;
             this.DrawTileset();

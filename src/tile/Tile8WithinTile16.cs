@@ -7,13 +7,13 @@ namespace Ralrator.tile
         public bool vflip;
         public byte palette;
         public bool drawFgLayer;
-        public Tile8WithinTile16(ushort tile, bool hflip, bool vflip, byte palette, bool oddBit)
+        public Tile8WithinTile16(ushort tile, bool hflip, bool vflip, byte palette, bool drawFgLayer)
         {
             this.tile = tile;
             this.hflip = hflip;
             this.vflip = vflip;
             this.palette = palette;
-            this.drawFgLayer = oddBit;
+            this.drawFgLayer = drawFgLayer;
         }
 
         public ushort getTileIndex(){
@@ -47,9 +47,9 @@ namespace Ralrator.tile
         {
             this.vflip = vflip;
         }
-        public void setOddBit(bool oddbit)
+        public void setDrawFgLayer(bool drawFgLayer)
         {
-            this.drawFgLayer = oddbit;
+            this.drawFgLayer = drawFgLayer;
         }
         public void setTileIndex(ushort t)
         {
