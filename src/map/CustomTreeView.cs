@@ -35,7 +35,7 @@ namespace Ralrator.map
             Scroll += CustomTreeView_Scroll;
             AfterExpand += CustomTreeView_AfterExpand;
             AfterCollapse += CustomTreeView_AfterCollapse;
-            MouseDown += CustomTreeView_MouseWheel;
+            MouseDown += CustomTreeView_MouseDown;
             Resize += resizeHandler;
             VisibleChanged += resizeHandler;
             AfterSelect += delegate { setControlLocations(); };
@@ -45,7 +45,7 @@ namespace Ralrator.map
             setControlLocations();
         }
 
-        private void CustomTreeView_MouseWheel(object sender, MouseEventArgs e) {
+        private void CustomTreeView_MouseDown(object sender, MouseEventArgs e) {
             setControlLocations();
         }
 
