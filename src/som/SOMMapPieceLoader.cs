@@ -495,10 +495,10 @@ namespace Ralrator.som
                             // definition. The current j is recorded and skipped over for a later
                             // paste. If no stack has that index, the byte is consumed and j does
                             // not move.
-                            int yefha = (curbyte - 0xf8);
-                            if (yefha < stackInfo.Count)
+                            int stackIndex = (curbyte - 0xf8);
+                            if (stackIndex < stackInfo.Count)
                             {
-                                stackInfo[yefha].positions.Add((int)j);
+                                stackInfo[stackIndex].positions.Add((int)j);
                                 j++;
                                 LoggingServer.logDebug("<" + curbyte + "> UNRESET", "map");
                             }
@@ -1258,7 +1258,7 @@ namespace Ralrator.som
                         bi = new byte[] { (byte)cmdOfWinner, (byte)argOfWinner };
 
                     selections.Add(indexOfWinner, new CompressionInfo(bi, gain));
-                    Boolean bkng = true;
+                    Boolean allCovered = true;
 
                     // When the winner covered the last free tiles, the loop ends without another
                     // full scan.
@@ -1266,11 +1266,11 @@ namespace Ralrator.som
                     {
                         if (!dontChangeMe[x])
                         {
-                            bkng = false;
+                            allCovered = false;
                             break;
                         }
                     }
-                    foundMaximum = bkng;
+                    foundMaximum = allCovered;
                         
                     LoggingServer.logDebug("lalala", "map");
                     
