@@ -226,10 +226,10 @@ namespace Ralrator.som
             // kept in origData as they were read.
             byte tmp = Form1.currentRom.ReadByte();
             data.origData.Add(tmp);
-            data.width = (int)tmp;
+            data.width = tmp;
             tmp = Form1.currentRom.ReadByte();
             data.origData.Add(tmp);
-            data.height = (int)tmp;
+            data.height = tmp;
             curmapsize += 2;
 
             // A stored value s becomes s / 2 + 1, so 30 gives 16. An odd value such as 31 also
@@ -277,7 +277,7 @@ namespace Ralrator.som
                                 data.data[j] = data.data[j - (1 + i)];
                             j++;
                         }
-                        LoggingServer.logDebug("<" + curbyte + "> REPEATING PREVIOUS [" + data.data[j - (1 + ((int)curbyte - 0xc0 + 1))] + "] " + ((int)curbyte - 0xc0 + 1) + " times.", "map");
+                        LoggingServer.logDebug("<" + curbyte + "> REPEATING PREVIOUS [" + data.data[j - (1 + (curbyte - 0xc0 + 1))] + "] " + (curbyte - 0xc0 + 1) + " times.", "map");
                         break;
                     // Same as 0xC0–0xC7, but it repeats the tile 2 back, 1–8 times. For example,
                     // 0xCA repeats data[j - 2] three times.
@@ -295,7 +295,7 @@ namespace Ralrator.som
                                 data.data[j] = data.data[j - (2 + i)];
                             j++;
                         }
-                        LoggingServer.logDebug("<" + curbyte + "> REPEATING 2ND PREVIOUS [" + data.data[j - (2 + ((int)curbyte - 0xc8 + 1))] + "] " + ((int)curbyte - 0xc8 + 1) + " times.", "map");
+                        LoggingServer.logDebug("<" + curbyte + "> REPEATING 2ND PREVIOUS [" + data.data[j - (2 + (curbyte - 0xc8 + 1))] + "] " + (curbyte - 0xc8 + 1) + " times.", "map");
                         break;
                     // Repeats the tile 3 back, 1–8 times.
                     case 0xd0:
@@ -312,7 +312,7 @@ namespace Ralrator.som
                                 data.data[j] = data.data[j - (3 + i)];
                             j++;
                         }
-                        LoggingServer.logDebug("<" + curbyte + "> REPEATING 3RD PREVIOUS [" + data.data[j - (3 + ((int)curbyte - 0xd0 + 1))] + "] " + ((int)curbyte - 0xd0 + 1) + " times.", "map");
+                        LoggingServer.logDebug("<" + curbyte + "> REPEATING 3RD PREVIOUS [" + data.data[j - (3 + (curbyte - 0xd0 + 1))] + "] " + (curbyte - 0xd0 + 1) + " times.", "map");
                         break;
                     // Repeats the tile 4 back, 1–8 times.
                     case 0xd8:
@@ -329,7 +329,7 @@ namespace Ralrator.som
                                 data.data[j] = data.data[j - (4 + i)];
                             j++;
                         }
-                        LoggingServer.logDebug("<" + curbyte + "> REPEATING 4TH PREVIOUS [" + data.data[j - (4 + ((int)curbyte - 0xd8 + 1))] + "] " + ((int)curbyte - 0xd8 + 1) + " times.", "map");
+                        LoggingServer.logDebug("<" + curbyte + "> REPEATING 4TH PREVIOUS [" + data.data[j - (4 + (curbyte - 0xd8 + 1))] + "] " + (curbyte - 0xd8 + 1) + " times.", "map");
                         break;
                     // Takes one argument byte. Below 0x80 it copies arg + 1 tiles from one row
                     // above. Otherwise it copies (arg & 0x7F) + 1 tiles from two rows above, so
@@ -424,7 +424,7 @@ namespace Ralrator.som
                                     // first. Example: 0xEA 0x85 gives mul = 2·2 + 1 = 5, six
                                     // tiles, and arridx 5,4,3,2,1,0, copying data[j0-6] through
                                     // data[j0-1].
-                                    int mul = (int)(2 * (curbyte - 0xe8) + (hold / 0x80));
+                                    int mul = 2 * (curbyte - 0xe8) + (hold / 0x80);
                                     int arridx = mul - (i % (mul + 1));
                                     if (j < data.data.Length)
                                         data.data[j] = (byte)stackCache[arridx];
@@ -498,7 +498,7 @@ namespace Ralrator.som
                             int stackIndex = (curbyte - 0xf8);
                             if (stackIndex < stackInfo.Count)
                             {
-                                stackInfo[stackIndex].positions.Add((int)j);
+                                stackInfo[stackIndex].positions.Add(j);
                                 j++;
                                 LoggingServer.logDebug("<" + curbyte + "> UNRESET", "map");
                             }
@@ -513,8 +513,8 @@ namespace Ralrator.som
                         byte dimensions = data.data[0];
                         // Low nibble + 1 is the width and high nibble + 1 is the height, so
                         // data[0] = 0x21 gives a 2-wide, 3-high block copied from data[1..6].
-                        int stackWidth = (int)(dimensions & 0xF) + 1;
-                        int stackHeight = (int)((dimensions & 0xf0) >> 4) + 1;
+                        int stackWidth = (dimensions & 0xF) + 1;
+                        int stackHeight = ((dimensions & 0xf0) >> 4) + 1;
                         MapStackInfo s = new MapStackInfo(stackWidth, stackHeight);
                         LoggingServer.logDebug("<" + curbyte + "> RESET: width=" + stackWidth + " height=" + stackHeight, "map");
 
@@ -620,7 +620,7 @@ namespace Ralrator.som
                         actualMapData = allmaps[i].origData.ToArray();
                     }
 
-                    nextWriteOffset = RomExpansionController.getInstance().getNextWriteOffset(blocks, (uint)nextWriteOffset, actualMapData.Length);
+                    nextWriteOffset = RomExpansionController.getInstance().getNextWriteOffset(blocks, nextWriteOffset, actualMapData.Length);
                     // The bank is (offset - 512) >> 16. prevWriteOffset starts at 0, and as a uint
                     // 0 - 512 is 0xFFFFFE00, which shifts to 0xFFFF, so the first piece is always
                     // recorded. The key is i - 2, so piece 3 is key 1.
@@ -634,7 +634,7 @@ namespace Ralrator.som
                     // supplies the rest.
                     romFile.Write((UInt16)((nextWriteOffset - 512)));
 
-                    prevWriteOffset = (uint)nextWriteOffset;
+                    prevWriteOffset = nextWriteOffset;
                     nextWriteOffset = nextWriteOffset + (uint)actualMapData.Length;
                 }
 
@@ -871,8 +871,8 @@ namespace Ralrator.som
                         byte tempMult = (byte)(indexOfGainGain - 1);
                         if (indexOfGain % 2 == 1)
                             tempMult += 0x80;
-                        nums.Add((byte)toInsert);
-                        nums.Add((byte)tempMult);
+                        nums.Add(toInsert);
+                        nums.Add(tempMult);
                         i += indexOfGainGain;
                     }
                     else
