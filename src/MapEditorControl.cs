@@ -1,4 +1,6 @@
+using Ralrator.map;
 using Ralrator.ProjectFiles;
+using Ralrator.som;
 using Ralrator.tile;
 using System.Collections.Generic;
 using System.Drawing;
@@ -21,14 +23,14 @@ namespace Ralrator
         /// Indexed by piece number + 2; entries 0-2 stay null. The loader's own array, so edits
         /// made here are the ones it saves.
         /// </summary>
-        public static Ralrator.map.MapPiece[] allmaps;
-        private Ralrator.som.SOMMapPieceLoader loader;
+        public static MapPiece[] allmaps;
+        private SOMMapPieceLoader loader;
         private TileManager tileManager;
 
         /// <summary>
         /// The piece number and a copy of the piece from before each change, the last on top.
         /// </summary>
-        private Stack<KeyValuePair<int, Ralrator.map.MapPiece>> undoStack = new Stack<KeyValuePair<int, Ralrator.map.MapPiece>>();
+        private Stack<KeyValuePair<int, MapPiece>> undoStack = new Stack<KeyValuePair<int, MapPiece>>();
 
         private byte selectedTile;
 
@@ -77,7 +79,7 @@ namespace Ralrator
 
         public void LoadMaps(ProjectFile p)
         {
-            loader = new Ralrator.som.SOMMapPieceLoader();
+            loader = new SOMMapPieceLoader();
             loader.LoadMaps(p);
             allmaps = loader.allmaps;
             undoStack.Clear();
@@ -103,7 +105,7 @@ namespace Ralrator
             {
                 return;
             }
-            KeyValuePair<int, Ralrator.map.MapPiece> last = undoStack.Pop();
+            KeyValuePair<int, MapPiece> last = undoStack.Pop();
             this.SetPiece(last.Key, last.Value);
             this.pieceUpDown.Value = last.Key;
             this.DrawPiece();
@@ -145,13 +147,13 @@ namespace Ralrator
         /// </summary>
         public void ReadFromFile(BinaryReader r)
         {
-            Ralrator.map.MapPiece p = Ralrator.map.MapPiece.DeSerialize(r.ReadBytes((int)r.BaseStream.Length));
+            MapPiece p = MapPiece.DeSerialize(r.ReadBytes((int)r.BaseStream.Length));
             if (p == null)
             {
                 return;
             }
             int n = (int)this.pieceUpDown.Value;
-            this.undoStack.Push(new KeyValuePair<int, Ralrator.map.MapPiece>(n, allmaps[n].clone()));
+            this.undoStack.Push(new KeyValuePair<int, MapPiece>(n, allmaps[n].clone()));
             this.SetPiece(n, p);
             this.DrawPiece();
         }
@@ -159,7 +161,7 @@ namespace Ralrator
         /// <summary>
         /// Makes p piece n, marked modified for saving, and has the composite maps redrawn.
         /// </summary>
-        private void SetPiece(int n, Ralrator.map.MapPiece p)
+        private void SetPiece(int n, MapPiece p)
         {
             p.mapNum = n;
             p.modified = true;
@@ -211,7 +213,7 @@ namespace Ralrator
             {
                 return;
             }
-            Ralrator.map.MapPiece piece = allmaps[(int)this.pieceUpDown.Value];
+            MapPiece piece = allmaps[(int)this.pieceUpDown.Value];
             int w = Math.Max(piece.width * 32, 1);
             int h = Math.Max(piece.height * 32, 1);
             byte[] buffer = new byte[w * h * 4];
@@ -251,12 +253,12 @@ namespace Ralrator
         private void piecePicture_MouseDown(object sender, MouseEventArgs e)
         {
             int n = (int)this.pieceUpDown.Value;
-            Ralrator.map.MapPiece piece = allmaps[n];
+            MapPiece piece = allmaps[n];
             if (e.X < 0 || e.X >= piece.width * 32 || e.Y < 0 || e.Y >= piece.height * 32)
             {
                 return;
             }
-            this.undoStack.Push(new KeyValuePair<int, Ralrator.map.MapPiece>(n, piece.clone()));
+            this.undoStack.Push(new KeyValuePair<int, MapPiece>(n, piece.clone()));
             piece.data[e.Y / 32 * piece.width + e.X / 32] = this.selectedTile;
             this.SetPiece(n, piece);
             this.DrawPiece();

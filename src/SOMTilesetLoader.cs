@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.IO;
 using Ralrator.ProjectFiles;
+using Ralrator.tile;
 
 namespace Ralrator
 {
@@ -456,7 +457,7 @@ namespace Ralrator
                         for (int z = 0; z < 4; z++)
                         {
                             ushort working = 0;
-                            Ralrator.tile.Tile8WithinTile16 y = tileManager.getTileset16(tilesetIndex).getTile(x).getTile(z);
+                            Tile8WithinTile16 y = tileManager.getTileset16(tilesetIndex).getTile(x).getTile(z);
                             working |= (ushort)y.getTileIndex();
                             working |= (ushort)(y.getPalette() << 10);
                             if (y.isVFlipped())
@@ -696,7 +697,7 @@ namespace Ralrator
 
                     for (int row = 0; row < 0x180; row++)
                     {
-                        Ralrator.tile.Tile16 t = new Ralrator.tile.Tile16();
+                        Tile16 t = new Tile16();
                         for (int z = 0; z < 4; z++)
                         {
                             int index3 = uncompressedData[row * 4 + z] & 0x3FF;
@@ -707,7 +708,7 @@ namespace Ralrator
 
                             palleteNumber &= 7;
 
-                            Ralrator.tile.Tile8WithinTile16 u = new Ralrator.tile.Tile8WithinTile16((ushort)index3, vflip > 0, hflip > 0, (byte)palleteNumber, drawFGLayer > 0);
+                            Tile8WithinTile16 u = new Tile8WithinTile16((ushort)index3, vflip > 0, hflip > 0, (byte)palleteNumber, drawFGLayer > 0);
                             t.addTile8(u);
                         }
                         t16.addTile(t);

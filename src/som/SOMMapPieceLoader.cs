@@ -11,6 +11,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.IO;
+using Ralrator.map;
+using Ralrator.ProjectFiles;
 
 namespace Ralrator.som
 {
@@ -21,7 +24,7 @@ namespace Ralrator.som
         /// Indexed by piece number and allocated by LoadMaps, so the save methods need LoadMaps to
         /// have run first. Indices 0–2 are never assigned and stay null.
         /// </summary>
-        public Ralrator.map.MapPiece[] allmaps;
+        public MapPiece[] allmaps;
         /// <summary>
         /// Grows by 2 for each pointer read and by 1 for each command byte DecodeMap reads. It is
         /// never reset, so it keeps adding up across calls.
@@ -35,7 +38,7 @@ namespace Ralrator.som
 
 
         //saves maps to a project file.
-        public void SaveMapPiecesToProject(Ralrator.ProjectFiles.ProjectFile project)
+        public void SaveMapPiecesToProject(ProjectFile project)
         {
             // Starts at 3 to match LoadMaps. Only pieces flagged as modified are added, and
             // LoadMaps sets that flag on every piece it took from the project, so those pieces are
@@ -44,7 +47,7 @@ namespace Ralrator.som
             {
                 if (allmaps[i].modified == true)
                 {
-                    project.addFile(new ProjectFiles.MapPieceContainedFile(allmaps[i]));
+                    project.addFile(new MapPieceContainedFile(allmaps[i]));
                 }
             }
         }
@@ -54,10 +57,10 @@ namespace Ralrator.som
         /// the end of LoadMaps.
         /// </summary>
         public byte[,] collisiontable = new byte[GlobalOffsetsAndStuff.numCollisionTables, GlobalOffsetsAndStuff.collisionTableSize];
-        public void LoadMaps(Ralrator.ProjectFiles.ProjectFile project)
+        public void LoadMaps(ProjectFile project)
         {
-            Ralrator.ProjectFiles.RomContainedFile rom = project.getRom();
-            allmaps = new Ralrator.map.MapPiece[GlobalOffsetsAndStuff.numMaps];
+            RomContainedFile rom = project.getRom();
+            allmaps = new MapPiece[GlobalOffsetsAndStuff.numMaps];
 
             // Reads numMaps little-endian 16-bit values starting at mapsStart into rommapoffsets,
             // including entries 0–2, which the next loop uses as limits instead of as pointers.
@@ -107,11 +110,11 @@ namespace Ralrator.som
                     // A piece stored in the project takes priority over the ROM copy. If the
                     // stored file is missing or its decodeMap returns null, the code falls back to
                     // the ROM below.
-                    ProjectFiles.MapPieceContainedFile m = project.getFileById<ProjectFiles.MapPieceContainedFile>(typeof(ProjectFiles.MapPieceContainedFile), i);
+                    MapPieceContainedFile m = project.getFileById<MapPieceContainedFile>(typeof(MapPieceContainedFile), i);
                     Boolean gottenFromProjectFile = false;
                     if (m != null)
                     {
-                        Ralrator.map.MapPiece n = m.decodeMap();
+                        MapPiece n = m.decodeMap();
                         if (n != null)
                         {
                             // Marks project pieces as modified so that both SaveMapPiecesToProject
@@ -136,7 +139,7 @@ namespace Ralrator.som
                             // The placeholder has an empty origData, so while it stays unmodified
                             // the encoders return zero bytes for it, but SaveMaps still writes a
                             // pointer entry for it.
-                            allmaps[i] = new Ralrator.map.MapPiece();
+                            allmaps[i] = new MapPiece();
                             allmaps[i].origData = new List<byte>();
                             allmaps[i].height = 0;
                             allmaps[i].width = 0;
@@ -201,9 +204,9 @@ namespace Ralrator.som
         /// during the pass and pasted at their recorded positions only after it ends. mapsize
         /// receives the number of bytes read, which always equals origData.Count.
         /// </summary>
-        public Ralrator.map.MapPiece DecodeMap(uint romoffset, out int mapsize)
+        public MapPiece DecodeMap(uint romoffset, out int mapsize)
         {
-            Ralrator.map.MapPiece data = new Ralrator.map.MapPiece();
+            MapPiece data = new MapPiece();
 
 
             int j = 0;
@@ -581,7 +584,7 @@ namespace Ralrator.som
         /// and writes a bank-selection routine. The ROM is left untouched unless at least one piece
         /// is modified.
         /// </summary>
-        public void SaveMaps(System.IO.BinaryWriter romFile)
+        public void SaveMaps(BinaryWriter romFile)
         {
 
             // The two fixed file ranges that getNextWriteOffset places pieces into. The first
@@ -627,9 +630,9 @@ namespace Ralrator.som
                     if (((nextWriteOffset - 512) >> 16) != ((prevWriteOffset - 512) >> 16))
                         mapsWhichCrossedBankBoundaries.Add(i - 2, ((nextWriteOffset - 512) >> 16));
 
-                    romFile.BaseStream.Seek(nextWriteOffset, System.IO.SeekOrigin.Begin);
+                    romFile.BaseStream.Seek(nextWriteOffset, SeekOrigin.Begin);
                     romFile.Write(actualMapData);
-                    romFile.BaseStream.Seek(GlobalOffsetsAndStuff.mapsStart + i * 2, System.IO.SeekOrigin.Begin);
+                    romFile.BaseStream.Seek(GlobalOffsetsAndStuff.mapsStart + i * 2, SeekOrigin.Begin);
                     // The pointer keeps only the low 16 bits of offset - 512, so the recorded bank
                     // supplies the rest.
                     romFile.Write((UInt16)((nextWriteOffset - 512)));
@@ -651,7 +654,7 @@ namespace Ralrator.som
                 // Writes byte 0x22 and theOffset as three little-endian bytes at 0xCE79. The
                 // writer then sits at 0xCE7D, and the next loop fills 0xCE7D–0xCE90 (20 bytes)
                 // with 0xEA.
-                romFile.BaseStream.Seek(0xCE79, System.IO.SeekOrigin.Begin);
+                romFile.BaseStream.Seek(0xCE79, SeekOrigin.Begin);
                 romFile.Write((byte)(0x22));
                 romFile.Write((byte)(theOffset));
                 romFile.Write((byte)(theOffset >> 8));
@@ -662,7 +665,7 @@ namespace Ralrator.som
                 }
 
                 LoggingServer.logDebug("Dropping new code at " + hold.ToString("X"), "map");
-                romFile.BaseStream.Seek(hold, System.IO.SeekOrigin.Begin);
+                romFile.BaseStream.Seek(hold, SeekOrigin.Begin);
 
                 // Emits one block per recorded bank change, from the highest key down. Each block
                 // compares with the key and branches past its load and return when the value is
@@ -728,11 +731,11 @@ namespace Ralrator.som
             int history = 0x300A04;
             for (int i = 3; i < 889; i++)
             {
-                Form1.RomWrite.BaseStream.Seek(0x300200 + i * 2, System.IO.SeekOrigin.Begin);
+                Form1.RomWrite.BaseStream.Seek(0x300200 + i * 2, SeekOrigin.Begin);
                 // The short cast keeps the low 16 bits of the relative offset.
                 Form1.RomWrite.Write((short)(history - 0x300200));
                 byte[] tmp_data = EncodeMapExperimental(allmaps[i]);
-                Form1.RomWrite.BaseStream.Seek(history, System.IO.SeekOrigin.Begin);
+                Form1.RomWrite.BaseStream.Seek(history, SeekOrigin.Begin);
                 Form1.RomWrite.Write(tmp_data);
                 history += tmp_data.Length;
             }
@@ -743,7 +746,7 @@ namespace Ralrator.som
         /// literal, and each later tile becomes either a literal or an 0xE8–0xEF command with a
         /// run-length argument.
         /// </summary>
-        public static byte[] EncodeMapOld(Ralrator.map.MapPiece m)
+        public static byte[] EncodeMapOld(MapPiece m)
         {
             /****************
              * Encodes the map data into SOM format map data.
@@ -892,7 +895,7 @@ namespace Ralrator.som
         /// replace earlier ones only with a strictly longer run, so ties keep the earlier
         /// candidate.
         /// </summary>
-        public static byte[] EncodeMap(Ralrator.map.MapPiece m)
+        public static byte[] EncodeMap(MapPiece m)
         {
             int i = 0;
             if (m.modified == false)
@@ -1080,7 +1083,7 @@ namespace Ralrator.som
 
         //this method doesn't find the best solution, but it doesn't loop forever, 
         //and that's mostly what I'm striving for, at the moment.
-        public static byte[] EncodeMapExperimental(Ralrator.map.MapPiece m)
+        public static byte[] EncodeMapExperimental(MapPiece m)
         {
             // Global greedy encoder. Each round scans every position not yet covered, picks the
             // single longest run among the same families EncodeMap uses apart from the ascending
