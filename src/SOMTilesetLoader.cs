@@ -457,18 +457,18 @@ namespace Ralrator
                         for (int z = 0; z < 4; z++)
                         {
                             ushort working = 0;
-                            Tile8WithinTile16 y = tileManager.getTileset16(tilesetIndex).getTile(x).getTile(z);
-                            working |= (ushort)y.getTileIndex();
-                            working |= (ushort)(y.getPalette() << 10);
-                            if (y.isVFlipped())
+                            Tile8WithinTile16 part = tileManager.getTileset16(tilesetIndex).getTile(x).getTile(z);
+                            working |= (ushort)part.getTileIndex();
+                            working |= (ushort)(part.getPalette() << 10);
+                            if (part.isVFlipped())
                             {
                                 working |= (1 << 15);
                             }
-                            if (y.isHFlipped())
+                            if (part.isHFlipped())
                             {
                                 working |= (1 << 14);
                             }
-                            if (y.isDrawFgLayer())
+                            if (part.isDrawFgLayer())
                             {
                                 working |= (1 << 13);
                             }
@@ -547,20 +547,20 @@ namespace Ralrator
                 }
             }
 
-            int[] egalTileSizeRomLocs = new int[GlobalOffsetsAndStuff.numTileset8s + 1];
+            int[] tileset8RomOffsets = new int[GlobalOffsetsAndStuff.numTileset8s + 1];
             romFile.Seek(GlobalOffsetsAndStuff.tileset8OffsetsStart);
 
             for (int index = 0; index < GlobalOffsetsAndStuff.numTileset8s + 1; index++)
             {
-                egalTileSizeRomLocs[index] = (int)romFile.ReadUInt16();
-                egalTileSizeRomLocs[index] += TILESET_8_OFFSET_BANK;
+                tileset8RomOffsets[index] = (int)romFile.ReadUInt16();
+                tileset8RomOffsets[index] += TILESET_8_OFFSET_BANK;
             }
             for (int index = 0; index < GlobalOffsetsAndStuff.numTileset8s; index++)
             {
                 Tileset8 t = new Tileset8(index);
                 tileManager.addTileset8(t);
-                int decompressedDataSize = egalTileSizeRomLocs[index + 1] - egalTileSizeRomLocs[index];
-                romFile.Seek(egalTileSizeRomLocs[index]);
+                int decompressedDataSize = tileset8RomOffsets[index + 1] - tileset8RomOffsets[index];
+                romFile.Seek(tileset8RomOffsets[index]);
 
                 int localIndex1 = 0;
                 int index2 = 0;
@@ -601,16 +601,16 @@ namespace Ralrator
                 Tileset8 t = tileManager.getTileset8(index);
 
                 romFile.Seek(GlobalOffsetsAndStuff.tileset8AnimationOffsetsStart + index);
-                byte bb1 = romFile.ReadByte();
-                byte bb2 = romFile.ReadByte();
-                bb1 *= 2;
-                bb2 *= 2;
+                byte animDataStart = romFile.ReadByte();
+                byte animDataEnd = romFile.ReadByte();
+                animDataStart *= 2;
+                animDataEnd *= 2;
                 int animatedColumn = 0x360;
 
 
-                for (int index2 = 0; index2 < bb2 - bb1; index2++)
+                for (int index2 = 0; index2 < animDataEnd - animDataStart; index2++)
                 {
-                    romFile.Seek(0x80641 + bb1 + index2);
+                    romFile.Seek(0x80641 + animDataStart + index2);
 
                     byte working = romFile.ReadByte();
                     byte lastTwoBits = (byte)((working & 0xC0) >> 6);
