@@ -144,8 +144,7 @@ namespace Ralrator
         }
 
         private static ushort Tile8ToUshort(Tile8 ti) {
-		    ushort ret = ti.getTileIndex ();
-		    ushort retval = ret;
+		    ushort retval = ti.getTileIndex ();
 		    if (ti.getBpp () == 3) {
 			    retval |= 0x8000;
 		    }
@@ -352,14 +351,14 @@ namespace Ralrator
                     romFile.Write((byte)0x6b);
                 }
                 //we do the next two outside the above for loop because otherwise when we only have one entry left in the dict, the last 6b gets skipped
-                byte bankToWrite = (byte)0;
+                byte bankToWrite = 0;
                 foreach (int i in renderBankStartingPoints.Keys)
                 {
                     bankToWrite = renderBankStartingPoints[i];
                 }
 
                 romFile.Write((byte)0xa9);
-                romFile.Write((byte)bankToWrite);
+                romFile.Write(bankToWrite);
                 romFile.Write((byte)0x85);
                 romFile.Write((byte)0x12);
                 romFile.Write((byte)0x6b);
@@ -458,7 +457,7 @@ namespace Ralrator
                         {
                             ushort working = 0;
                             Tile8WithinTile16 part = tileManager.getTileset16(tilesetIndex).getTile(x).getTile(z);
-                            working |= (ushort)part.getTileIndex();
+                            working |= part.getTileIndex();
                             working |= (ushort)(part.getPalette() << 10);
                             if (part.isVFlipped())
                             {
@@ -552,7 +551,7 @@ namespace Ralrator
 
             for (int index = 0; index < GlobalOffsetsAndStuff.numTileset8s + 1; index++)
             {
-                tileset8RomOffsets[index] = (int)romFile.ReadUInt16();
+                tileset8RomOffsets[index] = romFile.ReadUInt16();
                 tileset8RomOffsets[index] += TILESET_8_OFFSET_BANK;
             }
             for (int index = 0; index < GlobalOffsetsAndStuff.numTileset8s; index++)
@@ -708,7 +707,7 @@ namespace Ralrator
 
                             palleteNumber &= 7;
 
-                            Tile8WithinTile16 u = new Tile8WithinTile16((ushort)index3, vflip > 0, hflip > 0, (byte)palleteNumber, drawFGLayer > 0);
+                            Tile8WithinTile16 u = new Tile8WithinTile16((ushort)index3, vflip > 0, hflip > 0, palleteNumber, drawFGLayer > 0);
                             t.addTile8(u);
                         }
                         t16.addTile(t);
@@ -781,7 +780,7 @@ namespace Ralrator
             bool vflip, hflip, altbg;
             vflip = hflip = false;
             altbg = true;
-            byte paletteNumber = (byte)0x04;
+            byte paletteNumber = 0x04;
             for (int x = 0; x < 0x180 * 4; x++) { //for each tile that is decoded
                 ushort currFirstTwoBits = extractBits(compressed, 2);
                 switch (currFirstTwoBits) {
@@ -861,7 +860,7 @@ namespace Ralrator
             bool vflip, hflip, altbg;
             vflip = hflip = false;
             altbg = true;
-            byte paletteNumber = (byte)0x04;
+            byte paletteNumber = 0x04;
             for (; x < (0x180 * 4); x++) {
                 ushort currTile = (ushort) uncompressed [x];
                 ushort tileNum = (ushort)(currTile & 0x3FF);
@@ -1033,8 +1032,8 @@ namespace Ralrator
                 byte inter1 = (byte)(compressed_value_lsb >> 6);
                 compressed_value_MSB = (byte)(compressed_value_lsb << 5);
                 compressed_offset++;
-                byte inter2 = (byte)(compressed [(int)compressed_offset] >> 6);
-                compressed_value_lsb = (byte)(compressed [(int)compressed_offset] << 2);
+                byte inter2 = (byte)(compressed [compressed_offset] >> 6);
+                compressed_value_lsb = (byte)(compressed [compressed_offset] << 2);
                 xx = 3;
                 new_val = (byte)((inter1 << 2) + inter2);
             }
@@ -1063,20 +1062,18 @@ namespace Ralrator
                 if (xx != 2)
                     working_value &= 0x30;
                 compressed_offset++;
-                byte store_2 = (byte)(compressed [(int)compressed_offset] >> 6);
-                compressed_value_lsb = (byte)(compressed [(int)compressed_offset] << 2);
+                byte store_2 = (byte)(compressed [compressed_offset] >> 6);
+                compressed_value_lsb = (byte)(compressed [compressed_offset] << 2);
                 if (xx != 2) {
-                    byte store_3 = (byte)(compressed [(int)compressed_offset] >> 4 & 3);
+                    byte store_3 = (byte)(compressed [compressed_offset] >> 4 & 3);
                     compressed_value_lsb <<= 2;
                     xx = 2;
-                    byte to_ret = (byte)(working_value | (store_2 << 2) | store_3);
-                    return to_ret;
+                    return (byte)(working_value | (store_2 << 2) | store_3);
                 } else {
                     store_2 &= 3;
                     xx = 3;
                     store_2 |= working_value;
-                    byte to_ret = store_2;
-                    return to_ret;
+                    return store_2;
                 }
             } else {
                 compressed_value_lsb = (byte)((compressed_value_lsb >> 3) + (compressed_value_lsb << 6));
@@ -1086,8 +1083,7 @@ namespace Ralrator
                     compressed_offset++;
                     compressed_value_lsb = compressed [compressed_offset];
                 }
-                byte to_ret = (byte)(working_value >> 2);
-                return to_ret;
+                return (byte)(working_value >> 2);
             }
         }
 
@@ -1095,7 +1091,7 @@ namespace Ralrator
             byte working_data = compressed_value_lsb;
             compressed_offset++;
             compressed_value_lsb = compressed [compressed_offset + 1];
-            compressed_value_MSB = compressed [(int)compressed_offset];
+            compressed_value_MSB = compressed [compressed_offset];
             compressed_offset += 1;
             decompressed_value_lsb = compressed_value_MSB;
             decompressed_value_MSB = working_data;
