@@ -44,15 +44,15 @@ namespace Ralrator.tile
 		/// Back buffer of 16×16 tiles, each drawn at double size (16×16 pixels); it is reused on
 		/// every redraw.
 		/// </summary>
-		private Bitmap b2 = new Bitmap(256, 256);
+		private Bitmap tilesBitmap = new Bitmap(256, 256);
 
 		/// <summary>
-		/// Palette number (0–7 from its up-down) and, in `psv`, palette set (0–127); both are
-		/// passed to `getPalette` for every draw.
+		/// Palette number (0–7 from its up-down) and, in `paletteSet`, palette set (0–127); both
+		/// are passed to `getPalette` for every draw.
 		/// </summary>
-		public int pv;
+		public int paletteNumber;
 
-		private int psv;
+		private int paletteSet;
 
 		private int palIndex;
 
@@ -60,7 +60,7 @@ namespace Ralrator.tile
 
 		private IContainer components = null;
 
-		private NumericUpDown numericUpDown4;
+		private NumericUpDown paletteSetUpDown;
 
 		private RadioButton radioButton3;
 
@@ -68,7 +68,7 @@ namespace Ralrator.tile
 
 		private Button button2;
 
-		private NumericUpDown numericUpDown3;
+		private NumericUpDown paletteUpDown;
 
 		private Label label7;
 
@@ -94,8 +94,7 @@ namespace Ralrator.tile
 		{
 			this.InitializeComponent();
 			this.pictureBox3.MouseUp += new MouseEventHandler(this.pictureBox3_MouseUp);
-			RawTileEditor.ScrollCallback cl = new RawTileEditor.ScrollCallback(this);
-			this.somEditVScroll1.setScrollable(cl);
+			this.somEditVScroll1.setScrollable(new RawTileEditor.ScrollCallback(this));
 			this.paletteControl1.addListener(this);
 		}
 
@@ -190,8 +189,8 @@ namespace Ralrator.tile
 		public void ShowRawAnimatedTile(int tileNum, int paletteSet, int palette)
 		{
 			this.radioButton3.Checked = true;
-			this.numericUpDown4.Value = paletteSet;
-			this.numericUpDown3.Value = palette;
+			this.paletteSetUpDown.Value = paletteSet;
+			this.paletteUpDown.Value = palette;
 			// The index is set after the mode and palette controls, whose change handlers redraw,
 			// so the final draws below show this tile.
 			this.selected_raw_index = tileNum;
@@ -204,8 +203,8 @@ namespace Ralrator.tile
 		{
 			this.checkBox1.Checked = upperHalf;
 			this.radioButton2.Checked = true;
-			this.numericUpDown4.Value = paletteSet;
-			this.numericUpDown3.Value = palette;
+			this.paletteSetUpDown.Value = paletteSet;
+			this.paletteUpDown.Value = palette;
 			this.selected_raw_index = tileNum;
 			this.DrawRawTiles();
 			this.UpdatePalette();
@@ -215,8 +214,8 @@ namespace Ralrator.tile
 		public void ShowRaw4BPPTile(int tileNum, int paletteSet, int palette)
 		{
 			this.radioButton1.Checked = true;
-			this.numericUpDown4.Value = paletteSet;
-			this.numericUpDown3.Value = palette;
+			this.paletteSetUpDown.Value = paletteSet;
+			this.paletteUpDown.Value = palette;
 			this.selected_raw_index = tileNum;
 			this.DrawRawTiles();
 			this.UpdatePalette();
@@ -225,7 +224,7 @@ namespace Ralrator.tile
 
 		public void UpdatePalette()
 		{
-			SNESPalette p = this.tileManager.getPalette(this.psv, this.pv);
+			SNESPalette p = this.tileManager.getPalette(this.paletteSet, this.paletteNumber);
 			// Animated tiles use 16 colours like 4BPP ones; only the 8-colour set limits the
 			// palette view to 3 bits.
 			if (this.draw_animated)
@@ -273,7 +272,7 @@ namespace Ralrator.tile
 				{
 					snes_tile = this.tileManager.get3BPPTile(curr_tile_index);
 				}
-				SNESPalette palette_in_use = this.tileManager.getPalette(this.psv, this.pv);
+				SNESPalette palette_in_use = this.tileManager.getPalette(this.paletteSet, this.paletteNumber);
 				// A copy is handed over so edits stay in the editor until the Ok button stores
 				// them through `set*Tile`.
 				this.singleTileControl1.setTile(snes_tile.copy());
@@ -322,7 +321,7 @@ namespace Ralrator.tile
 						{
 							snes_tile = this.tileManager.get3BPPTile(index);
 						}
-						SNESPalette palette_in_use = this.tileManager.getPalette(this.psv, this.pv);
+						SNESPalette palette_in_use = this.tileManager.getPalette(this.paletteSet, this.paletteNumber);
 						int data_index = snes_tile.data[tile_y * 8 + tile_x];
 						if (!this.draw_16color && !this.draw_animated && this.checkBox1.Checked)
 						{
@@ -333,12 +332,12 @@ namespace Ralrator.tile
 						byte R = palette_in_use.data[data_index, 0];
 						byte G = palette_in_use.data[data_index, 1];
 						byte B = palette_in_use.data[data_index, 2];
-						Color c = Color.FromArgb((int)R, (int)G, (int)B);
-						this.b2.SetPixel(x1, y1, c);
+						Color c = Color.FromArgb(R, G, B);
+						this.tilesBitmap.SetPixel(x1, y1, c);
 					}
 					else
 					{
-						this.b2.SetPixel(x1, y1, Color.Black);
+						this.tilesBitmap.SetPixel(x1, y1, Color.Black);
 					}
 				}
 			}
@@ -348,27 +347,27 @@ namespace Ralrator.tile
 				// the index and the row from the offset past the first visible tile.
 				int sel_box_x = this.selected_raw_index % 16 * 16;
 				int sel_box_y = (this.selected_raw_index - this.raw_vscroll) / 16 * 16;
-				Graphics g2 = Graphics.FromImage(this.b2);
+				Graphics g2 = Graphics.FromImage(this.tilesBitmap);
 				// A black outer box with a white inner box stays visible over both light and dark
 				// tiles.
 				g2.DrawRectangle(Pens.Black, new Rectangle(sel_box_x, sel_box_y, 16, 16));
 				g2.DrawRectangle(Pens.White, new Rectangle(sel_box_x + 1, sel_box_y + 1, 14, 14));
 				g2.Dispose();
 			}
-			this.pictureBox3.Image = this.b2;
+			this.pictureBox3.Image = this.tilesBitmap;
 			this.pictureBox3.Refresh();
 		}
 
-		private void numericUpDown4_ValueChanged(object sender, EventArgs e)
+		private void paletteSetUpDown_ValueChanged(object sender, EventArgs e)
 		{
-			this.psv = (int)this.numericUpDown4.Value;
+			this.paletteSet = (int)this.paletteSetUpDown.Value;
 			this.DrawRawTiles();
 			this.UpdatePalette();
 		}
 
-		private void numericUpDown3_ValueChanged(object sender, EventArgs e)
+		private void paletteUpDown_ValueChanged(object sender, EventArgs e)
 		{
-			this.pv = (int)this.numericUpDown3.Value;
+			this.paletteNumber = (int)this.paletteUpDown.Value;
 			this.DrawRawTiles();
 			this.UpdatePalette();
 		}
@@ -494,10 +493,10 @@ namespace Ralrator.tile
 
 		private void InitializeComponent()
 		{
-			this.numericUpDown4 = new NumericUpDown();
+			this.paletteSetUpDown = new NumericUpDown();
 			this.radioButton3 = new RadioButton();
 			this.button2 = new Button();
-			this.numericUpDown3 = new NumericUpDown();
+			this.paletteUpDown = new NumericUpDown();
 			this.label7 = new Label();
 			this.radioButton2 = new RadioButton();
 			this.radioButton1 = new RadioButton();
@@ -509,19 +508,18 @@ namespace Ralrator.tile
 			this.somEditVScroll1 = new SomEditVScroll();
 			this.label1 = new Label();
 			this.checkBox1 = new CheckBox();
-			((ISupportInitialize)this.numericUpDown4).BeginInit();
-			((ISupportInitialize)this.numericUpDown3).BeginInit();
+			((ISupportInitialize)this.paletteSetUpDown).BeginInit();
+			((ISupportInitialize)this.paletteUpDown).BeginInit();
 			((ISupportInitialize)this.pictureBox3).BeginInit();
 			base.SuspendLayout();
-			this.numericUpDown4.Location = new Point(142, 322);
-			NumericUpDown paletteSetUpDown = this.numericUpDown4;
+			this.paletteSetUpDown.Location = new Point(142, 322);
 			int[] array = new int[4];
 			array[0] = 127;
-			paletteSetUpDown.Maximum = new decimal(array);
-			this.numericUpDown4.Name = "numericUpDown4";
-			this.numericUpDown4.Size = new Size(52, 20);
-			this.numericUpDown4.TabIndex = 94;
-			this.numericUpDown4.ValueChanged += new EventHandler(this.numericUpDown4_ValueChanged);
+			this.paletteSetUpDown.Maximum = new decimal(array);
+			this.paletteSetUpDown.Name = "paletteSetUpDown";
+			this.paletteSetUpDown.Size = new Size(52, 20);
+			this.paletteSetUpDown.TabIndex = 94;
+			this.paletteSetUpDown.ValueChanged += new EventHandler(this.paletteSetUpDown_ValueChanged);
 			this.radioButton3.AutoSize = true;
 			this.radioButton3.Location = new Point(200, 296);
 			this.radioButton3.Name = "radioButton3";
@@ -536,15 +534,14 @@ namespace Ralrator.tile
 			this.button2.TabIndex = 91;
 			this.button2.Text = "Edit Palette";
 			this.button2.UseVisualStyleBackColor = true;
-			this.numericUpDown3.Location = new Point(142, 343);
-			NumericUpDown paletteUpDown = this.numericUpDown3;
+			this.paletteUpDown.Location = new Point(142, 343);
 			int[] array2 = new int[4];
 			array2[0] = 7;
-			paletteUpDown.Maximum = new decimal(array2);
-			this.numericUpDown3.Name = "numericUpDown3";
-			this.numericUpDown3.Size = new Size(52, 20);
-			this.numericUpDown3.TabIndex = 90;
-			this.numericUpDown3.ValueChanged += new EventHandler(this.numericUpDown3_ValueChanged);
+			this.paletteUpDown.Maximum = new decimal(array2);
+			this.paletteUpDown.Name = "paletteUpDown";
+			this.paletteUpDown.Size = new Size(52, 20);
+			this.paletteUpDown.TabIndex = 90;
+			this.paletteUpDown.ValueChanged += new EventHandler(this.paletteUpDown_ValueChanged);
 			this.label7.AutoSize = true;
 			this.label7.Location = new Point(23, 325);
 			this.label7.Name = "label7";
@@ -626,19 +623,19 @@ namespace Ralrator.tile
 			base.Controls.Add(this.paletteControl1);
 			base.Controls.Add(this.singleTileControl1);
 			base.Controls.Add(this.label5);
-			base.Controls.Add(this.numericUpDown4);
+			base.Controls.Add(this.paletteSetUpDown);
 			base.Controls.Add(this.radioButton3);
 			base.Controls.Add(this.somEditVScroll1);
 			base.Controls.Add(this.button2);
-			base.Controls.Add(this.numericUpDown3);
+			base.Controls.Add(this.paletteUpDown);
 			base.Controls.Add(this.label7);
 			base.Controls.Add(this.radioButton2);
 			base.Controls.Add(this.radioButton1);
 			base.Controls.Add(this.pictureBox3);
 			base.Name = "RawTileEditor";
 			base.Size = new Size(584, 392);
-			((ISupportInitialize)this.numericUpDown4).EndInit();
-			((ISupportInitialize)this.numericUpDown3).EndInit();
+			((ISupportInitialize)this.paletteSetUpDown).EndInit();
+			((ISupportInitialize)this.paletteUpDown).EndInit();
 			((ISupportInitialize)this.pictureBox3).EndInit();
 			base.ResumeLayout(false);
 			base.PerformLayout();
