@@ -69,7 +69,7 @@ namespace Ralrator
 				byte r = p.data[i, 0];
 				byte gg = p.data[i, 1];
 				byte bb = p.data[i, 2];
-				colors[i] = Color.FromArgb((byte)r, (byte)gg, (byte)bb);
+				colors[i] = Color.FromArgb(r, gg, bb);
 
 				if ((r + gg + bb) >= (256 + 128))
 				{
@@ -81,7 +81,7 @@ namespace Ralrator
 					gg = 32;
 					bb = 64;
 				}
-				highlightColors[i] = Color.FromArgb((byte)r, (byte)gg, (byte)bb);
+				highlightColors[i] = Color.FromArgb(r, gg, bb);
 			}
 
 			for (int y = 0; y < 8; y++)
@@ -141,7 +141,7 @@ namespace Ralrator
 							}
 						}
 
-						Color toUse = Color.FromArgb((byte)r, (byte)gg, (byte)bb);
+						Color toUse = Color.FromArgb(r, gg, bb);
 						
 						using (SolidBrush brush = new SolidBrush(toUse))
 							gf.FillRectangle(brush,x*m,y*m,m,m);
@@ -227,7 +227,7 @@ namespace Ralrator
 							}
 						}
 						
-						Color toUse = Color.FromArgb((byte)r, (byte)gg, (byte)bb);
+						Color toUse = Color.FromArgb(r, gg, bb);
 						int setX = x*m;
 						if(xMirror){
 							setX = m*7- x*m;
@@ -281,7 +281,7 @@ namespace Ralrator
 							}
 						}
 						
-						Color toUse = Color.FromArgb((byte)r, (byte)gg, (byte)bb);
+						Color toUse = Color.FromArgb(r, gg, bb);
 
 						using (SolidBrush brush = new SolidBrush(toUse))
 							gf.FillRectangle(brush,m*7-x*m,y*m,m,m);
@@ -313,19 +313,19 @@ namespace Ralrator
 					{
 						if (location < 16 && location % 2 == 0 && bitTest(temp[tile * 32 + location], bit))
 						{
-							ret[tile].data[rowAddress * 8 + bit] |= (byte)0x1;
+							ret[tile].data[rowAddress * 8 + bit] |= 0x1;
 						}
 						if (location < 16 && location % 2 == 1 && bitTest(temp[tile * 32 + location], bit))
 						{
-							ret[tile].data[rowAddress * 8 + bit] |= (byte)0x2;
+							ret[tile].data[rowAddress * 8 + bit] |= 0x2;
 						}
 						if (location >= 16 && location % 2 == 0 && bitTest(temp[tile * 32 + location], bit))
 						{
-							ret[tile].data[rowAddress * 8 + bit] |= (byte)0x4;
+							ret[tile].data[rowAddress * 8 + bit] |= 0x4;
 						}
 						if (location >= 16 && location % 2 == 1 && bitTest(temp[tile * 32 + location], bit))
 						{
-							ret[tile].data[rowAddress * 8 + bit] |= (byte)0x8;
+							ret[tile].data[rowAddress * 8 + bit] |= 0x8;
 						}
 
 					}
@@ -347,7 +347,6 @@ namespace Ralrator
 					//per row of the entire 3bpp tile.
 					data[numRow] = 0;
 					for(int x= 0;x< 8;x++){
-						int xpos = x;
 						int ypos;
 						if(numRow < 16){
 							ypos = (numRow/2)%8;
@@ -361,7 +360,7 @@ namespace Ralrator
 							plane = 2;
 						}
 						int flag = 1<<plane;
-						bool bit = ((curTile.data[ypos*8+xpos] & flag) > 0);
+						bool bit = ((curTile.data[ypos*8+x] & flag) > 0);
 						//this is the bit we need to set if we are using the plane's pixel.
 						if(bit){
 							int flagy = 1<<(7-x);
@@ -388,13 +387,12 @@ namespace Ralrator
 					//per row of the entire 4bpp tile.
 					data[numRow] = 0;
 					for(int x= 0;x< 8;x++){
-						int xpos = x;
 						int ypos;
 						ypos = (numRow/2)%8;
 						//this gets which bitplane this row belongs to.
 						int plane = ((numRow/16)*2) + numRow%2;
 						int flag = 1<<plane;
-						bool bit = ((curTile.data[ypos*8+xpos] & flag) > 0);
+						bool bit = ((curTile.data[ypos*8+x] & flag) > 0);
 						//this is the bit we need to set if we are using the plane's pixel.
 						if(bit){
 							int flagy = 1<<(7-x);
@@ -414,13 +412,12 @@ namespace Ralrator
 				//per row of the entire 4bpp tile.
 				data[numRow] = 0;
 				for(int x= 0;x< 8;x++){
-					int xpos = x;
 					int ypos;
 					ypos = (numRow/2)%8;
 					//this gets which bitplane this row belongs to.
 					int plane = ((numRow/16)*2) + numRow%2;
 					int flag = 1<<plane;
-					bool bit = ((tile.data[ypos*8+xpos] & flag) > 0);
+					bool bit = ((tile.data[ypos*8+x] & flag) > 0);
 					//this is the bit we need to set if we are using the plane's pixel.
 					if(bit){
 						int flagy = 1<<(7-x);
@@ -436,7 +433,6 @@ namespace Ralrator
 		{
 
 			SNESTile[] ret = new SNESTile[16];
-			byte[] temp = buffer;
 			
 			for (int tile = 0; tile < 16; tile++)
 			{
@@ -448,21 +444,21 @@ namespace Ralrator
 					
 					for (int bit = 0; bit < 8; bit++)
 					{
-						if (location < 16 && location % 2 == 0 && bitTest(temp[tile * 32 + location], bit))
+						if (location < 16 && location % 2 == 0 && bitTest(buffer[tile * 32 + location], bit))
 						{
-							ret[tile].data[rowAddress * 8 + bit] |= (byte)0x1;
+							ret[tile].data[rowAddress * 8 + bit] |= 0x1;
 						}
-						if (location < 16 && location % 2 == 1 && bitTest(temp[tile * 32 + location], bit))
+						if (location < 16 && location % 2 == 1 && bitTest(buffer[tile * 32 + location], bit))
 						{
-							ret[tile].data[rowAddress * 8 + bit] |= (byte)0x2;
+							ret[tile].data[rowAddress * 8 + bit] |= 0x2;
 						}
-						if (location >= 16 && location % 2 == 0 && bitTest(temp[tile * 32 + location], bit))
+						if (location >= 16 && location % 2 == 0 && bitTest(buffer[tile * 32 + location], bit))
 						{
-							ret[tile].data[rowAddress * 8 + bit] |= (byte)0x4;
+							ret[tile].data[rowAddress * 8 + bit] |= 0x4;
 						}
-						if (location >= 16 && location % 2 == 1 && bitTest(temp[tile * 32 + location], bit))
+						if (location >= 16 && location % 2 == 1 && bitTest(buffer[tile * 32 + location], bit))
 						{
-							ret[tile].data[rowAddress * 8 + bit] |= (byte)0x8;
+							ret[tile].data[rowAddress * 8 + bit] |= 0x8;
 						}						
 					}
 				}				
@@ -471,8 +467,7 @@ namespace Ralrator
 		}
 
 		public static SNESTile LoadSingleTile4bppBuffer(byte[] buffer){
-			SNESTile ret = new SNESTile();;
-			byte[] temp = buffer;
+			SNESTile ret = new SNESTile();
 
 			for (int location = 0; location < 32; location++)
 			{
@@ -481,21 +476,21 @@ namespace Ralrator
 				
 				for (int bit = 0; bit < 8; bit++)
 				{
-					if (location < 16 && location % 2 == 0 && bitTest(temp[location], bit))
+					if (location < 16 && location % 2 == 0 && bitTest(buffer[location], bit))
 					{
-						ret.data[rowAddress * 8 + bit] |= (byte)0x1;
+						ret.data[rowAddress * 8 + bit] |= 0x1;
 					}
-					if (location < 16 && location % 2 == 1 && bitTest(temp[location], bit))
+					if (location < 16 && location % 2 == 1 && bitTest(buffer[location], bit))
 					{
-						ret.data[rowAddress * 8 + bit] |= (byte)0x2;
+						ret.data[rowAddress * 8 + bit] |= 0x2;
 					}
-					if (location >= 16 && location % 2 == 0 && bitTest(temp[location], bit))
+					if (location >= 16 && location % 2 == 0 && bitTest(buffer[location], bit))
 					{
-						ret.data[rowAddress * 8 + bit] |= (byte)0x4;
+						ret.data[rowAddress * 8 + bit] |= 0x4;
 					}
-					if (location >= 16 && location % 2 == 1 && bitTest(temp[location], bit))
+					if (location >= 16 && location % 2 == 1 && bitTest(buffer[location], bit))
 					{
-						ret.data[rowAddress * 8 + bit] |= (byte)0x8;
+						ret.data[rowAddress * 8 + bit] |= 0x8;
 					}						
 				}
 			}
@@ -525,15 +520,15 @@ namespace Ralrator
 					{
 						if (location < 16 && location % 2 == 0 && bitTest(temp[tile * 24 + location], bit))
 						{
-							ret[tile].data[rowAddress * 8 + bit] |= (byte)0x1;
+							ret[tile].data[rowAddress * 8 + bit] |= 0x1;
 						}
 						if (location < 16 && location % 2 == 1 && bitTest(temp[tile * 24 + location], bit))
 						{
-							ret[tile].data[rowAddress * 8 + bit] |= (byte)0x2;
+							ret[tile].data[rowAddress * 8 + bit] |= 0x2;
 						}
 						if (location >= 16  && bitTest(temp[tile * 24 + location], bit))
 						{
-							ret[tile].data[rowAddress * 8 + bit] |= (byte)0x4;
+							ret[tile].data[rowAddress * 8 + bit] |= 0x4;
 						}
 					}
 				}
@@ -547,7 +542,6 @@ namespace Ralrator
 		{
 			
 			SNESTile[] ret = new SNESTile[16];
-			byte[] temp = buffer;
 			
 			for (int tile = 0; tile < 16; tile++)
 			{
@@ -563,17 +557,17 @@ namespace Ralrator
 					
 					for (int bit = 0; bit < 8; bit++)
 					{
-						if (location < 16 && location % 2 == 0 && bitTest(temp[tile * 24 + location], bit))
+						if (location < 16 && location % 2 == 0 && bitTest(buffer[tile * 24 + location], bit))
 						{
-							ret[tile].data[rowAddress * 8 + bit] |= (byte)0x1;
+							ret[tile].data[rowAddress * 8 + bit] |= 0x1;
 						}
-						if (location < 16 && location % 2 == 1 && bitTest(temp[tile * 24 + location], bit))
+						if (location < 16 && location % 2 == 1 && bitTest(buffer[tile * 24 + location], bit))
 						{
-							ret[tile].data[rowAddress * 8 + bit] |= (byte)0x2;
+							ret[tile].data[rowAddress * 8 + bit] |= 0x2;
 						}
-						if (location >= 16  && bitTest(temp[tile * 24 + location], bit))
+						if (location >= 16  && bitTest(buffer[tile * 24 + location], bit))
 						{
-							ret[tile].data[rowAddress * 8 + bit] |= (byte)0x4;
+							ret[tile].data[rowAddress * 8 + bit] |= 0x4;
 						}
 					}
 				}
@@ -627,8 +621,8 @@ namespace Ralrator
 			Form1.currentRom.Seek(offset);
 			byte[] temp = Form1.currentRom.ReadBytes(32);
 			for(int i = 0;i<32;i++){
-				ret.data[i*2] = (byte)((byte)(temp[i] & 15));
-				ret.data[i*2 + 1] = (byte)((byte)((temp[i] & 240)>>4));
+				ret.data[i*2] = (byte)(temp[i] & 15);
+				ret.data[i*2 + 1] = (byte)((temp[i] & 240)>>4);
 			}
 
 			return ret;
@@ -668,11 +662,10 @@ namespace Ralrator
 		public static SNESTile LoadTile3BPPPlanar (byte[] buffer) {
 			SNESTile ret = new SNESTile ();
 			
-			byte[] temp = buffer;
 			int i = 0;
 			for (int y = 0; y < 8; y++) {
 				for(int plane = 0; plane < 3; plane++) {
-					byte data = temp[i];
+					byte data = buffer[i];
 					i++;
 					for (int x = 0; x < 8; x++) {
 						if(bitTest(data,x)){
