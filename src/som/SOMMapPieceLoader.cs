@@ -64,8 +64,7 @@ namespace Ralrator.som
 
             // Reads numMaps little-endian 16-bit values starting at mapsStart into rommapoffsets,
             // including entries 0–2, which the next loop uses as limits instead of as pointers.
-            uint starts = GlobalOffsetsAndStuff.mapsStart;
-            rom.Seek((int)starts);
+            rom.Seek((int)GlobalOffsetsAndStuff.mapsStart);
             for (int i = 0; i < GlobalOffsetsAndStuff.numMaps; i++)
             {
                 rommapoffsets[i] = rom.ReadUInt16();
@@ -216,13 +215,10 @@ namespace Ralrator.som
             int curmapsize = 0;
 
             int[] stackCache = new int[16];
-            uint realoffset;
 
             LoggingServer.logDebug("LOADING MAP.  STARTS AT: " + romoffset.ToString("X"), "map");
 
-            realoffset = romoffset;
-
-            Form1.currentRom.Seek((Int32)realoffset);
+            Form1.currentRom.Seek((Int32)romoffset);
 
 
             // The two header bytes hold the width and then the height in stored form. They are
@@ -244,8 +240,7 @@ namespace Ralrator.som
             LoggingServer.logDebug("WIDTH = "+data.width+" HEIGHT = "+data.height, "map");
 
 
-            uint e = (uint)(data.width * data.height);
-            data.data = new byte[e];
+            data.data = new byte[data.width * data.height];
             data.modified = false;
 
             // j is the next tile to write. Multi-tile commands can move j past the end of the

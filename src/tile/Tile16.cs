@@ -77,8 +77,7 @@ namespace Ralrator.tile
                     retVal.addTile8(Tile8WithinTile16.DeSerialize(br.ReadBytes(6)));
             }
 
-            SomCollisionType coll = new SomCollisionType(br.ReadByte());
-            retVal.collisionType = coll;
+            retVal.collisionType = new SomCollisionType(br.ReadByte());
 
 
             return retVal;
