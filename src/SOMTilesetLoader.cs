@@ -700,14 +700,14 @@ namespace Ralrator
                         for (int z = 0; z < 4; z++)
                         {
                             int index3 = uncompressedData[row * 4 + z] & 0x3FF;
-                            byte hflip = (byte)((uncompressedData[row * 4 + z] & 0x8000) >> 15);
-                            byte vflip = (byte)((uncompressedData[row * 4 + z] & 0x4000) >>14);
+                            byte vflip = (byte)((uncompressedData[row * 4 + z] & 0x8000) >> 15);
+                            byte hflip = (byte)((uncompressedData[row * 4 + z] & 0x4000) >>14);
                             byte palleteNumber = (byte)((uncompressedData[row * 4 + z] & 0x3C00) >> 10);
                             byte drawFGLayer = (byte)(palleteNumber & 8);
 
                             palleteNumber &= 7;
 
-                            Tile8WithinTile16 u = new Tile8WithinTile16((ushort)index3, vflip > 0, hflip > 0, palleteNumber, drawFGLayer > 0);
+                            Tile8WithinTile16 u = new Tile8WithinTile16((ushort)index3, hflip > 0, vflip > 0, palleteNumber, drawFGLayer > 0);
                             t.addTile8(u);
                         }
                         t16.addTile(t);
