@@ -238,7 +238,7 @@ namespace Ralrator
                     Tileset8 tileset = tileManager.getTileset8(tilesetIndex);
                     //this is running-length encoded
                     int localIndex1 = 0;
-                    int totalOccurrences = -1;
+                    int lastRepresentation = -1;
                     int occurrenceCounter = 1;
                     for (; tileset.getTile(localIndex1) != null && localIndex1 < 0x360; localIndex1++)
                     {
@@ -265,24 +265,24 @@ namespace Ralrator
                         ushortRepresentation += 0xC800;
                         if (localIndex1 != 0)
                         {
-                            if (ushortRepresentation == totalOccurrences + 1 && occurrenceCounter < 255)
+                            if (ushortRepresentation == lastRepresentation + 1 && occurrenceCounter < 255)
                             {
                                 occurrenceCounter++;
                             }
                             else
                             {
                                 //write previous chunk to file
-                                ushort lastAlmostUshort = (ushort)(totalOccurrences - (occurrenceCounter - 1));
+                                ushort lastAlmostUshort = (ushort)(lastRepresentation - (occurrenceCounter - 1));
                                 compressedData.Add((byte)(lastAlmostUshort & 0xFF));
                                 compressedData.Add((byte)((lastAlmostUshort >> 8) & 0xFF));
                                 compressedData.Add((byte)(occurrenceCounter - 1));
                                 occurrenceCounter = 1;
                             }
                         }
-                        totalOccurrences = ushortRepresentation;
+                        lastRepresentation = ushortRepresentation;
                     }
                     //write last data
-                    ushort almostUshort = (ushort)(totalOccurrences - (occurrenceCounter - 1));
+                    ushort almostUshort = (ushort)(lastRepresentation - (occurrenceCounter - 1));
                     compressedData.Add((byte)(almostUshort & 0xFF));
                     compressedData.Add((byte)((almostUshort >> 8) & 0xFF));
                     compressedData.Add((byte)(occurrenceCounter - 1));
