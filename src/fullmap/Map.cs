@@ -81,8 +81,8 @@ namespace Ralrator.fullmap
 
             //7 bytes per piece, 4 byte counts of the following entries
             bufferLen += 7 * bgpieces.Count;
-            // A piece is a 2-byte piece number and five single bytes; x, y and the visibility
-            // values are cast to byte, so anything above 255 keeps only its low byte.
+            // A piece is a 2-byte piece number and five single bytes: x, y and the visibility
+            // values.
             bufferLen += 4 + 7 * fgpieces.Count;
 
             // An object takes 11 bytes of fields plus its originalData, which DeSerialize reads
@@ -113,50 +113,50 @@ namespace Ralrator.fullmap
             writer.Write((byte)5);
 
             // write pieces and stuff
-            writer.Write((int)bgpieces.Count);
+            writer.Write(bgpieces.Count);
             foreach (Object obj in bgpieces)
             {
                 PiecePlacement o = (PiecePlacement)obj;
-                writer.Write((ushort)(o.piecenum));
-                writer.Write((byte)(o.x));
-                writer.Write((byte)(o.y));
-                writer.Write((byte)(o.visibilityFlag));
-                writer.Write((byte)(o.visMinimum));
-                writer.Write((byte)(o.visMaximum));
+                writer.Write(o.piecenum);
+                writer.Write(o.x);
+                writer.Write(o.y);
+                writer.Write(o.visibilityFlag);
+                writer.Write(o.visMinimum);
+                writer.Write(o.visMaximum);
             }
-            writer.Write((int)fgpieces.Count);
+            writer.Write(fgpieces.Count);
             foreach (Object obj in fgpieces)
             {
                 PiecePlacement o = (PiecePlacement)obj;
-                writer.Write((ushort)(o.piecenum));
-                writer.Write((byte)(o.x));
-                writer.Write((byte)(o.y));
-                writer.Write((byte)(o.visibilityFlag));
-                writer.Write((byte)(o.visMinimum));
-                writer.Write((byte)(o.visMaximum));
+                writer.Write(o.piecenum);
+                writer.Write(o.x);
+                writer.Write(o.y);
+                writer.Write(o.visibilityFlag);
+                writer.Write(o.visMinimum);
+                writer.Write(o.visMaximum);
             }
-            writer.Write((int)objects.Count);
+            writer.Write(objects.Count);
             foreach (Object obj in objects)
             {
                 ObjectPlacement o = (ObjectPlacement)obj;
                 writer.Write((byte)(o.direction.value));
-                writer.Write((bool)(o.mobile));
+                writer.Write(o.mobile);
                 writer.Write((byte)(o.x));
                 writer.Write((byte)(o.y));
                 writer.Write((short)(o.ev));
-                writer.Write((short)(o.graphicSet));
-                writer.Write((byte)(o.visibilityFlag));
-                writer.Write((byte)(o.visMinimum));
-                writer.Write((byte)(o.visMaximum));
-                writer.Write((byte[])(o.originalData));
+                writer.Write(o.graphicSet);
+                writer.Write(o.visibilityFlag);
+                writer.Write(o.visMinimum);
+                writer.Write(o.visMaximum);
+                writer.Write(o.originalData);
             }
-            writer.Write((int)triggers.Count);
+            writer.Write(triggers.Count);
             foreach (Object obj in triggers)
             {
                 Trigger t = (Trigger)obj;
-                writer.Write((int)(t.sourcex));
-                writer.Write((int)(t.sourcey));
-                writer.Write((ushort)(t.data));
+                writer.Write(t.sourcex);
+                writer.Write(t.sourcey);
+                writer.Write(t.data);
             }
 
             for (int i = 0; i < 8; i++)
@@ -242,9 +242,9 @@ namespace Ralrator.fullmap
                     ObjectPlacement o = new ObjectPlacement();
                     o.direction = DirectionEnum.getByValue(reader.ReadByte());
                     o.mobile = reader.ReadBoolean();
-                    o.x = (int)(reader.ReadByte());
-                    o.y = (int)(reader.ReadByte());
-                    o.ev = (int)(reader.ReadInt16());
+                    o.x = reader.ReadByte();
+                    o.y = reader.ReadByte();
+                    o.ev = reader.ReadInt16();
                     o.graphicSet = reader.ReadInt16();
                     // The object type is not stored but derived on load: a graphic set of 130
                     // becomes an NPC, 40 a monster.
@@ -299,9 +299,9 @@ namespace Ralrator.fullmap
                 {
                     if (version == 3 || version == 4)
                     {
-                        bool astates = reader.ReadBoolean();
+                        bool hasSpecialEvent = reader.ReadBoolean();
                         // Versions 3 and 4 stored only an on/off flag, and true maps to TILE_BF.
-                        m.specialEventType = astates ? SpecialEventTileNumberEnum.TILE_BF : SpecialEventTileNumberEnum.NO_SPECIAL_EVENT;
+                        m.specialEventType = hasSpecialEvent ? SpecialEventTileNumberEnum.TILE_BF : SpecialEventTileNumberEnum.NO_SPECIAL_EVENT;
                     }
                     else if (version >= 5)
                     {
