@@ -59,7 +59,7 @@ namespace Ralrator
                 {
                     if (project.hasProjectSettings("compositemap" + i + ".properties"))
                     {
-                        Map yesMap = new Map();
+                        Map propertiesMap = new Map();
                         mapAlreadyLoaded = true;
                         Ralrator.ProjectFiles.ProjectSettingsContainedFile mapFile = project.getProjectSettings("compositemap" + i + ".properties");
                         int numBgPieces = int.Parse(mapFile.getProperty("numBgPieces"));
@@ -72,7 +72,7 @@ namespace Ralrator
                             tempPlacement.visibilityFlag = byte.Parse(mapFile.getProperty("bgPiece" + j + ".visFlag"));
                             tempPlacement.visMinimum = byte.Parse(mapFile.getProperty("bgPiece" + j + ".visMin"));
                             tempPlacement.visMaximum = byte.Parse(mapFile.getProperty("bgPiece" + j + ".visMax"));
-                            yesMap.bgpieces.Add(tempPlacement);
+                            propertiesMap.bgpieces.Add(tempPlacement);
                         }
                         int numFgPieces = int.Parse(mapFile.getProperty("numFgPieces"));
                         for (int j = 0; j < numFgPieces; j++)
@@ -84,7 +84,7 @@ namespace Ralrator
                             tempPlacement.visibilityFlag = byte.Parse(mapFile.getProperty("fgPiece" + j + ".visFlag"));
                             tempPlacement.visMinimum = byte.Parse(mapFile.getProperty("fgPiece" + j + ".visMin"));
                             tempPlacement.visMaximum = byte.Parse(mapFile.getProperty("fgPiece" + j + ".visMax"));
-                            yesMap.fgpieces.Add(tempPlacement);
+                            propertiesMap.fgpieces.Add(tempPlacement);
                         }
                         int numObjects = int.Parse(mapFile.getProperty("numObjects"));
                         for (int j = 0; j < numObjects; j++)
@@ -102,7 +102,7 @@ namespace Ralrator
                             tempObject.visMinimum = byte.Parse(mapFile.getProperty("object" + j + ".visMin"));
                             tempObject.visMaximum = byte.Parse(mapFile.getProperty("object" + j + ".visMax"));
                             tempObject.originalData = Ralrator.ProjectFiles.ProjectSettingsContainedFile.decodeByteArray(mapFile.getProperty("object" + j + ".originalData"));
-                            yesMap.objects.Add(tempObject);
+                            propertiesMap.objects.Add(tempObject);
                         }
                         int numTriggers = int.Parse(mapFile.getProperty("numTriggers"));
                         for (int j = 0; j < numTriggers; j++)
@@ -111,62 +111,62 @@ namespace Ralrator
                             tempTrigger.sourcex = int.Parse(mapFile.getProperty("trigger" + j + ".x"));
                             tempTrigger.sourcey = int.Parse(mapFile.getProperty("trigger" + j + ".y"));
                             tempTrigger.data = ushort.Parse(mapFile.getProperty("trigger" + j + ".data"));
-                            yesMap.triggers.Add(tempTrigger);
+                            propertiesMap.triggers.Add(tempTrigger);
                         }
-                        bool hasWalkonEvent = yesMap.hasWalkonEvent = mapFile.getProperty("hasWalkonEvent") == "yes";
+                        bool hasWalkonEvent = propertiesMap.hasWalkonEvent = mapFile.getProperty("hasWalkonEvent") == "yes";
                         if (hasWalkonEvent)
                         {
-                            yesMap.walkOnEvent = new Trigger();
-                            yesMap.walkOnEvent.data = ushort.Parse(mapFile.getProperty("walkOnEvent.data"));
-                            yesMap.walkOnEvent.sourcex = 0x80;
-                            yesMap.walkOnEvent.sourcey = 0x80;
+                            propertiesMap.walkOnEvent = new Trigger();
+                            propertiesMap.walkOnEvent.data = ushort.Parse(mapFile.getProperty("walkOnEvent.data"));
+                            propertiesMap.walkOnEvent.sourcex = 0x80;
+                            propertiesMap.walkOnEvent.sourcey = 0x80;
                         }
                         else
                         {
-                            yesMap.walkOnEvent = new Trigger();
-                            yesMap.walkOnEvent.data = 0;
-                            yesMap.walkOnEvent.sourcex = 0x00;
-                            yesMap.walkOnEvent.sourcey = 0x00;
+                            propertiesMap.walkOnEvent = new Trigger();
+                            propertiesMap.walkOnEvent.data = 0;
+                            propertiesMap.walkOnEvent.sourcex = 0x00;
+                            propertiesMap.walkOnEvent.sourcey = 0x00;
                         }
-                        byte hasSpecialEventFlag = 0;
+                        byte specialEventTileType = 0;
                         if (mapFile.containsKey("hasSpecialEvent"))
                         {
-                            hasSpecialEventFlag = (mapFile.getProperty("hasSpecialEvent") == "yes") ? (byte)1 : (byte)0;
-                            Trigger hasSpecialEvent = new Trigger();
-                            hasSpecialEvent.data = ushort.Parse(mapFile.getProperty("specialEvent.data"));
-                            hasSpecialEvent.sourcex = 0x80;
-                            hasSpecialEvent.sourcey = 0x80;
-                            yesMap.specialEvents.Add(hasSpecialEvent);
+                            specialEventTileType = (mapFile.getProperty("hasSpecialEvent") == "yes") ? (byte)1 : (byte)0;
+                            Trigger specialEvent = new Trigger();
+                            specialEvent.data = ushort.Parse(mapFile.getProperty("specialEvent.data"));
+                            specialEvent.sourcex = 0x80;
+                            specialEvent.sourcey = 0x80;
+                            propertiesMap.specialEvents.Add(specialEvent);
                         }
                         else if (mapFile.containsKey("specialEventTileType"))
                         {
-                            hasSpecialEventFlag = byte.Parse(mapFile.getProperty("specialEventTileType"));
-                            for (int j = 0; j < hasSpecialEventFlag; j++)
+                            specialEventTileType = byte.Parse(mapFile.getProperty("specialEventTileType"));
+                            for (int j = 0; j < specialEventTileType; j++)
                             {
                                 Trigger specialEvent = new Trigger();
                                 specialEvent.data = ushort.Parse(mapFile.getProperty("specialEvent" + j + ".data"));
                                 specialEvent.sourcex = 0x80;
                                 specialEvent.sourcey = 0x80;
-                                yesMap.specialEvents.Add(specialEvent);
+                                propertiesMap.specialEvents.Add(specialEvent);
                             }
                         }
-                        yesMap.specialEventType = SpecialEventTileNumberEnum.getFromRomValue(hasSpecialEventFlag);
-                        yesMap.hostile = mapFile.getProperty("hostile") == "yes";
-                        yesMap.npcpal = int.Parse(mapFile.getProperty("npcpal"));
-                        yesMap.tileset8 = int.Parse(mapFile.getProperty("tileset8"));
-                        yesMap.tileset16 = int.Parse(mapFile.getProperty("tileset16"));
-                        yesMap.paletteSet = int.Parse(mapFile.getProperty("paletteSet"));
-                        yesMap.layer1offset = int.Parse(mapFile.getProperty("layer1offset"));
-                        yesMap.layer2offset = int.Parse(mapFile.getProperty("layer2offset"));
-                        yesMap.displaySettingsIndex = byte.Parse(mapFile.getProperty("displaySettingsIndex"));
-                        yesMap.flammieAvailable = mapFile.getProperty("flammie") == "yes";
-                        yesMap.magicRopeAvailable = mapFile.getProperty("magicrope") == "yes";
-                        yesMap.useLayer2Collision = mapFile.getProperty("layer2collision") == "yes";
-                        yesMap.mapNum = i;
+                        propertiesMap.specialEventType = SpecialEventTileNumberEnum.getFromRomValue(specialEventTileType);
+                        propertiesMap.hostile = mapFile.getProperty("hostile") == "yes";
+                        propertiesMap.npcpal = int.Parse(mapFile.getProperty("npcpal"));
+                        propertiesMap.tileset8 = int.Parse(mapFile.getProperty("tileset8"));
+                        propertiesMap.tileset16 = int.Parse(mapFile.getProperty("tileset16"));
+                        propertiesMap.paletteSet = int.Parse(mapFile.getProperty("paletteSet"));
+                        propertiesMap.layer1offset = int.Parse(mapFile.getProperty("layer1offset"));
+                        propertiesMap.layer2offset = int.Parse(mapFile.getProperty("layer2offset"));
+                        propertiesMap.displaySettingsIndex = byte.Parse(mapFile.getProperty("displaySettingsIndex"));
+                        propertiesMap.flammieAvailable = mapFile.getProperty("flammie") == "yes";
+                        propertiesMap.magicRopeAvailable = mapFile.getProperty("magicrope") == "yes";
+                        propertiesMap.useLayer2Collision = mapFile.getProperty("layer2collision") == "yes";
+                        propertiesMap.mapNum = i;
                         byte[] headerTempData = Ralrator.ProjectFiles.ProjectSettingsContainedFile.decodeByteArray(mapFile.getProperty("headerData"));
-                        for (int j = 0; j < 8; j++) { yesMap.headerData[j] = headerTempData[j]; }
-                        allmaps[i] = yesMap;
-                        yesMap.modified = true;
+                        for (int j = 0; j < 8; j++) { propertiesMap.headerData[j] = headerTempData[j]; }
+                        allmaps[i] = propertiesMap;
+                        propertiesMap.modified = true;
                     }
                 }
                 if (!mapAlreadyLoaded)
@@ -331,8 +331,8 @@ namespace Ralrator
             int endx = hscroll + _pictureBox1Width;
             int starty = vscroll;
             int endy = vscroll + _pictureBox1Height;
-            int tsidl = allmaps[index].tileset16;
-            Tileset16 tileset16 = tileManager.getTileset16(tsidl);
+            int tileset16Num = allmaps[index].tileset16;
+            Tileset16 tileset16 = tileManager.getTileset16(tileset16Num);
             foreach (PiecePlacement mp in allmaps[index].bgpieces)
             {
                 if (!mp.visible) { continue; }
@@ -409,8 +409,8 @@ namespace Ralrator
             int endx = hscroll + _pictureBox1Width;
             int starty = vscroll;
             int endy = vscroll + _pictureBox1Height;
-            int tsidl = allmaps[index].tileset16;
-            Tileset16 tileset16 = tileManager.getTileset16(tsidl);
+            int tileset16Num = allmaps[index].tileset16;
+            Tileset16 tileset16 = tileManager.getTileset16(tileset16Num);
 
             foreach (PiecePlacement mp in allmaps[index].fgpieces)
             {
@@ -494,8 +494,8 @@ namespace Ralrator
             int endx = hscroll + _pictureBox1Width;
             int starty = vscroll;
             int endy = vscroll + _pictureBox1Height;
-            int tsidl = allmaps[index].tileset16;
-            Tileset16 tileset16 = tileManager.getTileset16(tsidl);
+            int tileset16Num = allmaps[index].tileset16;
+            Tileset16 tileset16 = tileManager.getTileset16(tileset16Num);
 
             foreach (PiecePlacement mp in allmaps[index].fgpieces)
             {
