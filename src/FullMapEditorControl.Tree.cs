@@ -18,7 +18,7 @@ namespace Ralrator {
 
 			customTreeView1.Visible = false;
 			customTreeView1.clear();
-			TreeNode allTheStuff = new TreeNode("Map "+mapnum);
+			TreeNode mapNode = new TreeNode("Map "+mapnum);
 			TreeNode tileset8Node = new TreeNode("8x8 Tileset: ");
 			NumericUpDown tileset8UpDown = new NumericUpDown();
 			tileset8UpDown.Maximum = 36; tileset8UpDown.Value = allmaps[mapnum].tileset8;
@@ -29,7 +29,7 @@ namespace Ralrator {
 				GenerateEntireMap(); DrawMap();
 			};
             customTreeView1.addControl(tileset8Node, tileset8UpDown);
-			allTheStuff.Nodes.Add(tileset8Node);
+			mapNode.Nodes.Add(tileset8Node);
 			
 			TreeNode tileset16Node = new TreeNode("16x16 Tileset: ");
 			NumericUpDown tileset16UpDown = new NumericUpDown();
@@ -42,7 +42,7 @@ namespace Ralrator {
 				GenerateEntireMap(); DrawMap();
 			};
             customTreeView1.addControl(tileset16Node, tileset16UpDown);
-			allTheStuff.Nodes.Add(tileset16Node);
+			mapNode.Nodes.Add(tileset16Node);
 			
 			TreeNode collisionLayerNode = new TreeNode("Collision layer: ");
             ComboBox collisionCombo = new ComboBox();
@@ -57,7 +57,7 @@ namespace Ralrator {
 				GenerateEntireMap(); DrawMap();
 			};
 			customTreeView1.addControl(collisionLayerNode, collisionCombo);
-			allTheStuff.Nodes.Add(collisionLayerNode);
+			mapNode.Nodes.Add(collisionLayerNode);
 
 			TreeNode layer1offsetNode = new TreeNode("Layer1 tiles: ");
             ComboBox layer1Combo = new ComboBox();
@@ -72,7 +72,7 @@ namespace Ralrator {
 				GenerateEntireMap(); DrawMap();
 			};
 			customTreeView1.addControl(layer1offsetNode, layer1Combo);
-			allTheStuff.Nodes.Add(layer1offsetNode);
+			mapNode.Nodes.Add(layer1offsetNode);
 			
 			TreeNode layer2offsetNode = new TreeNode("Layer2 tiles: ");
             ComboBox layer2Combo = new ComboBox();
@@ -87,7 +87,7 @@ namespace Ralrator {
 				GenerateEntireMap(); DrawMap();
 			};
 			customTreeView1.addControl(layer2offsetNode, layer2Combo);
-			allTheStuff.Nodes.Add(layer2offsetNode);
+			mapNode.Nodes.Add(layer2offsetNode);
 			
 			TreeNode paletteSetNode = new TreeNode("Palette set: ");
 			NumericUpDown paletteUpDown = new NumericUpDown();
@@ -105,7 +105,7 @@ namespace Ralrator {
 				Form1.instance.showPaletteSet((int)paletteUpDown.Value);
 			};
 			customTreeView1.addControl(paletteSetNode, paletteLink);
-			allTheStuff.Nodes.Add(paletteSetNode);
+			mapNode.Nodes.Add(paletteSetNode);
 			
 			TreeNode displaySettingsNode = new TreeNode("Display settings: ");
 			NumericUpDown displayUpDown = new NumericUpDown();
@@ -123,10 +123,10 @@ namespace Ralrator {
 				Form1.instance.showDisplaySettings((int)displayUpDown.Value);
 			};
 			customTreeView1.addControl(displaySettingsNode, displayLink);
-			allTheStuff.Nodes.Add(displaySettingsNode);
+			mapNode.Nodes.Add(displaySettingsNode);
 			
 			TreeNode flammieAvailableNode = new TreeNode("Flammie available: ");
-			allTheStuff.Nodes.Add(flammieAvailableNode);
+			mapNode.Nodes.Add(flammieAvailableNode);
             ComboBox flammieCombo = getYesNoCombo(allmaps[mapnum].flammieAvailable);
 			flammieCombo.SelectedIndexChanged+=delegate {
 				allmaps[mapnum].flammieAvailable = (string)flammieCombo.SelectedItem == "Yes";
@@ -135,7 +135,7 @@ namespace Ralrator {
 			customTreeView1.addControl(flammieAvailableNode, flammieCombo);
 			
 			TreeNode magicRopeAvailableNode = new TreeNode("Magic Rope available: ");
-			allTheStuff.Nodes.Add(magicRopeAvailableNode);
+			mapNode.Nodes.Add(magicRopeAvailableNode);
             ComboBox magicRopeCombo = getYesNoCombo(allmaps[mapnum].magicRopeAvailable);
 			magicRopeCombo.SelectedIndexChanged+=delegate {
 				allmaps[mapnum].magicRopeAvailable = (string)magicRopeCombo.SelectedItem == "Yes";
@@ -148,9 +148,9 @@ namespace Ralrator {
 			TreeNode hasWalkonEventNode = new TreeNode("Has walk-on trigger: ");
 			TreeNode walkonEventTypeNode = new TreeNode("Walk-on trigger type: ");
 			TreeNode walkonEventValueNode = new TreeNode("Walk-on trigger value: ");
-			allTheStuff.Nodes.Add(hasWalkonEventNode);
-			allTheStuff.Nodes.Add(walkonEventTypeNode);
-			allTheStuff.Nodes.Add(walkonEventValueNode);
+			mapNode.Nodes.Add(hasWalkonEventNode);
+			mapNode.Nodes.Add(walkonEventTypeNode);
+			mapNode.Nodes.Add(walkonEventValueNode);
 
             ComboBox hasWalkonCombo = getYesNoCombo(allmaps[mapnum].hasWalkonEvent);
             ComboBox walkonTypeCombo = new ComboBox();
@@ -213,19 +213,19 @@ namespace Ralrator {
 			TreeNode specialEventBEValueNode = new TreeNode("Special event 0xBE value: ");
 			TreeNode specialEventBDTypeNode = new TreeNode("Special event 0xBD type: ");
 			TreeNode specialEventBDValueNode = new TreeNode("Special event 0xBD value: ");
-			allTheStuff.Nodes.Add(specialEventTileNode);
-			allTheStuff.Nodes.Add(specialEventBFTypeNode);
-			allTheStuff.Nodes.Add(specialEventBFValueNode);
-			allTheStuff.Nodes.Add(specialEventBETypeNode);
-			allTheStuff.Nodes.Add(specialEventBEValueNode);
-			allTheStuff.Nodes.Add(specialEventBDTypeNode);
-			allTheStuff.Nodes.Add(specialEventBDValueNode);
-            ComboBox walkon2TileTypeCombo = new ComboBox();
-			walkon2TileTypeCombo.DropDownStyle = ComboBoxStyle.DropDownList;
+			mapNode.Nodes.Add(specialEventTileNode);
+			mapNode.Nodes.Add(specialEventBFTypeNode);
+			mapNode.Nodes.Add(specialEventBFValueNode);
+			mapNode.Nodes.Add(specialEventBETypeNode);
+			mapNode.Nodes.Add(specialEventBEValueNode);
+			mapNode.Nodes.Add(specialEventBDTypeNode);
+			mapNode.Nodes.Add(specialEventBDValueNode);
+            ComboBox specialEventTileCombo = new ComboBox();
+			specialEventTileCombo.DropDownStyle = ComboBoxStyle.DropDownList;
 			foreach (fullmap.SpecialEventTileNumberEnum primaryEvent in fullmap.SpecialEventTileNumberEnum.values) {
-				walkon2TileTypeCombo.Items.Add(primaryEvent);
+				specialEventTileCombo.Items.Add(primaryEvent);
 			}
-			walkon2TileTypeCombo.SelectedItem = allmaps[mapnum].specialEventType;
+			specialEventTileCombo.SelectedItem = allmaps[mapnum].specialEventType;
 
 			ComboBox specialEventBFTypeCombo = new ComboBox();
 			NumericUpDown specialEventBFValue = new NumericUpDown();
@@ -320,9 +320,9 @@ namespace Ralrator {
 				}
 			};
 
-			walkon2TileTypeCombo.SelectedIndexChanged+=delegate {
+			specialEventTileCombo.SelectedIndexChanged+=delegate {
 				byte oldEventCnt = allmaps[mapnum].specialEventType.RomValue;
-				byte newEventCnt = ((fullmap.SpecialEventTileNumberEnum) walkon2TileTypeCombo.SelectedItem).RomValue;
+				byte newEventCnt = ((fullmap.SpecialEventTileNumberEnum) specialEventTileCombo.SelectedItem).RomValue;
 				if (oldEventCnt < newEventCnt) {
 					for (int i = 0; i < newEventCnt - oldEventCnt; ++i) {
 						fullmap.Trigger newTrigger = new fullmap.Trigger();
@@ -353,18 +353,18 @@ namespace Ralrator {
 						allmaps[mapnum].specialEvents.RemoveAt(allmaps[mapnum].specialEvents.Count - 1);
 					}
 				}
-				specialEventBFValue.Enabled = ((fullmap.SpecialEventTileNumberEnum) walkon2TileTypeCombo.SelectedItem).RomValue > 0;
-				specialEventBFTypeCombo.Enabled = ((fullmap.SpecialEventTileNumberEnum) walkon2TileTypeCombo.SelectedItem).RomValue > 0;
-				specialEventBEValue.Enabled = ((fullmap.SpecialEventTileNumberEnum) walkon2TileTypeCombo.SelectedItem).RomValue > 1;
-				specialEventBETypeCombo.Enabled = ((fullmap.SpecialEventTileNumberEnum) walkon2TileTypeCombo.SelectedItem).RomValue > 1;
-				specialEventBDValue.Enabled = ((fullmap.SpecialEventTileNumberEnum) walkon2TileTypeCombo.SelectedItem).RomValue > 2;
-				specialEventBDTypeCombo.Enabled = ((fullmap.SpecialEventTileNumberEnum) walkon2TileTypeCombo.SelectedItem).RomValue > 2;
+				specialEventBFValue.Enabled = ((fullmap.SpecialEventTileNumberEnum) specialEventTileCombo.SelectedItem).RomValue > 0;
+				specialEventBFTypeCombo.Enabled = ((fullmap.SpecialEventTileNumberEnum) specialEventTileCombo.SelectedItem).RomValue > 0;
+				specialEventBEValue.Enabled = ((fullmap.SpecialEventTileNumberEnum) specialEventTileCombo.SelectedItem).RomValue > 1;
+				specialEventBETypeCombo.Enabled = ((fullmap.SpecialEventTileNumberEnum) specialEventTileCombo.SelectedItem).RomValue > 1;
+				specialEventBDValue.Enabled = ((fullmap.SpecialEventTileNumberEnum) specialEventTileCombo.SelectedItem).RomValue > 2;
+				specialEventBDTypeCombo.Enabled = ((fullmap.SpecialEventTileNumberEnum) specialEventTileCombo.SelectedItem).RomValue > 2;
 				allmaps[mapnum].modified = true;
-				allmaps[mapnum].specialEventType = (fullmap.SpecialEventTileNumberEnum) walkon2TileTypeCombo.SelectedItem;
+				allmaps[mapnum].specialEventType = (fullmap.SpecialEventTileNumberEnum) specialEventTileCombo.SelectedItem;
                 GenerateEntireMap();
 				DrawMap();
 			};
-			customTreeView1.addControl(specialEventTileNode, walkon2TileTypeCombo);
+			customTreeView1.addControl(specialEventTileNode, specialEventTileCombo);
 			customTreeView1.addControl(specialEventBFTypeNode, specialEventBFTypeCombo);
 			customTreeView1.addControl(specialEventBFValueNode, specialEventBFValue);
 			customTreeView1.addControl(specialEventBETypeNode, specialEventBETypeCombo);
@@ -383,17 +383,17 @@ namespace Ralrator {
 			
 			foreach (fullmap.PiecePlacement p in allmaps[mapnum].bgpieces) {
 				int index = p.piecenum + 2;
-				int newy = p.x + MapEditorControl.allmaps[index].width;
-				if (newy > maxPanX) {
-					maxPanX = newy;
+				int newx = p.x + MapEditorControl.allmaps[index].width;
+				if (newx > maxPanX) {
+					maxPanX = newx;
 				}
 			}
 			
 			foreach (fullmap.PiecePlacement p in allmaps[mapnum].fgpieces) {
 				int index = p.piecenum + 2;
-				int newy = p.x + MapEditorControl.allmaps[index].width;
-				if (newy > maxPanX) {
-					maxPanX = newy;
+				int newx = p.x + MapEditorControl.allmaps[index].width;
+				if (newx > maxPanX) {
+					maxPanX = newx;
 				}
 			}
 			maxhscroll = maxPanX*16 - pictureBox1Width;
@@ -629,8 +629,8 @@ namespace Ralrator {
                 customTreeView1.addControl(thisFPiece, pieceVisibleCheckbox);
 				customTreeView1.addControl(thisFPiece, deleteButton);
 			}
-			allTheStuff.Nodes.Add(backgroundPiecesNode);
-			allTheStuff.Nodes.Add(foregroundPiecesNode);
+			mapNode.Nodes.Add(backgroundPiecesNode);
+			mapNode.Nodes.Add(foregroundPiecesNode);
 
 			TreeNode objectsNode = new TreeNode("Map objects:");
 			Button addObjectButton = getAddButton();
@@ -730,18 +730,18 @@ namespace Ralrator {
 				};
 				customTreeView1.addControl(visMaxNode, visMaxUpDown);
 				objNode.Nodes.Add(eventNode);
-				NumericUpDown eNum = getEventUpDown(o.ev);
-				eNum.ValueChanged+=delegate {
-					o.ev = (short) eNum.Value;
+				NumericUpDown eventUpDown = getEventUpDown(o.ev);
+				eventUpDown.ValueChanged+=delegate {
+					o.ev = (short) eventUpDown.Value;
 					allmaps[mapnum].modified=true;
 				};
-				customTreeView1.addControl(eventNode, eNum);
-				LinkLabel eNavLink = new LinkLabel();
-				eNavLink.Text = "View";
-				eNavLink.Click+=delegate {
-					Form1.instance.ShowEvent((int) eNum.Value);
+				customTreeView1.addControl(eventNode, eventUpDown);
+				LinkLabel eventLink = new LinkLabel();
+				eventLink.Text = "View";
+				eventLink.Click+=delegate {
+					Form1.instance.ShowEvent((int) eventUpDown.Value);
 				};
-				customTreeView1.addControl(eventNode, eNavLink);
+				customTreeView1.addControl(eventNode, eventLink);
 				objNode.Nodes.Add(graphicsSetNode);
 				NumericUpDown graphicsSetUpDown = new NumericUpDown();
 				graphicsSetUpDown.Width = 40;
@@ -754,7 +754,7 @@ namespace Ralrator {
                 }
 				Label enemyNameLabel = new Label();
 				if (o.objectType == fullmap.ObjectTypeEnum.MONSTER) {
-                    enemyNameLabel.Text = (string)Form1.getAllEvents()[2255+((int)o.graphicSet)].getEvent(0).getArgs()[0];
+                    enemyNameLabel.Text = (string)Form1.getAllEvents()[2255+o.graphicSet].getEvent(0).getArgs()[0];
 				} else {
 					enemyNameLabel.Text = "";
 				}
@@ -762,7 +762,7 @@ namespace Ralrator {
 				graphicsSetUpDown.ValueChanged+=delegate {
 					o.graphicSet = (short) (graphicsSetUpDown.Value + (o.objectType == fullmap.ObjectTypeEnum.MONSTER ? 0 : 128));
 					if (o.objectType == fullmap.ObjectTypeEnum.MONSTER) {
-						enemyNameLabel.Text = (string)Form1.getAllEvents()[2255+((int)o.graphicSet)].getEvent(0).getArgs()[0];
+						enemyNameLabel.Text = (string)Form1.getAllEvents()[2255+o.graphicSet].getEvent(0).getArgs()[0];
 					} else {
 						enemyNameLabel.Text = "";
 					}
@@ -803,16 +803,16 @@ namespace Ralrator {
 				customTreeView1.addControl(objNode, deleteButton);
 				objectsNode.Nodes.Add(objNode);
 			}
-			allTheStuff.Nodes.Add(objectsNode);
+			mapNode.Nodes.Add(objectsNode);
             getDoorForegroundCount(mapnum);
 
             TreeNode triggersNode = new TreeNode("Map triggers: ");
 			Button addTriggerButton = getAddButton();
 			addTriggerButton.Click+=delegate {
-                fullmap.Trigger newObject = new fullmap.Trigger();
-				newObject.sourcex=1; newObject.sourcey=1;
-				newObject.data=0; newObject.visible = true;
-				allmaps[mapnum].triggers.Add(newObject);
+                fullmap.Trigger newTrigger = new fullmap.Trigger();
+				newTrigger.sourcex=1; newTrigger.sourcey=1;
+				newTrigger.data=0; newTrigger.visible = true;
+				allmaps[mapnum].triggers.Add(newTrigger);
 				allmaps[mapnum].modified = true;
 				UpdateSelectedMap();
 				DrawMap();
@@ -901,7 +901,7 @@ namespace Ralrator {
 				customTreeView1.addControl(objNode, deleteButton);
 				triggersNode.Nodes.Add(objNode);
 			}
-			allTheStuff.Nodes.Add(triggersNode);
+			mapNode.Nodes.Add(triggersNode);
 			
 			maxvscroll = maxPanX*16 - pictureBox1Height;
             somEditVScroll1.setTotalHeight(maxPanX * 16);
@@ -919,8 +919,8 @@ namespace Ralrator {
 				checkBox5.Checked = false;
 			}
 			
-			allTheStuff.Expand();
-			customTreeView1.addNode(allTheStuff);
+			mapNode.Expand();
+			customTreeView1.addNode(mapNode);
 			
 			customTreeView1.Visible = true;
 			} catch (Exception ex) {
