@@ -15,7 +15,7 @@ namespace Ralrator
 			int mapnum = (int)this.numericUpDown1.Value;
 			int width4 = this.pictureBox1Width;
 			int height4 = this.pictureBox1Height;
-			DisplaySettings dispSettings = this.dispSettings.displaySettings[(int)this.allmaps[mapnum].displaySettingsIndex];
+			DisplaySettings dispSettings = this.dispSettings.displaySettings[this.allmaps[mapnum].displaySettingsIndex];
 			
 			width4 &= 0x7FFFFFFC;
 			height4 &= 0x7FFFFFFC;
@@ -58,9 +58,9 @@ namespace Ralrator
 
 				if (checkBox13.Checked)
 				{
-					if (listbox5Model.ContainsKey((int)ppp.visibilityFlag))
+					if (listbox5Model.ContainsKey(ppp.visibilityFlag))
 					{
-						if (listbox5Model[(int)ppp.visibilityFlag] < ppp.visMinimum || listbox5Model[(int)ppp.visibilityFlag] > ppp.visMaximum)
+						if (listbox5Model[ppp.visibilityFlag] < ppp.visMinimum || listbox5Model[ppp.visibilityFlag] > ppp.visMaximum)
 						{
 							visOk = false;
 						}
@@ -104,10 +104,10 @@ namespace Ralrator
 						continue; //out of bounds
 					}
 
-					int placementYScraenMultiple = (pieceRelativeY >> 4) * placement.width;
-					int placementYWithinScraen = pieceRelativeY & 0xF;
+					int placementYTile16Multiple = (pieceRelativeY >> 4) * placement.width;
+					int placementYWithinTile16 = pieceRelativeY & 0xF;
 
-					int tile8DataIndexLo = (placementYWithinScraen >> 3) << 1;
+					int tile8DataIndexLo = (placementYWithinTile16 >> 3) << 1;
 					
 
 					for (int x = startX; x < endX; x++)
@@ -121,17 +121,17 @@ namespace Ralrator
 						}
 
 						//calculate pixel coordinates, push pixel to buffer.  its that
-						int placementWithinPiece = placementYScraenMultiple + (pieceRelativeX >>  4);
+						int placementWithinPiece = placementYTile16Multiple + (pieceRelativeX >>  4);
 						if(placementWithinPiece < 0 || placementWithinPiece >= placementDataBufferlen)
 						{
 							continue;
 						}
 					
-						int placementXWithinScraen = pieceRelativeX & 0xF;
+						int placementXWithinTile16 = pieceRelativeX & 0xF;
 								
 						Tile16 tiledata = tileset16.tiles[placement.data[placementWithinPiece] + tile8MinDataIndex];
 
-						Tile8WithinTile16 tile8s = tiledata.tile8s[(placementXWithinScraen >> 3) + tile8DataIndexLo];
+						Tile8WithinTile16 tile8s = tiledata.tile8s[(placementXWithinTile16 >> 3) + tile8DataIndexLo];
 						SNESTile tile8 = tile8s.getTile(this.tileManager, tileset8);
 						
 						if(tile8 == null)
@@ -144,12 +144,12 @@ namespace Ralrator
 							continue;
 						}
 							
-						int placementYWithinTile8 = placementYWithinScraen & 0x7;
-						placementXWithinScraen &= 0x7;
+						int placementYWithinTile8 = placementYWithinTile16 & 0x7;
+						placementXWithinTile16 &= 0x7;
 							
 						if (tile8s.hflip)
 						{
-							placementXWithinScraen = 0x7 - placementXWithinScraen;
+							placementXWithinTile16 = 0x7 - placementXWithinTile16;
 						}
 						if (tile8s.vflip)
 						{
@@ -160,13 +160,13 @@ namespace Ralrator
 
 						if (mosaicIntensity == 0)
 						{
-							tileData = tile8.data[(placementYWithinTile8 << 3) + placementXWithinScraen];
+							tileData = tile8.data[(placementYWithinTile8 << 3) + placementXWithinTile16];
 						}
 						else
 						{
 							tileData = tile8.data[
 								(placementYWithinTile8 / mosaicIntensity * mosaicIntensity << 3) + 
-								(placementXWithinScraen / mosaicIntensity * mosaicIntensity)];
+								(placementXWithinTile16 / mosaicIntensity * mosaicIntensity)];
 						}	
 							
 						if (tileData != 0)
@@ -181,7 +181,7 @@ namespace Ralrator
 							if (written[displayWriteIndex] == 0 || (ii >= written[displayWriteIndex]))
 							{												
 								Tile8 tile8OrientationData = tileset8.getTile(tile8s.tile);
-								SNESPalette tile8Palette = tileManager.getPalette(allmaps[mapnum].paletteSet, (int)tile8s.palette);
+								SNESPalette tile8Palette = tileManager.getPalette(allmaps[mapnum].paletteSet, tile8s.palette);
 										
 								int colorIndex = tileData;
 								if (tile8OrientationData.bpp == 3 && tile8OrientationData.b1)
@@ -197,16 +197,16 @@ namespace Ralrator
 								{
 									int highlightVariation = 128;
 
-									int highlighredoubleted = (int)finalRed + highlightVariation;
-									if (highlighredoubleted > 0xFF) { highlighredoubleted = 0xFF; }
-									int highlighgreendoubleted = (int)finalGreen + highlightVariation;
-									if (highlighgreendoubleted > 0xFF) { highlighgreendoubleted = 0xFF; }
-									int highlighbluedoubleted = (int)finalBlue + highlightVariation;
-									if (highlighbluedoubleted > 0xFF) { highlighbluedoubleted = 0xFF; }
+									int highlightedRed = finalRed + highlightVariation;
+									if (highlightedRed > 0xFF) { highlightedRed = 0xFF; }
+									int highlightedGreen = finalGreen + highlightVariation;
+									if (highlightedGreen > 0xFF) { highlightedGreen = 0xFF; }
+									int highlightedBlue = finalBlue + highlightVariation;
+									if (highlightedBlue > 0xFF) { highlightedBlue = 0xFF; }
 
-									finalRed = (byte)highlighredoubleted;
-									finalGreen = (byte)highlighgreendoubleted;
-									finalBlue = (byte)highlighbluedoubleted;
+									finalRed = (byte)highlightedRed;
+									finalGreen = (byte)highlightedGreen;
+									finalBlue = (byte)highlightedBlue;
 								}
 										
 								written[displayWriteIndex] = (byte)(ii + 1);
@@ -219,9 +219,9 @@ namespace Ralrator
 									useTransparency = false;
 								}
 
-								int finayyr;
-								int finayyg;
-								int finayyb;
+								int blendedRed;
+								int blendedGreen;
+								int blendedBlue;
 								
 								if (useTransparency)
 								{
@@ -229,34 +229,34 @@ namespace Ralrator
 									if (dispSettings.transparencyMode == 0)
 									{
 
-										finayyr = buffer[pixel_index + 2] + finalRed;
-										if (finayyr > 0xFF) { finayyr = 0xFF; }
+										blendedRed = buffer[pixel_index + 2] + finalRed;
+										if (blendedRed > 0xFF) { blendedRed = 0xFF; }
 
-										finayyg = buffer[pixel_index + 1] + finalGreen;
-										if (finayyg > 0xFF) { finayyg = 0xFF; }
+										blendedGreen = buffer[pixel_index + 1] + finalGreen;
+										if (blendedGreen > 0xFF) { blendedGreen = 0xFF; }
 
-										finayyb = buffer[pixel_index] + finalBlue;
-										if (finayyb > 0xFF) { finayyb = 0xFF; }
+										blendedBlue = buffer[pixel_index] + finalBlue;
+										if (blendedBlue > 0xFF) { blendedBlue = 0xFF; }
 									}
 									else
 									{
-										finayyr = (buffer[pixel_index + 2] + finalRed) >> 1;
-										finayyg = (buffer[pixel_index + 1] + finalGreen) >> 1;
-										finayyb = (buffer[pixel_index] + finalBlue) >> 1;
+										blendedRed = (buffer[pixel_index + 2] + finalRed) >> 1;
+										blendedGreen = (buffer[pixel_index + 1] + finalGreen) >> 1;
+										blendedBlue = (buffer[pixel_index] + finalBlue) >> 1;
 									}
 											
 								}
 								else
 								{
-									finayyr = finalRed;
-									finayyg = finalGreen;
-									finayyb = finalBlue;
+									blendedRed = finalRed;
+									blendedGreen = finalGreen;
+									blendedBlue = finalBlue;
 								}
 
 								//set result with bgr
-								buffer[pixel_index + 0] = (byte)finayyb;
-								buffer[pixel_index + 1] = (byte)finayyg;
-								buffer[pixel_index + 2] = (byte)finayyr;
+								buffer[pixel_index + 0] = (byte)blendedBlue;
+								buffer[pixel_index + 1] = (byte)blendedGreen;
+								buffer[pixel_index + 2] = (byte)blendedRed;
 										
 							}
 						}
@@ -276,7 +276,7 @@ namespace Ralrator
 		private void DrawLayersNewFull(byte[] buffer, bool bgcolor, int totalWidth, int totalHeight, int startX, int endX, int startY, int endY)
 		{
 			int mapnum = (int)this.numericUpDown1.Value;
-			DisplaySettings settings = this.dispSettings.displaySettings[(int)allmaps[mapnum].displaySettingsIndex];
+			DisplaySettings settings = this.dispSettings.displaySettings[allmaps[mapnum].displaySettingsIndex];
 			
 
 			if (startX < 0) startX = 0;
@@ -311,7 +311,7 @@ namespace Ralrator
 		private void renderMapLayerFull(byte[] buffer, int layerNum, bool bgcolor, bool transparent, bool subLayer, int totalWidth, int totalHeight, int startX, int endX, int startY, int endY)
 		{
 			int mapnum = (int)this.numericUpDown1.Value;
-			DisplaySettings dispSettings = this.dispSettings.displaySettings[(int)allmaps[mapnum].displaySettingsIndex];
+			DisplaySettings dispSettings = this.dispSettings.displaySettings[allmaps[mapnum].displaySettingsIndex];
 
 
 			byte[] written = (layerNum == 1) ? this.writeflags1 : this.writeflags2;
@@ -330,7 +330,7 @@ namespace Ralrator
 
 			for (int ii = 0; ii < pieces.Count; ii++)
 			{
-				byte highl = (byte)(ii + 1);
+				byte pieceMark = (byte)(ii + 1);
 
 				PiecePlacement ppp = (PiecePlacement)pieces[ii];
 
@@ -338,9 +338,9 @@ namespace Ralrator
 
 				if (checkBox13.Checked)
 				{
-					if (listbox5Model.ContainsKey((int)ppp.visibilityFlag))
+					if (listbox5Model.ContainsKey(ppp.visibilityFlag))
 					{
-						if (listbox5Model[(int)ppp.visibilityFlag] < ppp.visMinimum || listbox5Model[(int)ppp.visibilityFlag] > ppp.visMaximum)
+						if (listbox5Model[ppp.visibilityFlag] < ppp.visMinimum || listbox5Model[ppp.visibilityFlag] > ppp.visMaximum)
 						{
 							visOk = false;
 						}
@@ -384,10 +384,10 @@ namespace Ralrator
 						continue; //out of bounds
 					}
 
-					int placementYScraenMultiple = (pieceRelativeY >> 4) * placement.width;
-					int placementYWithinScraen = pieceRelativeY & 0xF;
+					int placementYTile16Multiple = (pieceRelativeY >> 4) * placement.width;
+					int placementYWithinTile16 = pieceRelativeY & 0xF;
 
-					int tile8DataIndexLo = (placementYWithinScraen >> 3) << 1;
+					int tile8DataIndexLo = (placementYWithinTile16 >> 3) << 1;
 
 
 					int pieceRelativeX = startX - placementX;
@@ -399,27 +399,27 @@ namespace Ralrator
 						if (pieceRelativeX >= 0 && pieceRelativeX < placementWidthPixels)
 						{
 							//calculate pixel coordinates, push pixel to buffer.  its that
-							int placementWithinPiece = placementYScraenMultiple + (pieceRelativeX >> 4);
+							int placementWithinPiece = placementYTile16Multiple + (pieceRelativeX >> 4);
 
 							if (placementWithinPiece >= 0 && placementWithinPiece < placementDataBufferlen)
 							{
-								int placementXWithinScraen = pieceRelativeX & 0xF;
+								int placementXWithinTile16 = pieceRelativeX & 0xF;
 
 								Tile16 tiledata = tileset16.tiles[placement.data[placementWithinPiece] + tile8MinDataIndex];
 
-								Tile8WithinTile16 tile8s = tiledata.tile8s[(placementXWithinScraen >> 3) + tile8DataIndexLo];
+								Tile8WithinTile16 tile8s = tiledata.tile8s[(placementXWithinTile16 >> 3) + tile8DataIndexLo];
 								SNESTile tile8 = tile8s.getTile(this.tileManager, tileset8);
 						
 								if(tile8 != null)
 								{
 									if(tile8s.drawFgLayer == subLayer)
 									{
-										int placementYWithinTile8 = placementYWithinScraen & 0x7;
-										placementXWithinScraen &= 0x7;
+										int placementYWithinTile8 = placementYWithinTile16 & 0x7;
+										placementXWithinTile16 &= 0x7;
 							
 										if (tile8s.hflip)
 										{
-											placementXWithinScraen = 0x7 - placementXWithinScraen;
+											placementXWithinTile16 = 0x7 - placementXWithinTile16;
 										}
 										if (tile8s.vflip)
 										{
@@ -430,13 +430,13 @@ namespace Ralrator
 
 										if (mosaicIntensity == 0)
 										{
-											tileData = tile8.data[(placementYWithinTile8 << 3) + placementXWithinScraen];
+											tileData = tile8.data[(placementYWithinTile8 << 3) + placementXWithinTile16];
 										}
 										else
 										{
 											tileData = tile8.data[
 												(placementYWithinTile8 / mosaicIntensity * mosaicIntensity << 3) + 
-												(placementXWithinScraen / mosaicIntensity * mosaicIntensity)];
+												(placementXWithinTile16 / mosaicIntensity * mosaicIntensity)];
 										}	
 							
 										if (tileData != 0)
@@ -449,7 +449,7 @@ namespace Ralrator
 											if (written[displayWritePixelpos] == 0 || (ii >= written[displayWritePixelpos]))
 											{												
 												Tile8 tile8OrientationData = tileset8.getTile(tile8s.tile);
-												SNESPalette tile8Palette = tileManager.getPalette(allmaps[mapnum].paletteSet, (int)tile8s.palette);
+												SNESPalette tile8Palette = tileManager.getPalette(allmaps[mapnum].paletteSet, tile8s.palette);
 										
 												int colorIndex = tileData;
 												if (tile8OrientationData.bpp == 3 && tile8OrientationData.b1)
@@ -461,7 +461,7 @@ namespace Ralrator
 												byte finalGreen = tile8Palette.data[colorIndex, 1];
 												byte finalBlue = tile8Palette.data[colorIndex, 2];
 
-												written[displayWritePixelpos] = highl;
+												written[displayWritePixelpos] = pieceMark;
 													
 												int pixel_index = displayWritePixelpos * 3;
 												bool useTransparency = transparent;
@@ -471,9 +471,9 @@ namespace Ralrator
 													useTransparency = false;
 												}
 													
-												int finayyr;
-												int finayyg;
-												int finayyb;
+												int blendedRed;
+												int blendedGreen;
+												int blendedBlue;
 								
 												if (useTransparency)
 												{
@@ -481,34 +481,34 @@ namespace Ralrator
 													if (dispSettings.transparencyMode == 0)
 													{
 
-														finayyr = buffer[pixel_index + 2] + finalRed;
-														if (finayyr > 0xFF) { finayyr = 0xFF; }
+														blendedRed = buffer[pixel_index + 2] + finalRed;
+														if (blendedRed > 0xFF) { blendedRed = 0xFF; }
 
-														finayyg = buffer[pixel_index + 1] + finalGreen;
-														if (finayyg > 0xFF) { finayyg = 0xFF; }
+														blendedGreen = buffer[pixel_index + 1] + finalGreen;
+														if (blendedGreen > 0xFF) { blendedGreen = 0xFF; }
 
-														finayyb = buffer[pixel_index] + finalBlue;
-														if (finayyb > 0xFF) { finayyb = 0xFF; }
+														blendedBlue = buffer[pixel_index] + finalBlue;
+														if (blendedBlue > 0xFF) { blendedBlue = 0xFF; }
 													}
 													else
 													{
-														finayyr = (buffer[pixel_index + 2] + finalRed) >> 1;
-														finayyg = (buffer[pixel_index + 1] + finalGreen) >> 1;
-														finayyb = (buffer[pixel_index] + finalBlue) >> 1;
+														blendedRed = (buffer[pixel_index + 2] + finalRed) >> 1;
+														blendedGreen = (buffer[pixel_index + 1] + finalGreen) >> 1;
+														blendedBlue = (buffer[pixel_index] + finalBlue) >> 1;
 													}
 											
 												}
 												else
 												{
-													finayyr = finalRed;
-													finayyg = finalGreen;
-													finayyb = finalBlue;
+													blendedRed = finalRed;
+													blendedGreen = finalGreen;
+													blendedBlue = finalBlue;
 												}
 
 												//set result with bgr
-												buffer[pixel_index + 0] = (byte)finayyb;
-												buffer[pixel_index + 1] = (byte)finayyg;
-												buffer[pixel_index + 2] = (byte)finayyr;
+												buffer[pixel_index + 0] = (byte)blendedBlue;
+												buffer[pixel_index + 1] = (byte)blendedGreen;
+												buffer[pixel_index + 2] = (byte)blendedRed;
 										
 											}
 										}
@@ -585,14 +585,14 @@ namespace Ralrator
 			{
 				if (endX - startX > 150 || endY - startY > 150)
 				{
-					Graphics smoke = Graphics.FromImage(this.pictureBox1.Image);
+					Graphics overlay = Graphics.FromImage(this.pictureBox1.Image);
 					Font f = new Font(FontFamily.GenericSansSerif, 15, FontStyle.Regular);
-					SizeF s = smoke.MeasureString("Rendering...", f);
+					SizeF s = overlay.MeasureString("Rendering...", f);
 					
 					SolidBrush shade = new SolidBrush(Color.FromArgb(127,0,0,0));
-					smoke.FillRectangle(shade, 0, 0, this.pictureBox1.Width, this.pictureBox1.Height);
-					smoke.DrawString("Rendering...", f, Brushes.White, new Point((int)(pictureBox1.Width / 2 - s.Width / 2f), pictureBox1.Height / 2 - 7));
-					shade.Dispose(); f.Dispose(); smoke.Dispose();
+					overlay.FillRectangle(shade, 0, 0, this.pictureBox1.Width, this.pictureBox1.Height);
+					overlay.DrawString("Rendering...", f, Brushes.White, new Point((int)(pictureBox1.Width / 2 - s.Width / 2f), pictureBox1.Height / 2 - 7));
+					shade.Dispose(); f.Dispose(); overlay.Dispose();
 					pictureBox1.Refresh();
 				}
 			}
@@ -655,7 +655,7 @@ namespace Ralrator
 			}
 
 			//set map background
-			DisplaySettings dsp = this.dispSettings.displaySettings[(int)allmaps[mapnum].displaySettingsIndex];
+			DisplaySettings dsp = this.dispSettings.displaySettings[allmaps[mapnum].displaySettingsIndex];
 			for (int y = Math.Max(startY, 0); y < Math.Min(endY, fullMapHeight); y++)
 			{
 				for (int i = (y * fullMapWidth + Math.Max(startX, 0)) * 3; i < (y * fullMapWidth + Math.Min(endX, fullMapWidth)) * 3; i += 3)
@@ -668,18 +668,16 @@ namespace Ralrator
 
 
 			
-			string headerModify = "";		
+			string headerText = "";		
 			for (int i = 0; i < 8; i++)
 			{	
-				headerModify += allmaps[mapnum].headerData[i].ToString("X") + " ";
+				headerText += allmaps[mapnum].headerData[i].ToString("X") + " ";
 			}
 
 
 			
-			Util.SetFormField(this.label9, "Text", headerModify);
+			Util.SetFormField(this.label9, "Text", headerText);
 
-			string orderStr = allmaps[mapnum].drawOrder.label;
-			string[] splits = orderStr.Split(' ');
 			try
 			{
 				DrawLayersNewFull(this.mapBuffer, false, fullMapWidth, fullMapHeight, startX, endX, startY, endY);
@@ -703,9 +701,9 @@ namespace Ralrator
 
 					if (checkBox14.Checked)
 					{
-						if (listbox5Model.ContainsKey((int)op.visibilityFlag))
+						if (listbox5Model.ContainsKey(op.visibilityFlag))
 						{
-							if (listbox5Model[(int)op.visibilityFlag] < op.visMinimum || listbox5Model[(int)op.visibilityFlag] > op.visMaximum)
+							if (listbox5Model[op.visibilityFlag] < op.visMinimum || listbox5Model[op.visibilityFlag] > op.visMaximum)
 							{
 								visOk = false;
 							}
@@ -743,16 +741,16 @@ namespace Ralrator
 				ArrayList piecePlacements = new ArrayList();
 				if (allmaps[mapnum].layer1offset == 0)
 				{
-					foreach (PiecePlacement pcem in allmaps[mapnum].bgpieces)
+					foreach (PiecePlacement placement in allmaps[mapnum].bgpieces)
 					{
-						piecePlacements.Add(pcem);
+						piecePlacements.Add(placement);
 					}
 				}
 				if (allmaps[mapnum].layer2offset == 0)
 				{
-					foreach (PiecePlacement pcem in allmaps[mapnum].fgpieces)
+					foreach (PiecePlacement placement in allmaps[mapnum].fgpieces)
 					{
-						piecePlacements.Add(pcem);
+						piecePlacements.Add(placement);
 					}
 				}
 
@@ -766,14 +764,14 @@ namespace Ralrator
 
 			if (this.drawTriggers)
 			{
-				ArrayList layer1or2s = new ArrayList();
+				ArrayList collisionLayerPieces = new ArrayList();
 				if (this.drawBG1 || this.drawFG1)
 				{
 					if (!allmaps[mapnum].useLayer2Collision)
 					{
 						foreach (PiecePlacement placement in allmaps[mapnum].bgpieces)
 						{
-							layer1or2s.Add(placement);
+							collisionLayerPieces.Add(placement);
 						}
 					}
 				}
@@ -783,18 +781,18 @@ namespace Ralrator
 					{
 						foreach (PiecePlacement placement in allmaps[mapnum].fgpieces)
 						{
-							layer1or2s.Add(placement);
+							collisionLayerPieces.Add(placement);
 						}
 					}
 				}
-				foreach(PiecePlacement placement in layer1or2s){
+				foreach(PiecePlacement placement in collisionLayerPieces){
 					bool visOk = true;
 
 					if (checkBox13.Checked)
 					{
-						if (listbox5Model.ContainsKey((int)placement.visibilityFlag))
+						if (listbox5Model.ContainsKey(placement.visibilityFlag))
 						{
-							if (listbox5Model[(int)placement.visibilityFlag] < placement.visMinimum || listbox5Model[(int)placement.visibilityFlag] > placement.visMaximum)
+							if (listbox5Model[placement.visibilityFlag] < placement.visMinimum || listbox5Model[placement.visibilityFlag] > placement.visMaximum)
 							{
 								visOk = false;
 							}
@@ -840,14 +838,14 @@ namespace Ralrator
 
 			if (this.drawCollisions)
 			{
-				ArrayList layer1or2s = new ArrayList();
+				ArrayList collisionLayerPieces = new ArrayList();
 				if (this.drawBG1 || this.drawFG1)
 				{
 					if (!allmaps[mapnum].useLayer2Collision)
 					{
 						foreach (PiecePlacement placement in allmaps[mapnum].bgpieces)
 						{
-							layer1or2s.Add(placement);
+							collisionLayerPieces.Add(placement);
 						}
 					}
 				}
@@ -857,18 +855,18 @@ namespace Ralrator
 					{
 						foreach (PiecePlacement placement in allmaps[mapnum].fgpieces)
 						{
-							layer1or2s.Add(placement);
+							collisionLayerPieces.Add(placement);
 						}
 					}
 				}
-				foreach(PiecePlacement placement in layer1or2s){
+				foreach(PiecePlacement placement in collisionLayerPieces){
 					bool visOk = true;
 
 					if (checkBox13.Checked)
 					{
-						if (listbox5Model.ContainsKey((int)placement.visibilityFlag))
+						if (listbox5Model.ContainsKey(placement.visibilityFlag))
 						{
-							if (listbox5Model[(int)placement.visibilityFlag] < placement.visMinimum || listbox5Model[(int)placement.visibilityFlag] > placement.visMaximum)
+							if (listbox5Model[placement.visibilityFlag] < placement.visMinimum || listbox5Model[placement.visibilityFlag] > placement.visMaximum)
 							{
 								visOk = false;
 							}
@@ -950,10 +948,10 @@ namespace Ralrator
 						withLayers.UnlockBits(destBitmapData);
 						break;
 					}
-					catch (Exception sd)
+					catch (Exception ex)
 					{
 						LoggingServer.logDebug("Oh shit.", "map");
-						LoggingServer.log("" + sd);
+						LoggingServer.log("" + ex);
 					}
 				}
 			}
@@ -1023,7 +1021,7 @@ namespace Ralrator
 
 						bool notfound = !doorsfound[(placement.x + (j / 16)),(placement.y + (i / 16))];
 
-						if (notfound && (tileManager.collisionTableEntries[(int)tData.getCollisionType().getSomType()].b2 & 128) > 0)
+						if (notfound && (tileManager.collisionTableEntries[tData.getCollisionType().getSomType()].b2 & 128) > 0)
 						{
 							retval ++;
 							doorsfound[(placement.x + (j / 16)),(placement.y + (i / 16))] = true;
