@@ -35,7 +35,7 @@ namespace Ralrator
                         {
                             return;
                         }
-                        UInt16 piece = (UInt16)data[index + 2];
+                        UInt16 piece = data[index + 2];
                         byte x = data[index + 3];
                         byte y = data[index + 4];
                         if (x % 2 == 1) piece += 256;
@@ -75,20 +75,20 @@ namespace Ralrator
                 map.headerData[i] = data[i];
             }
 
-            map.tileset8 = (byte)(data[index] & 0x3F); // 128 + 64 = 0 - 63
-            map.paletteSet = (byte)(data[index + 1] & 0x7F);// 0 - 127
+            map.tileset8 = data[index] & 0x3F; // 128 + 64 = 0 - 63
+            map.paletteSet = data[index + 1] & 0x7F;// 0 - 127
             if ((data[index + 2] & 0x80) == 0x80)
                 map.layer2offset = 0xC0;
             if ((data[index + 2] & 0x40) == 0x40)
                 map.layer1offset = 0xC0;
 
-            map.tileset16 = (byte)(data[index + 2] & 0x1F); // 0 - 31
+            map.tileset16 = data[index + 2] & 0x1F; // 0 - 31
 
             map.hasWalkonEvent = (data[index + 3] & 0x04) > 0;
             map.specialEventType = fullmap.SpecialEventTileNumberEnum.getFromRomValue((byte)(data[index + 3] & 0x03));
             map.flammieAvailable = (data[index + 4] & 0x80) > 0;
             map.magicRopeAvailable = (data[index + 4] & 0x20) > 0;
-            map.fgmode = (ushort)(data[index + 5] + data[index + 4] * 0x100);
+            map.fgmode = data[index + 5] + data[index + 4] * 0x100;
             map.displaySettingsIndex = (byte)(data[index + 5] & 0x3F);
 
             int mode = map.fgmode % 8;
@@ -143,7 +143,7 @@ namespace Ralrator
             else
             {
                 map.hostile = false;
-                map.npcpal = (byte)(data[index + 7] & 0x7F);
+                map.npcpal = data[index + 7] & 0x7F;
             }
             index += 8;
             while (index + 7 < data.Length)
@@ -155,8 +155,8 @@ namespace Ralrator
                     op.originalData[i] = data[index + i];
                 }
 
-                op.x = (byte)(data[index + 2] & 0x7F);
-                op.y = (byte)(data[index + 3] & 0x7F);
+                op.x = data[index + 2] & 0x7F;
+                op.y = data[index + 3] & 0x7F;
                 op.ev = (short)(data[index + 6] + data[index + 7] * 0x100);
                 op.ev &= (0x07FF);
                 op.graphicSet = data[index + 5];
@@ -189,24 +189,24 @@ namespace Ralrator
                 int dest = 0;
                 int tileset16 = map.tileset16;
 
-                ArrayList array = map.useLayer2Collision ? map.fgpieces : map.bgpieces;
+                ArrayList collisionPieces = map.useLayer2Collision ? map.fgpieces : map.bgpieces;
                 Tileset16 t16 = tileManager.getTileset16(tileset16);
 
                 int maxw = 0, maxh = 0;
 
-                foreach (fullmap.PiecePlacement i in array)
+                foreach (fullmap.PiecePlacement placement in collisionPieces)
                 {
-                    int piecenum = i.piecenum;
+                    int piecenum = placement.piecenum;
                     // piecenum 65535 is None, also it wouldnt be a tile with triggers.
                     if (((piecenum + 2) < MapEditorControl.allmaps.Length) && ((piecenum + 2) >= 3))
                     {
 
-                        Ralrator.map.MapPiece tmap = MapEditorControl.allmaps[piecenum + 2];
-                        int w = i.x + tmap.width;
+                        Ralrator.map.MapPiece piece = MapEditorControl.allmaps[piecenum + 2];
+                        int w = placement.x + piece.width;
                         if ((w > maxw) && (w <= 128))
                             maxw = w;
 
-                        int h = i.y + tmap.height;
+                        int h = placement.y + piece.height;
                         if ((h > maxh) && (h <= 128))
                             maxh = h;
                     }
@@ -218,30 +218,30 @@ namespace Ralrator
                 {
                     for (int x = 0; x < maxw; x += 16)
                     {
-                        foreach (fullmap.PiecePlacement i in array)
+                        foreach (fullmap.PiecePlacement placement in collisionPieces)
                         {
-                            int piecenum = i.piecenum;
+                            int piecenum = placement.piecenum;
                             // piecenum 65535 is None, also it wouldnt be a tile with triggers.
                             if (((piecenum + 2) < MapEditorControl.allmaps.Length) && ((piecenum + 2) >= 3))
                             {
-                                Ralrator.map.MapPiece tmap = MapEditorControl.allmaps[piecenum + 2];
-                                int piecex = i.x * 16;
-                                int piecey = i.y * 16;
+                                Ralrator.map.MapPiece piece = MapEditorControl.allmaps[piecenum + 2];
+                                int piecex = placement.x * 16;
+                                int piecey = placement.y * 16;
                                 int rx = x - piecex;
                                 int ry = y - piecey;
-                                int b = (ry / 16) * tmap.width + (rx / 16);
+                                int b = (ry / 16) * piece.width + (rx / 16);
 
-                                if ((rx >= 0) && (rx < (tmap.width * 16)) &&
-                                    (ry >= 0) && (ry < (tmap.height * 16)) &&
-                                    (b >= 0) && (b < tmap.data.Length))
+                                if ((rx >= 0) && (rx < (piece.width * 16)) &&
+                                    (ry >= 0) && (ry < (piece.height * 16)) &&
+                                    (b >= 0) && (b < piece.data.Length))
                                 {
-                                    int val = tmap.data[b];
+                                    int val = piece.data[b];
                                     if (map.useLayer2Collision)
                                     {
                                         val += 192;
                                     }
                                     tile.Tile16 t = t16.getTile(val);
-                                    if ((t != null) && ((tileManager.collisionTableEntries[(int)((t.getCollisionType()).getSomType())].b2 & 128) > 0))
+                                    if ((t != null) && ((tileManager.collisionTableEntries[t.getCollisionType().getSomType()].b2 & 128) > 0))
                                     {
                                         if (dest < 64)
                                         {
@@ -259,30 +259,30 @@ namespace Ralrator
                 {
                     int offset = 0;
                     dest = 0;
-                    int i = -1;
+                    int walkOnOffset = -1;
 
-                    if (map.hasWalkonEvent) i = 0;
-                    int step1 = i + 1;
-                    int step2 = step1 - 1;
-                    for (int j = 0; j < map.specialEventType.RomValue; j++) step2++;
+                    if (map.hasWalkonEvent) walkOnOffset = 0;
+                    int firstSpecialEvent = walkOnOffset + 1;
+                    int lastSpecialEvent = firstSpecialEvent - 1;
+                    for (int j = 0; j < map.specialEventType.RomValue; j++) lastSpecialEvent++;
 
                     while (offset + 1 < data.Length)
                     {
 
-                        ushort evD = (ushort)(data[offset] + data[offset + 1] * 0x100);
-                        if (evD == 0xFFFF)
+                        ushort eventData = (ushort)(data[offset] + data[offset + 1] * 0x100);
+                        if (eventData == 0xFFFF)
                             break;
                         fullmap.Trigger ev = new fullmap.Trigger();
-                        ev.data = evD;
+                        ev.data = eventData;
                         if (dest < 64)
                         {
                             ev.sourcex = sourcex[dest];
                             ev.sourcey = sourcey[dest];
                         }
 
-                        if (offset == i)
+                        if (offset == walkOnOffset)
                             map.walkOnEvent = ev;
-                        else if (((offset / 2) >= step1) && ((offset / 2) <= step2))
+                        else if (((offset / 2) >= firstSpecialEvent) && ((offset / 2) <= lastSpecialEvent))
                         {
                             map.specialEvents.Add(ev);
                         }
