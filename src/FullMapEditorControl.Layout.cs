@@ -200,7 +200,7 @@ namespace Ralrator
         /// </summary>
         private void comboBox1_SelectedIndexChanged(object sender, EventArgs e)
         {
-            numericUpDown4.Value = listbox5Model[Convert.ToInt32(listBoxModel[comboBox1.SelectedIndex], 16)];
+            numericUpDown4.Value = flagFilterValues[Convert.ToInt32(flagFilterKeys[comboBox1.SelectedIndex], 16)];
         }
 
         /// <summary>
@@ -212,7 +212,7 @@ namespace Ralrator
             {
                 return;
             }
-            listbox5Model[Convert.ToInt32(listBoxModel[comboBox1.SelectedIndex], 16)] = (int)numericUpDown4.Value;
+            flagFilterValues[Convert.ToInt32(flagFilterKeys[comboBox1.SelectedIndex], 16)] = (int)numericUpDown4.Value;
             if (checkBox13.Checked || checkBox14.Checked)
             {
                 GenerateEntireMap();
@@ -238,30 +238,30 @@ namespace Ralrator
         /// </summary>
         private void FillMapPieceFilterList()
         {
-            listbox5Model.Clear();
+            flagFilterValues.Clear();
             foreach (Map m in allmaps)
             {
                 foreach (ArrayList pieces in new ArrayList[] { m.bgpieces, m.fgpieces })
                 {
                     foreach (PiecePlacement p in pieces)
                     {
-                        listbox5Model[p.visibilityFlag] = 0;
+                        flagFilterValues[p.visibilityFlag] = 0;
                     }
                 }
                 foreach (ObjectPlacement o in m.objects)
                 {
-                    listbox5Model[o.visibilityFlag] = 0;
+                    flagFilterValues[o.visibilityFlag] = 0;
                 }
             }
-            listBoxModel.Clear();
-            List<int> keys = new List<int>(listbox5Model.Keys);
+            flagFilterKeys.Clear();
+            List<int> keys = new List<int>(flagFilterValues.Keys);
             keys.Sort();
             foreach (int k in keys)
             {
-                listBoxModel.Add(k.ToString("X2"));
+                flagFilterKeys.Add(k.ToString("X2"));
             }
             comboBox1.Items.Clear();
-            comboBox1.Items.AddRange(listBoxModel.ToArray());
+            comboBox1.Items.AddRange(flagFilterKeys.ToArray());
             fullMap = null;
         }
 

@@ -58,9 +58,9 @@ namespace Ralrator
 
 				if (checkBox13.Checked)
 				{
-					if (listbox5Model.ContainsKey(ppp.visibilityFlag))
+					if (flagFilterValues.ContainsKey(ppp.visibilityFlag))
 					{
-						if (listbox5Model[ppp.visibilityFlag] < ppp.visMinimum || listbox5Model[ppp.visibilityFlag] > ppp.visMaximum)
+						if (flagFilterValues[ppp.visibilityFlag] < ppp.visMinimum || flagFilterValues[ppp.visibilityFlag] > ppp.visMaximum)
 						{
 							visOk = false;
 						}
@@ -338,9 +338,9 @@ namespace Ralrator
 
 				if (checkBox13.Checked)
 				{
-					if (listbox5Model.ContainsKey(ppp.visibilityFlag))
+					if (flagFilterValues.ContainsKey(ppp.visibilityFlag))
 					{
-						if (listbox5Model[ppp.visibilityFlag] < ppp.visMinimum || listbox5Model[ppp.visibilityFlag] > ppp.visMaximum)
+						if (flagFilterValues[ppp.visibilityFlag] < ppp.visMinimum || flagFilterValues[ppp.visibilityFlag] > ppp.visMaximum)
 						{
 							visOk = false;
 						}
@@ -701,9 +701,9 @@ namespace Ralrator
 
 					if (checkBox14.Checked)
 					{
-						if (listbox5Model.ContainsKey(op.visibilityFlag))
+						if (flagFilterValues.ContainsKey(op.visibilityFlag))
 						{
-							if (listbox5Model[op.visibilityFlag] < op.visMinimum || listbox5Model[op.visibilityFlag] > op.visMaximum)
+							if (flagFilterValues[op.visibilityFlag] < op.visMinimum || flagFilterValues[op.visibilityFlag] > op.visMaximum)
 							{
 								visOk = false;
 							}
@@ -790,9 +790,9 @@ namespace Ralrator
 
 					if (checkBox13.Checked)
 					{
-						if (listbox5Model.ContainsKey(placement.visibilityFlag))
+						if (flagFilterValues.ContainsKey(placement.visibilityFlag))
 						{
-							if (listbox5Model[placement.visibilityFlag] < placement.visMinimum || listbox5Model[placement.visibilityFlag] > placement.visMaximum)
+							if (flagFilterValues[placement.visibilityFlag] < placement.visMinimum || flagFilterValues[placement.visibilityFlag] > placement.visMaximum)
 							{
 								visOk = false;
 							}
@@ -864,9 +864,9 @@ namespace Ralrator
 
 					if (checkBox13.Checked)
 					{
-						if (listbox5Model.ContainsKey(placement.visibilityFlag))
+						if (flagFilterValues.ContainsKey(placement.visibilityFlag))
 						{
-							if (listbox5Model[placement.visibilityFlag] < placement.visMinimum || listbox5Model[placement.visibilityFlag] > placement.visMaximum)
+							if (flagFilterValues[placement.visibilityFlag] < placement.visMinimum || flagFilterValues[placement.visibilityFlag] > placement.visMaximum)
 							{
 								visOk = false;
 							}

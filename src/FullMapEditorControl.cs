@@ -56,11 +56,11 @@ namespace Ralrator
         int buf_totalwidth = 256;
         int buf_totalheight = 256;
 
-        // --- embedded list box
-        Dictionary<int, int> listbox5Model = new Dictionary<int, int>();
+        // the event flag filter: the value chosen for each flag
+        Dictionary<int, int> flagFilterValues = new Dictionary<int, int>();
 
-        // custom combobox model
-        private List<string> listBoxModel = new List<string>();
+        // the filter's flags as hex text, in the order of its combo box
+        private List<string> flagFilterKeys = new List<string>();
 
         private bool treeVisible = true;
         #endregion
@@ -243,15 +243,15 @@ namespace Ralrator
 
             if (this.drawTriggers == true)
             {
-                int _ii = 0;
+                int triggerIndex = 0;
                 foreach (Trigger t in m.triggers)
                 {
                     if (t.sourcex == mx && t.sourcey == my && t.visible)
                     {
-                        selectedTrigger = _ii;
+                        selectedTrigger = triggerIndex;
                         break;
                     }
-                    _ii += 1;
+                    triggerIndex += 1;
                 }
             }
             // --- end trigger
@@ -260,14 +260,14 @@ namespace Ralrator
             
             if (this.drawObjects == true)
             {
-                int _ii = 0;
+                int objectIndex = 0;
                 foreach (ObjectPlacement p in m.objects)
                 {
                     if (p.x == mx && p.y == my && p.visible)
                     {
-                        movingObjects.Add(_ii);
+                        movingObjects.Add(objectIndex);
                     }
-                    _ii += 1;
+                    objectIndex += 1;
                 }
             }
             // --- end moving 'object' enemies
@@ -275,7 +275,7 @@ namespace Ralrator
             // --- check if this click belongs to a foreground 16x16 tile
             if (this.drawBG2 == true)
             {
-                int _jj = 0;
+                int pieceIndex = 0;
                 foreach (PiecePlacement p in m.fgpieces)
                 {
                     int fmapnum = p.piecenum;
@@ -283,23 +283,23 @@ namespace Ralrator
 
                     if (mx >= p.x && my >= p.y && mx < p.x + fp.width && my < p.y + fp.height && p.visible)
                     {
-                        fgSelectedPieces.Add(_jj);
+                        fgSelectedPieces.Add(pieceIndex);
 
                         int fx = mx - p.x;
                         int fy = my - p.y;
-                        byte _tile_fg = fp.data[fy * fp.width + fx];
+                        byte fgTileIndex = fp.data[fy * fp.width + fx];
 
                         int tileset16num_fg = this.allmaps[mapnum].tileset16;
                         Tileset16 tileset16_fg = this.tileManager.getTileset16(tileset16num_fg);
 
-                        tileset16_fg.getTile(_tile_fg); // the 16x16 tile
+                        tileset16_fg.getTile(fgTileIndex); // the 16x16 tile
 
-                        selectedSourceTile16_fg.Add(_tile_fg);
+                        selectedSourceTile16_fg.Add(fgTileIndex);
                         selectedSourcePiece_fg.Add(p.piecenum);
 
                     }
 
-                    _jj += 1;
+                    pieceIndex += 1;
                 }
             }
             // ----
@@ -340,22 +340,22 @@ namespace Ralrator
                         int fx = mx - p.x;
                         int fy = my - p.y;
                         
-                        int _tile_bg = fp.data[fy * fp.width + fx];
+                        int bgTileIndex = fp.data[fy * fp.width + fx];
 
                         if (m.useLayer2Collision == true)
                         {
-                            _tile_bg += 192;
+                            bgTileIndex += 192;
                         }
 
                         int tileset16num_bg = this.allmaps[mapnum].tileset16;
                         Tileset16 tileset16_bg = this.tileManager.getTileset16(tileset16num_bg);
 
-                        Tile16 _bgtile = tileset16_bg.getTile(_tile_bg); // the 16x16 tile
+                        Tile16 bgTile = tileset16_bg.getTile(bgTileIndex); // the 16x16 tile
 
-                        selectedSourceTile16_bg.Add(_tile_bg);
+                        selectedSourceTile16_bg.Add(bgTileIndex);
                         selectedSourcePiece_bg.Add(p.piecenum);
 
-                        collisionTypes.Add(_bgtile.getCollisionType().getSomType());
+                        collisionTypes.Add(bgTile.getCollisionType().getSomType());
                         
                         if (m.useLayer2Collision == false)
                         {
@@ -373,7 +373,7 @@ namespace Ralrator
             {
                 if (this.drawBG1 == true)
                 {
-                    int _tt = 0;
+                    int pieceIndex = 0;
                     foreach (PiecePlacement p in m.bgpieces)
                     {
                         int fmapnum = p.piecenum;
@@ -381,9 +381,9 @@ namespace Ralrator
 
                         if (mx >= p.x && my >= p.y && mx < p.x + fp.width && my < p.y + fp.height && p.visible)
                         {
-                            selectedPiece.Add(_tt);
+                            selectedPiece.Add(pieceIndex);
                         }
-                        _tt += 1;
+                        pieceIndex += 1;
                     }
                 }
             }
