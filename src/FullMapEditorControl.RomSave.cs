@@ -39,68 +39,68 @@ namespace Ralrator
 				{
 					Map m = allmaps[i];
 					List<byte> bytes = new List<byte>();
-					byte[] bytes1 = new byte[8];
+					byte[] header = new byte[8];
 
 					for (int b = 0; b < 8; b++)
 					{
-						bytes1[b] = m.headerData[b];
+						header[b] = m.headerData[b];
 					}
 
 					if (m.modified)
 					{
-						bytes1[0] &= 192;
-						bytes1[0] |= (byte) m.tileset8;
+						header[0] &= 192;
+						header[0] |= (byte) m.tileset8;
 						
-						bytes1[1] &= 128;
-						bytes1[1] |= (byte) m.paletteSet;
+						header[1] &= 128;
+						header[1] |= (byte) m.paletteSet;
 						
-						bytes1[2] &= 32;
+						header[2] &= 32;
 						if (m.layer2offset == 192)
 						{
-							bytes1[2] |= 128;
+							header[2] |= 128;
 						}
 						if (m.layer1offset == 192)
 						{
-							bytes1[2] |= 64;
+							header[2] |= 64;
 						}
-						bytes1[2] |= (byte) m.tileset16;
+						header[2] |= (byte) m.tileset16;
 						
-						bytes1[3] &= 251;
+						header[3] &= 251;
 						if (m.hasWalkonEvent)
 						{
-							bytes1[3] |= 4;
+							header[3] |= 4;
 						}
 
-						bytes1[3] &= 252;
-						bytes1[3] |= m.specialEventType.RomValue;
+						header[3] &= 252;
+						header[3] |= m.specialEventType.RomValue;
 
-						bytes1[4] &= 95;
+						header[4] &= 95;
 						if (m.flammieAvailable)
 						{
-							bytes1[4] |= 128;
+							header[4] |= 128;
 						}
 						if (m.magicRopeAvailable)
 						{
-							bytes1[4] |= 32;
+							header[4] |= 32;
 						}
 						
-						bytes1[5] &= 192;
-						bytes1[5] |= m.displaySettingsIndex;
+						header[5] &= 192;
+						header[5] |= m.displaySettingsIndex;
 
                         if (m.hostile)
                         {
-                        	bytes1[7] = 255;
+                        	header[7] = 255;
                         } else
                         {
-                        	bytes1[7] &= 128;
-                        	bytes1[7] |= (byte) m.npcpal;
+                        	header[7] &= 128;
+                        	header[7] |= (byte) m.npcpal;
                         }
 					}
 
 
 					for (int b = 0; b < 8; b++)
 					{
-						bytes.Add(bytes1[b]);
+						bytes.Add(header[b]);
 					}
 
 					//Now do objects
@@ -116,8 +116,7 @@ namespace Ralrator
 						{
 							od[2] &= 128;
 							od[2] |= (byte) o.x;
-							od[
-								3] = 0;
+							od[3] = 0;
 							od[3] |= (byte) o.y;
 
 							od[6] = 0;
@@ -166,7 +165,7 @@ namespace Ralrator
 
 				//Write bank list and code to retrieve it
 				int funcOffset = RomExpansionController.getInstance().requestSpace(2 + 12*bankMap.Count);
-				int out_funcOffset = funcOffset;
+				int funcFileOffset = funcOffset;
 				funcOffset -= 512;
 				funcOffset += (12 << 20);
 				
@@ -178,7 +177,7 @@ namespace Ralrator
 				romFile.Write((byte) 0xEA);
 				romFile.Write((byte) 0xEA);
 
-				romFile.Seek(out_funcOffset, SeekOrigin.Begin);
+				romFile.Seek(funcFileOffset, SeekOrigin.Begin);
 
 				romFile.Write((byte) 0x8A);
 				romFile.Write((byte) 0x4A);
@@ -319,7 +318,7 @@ namespace Ralrator
 
 				//Write bank list and code to retrieve it
 				int funcOffset2 = RomExpansionController.getInstance().requestSpace(2 + 12*bankMap2.Count);
-				int out_funcOffset2 = funcOffset2;
+				int funcFileOffset2 = funcOffset2;
 				funcOffset2 -= 512;
 				funcOffset2 += (12 << 20);
 				
@@ -331,7 +330,7 @@ namespace Ralrator
 				romFile.Write((byte) 0xEA);
 				romFile.Write((byte) 0xEA);
 
-				romFile.Seek(out_funcOffset2, SeekOrigin.Begin);
+				romFile.Seek(funcFileOffset2, SeekOrigin.Begin);
 
 				romFile.Write((byte) 0x8A);
 				romFile.Write((byte) 0x4A);
@@ -443,7 +442,7 @@ namespace Ralrator
 
 					//Write bank list and code to retrieve it
 					int funcOffset3 = RomExpansionController.getInstance().requestSpace(2 + 18*bankMap3.Count);
-					int out_funcOffset3 = funcOffset3;
+					int funcFileOffset3 = funcOffset3;
 					funcOffset3 -= 512;
 					funcOffset3 += (12 << 20);
 
@@ -458,7 +457,7 @@ namespace Ralrator
 						romFile.Write((byte) 0xEA);
 					}
 
-					romFile.Seek(out_funcOffset3, SeekOrigin.Begin);
+					romFile.Seek(funcFileOffset3, SeekOrigin.Begin);
 
 					romFile.Write((byte) 0x8A);
 					romFile.Write((byte) 0x4A); //SHIFTED ONCE
@@ -604,7 +603,7 @@ namespace Ralrator
 
 					//Write bank list and code to retrieve it
 					int funcOffset3 = RomExpansionController.getInstance().requestSpace(7 + 18*bankMap3.Count);
-					int out_funcOffset3 = funcOffset3;
+					int funcFileOffset3 = funcOffset3;
 					funcOffset3 -= 512;
 					funcOffset3 += (12 << 20);
 
@@ -621,7 +620,7 @@ namespace Ralrator
 						romFile.Write((byte) 0xEA);
 					}
 
-					romFile.Seek(out_funcOffset3, SeekOrigin.Begin);
+					romFile.Seek(funcFileOffset3, SeekOrigin.Begin);
 
 					romFile.Write((byte)0xA5); //LDA $00
 					romFile.Write((byte)0x00);
@@ -693,10 +692,10 @@ namespace Ralrator
 					romFile.Write((byte) 0x6B);
 
 					int funcOffset3New = RomExpansionController.getInstance().requestSpace(9 + 22*bankMapScrCheck.Count);
-					int out_funcOffset3New = funcOffset3New;
+					int funcFileOffset3New = funcOffset3New;
 					funcOffset3New -= 512;
 					funcOffset3New += (12 << 20);
-					romFile.Seek(out_funcOffset3New, SeekOrigin.Begin);
+					romFile.Seek(funcFileOffset3New, SeekOrigin.Begin);
 					romFile.Write((byte)0xC2); //REP
 					romFile.Write((byte)0x20);
 
