@@ -15,21 +15,21 @@ namespace Ralrator
     {
         public FullMapEditorControl mapcontrol;
 
-        private TextBox textBox1 = new TextBox();
+        private TextBox infoText = new TextBox();
 
         public FullMapMoreInfoControl()
         {
-            this.textBox1.Multiline = true;
-            this.textBox1.ReadOnly = true;
-            this.textBox1.ScrollBars = ScrollBars.Both;
-            this.textBox1.WordWrap = false;
-            this.textBox1.Font = new Font(FontFamily.GenericMonospace, 9f);
-            this.textBox1.Dock = DockStyle.Fill;
+            this.infoText.Multiline = true;
+            this.infoText.ReadOnly = true;
+            this.infoText.ScrollBars = ScrollBars.Both;
+            this.infoText.WordWrap = false;
+            this.infoText.Font = new Font(FontFamily.GenericMonospace, 9f);
+            this.infoText.Dock = DockStyle.Fill;
             LinkLabel back = new LinkLabel();
             back.Text = "Back to the map";
             back.Dock = DockStyle.Top;
             back.LinkClicked += delegate { Form1.instance.ShowFullMap(); };
-            this.Controls.Add(this.textBox1);
+            this.Controls.Add(this.infoText);
             this.Controls.Add(back);
             this.Dock = DockStyle.Fill;
         }
@@ -64,7 +64,7 @@ namespace Ralrator
             {
                 lines.Add("  " + i++ + ": at " + t.sourcex + "," + t.sourcey + ": " + Trigger(t));
             }
-            textBox1.Lines = lines.ToArray();
+            infoText.Lines = lines.ToArray();
         }
 
         private static string YesNo(bool b)
