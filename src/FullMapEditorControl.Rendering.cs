@@ -43,7 +43,7 @@ namespace Ralrator
 			{
 				bool highlight = false;
 
-				PiecePlacement ppp = (PiecePlacement)pieces[ii];
+				PiecePlacement piecePlacement = (PiecePlacement)pieces[ii];
 
 				if (ii == this.fg_piece_highlight && layerNum == 2)
 				{
@@ -58,15 +58,15 @@ namespace Ralrator
 
 				if (checkBox13.Checked)
 				{
-					if (flagFilterValues.ContainsKey(ppp.visibilityFlag))
+					if (flagFilterValues.ContainsKey(piecePlacement.visibilityFlag))
 					{
-						if (flagFilterValues[ppp.visibilityFlag] < ppp.visMinimum || flagFilterValues[ppp.visibilityFlag] > ppp.visMaximum)
+						if (flagFilterValues[piecePlacement.visibilityFlag] < piecePlacement.visMinimum || flagFilterValues[piecePlacement.visibilityFlag] > piecePlacement.visMaximum)
 						{
 							visOk = false;
 						}
 					}
 				}
-				if (!ppp.visible)
+				if (!piecePlacement.visible)
 				{
 					continue;
 				}
@@ -75,16 +75,16 @@ namespace Ralrator
 					continue;
 				}
 
-				int piecenum = ppp.piecenum;
+				int piecenum = piecePlacement.piecenum;
 
-				MapPiece placement = MapEditorControl.allmaps[piecenum + 2];
+				MapPiece piece = MapEditorControl.allmaps[piecenum + 2];
 
-				int placementDataBufferlen = placement.data.Length;
+				int placementDataBufferlen = piece.data.Length;
 
-				int placementX = ppp.x << 4;
-				int placementY = ppp.y << 4;
-				int placementWidthPixels = placement.width << 4;
-				int placementHeightPixels = placement.height << 4;
+				int placementX = piecePlacement.x << 4;
+				int placementY = piecePlacement.y << 4;
+				int placementWidthPixels = piece.width << 4;
+				int placementHeightPixels = piece.height << 4;
 
 				int mosaicIntensity = 0;
 				if (layerNum == 1 && dispSettings.mosaicLayer1)
@@ -104,7 +104,7 @@ namespace Ralrator
 						continue; //out of bounds
 					}
 
-					int placementYTile16Multiple = (pieceRelativeY >> 4) * placement.width;
+					int placementYTile16Multiple = (pieceRelativeY >> 4) * piece.width;
 					int placementYWithinTile16 = pieceRelativeY & 0xF;
 
 					int tile8DataIndexLo = (placementYWithinTile16 >> 3) << 1;
@@ -129,7 +129,7 @@ namespace Ralrator
 					
 						int placementXWithinTile16 = pieceRelativeX & 0xF;
 								
-						Tile16 tiledata = tileset16.tiles[placement.data[placementWithinPiece] + tile8MinDataIndex];
+						Tile16 tiledata = tileset16.tiles[piece.data[placementWithinPiece] + tile8MinDataIndex];
 
 						Tile8WithinTile16 tile8s = tiledata.tile8s[(placementXWithinTile16 >> 3) + tile8DataIndexLo];
 						SNESTile tile8 = tile8s.getTile(this.tileManager, tileset8);
@@ -332,21 +332,21 @@ namespace Ralrator
 			{
 				byte pieceMark = (byte)(ii + 1);
 
-				PiecePlacement ppp = (PiecePlacement)pieces[ii];
+				PiecePlacement piecePlacement = (PiecePlacement)pieces[ii];
 
 				bool visOk = true;
 
 				if (checkBox13.Checked)
 				{
-					if (flagFilterValues.ContainsKey(ppp.visibilityFlag))
+					if (flagFilterValues.ContainsKey(piecePlacement.visibilityFlag))
 					{
-						if (flagFilterValues[ppp.visibilityFlag] < ppp.visMinimum || flagFilterValues[ppp.visibilityFlag] > ppp.visMaximum)
+						if (flagFilterValues[piecePlacement.visibilityFlag] < piecePlacement.visMinimum || flagFilterValues[piecePlacement.visibilityFlag] > piecePlacement.visMaximum)
 						{
 							visOk = false;
 						}
 					}
 				}
-				if (!ppp.visible)
+				if (!piecePlacement.visible)
 				{
 					continue;
 				}
@@ -355,16 +355,16 @@ namespace Ralrator
 					continue;
 				}
 
-				int piecenum = ppp.piecenum;
+				int piecenum = piecePlacement.piecenum;
 
-				MapPiece placement = MapEditorControl.allmaps[piecenum + 2];
+				MapPiece piece = MapEditorControl.allmaps[piecenum + 2];
 
-				int placementDataBufferlen = placement.data.Length;
+				int placementDataBufferlen = piece.data.Length;
 
-				int placementX = ppp.x << 4;
-				int placementY = ppp.y << 4;
-				int placementWidthPixels = placement.width << 4;
-				int placementHeightPixels = placement.height << 4;
+				int placementX = piecePlacement.x << 4;
+				int placementY = piecePlacement.y << 4;
+				int placementWidthPixels = piece.width << 4;
+				int placementHeightPixels = piece.height << 4;
 
 				int mosaicIntensity = 0;
 				if (layerNum == 1 && dispSettings.mosaicLayer1)
@@ -384,7 +384,7 @@ namespace Ralrator
 						continue; //out of bounds
 					}
 
-					int placementYTile16Multiple = (pieceRelativeY >> 4) * placement.width;
+					int placementYTile16Multiple = (pieceRelativeY >> 4) * piece.width;
 					int placementYWithinTile16 = pieceRelativeY & 0xF;
 
 					int tile8DataIndexLo = (placementYWithinTile16 >> 3) << 1;
@@ -405,7 +405,7 @@ namespace Ralrator
 							{
 								int placementXWithinTile16 = pieceRelativeX & 0xF;
 
-								Tile16 tiledata = tileset16.tiles[placement.data[placementWithinPiece] + tile8MinDataIndex];
+								Tile16 tiledata = tileset16.tiles[piece.data[placementWithinPiece] + tile8MinDataIndex];
 
 								Tile8WithinTile16 tile8s = tiledata.tile8s[(placementXWithinTile16 >> 3) + tile8DataIndexLo];
 								SNESTile tile8 = tile8s.getTile(this.tileManager, tileset8);
@@ -538,15 +538,15 @@ namespace Ralrator
 			int totalHeight = 0;
 			
 			int mapnum = (int)this.numericUpDown1.Value;
-			foreach (PiecePlacement ppp in allmaps[mapnum].bgpieces)
+			foreach (PiecePlacement piecePlacement in allmaps[mapnum].bgpieces)
 			{
-				int pieceNum = ppp.piecenum + 2;
-				int widthEnd = ppp.x + MapEditorControl.allmaps[pieceNum].width;
+				int pieceNum = piecePlacement.piecenum + 2;
+				int widthEnd = piecePlacement.x + MapEditorControl.allmaps[pieceNum].width;
 				if (widthEnd > totalWidth)
 				{
 					totalWidth = widthEnd;
 				}
-				int heightEnd = ppp.y + MapEditorControl.allmaps[pieceNum].height;
+				int heightEnd = piecePlacement.y + MapEditorControl.allmaps[pieceNum].height;
 				if (heightEnd > totalHeight)
 				{
 					totalHeight = heightEnd;
@@ -554,15 +554,15 @@ namespace Ralrator
 			}
 
 			
-			foreach (PiecePlacement ppp in allmaps[mapnum].fgpieces)
+			foreach (PiecePlacement piecePlacement in allmaps[mapnum].fgpieces)
 			{
-				int pieceNum = ppp.piecenum + 2;
-				int widthEnd = ppp.x + MapEditorControl.allmaps[pieceNum].width;
+				int pieceNum = piecePlacement.piecenum + 2;
+				int widthEnd = piecePlacement.x + MapEditorControl.allmaps[pieceNum].width;
 				if (widthEnd > totalWidth)
 				{
 					totalWidth = widthEnd;
 				}
-				int heightEnd = ppp.y + MapEditorControl.allmaps[pieceNum].height;
+				int heightEnd = piecePlacement.y + MapEditorControl.allmaps[pieceNum].height;
 				if (heightEnd > totalHeight)
 				{
 					totalHeight = heightEnd;
@@ -600,15 +600,15 @@ namespace Ralrator
 			int totalWidth = 0;
 			int totalHeight = 0;
 			int mapnum = (int)this.numericUpDown1.Value;
-			foreach (PiecePlacement ppp in allmaps[mapnum].bgpieces)
+			foreach (PiecePlacement piecePlacement in allmaps[mapnum].bgpieces)
 			{
-				int pieceNum = ppp.piecenum + 2;
-				int widthEnd = ppp.x + MapEditorControl.allmaps[pieceNum].width;
+				int pieceNum = piecePlacement.piecenum + 2;
+				int widthEnd = piecePlacement.x + MapEditorControl.allmaps[pieceNum].width;
 				if (widthEnd > totalWidth)
 				{
 					totalWidth = widthEnd;
 				}
-				int heightEnd = ppp.y + MapEditorControl.allmaps[pieceNum].height;
+				int heightEnd = piecePlacement.y + MapEditorControl.allmaps[pieceNum].height;
 				if (heightEnd > totalHeight)
 				{
 					totalHeight = heightEnd;
@@ -616,15 +616,15 @@ namespace Ralrator
 			}
 
 			
-			foreach (PiecePlacement ppp in allmaps[mapnum].fgpieces)
+			foreach (PiecePlacement piecePlacement in allmaps[mapnum].fgpieces)
 			{
-				int pieceNum = ppp.piecenum + 2;
-				int widthEnd = ppp.x + MapEditorControl.allmaps[pieceNum].width;
+				int pieceNum = piecePlacement.piecenum + 2;
+				int widthEnd = piecePlacement.x + MapEditorControl.allmaps[pieceNum].width;
 				if (widthEnd > totalWidth)
 				{
 					totalWidth = widthEnd;
 				}
-				int heightEnd = ppp.y + MapEditorControl.allmaps[pieceNum].height;
+				int heightEnd = piecePlacement.y + MapEditorControl.allmaps[pieceNum].height;
 				if (heightEnd > totalHeight)
 				{
 					totalHeight = heightEnd;
