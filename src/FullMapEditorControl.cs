@@ -44,8 +44,8 @@ namespace Ralrator
         public int fullmapnumber = 128;
         public Ralrator.fullmap.Map[] allmaps = new Ralrator.fullmap.Map[511];
 
-        ListBox xp_lv = new ListBox();
-        CheckBox xp_add = new CheckBox();
+        ListBox transparentLayerList = new ListBox();
+        CheckBox additiveCheck = new CheckBox();
 
         private byte[,] collisionSearchBuffer = new byte[128,128];
         #endregion
@@ -83,19 +83,19 @@ namespace Ralrator
             this.pictureBox1.SizeChanged += new System.EventHandler(this.pictureBox1_SizeChanged);
 
             this.dispSettings = dispSettings;
-            Panel xplv_panel = new Panel();
-            xp_lv.Items.Add("None");
-            xp_lv.Items.Add("FG1");
-            xp_lv.Items.Add("FG2");
-            xplv_panel.Controls.Add(xp_lv);
-            xp_lv.SelectedIndexChanged += new EventHandler(xp_lv_SelectedIndexChanged);
-            treeNodePanelMap.Add("FG transparent", xplv_panel);
+            Panel transparentLayerPanel = new Panel();
+            transparentLayerList.Items.Add("None");
+            transparentLayerList.Items.Add("FG1");
+            transparentLayerList.Items.Add("FG2");
+            transparentLayerPanel.Controls.Add(transparentLayerList);
+            transparentLayerList.SelectedIndexChanged += new EventHandler(transparentLayerList_SelectedIndexChanged);
+            treeNodePanelMap.Add("FG transparent", transparentLayerPanel);
 
-            Panel xpadd_panel = new Panel();
-            xp_add.Text = "Additive?";
-            xp_add.CheckedChanged += new EventHandler(xp_add_CheckedChanged);
-            xpadd_panel.Controls.Add(xp_add);
-            treeNodePanelMap.Add("Additive transparency", xpadd_panel);
+            Panel additivePanel = new Panel();
+            additiveCheck.Text = "Additive?";
+            additiveCheck.CheckedChanged += new EventHandler(additiveCheck_CheckedChanged);
+            additivePanel.Controls.Add(additiveCheck);
+            treeNodePanelMap.Add("Additive transparency", additivePanel);
             
             somEditVScroll1.setScrollable(this);
             somEditVScroll2.setScrollable(this);
@@ -194,9 +194,9 @@ namespace Ralrator
         }
         #endregion
 
-        private void xp_add_CheckedChanged(object sender, EventArgs e)
+        private void additiveCheck_CheckedChanged(object sender, EventArgs e)
         {
-            bool add = xp_add.Checked;
+            bool add = additiveCheck.Checked;
             int mapnum = (int)numericUpDown1.Value;
 
             allmaps[mapnum].additiveTransparency = add;
@@ -208,11 +208,11 @@ namespace Ralrator
         /// Handles a selection in the custom listbox control shown in the tree of properties
         /// as a 'context' (ie hidden, on-demand) properties panel.
         /// </summary>
-        public void xp_lv_SelectedIndexChanged(object o, EventArgs e)
+        public void transparentLayerList_SelectedIndexChanged(object o, EventArgs e)
         {
             int mapnum = (int)numericUpDown1.Value;
 
-            allmaps[mapnum].fgTransparent = xp_lv.SelectedIndex;
+            allmaps[mapnum].fgTransparent = transparentLayerList.SelectedIndex;
 
             this.DrawMap();
         }
