@@ -323,33 +323,33 @@ namespace Ralrator
         private void DrawBG()
         {
             int index = (int)numericUpDown1.Value;
-            int _pictureBox1Width = pictureBox1Width;
-            int _pictureBox1Height = pictureBox1Height;
-            if (_pictureBox1Width % 4 != 0) { _pictureBox1Width -= (_pictureBox1Width % 4); }
-            if (_pictureBox1Height % 4 != 0) { _pictureBox1Height -= (_pictureBox1Height % 4); }
+            int viewWidth = pictureBox1Width;
+            int viewHeight = pictureBox1Height;
+            if (viewWidth % 4 != 0) { viewWidth -= (viewWidth % 4); }
+            if (viewHeight % 4 != 0) { viewHeight -= (viewHeight % 4); }
             int startx = hscroll;
-            int endx = hscroll + _pictureBox1Width;
+            int endx = hscroll + viewWidth;
             int starty = vscroll;
-            int endy = vscroll + _pictureBox1Height;
+            int endy = vscroll + viewHeight;
             int tileset16Num = allmaps[index].tileset16;
             Tileset16 tileset16 = tileManager.getTileset16(tileset16Num);
-            foreach (PiecePlacement mp in allmaps[index].bgpieces)
+            foreach (PiecePlacement placement in allmaps[index].bgpieces)
             {
-                if (!mp.visible) { continue; }
-                int sourceMap = mp.piecenum;
-                MapPiece mp2 = MapEditorControl.allmaps[sourceMap + 2];
-                int mx = mp.x * 16; int my = mp.y * 16;
-                int mwidth = mp2.width * 16; int mheight = mp2.height * 16;
+                if (!placement.visible) { continue; }
+                int sourceMap = placement.piecenum;
+                MapPiece piece = MapEditorControl.allmaps[sourceMap + 2];
+                int mx = placement.x * 16; int my = placement.y * 16;
+                int mwidth = piece.width * 16; int mheight = piece.height * 16;
                 for (int i = starty; i < endy; i++)
                 {
-                    int yy = i - starty; int x2 = yy * _pictureBox1Width;
-                    int y2 = i - my; int ytile = y2 % 16; int ytilxy = (y2 >> 4) * mp2.width;
+                    int yy = i - starty; int x2 = yy * viewWidth;
+                    int y2 = i - my; int ytile = y2 % 16; int ytilxy = (y2 >> 4) * piece.width;
                     if (y2 < 0 || y2 >= mheight) { continue; }
                     for (int j = startx; j < endx; j++)
                     {
                         int xx = j - mx; int xytile = ytilxy + (xx >> 4);
-                        if (xx < 0 || xx >= mwidth || xytile < 0 || xytile >= mp2.data.Length) { continue; }
-                        int xx2 = j - startx; int tilechoice = mp2.data[xytile]; int tilechoice2 = tilechoice + allmaps[index].layer1offset;
+                        if (xx < 0 || xx >= mwidth || xytile < 0 || xytile >= piece.data.Length) { continue; }
+                        int xx2 = j - startx; int tilechoice = piece.data[xytile]; int tilechoice2 = tilechoice + allmaps[index].layer1offset;
                         int xi = xx % 16; int yi = ytile;
                         int quadrant = (xi >> 3) + (yi >> 3) * 2;
                         Tile16 tileFromPiece = tileset16.getTile(tilechoice2);
@@ -401,36 +401,36 @@ namespace Ralrator
         private void DrawFG1(bool bgcolor)
         {
             int index = (int)numericUpDown1.Value;
-            int _pictureBox1Width = pictureBox1Width;
-            int _pictureBox1Height = pictureBox1Height;
-            if (_pictureBox1Width % 4 != 0) { _pictureBox1Width -= (_pictureBox1Width % 4); }
-            if (_pictureBox1Height % 4 != 0) { _pictureBox1Height -= (_pictureBox1Height % 4); }
+            int viewWidth = pictureBox1Width;
+            int viewHeight = pictureBox1Height;
+            if (viewWidth % 4 != 0) { viewWidth -= (viewWidth % 4); }
+            if (viewHeight % 4 != 0) { viewHeight -= (viewHeight % 4); }
             int startx = hscroll;
-            int endx = hscroll + _pictureBox1Width;
+            int endx = hscroll + viewWidth;
             int starty = vscroll;
-            int endy = vscroll + _pictureBox1Height;
+            int endy = vscroll + viewHeight;
             int tileset16Num = allmaps[index].tileset16;
             Tileset16 tileset16 = tileManager.getTileset16(tileset16Num);
 
-            foreach (PiecePlacement mp in allmaps[index].fgpieces)
+            foreach (PiecePlacement placement in allmaps[index].fgpieces)
             {
-                if (!mp.visible) { continue; }
-                int sourceMap = mp.piecenum;
-                MapPiece mp2 = MapEditorControl.allmaps[sourceMap + 2];
-                int mx = mp.x * 16; int my = mp.y * 16;
-                int mwidth = mp2.width * 16; int mheight = mp2.height * 16;
+                if (!placement.visible) { continue; }
+                int sourceMap = placement.piecenum;
+                MapPiece piece = MapEditorControl.allmaps[sourceMap + 2];
+                int mx = placement.x * 16; int my = placement.y * 16;
+                int mwidth = piece.width * 16; int mheight = piece.height * 16;
                 for (int i = starty; i < endy; i++)
                 {
                     int y2 = i - my;
-                    int yy = i - starty; int x2 = yy * _pictureBox1Width;
-                    int ytilxy = (y2 >> 4) * mp2.width;
+                    int yy = i - starty; int x2 = yy * viewWidth;
+                    int ytilxy = (y2 >> 4) * piece.width;
                     int ytile = y2 % 16;
                     if (y2 < 0 || y2 >= mheight) { continue; }
                     for (int j = startx; j < endx; j++)
                     {
                         int xx = j - mx; int xytile = ytilxy + (xx >> 4);
-                        if (xx < 0 || xx >= mwidth || xytile < 0 || xytile >= mp2.data.Length) { continue; }
-                        int xx2 = j - startx; int tilechoice = mp2.data[xytile];
+                        if (xx < 0 || xx >= mwidth || xytile < 0 || xytile >= piece.data.Length) { continue; }
+                        int xx2 = j - startx; int tilechoice = piece.data[xytile];
                         int xi = xx % 16; int yi = ytile;
                         int quadrant = (xi >> 3) + (yi >> 3) * 2;
                         int tilechoice2 = tilechoice + allmaps[index].layer2offset;
@@ -486,37 +486,37 @@ namespace Ralrator
         private void DrawFG2(bool bgcolor)
         {
             int index = (int)numericUpDown1.Value;
-            int _pictureBox1Width = pictureBox1Width;
-            int _pictureBox1Height = pictureBox1Height;
-            if (_pictureBox1Width % 4 != 0) { _pictureBox1Width -= (_pictureBox1Width % 4); }
-            if (_pictureBox1Height % 4 != 0) { _pictureBox1Height -= (_pictureBox1Height % 4); }
+            int viewWidth = pictureBox1Width;
+            int viewHeight = pictureBox1Height;
+            if (viewWidth % 4 != 0) { viewWidth -= (viewWidth % 4); }
+            if (viewHeight % 4 != 0) { viewHeight -= (viewHeight % 4); }
             int startx = hscroll;
-            int endx = hscroll + _pictureBox1Width;
+            int endx = hscroll + viewWidth;
             int starty = vscroll;
-            int endy = vscroll + _pictureBox1Height;
+            int endy = vscroll + viewHeight;
             int tileset16Num = allmaps[index].tileset16;
             Tileset16 tileset16 = tileManager.getTileset16(tileset16Num);
 
-            foreach (PiecePlacement mp in allmaps[index].fgpieces)
+            foreach (PiecePlacement placement in allmaps[index].fgpieces)
             {
-                if (!mp.visible) { continue; }
-                int sourceMap = mp.piecenum;
-                MapPiece mp2 = MapEditorControl.allmaps[sourceMap + 2];
-                int mx = mp.x * 16; int my = mp.y * 16;
-                int mwidth = mp2.width * 16; int mheight = mp2.height * 16;
+                if (!placement.visible) { continue; }
+                int sourceMap = placement.piecenum;
+                MapPiece piece = MapEditorControl.allmaps[sourceMap + 2];
+                int mx = placement.x * 16; int my = placement.y * 16;
+                int mwidth = piece.width * 16; int mheight = piece.height * 16;
                 for (int i = starty; i < endy; i++)
                 {
                     int y2 = i - my;
-                    int yy = i - starty; int x2 = yy * _pictureBox1Width;
-                    int ytilxy = (y2 >> 4) * mp2.width;
+                    int yy = i - starty; int x2 = yy * viewWidth;
+                    int ytilxy = (y2 >> 4) * piece.width;
                     int ytile = y2 % 16;
                     int ytilq = ((ytile >> 3)) * 2;
                     if (y2 < 0 || y2 >= mheight) { continue; }
                     for (int j = startx; j < endx; j++)
                     {
                         int xx = j - mx; int xytile = ytilxy + (xx >> 4);
-                        if (xx < 0 || xx >= mwidth || xytile < 0 || xytile >= mp2.data.Length) { continue; }
-                        int xx2 = j - startx; int tilechoice = mp2.data[xytile];
+                        if (xx < 0 || xx >= mwidth || xytile < 0 || xytile >= piece.data.Length) { continue; }
+                        int xx2 = j - startx; int tilechoice = piece.data[xytile];
                         int xi = xx % 16; int yi = ytile;
                         int quadrant = ((xi >> 3)) + ytilq;
                         int tilechoice2 = tilechoice + allmaps[index].layer2offset;
