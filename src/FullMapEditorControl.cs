@@ -132,10 +132,10 @@ namespace Ralrator
         {
             if (Util.MouseWheelOverControl(location, pictureBox1))
             {
-                Point insCoordinate = Util.pointOnScreen(this.pictureBox1);
+                Point screenOrigin = Util.pointOnScreen(this.pictureBox1);
 
                 Point relativeCoordinate = new Point(
-                    location.X - insCoordinate.X, location.Y - insCoordinate.Y);
+                    location.X - screenOrigin.X, location.Y - screenOrigin.Y);
 
                 if (relativeCoordinate.X > relativeCoordinate.Y)
                 {
@@ -306,7 +306,7 @@ namespace Ralrator
 
             // check if this click belongs to a 'piece' of the current map (the current, inner map's pieces vs the outside round gameplay pieces
             {
-                ArrayList vsel = new ArrayList();
+                ArrayList collisionPieces = new ArrayList();
 
                 if ((this.drawBG1 || this.drawFG1) == true)
                 {
@@ -314,7 +314,7 @@ namespace Ralrator
                     {
                         foreach (PiecePlacement p in m.bgpieces)
                         {
-                            vsel.Add(p);
+                            collisionPieces.Add(p);
                         }
                     }
                 }
@@ -325,12 +325,12 @@ namespace Ralrator
                     {
                         foreach (PiecePlacement p in m.fgpieces)
                         {
-                            vsel.Add(p);
+                            collisionPieces.Add(p);
                         }
                     }
                 }
 
-                foreach (PiecePlacement p in vsel)
+                foreach (PiecePlacement p in collisionPieces)
                 {
                     int fmapnum = p.piecenum;
                     MapPiece fp = MapEditorControl.allmaps[fmapnum + 2];
@@ -395,46 +395,46 @@ namespace Ralrator
                     ContextMenuStrip menuStrip1 = new ContextMenuStrip();
 
 
-                    ToolStripMenuItem mi1 = new ToolStripMenuItem("Tileset8 " + m.tileset8 + ": edit");
-                    mi1.Name = "tileset8 " + m.tileset8;
-                    mi1.Click += new EventHandler(this.mi1_Click);
+                    ToolStripMenuItem tileset8Item = new ToolStripMenuItem("Tileset8 " + m.tileset8 + ": edit");
+                    tileset8Item.Name = "tileset8 " + m.tileset8;
+                    tileset8Item.Click += new EventHandler(this.mi1_Click);
 
-                    menuStrip1.Items.Add(mi1);
+                    menuStrip1.Items.Add(tileset8Item);
 
-                    ToolStripMenuItem mi2 = new ToolStripMenuItem("Tileset16 " + m.tileset16 + ": edit");
-                    mi2.Name = "tileset16 " + m.tileset16 + " " + m.tileset8;
-                    mi2.Click += new EventHandler(this.mi1_Click);
+                    ToolStripMenuItem tileset16Item = new ToolStripMenuItem("Tileset16 " + m.tileset16 + ": edit");
+                    tileset16Item.Name = "tileset16 " + m.tileset16 + " " + m.tileset8;
+                    tileset16Item.Click += new EventHandler(this.mi1_Click);
 
-                    menuStrip1.Items.Add(mi2);
+                    menuStrip1.Items.Add(tileset16Item);
 
                     if (selectedTrigger != -1)
                     {
-                        ToolStripMenuItem mi3 = new ToolStripMenuItem("Trigger " + (selectedTrigger + 1) + ": edit");
-                        mi3.Name = "trigger " + selectedTrigger;
-                        mi3.Click += new EventHandler(this.mi1_Click);
+                        ToolStripMenuItem triggerItem = new ToolStripMenuItem("Trigger " + (selectedTrigger + 1) + ": edit");
+                        triggerItem.Name = "trigger " + selectedTrigger;
+                        triggerItem.Click += new EventHandler(this.mi1_Click);
 
-                        menuStrip1.Items.Add(mi3);
+                        menuStrip1.Items.Add(triggerItem);
                     } // if //
 
                     foreach (int movingObject in movingObjects)
                     {
-                        ToolStripMenuItem mi4 = new ToolStripMenuItem("Object " + (movingObject + 1) + ": edit");
-                        mi4.Name = "object " + movingObject;
-                        mi4.Click += new EventHandler(this.mi1_Click);
+                        ToolStripMenuItem objectItem = new ToolStripMenuItem("Object " + (movingObject + 1) + ": edit");
+                        objectItem.Name = "object " + movingObject;
+                        objectItem.Click += new EventHandler(this.mi1_Click);
 
-                        menuStrip1.Items.Add(mi4);
+                        menuStrip1.Items.Add(objectItem);
                     }
 
                     for (int s = 0; s < selectedSourceTile16_bg.Count; s++)
                     {
                         int tile16num = selectedSourceTile16_bg[s];
 
-                        ToolStripMenuItem mi5 = new ToolStripMenuItem("16x16 Layer1 Tile [x" + tile16num.ToString("X") + "] from Tileset16 [" + this.allmaps[mapnum].tileset16 + "]: edit...");
-                        mi5.Name = "tile16 " + tile16num + " " + this.allmaps[mapnum].tileset16 + " " + this.allmaps[mapnum].tileset8 + ((this.allmaps[mapnum].layer1offset == 192) ? " 1" : " 0");
-                        mi5.Image = new Bitmap(16, 16, System.Drawing.Imaging.PixelFormat.Format24bppRgb); // render a thumbnail
+                        ToolStripMenuItem tileItem = new ToolStripMenuItem("16x16 Layer1 Tile [x" + tile16num.ToString("X") + "] from Tileset16 [" + this.allmaps[mapnum].tileset16 + "]: edit...");
+                        tileItem.Name = "tile16 " + tile16num + " " + this.allmaps[mapnum].tileset16 + " " + this.allmaps[mapnum].tileset8 + ((this.allmaps[mapnum].layer1offset == 192) ? " 1" : " 0");
+                        tileItem.Image = new Bitmap(16, 16, System.Drawing.Imaging.PixelFormat.Format24bppRgb); // render a thumbnail
 
-                        Tileset16 mta = this.tileManager.getTileset16(this.allmaps[mapnum].tileset16);
-                        Tile16 curTile = mta.getTile(tile16num + this.allmaps[mapnum].layer1offset);
+                        Tileset16 tileset = this.tileManager.getTileset16(this.allmaps[mapnum].tileset16);
+                        Tile16 curTile = tileset.getTile(tile16num + this.allmaps[mapnum].layer1offset);
 
                         for (int i = 0; i < 16; i++)
                         {
@@ -446,14 +446,14 @@ namespace Ralrator
 
                                 Tile8WithinTile16 t8 = curTile.getTile(tileix);
 
-                                Tileset8 x8s = this.tileManager.getTileset8(this.allmaps[mapnum].tileset8);
-                                Tile8 t8_16 = x8s.getTile(t8.getTileIndex());
+                                Tileset8 tileset8 = this.tileManager.getTileset8(this.allmaps[mapnum].tileset8);
+                                Tile8 tile8 = tileset8.getTile(t8.getTileIndex());
 
                                 byte r = 0, g = 0, b = 0;
 
-                                SNESTile snt = t8.getTile(this.tileManager, x8s);
+                                SNESTile snesTile = t8.getTile(this.tileManager, tileset8);
 
-                                if (snt != null)
+                                if (snesTile != null)
                                 {
                                     if (xx >= 8)
                                     {
@@ -472,54 +472,54 @@ namespace Ralrator
                                         yy = 7 - yy;
                                     }
 
-                                    SNESPalette pal2use = this.tileManager.getPalette(this.allmaps[mapnum].paletteSet, t8.getPalette());
-                                    int pindex = snt.data[yy * 8 + xx];
+                                    SNESPalette palette = this.tileManager.getPalette(this.allmaps[mapnum].paletteSet, t8.getPalette());
+                                    int pindex = snesTile.data[yy * 8 + xx];
                                     int pchange = 0;
 
                                     if (pindex == 0)
                                     {
-                                        pal2use = this.tileManager.getPalette(this.allmaps[mapnum].paletteSet, 7);
+                                        palette = this.tileManager.getPalette(this.allmaps[mapnum].paletteSet, 7);
                                     }
 
-                                    if (t8_16.b1 == true)
+                                    if (tile8.b1 == true)
                                     {
-                                        if (t8_16.getBpp() == 3)
+                                        if (tile8.getBpp() == 3)
                                         {
                                             pchange = 8;
                                         }
                                     }
 
                                     // get the color byte components from the current palette
-                                    r = pal2use.data[pindex + pchange, 0];
-                                    g = pal2use.data[pindex + pchange, 1];
-                                    b = pal2use.data[pindex + pchange, 2];
+                                    r = palette.data[pindex + pchange, 0];
+                                    g = palette.data[pindex + pchange, 1];
+                                    b = palette.data[pindex + pchange, 2];
                                 }
 
 
-                                ((Bitmap)mi5.Image).SetPixel(j, i, Color.FromArgb(r, g, b));
+                                ((Bitmap)tileItem.Image).SetPixel(j, i, Color.FromArgb(r, g, b));
                             }
                         }
 
-                        ToolStripMenuItem mi7 = new ToolStripMenuItem("Piece " + (selectedSourcePiece_bg[s] + 2).ToString() + ": Edit");
-                        mi7.Name = ((this.allmaps[mapnum].layer1offset == 192) ? "foreground " : "background ") + (selectedSourcePiece_bg[s] + 2).ToString();
-                        mi5.Click += new EventHandler(this.mi1_Click);
-                        mi7.Click += new EventHandler(this.mi1_Click);
-                        mi7.Image = mi5.Image;
+                        ToolStripMenuItem pieceItem = new ToolStripMenuItem("Piece " + (selectedSourcePiece_bg[s] + 2).ToString() + ": Edit");
+                        pieceItem.Name = ((this.allmaps[mapnum].layer1offset == 192) ? "foreground " : "background ") + (selectedSourcePiece_bg[s] + 2).ToString();
+                        tileItem.Click += new EventHandler(this.mi1_Click);
+                        pieceItem.Click += new EventHandler(this.mi1_Click);
+                        pieceItem.Image = tileItem.Image;
 
-                        menuStrip1.Items.Add(mi5);
-                        menuStrip1.Items.Add(mi7);
+                        menuStrip1.Items.Add(tileItem);
+                        menuStrip1.Items.Add(pieceItem);
                     }
 
                     for (int s = 0; s < selectedSourceTile16_fg.Count; s++)
                     {
                         int tile16num = selectedSourceTile16_fg[s];
 
-                        ToolStripMenuItem mi5 = new ToolStripMenuItem("16x16 Layer2 Tile [x" + tile16num.ToString("X") + "] from Tileset16 [" + this.allmaps[mapnum].tileset16 + "]: edit");
-                        mi5.Name = "tile16 " + tile16num + " " + this.allmaps[mapnum].tileset16 + " " + this.allmaps[mapnum].tileset8 + ((this.allmaps[mapnum].layer2offset == 192) ? " 1" : " 0");
-                        mi5.Image = new Bitmap(16, 16, System.Drawing.Imaging.PixelFormat.Format24bppRgb);
+                        ToolStripMenuItem tileItem = new ToolStripMenuItem("16x16 Layer2 Tile [x" + tile16num.ToString("X") + "] from Tileset16 [" + this.allmaps[mapnum].tileset16 + "]: edit");
+                        tileItem.Name = "tile16 " + tile16num + " " + this.allmaps[mapnum].tileset16 + " " + this.allmaps[mapnum].tileset8 + ((this.allmaps[mapnum].layer2offset == 192) ? " 1" : " 0");
+                        tileItem.Image = new Bitmap(16, 16, System.Drawing.Imaging.PixelFormat.Format24bppRgb);
 
-                        Tileset16 mta = this.tileManager.getTileset16(this.allmaps[mapnum].tileset16);
-                        Tile16 curTile = mta.getTile(tile16num + this.allmaps[mapnum].layer2offset);
+                        Tileset16 tileset = this.tileManager.getTileset16(this.allmaps[mapnum].tileset16);
+                        Tile16 curTile = tileset.getTile(tile16num + this.allmaps[mapnum].layer2offset);
 
                         for (int i = 0; i < 16; i++)
                         {
@@ -531,14 +531,14 @@ namespace Ralrator
 
                                 Tile8WithinTile16 t8 = curTile.getTile(tileix);
 
-                                Tileset8 x8s = this.tileManager.getTileset8(this.allmaps[mapnum].tileset8);
-                                Tile8 t8_16 = x8s.getTile(t8.getTileIndex());
+                                Tileset8 tileset8 = this.tileManager.getTileset8(this.allmaps[mapnum].tileset8);
+                                Tile8 tile8 = tileset8.getTile(t8.getTileIndex());
 
                                 byte r = 0, g = 0, b = 0;
 
-                                SNESTile snt = t8.getTile(this.tileManager, x8s);
+                                SNESTile snesTile = t8.getTile(this.tileManager, tileset8);
 
-                                if (snt != null)
+                                if (snesTile != null)
                                 {
                                     if (xx >= 8)
                                     {
@@ -557,42 +557,42 @@ namespace Ralrator
                                         yy = 7 - yy;
                                     }
 
-                                    SNESPalette pal2use = this.tileManager.getPalette(this.allmaps[mapnum].paletteSet, t8.getPalette());
-                                    int pindex = snt.data[yy * 8 + xx];
+                                    SNESPalette palette = this.tileManager.getPalette(this.allmaps[mapnum].paletteSet, t8.getPalette());
+                                    int pindex = snesTile.data[yy * 8 + xx];
                                     int pchange = 0;
 
                                     if (pindex == 0)
                                     {
-                                        pal2use = this.tileManager.getPalette(this.allmaps[mapnum].paletteSet, 7);
+                                        palette = this.tileManager.getPalette(this.allmaps[mapnum].paletteSet, 7);
                                     }
 
-                                    if (t8_16.b1 == true)
+                                    if (tile8.b1 == true)
                                     {
-                                        if (t8_16.getBpp() == 3)
+                                        if (tile8.getBpp() == 3)
                                         {
                                             pchange = 8;
                                         }
                                     }
 
                                     // get the color byte components from the current palette
-                                    r = pal2use.data[pindex + pchange, 0];
-                                    g = pal2use.data[pindex + pchange, 1];
-                                    b = pal2use.data[pindex + pchange, 2];
+                                    r = palette.data[pindex + pchange, 0];
+                                    g = palette.data[pindex + pchange, 1];
+                                    b = palette.data[pindex + pchange, 2];
                                 }
 
-                                ((Bitmap)mi5.Image).SetPixel(j, i, Color.FromArgb(r, g, b));
+                                ((Bitmap)tileItem.Image).SetPixel(j, i, Color.FromArgb(r, g, b));
                             }
                         }
 
-                        ToolStripMenuItem mi7 = new ToolStripMenuItem("Piece " + (selectedSourcePiece_fg[s] + 2).ToString() + ": Edit");
-                        mi7.Name = ((this.allmaps[mapnum].layer2offset == 192) ? "foreground " : "background ") + (selectedSourcePiece_fg[s] + 2).ToString();
-                        mi7.Image = mi5.Image;
+                        ToolStripMenuItem pieceItem = new ToolStripMenuItem("Piece " + (selectedSourcePiece_fg[s] + 2).ToString() + ": Edit");
+                        pieceItem.Name = ((this.allmaps[mapnum].layer2offset == 192) ? "foreground " : "background ") + (selectedSourcePiece_fg[s] + 2).ToString();
+                        pieceItem.Image = tileItem.Image;
 
-                        mi5.Click += new EventHandler(this.mi1_Click);
-                        mi7.Click += new EventHandler(this.mi1_Click);
+                        tileItem.Click += new EventHandler(this.mi1_Click);
+                        pieceItem.Click += new EventHandler(this.mi1_Click);
 
-                        menuStrip1.Items.Add(mi5);
-                        menuStrip1.Items.Add(mi7);
+                        menuStrip1.Items.Add(tileItem);
+                        menuStrip1.Items.Add(pieceItem);
                     }
 
                     int ix = 0;
@@ -600,11 +600,11 @@ namespace Ralrator
                     {
                         int collLayer = collisionLayers[ix];
 
-                        ToolStripMenuItem mi6 = new ToolStripMenuItem("Layer " + collLayer + " Collision Type [x" + collType.ToString("X") + "]: info");
-                        mi6.Name = "collision " + collType;
-                        mi6.Click += new EventHandler(this.mi1_Click);
+                        ToolStripMenuItem collisionItem = new ToolStripMenuItem("Layer " + collLayer + " Collision Type [x" + collType.ToString("X") + "]: info");
+                        collisionItem.Name = "collision " + collType;
+                        collisionItem.Click += new EventHandler(this.mi1_Click);
 
-                        menuStrip1.Items.Add(mi6);
+                        menuStrip1.Items.Add(collisionItem);
                         ix += 1;
                     }
 
