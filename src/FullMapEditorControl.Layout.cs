@@ -33,23 +33,23 @@ namespace Ralrator
 
         private System.ComponentModel.IContainer components;
         private PictureBox pictureBox1;
-        private NumericUpDown numericUpDown1;
-        private NumericUpDown numericUpDown2;
-        private NumericUpDown numericUpDown3;
-        private NumericUpDown numericUpDown4;
-        private CheckBox checkBox5;
-        private CheckBox checkBox6;
-        private CheckBox checkBox13;
-        private CheckBox checkBox14;
-        private Label label9;
-        private Label label10;
-        private LinkLabel linkLabel1;
-        private LinkLabel linkLabel2;
+        private NumericUpDown mapNumberUpDown;
+        private NumericUpDown mapTileset16UpDown;
+        private NumericUpDown mapTileset8UpDown;
+        private NumericUpDown flagValueUpDown;
+        private CheckBox layer1ForegroundTilesCheck;
+        private CheckBox layer2ForegroundTilesCheck;
+        private CheckBox hidePiecesCheck;
+        private CheckBox hideObjectsCheck;
+        private Label headerLabel;
+        private Label positionLabel;
+        private LinkLabel moreInfoLink;
+        private LinkLabel moreOptionsLink;
         private ToolTip toolTip1;
         private CustomTreeView customTreeView1;
         private SomEditVScroll somEditVScroll1;
         private SomEditVScroll somEditVScroll2;
-        private ComboBox comboBox1;
+        private ComboBox flagCombo;
         private FlowLayoutPanel topPanel;
         private Panel treePanel;
 
@@ -63,51 +63,51 @@ namespace Ralrator
         {
             this.components = new System.ComponentModel.Container();
             this.pictureBox1 = new PictureBox();
-            this.numericUpDown1 = new NumericUpDown();
-            this.numericUpDown2 = new NumericUpDown();
-            this.numericUpDown3 = new NumericUpDown();
-            this.numericUpDown4 = new NumericUpDown();
-            this.checkBox5 = new CheckBox();
-            this.checkBox6 = new CheckBox();
-            this.checkBox13 = new CheckBox();
-            this.checkBox14 = new CheckBox();
-            this.label9 = new Label();
-            this.label10 = new Label();
-            this.linkLabel1 = new LinkLabel();
-            this.linkLabel2 = new LinkLabel();
+            this.mapNumberUpDown = new NumericUpDown();
+            this.mapTileset16UpDown = new NumericUpDown();
+            this.mapTileset8UpDown = new NumericUpDown();
+            this.flagValueUpDown = new NumericUpDown();
+            this.layer1ForegroundTilesCheck = new CheckBox();
+            this.layer2ForegroundTilesCheck = new CheckBox();
+            this.hidePiecesCheck = new CheckBox();
+            this.hideObjectsCheck = new CheckBox();
+            this.headerLabel = new Label();
+            this.positionLabel = new Label();
+            this.moreInfoLink = new LinkLabel();
+            this.moreOptionsLink = new LinkLabel();
             this.toolTip1 = new ToolTip(this.components);
             this.customTreeView1 = new CustomTreeView();
             this.somEditVScroll1 = new SomEditVScroll();
             this.somEditVScroll2 = new SomEditVScroll();
-            this.comboBox1 = new ComboBox();
+            this.flagCombo = new ComboBox();
             this.topPanel = new FlowLayoutPanel();
             this.treePanel = new Panel();
 
             this.topPanel.Dock = DockStyle.Top;
             this.topPanel.AutoSize = true;
 
-            this.numericUpDown1.Maximum = this.allmaps.Length - 1;
-            this.numericUpDown1.Width = 60;
-            this.numericUpDown1.ValueChanged += new EventHandler(this.numericUpDown1_ValueChanged);
-            this.AddToTop(this.NewLabel("Map"), this.numericUpDown1);
+            this.mapNumberUpDown.Maximum = this.allmaps.Length - 1;
+            this.mapNumberUpDown.Width = 60;
+            this.mapNumberUpDown.ValueChanged += new EventHandler(this.mapNumberUpDown_ValueChanged);
+            this.AddToTop(this.NewLabel("Map"), this.mapNumberUpDown);
 
             // UpdateSelectedMap sets these from the map; the tree shows and edits the same values,
             // so they stay out of sight.
-            this.numericUpDown2.Maximum = 31;
-            this.numericUpDown3.Maximum = 63;
+            this.mapTileset16UpDown.Maximum = 31;
+            this.mapTileset8UpDown.Maximum = 63;
 
-            this.label9.AutoSize = true;
-            this.label9.Margin = new Padding(3, 6, 3, 0);
-            this.toolTip1.SetToolTip(this.label9, "Header bytes");
-            this.label10.AutoSize = true;
-            this.label10.Margin = new Padding(3, 6, 3, 0);
-            this.linkLabel1.Text = "More info...";
-            this.linkLabel2.Text = "More options...";
-            this.linkLabel1.AutoSize = this.linkLabel2.AutoSize = true;
-            this.linkLabel1.Margin = this.linkLabel2.Margin = new Padding(3, 6, 3, 0);
-            this.linkLabel1.LinkClicked += delegate { Form1.instance.ShowFullMapInfo(); };
-            this.AddToTop(this.label9, this.label10, this.linkLabel1, this.linkLabel2);
-            this.topPanel.SetFlowBreak(this.linkLabel2, true);
+            this.headerLabel.AutoSize = true;
+            this.headerLabel.Margin = new Padding(3, 6, 3, 0);
+            this.toolTip1.SetToolTip(this.headerLabel, "Header bytes");
+            this.positionLabel.AutoSize = true;
+            this.positionLabel.Margin = new Padding(3, 6, 3, 0);
+            this.moreInfoLink.Text = "More info...";
+            this.moreOptionsLink.Text = "More options...";
+            this.moreInfoLink.AutoSize = this.moreOptionsLink.AutoSize = true;
+            this.moreInfoLink.Margin = this.moreOptionsLink.Margin = new Padding(3, 6, 3, 0);
+            this.moreInfoLink.LinkClicked += delegate { Form1.instance.ShowFullMapInfo(); };
+            this.AddToTop(this.headerLabel, this.positionLabel, this.moreInfoLink, this.moreOptionsLink);
+            this.topPanel.SetFlowBreak(this.moreOptionsLink, true);
 
             string[] views = { "L1 back", "L1 front", "L2 back", "L2 front", "Objects", "Triggers", "Collisions", "Borders" };
             for (int i = 0; i < views.Length; i++)
@@ -120,22 +120,22 @@ namespace Ralrator
                 this.AddToTop(this.viewChecks[i]);
             }
 
-            this.comboBox1.DropDownStyle = ComboBoxStyle.DropDownList;
-            this.comboBox1.Width = 60;
-            this.comboBox1.SelectedIndexChanged += new EventHandler(this.comboBox1_SelectedIndexChanged);
-            this.toolTip1.SetToolTip(this.comboBox1, "Event flags used by the pieces and objects");
-            this.numericUpDown4.Maximum = 15;
-            this.numericUpDown4.Width = 45;
-            this.numericUpDown4.Hexadecimal = true;
-            this.numericUpDown4.ValueChanged += new EventHandler(this.numericUpDown4_ValueChanged);
-            this.checkBox13.Text = "Hide pieces";
-            this.checkBox14.Text = "Hide objects";
-            this.checkBox13.AutoSize = this.checkBox14.AutoSize = true;
-            this.checkBox13.CheckedChanged += new EventHandler(this.viewCheck_CheckedChanged);
-            this.checkBox14.CheckedChanged += new EventHandler(this.viewCheck_CheckedChanged);
-            this.toolTip1.SetToolTip(this.checkBox13, "Hide the pieces that the flag values leave out");
-            this.toolTip1.SetToolTip(this.checkBox14, "Hide the objects that the flag values leave out");
-            this.AddToTop(this.NewLabel("Flag"), this.comboBox1, this.NewLabel("="), this.numericUpDown4, this.checkBox13, this.checkBox14);
+            this.flagCombo.DropDownStyle = ComboBoxStyle.DropDownList;
+            this.flagCombo.Width = 60;
+            this.flagCombo.SelectedIndexChanged += new EventHandler(this.flagCombo_SelectedIndexChanged);
+            this.toolTip1.SetToolTip(this.flagCombo, "Event flags used by the pieces and objects");
+            this.flagValueUpDown.Maximum = 15;
+            this.flagValueUpDown.Width = 45;
+            this.flagValueUpDown.Hexadecimal = true;
+            this.flagValueUpDown.ValueChanged += new EventHandler(this.flagValueUpDown_ValueChanged);
+            this.hidePiecesCheck.Text = "Hide pieces";
+            this.hideObjectsCheck.Text = "Hide objects";
+            this.hidePiecesCheck.AutoSize = this.hideObjectsCheck.AutoSize = true;
+            this.hidePiecesCheck.CheckedChanged += new EventHandler(this.viewCheck_CheckedChanged);
+            this.hideObjectsCheck.CheckedChanged += new EventHandler(this.viewCheck_CheckedChanged);
+            this.toolTip1.SetToolTip(this.hidePiecesCheck, "Hide the pieces that the flag values leave out");
+            this.toolTip1.SetToolTip(this.hideObjectsCheck, "Hide the objects that the flag values leave out");
+            this.AddToTop(this.NewLabel("Flag"), this.flagCombo, this.NewLabel("="), this.flagValueUpDown, this.hidePiecesCheck, this.hideObjectsCheck);
 
             this.customTreeView1.Dock = DockStyle.Left;
             this.customTreeView1.Width = 400;
@@ -175,7 +175,7 @@ namespace Ralrator
             this.topPanel.Controls.AddRange(controls);
         }
 
-        private void numericUpDown1_ValueChanged(object sender, EventArgs e)
+        private void mapNumberUpDown_ValueChanged(object sender, EventArgs e)
         {
             GenerateEntireMap();
             UpdateSelectedMap();
@@ -198,22 +198,22 @@ namespace Ralrator
         /// <summary>
         /// Shows the value kept for the chosen flag.
         /// </summary>
-        private void comboBox1_SelectedIndexChanged(object sender, EventArgs e)
+        private void flagCombo_SelectedIndexChanged(object sender, EventArgs e)
         {
-            numericUpDown4.Value = flagFilterValues[Convert.ToInt32(flagFilterKeys[comboBox1.SelectedIndex], 16)];
+            flagValueUpDown.Value = flagFilterValues[Convert.ToInt32(flagFilterKeys[flagCombo.SelectedIndex], 16)];
         }
 
         /// <summary>
         /// Keeps the value of the chosen flag; the hide switches leave out what needs another value.
         /// </summary>
-        private void numericUpDown4_ValueChanged(object sender, EventArgs e)
+        private void flagValueUpDown_ValueChanged(object sender, EventArgs e)
         {
-            if (comboBox1.SelectedIndex < 0)
+            if (flagCombo.SelectedIndex < 0)
             {
                 return;
             }
-            flagFilterValues[Convert.ToInt32(flagFilterKeys[comboBox1.SelectedIndex], 16)] = (int)numericUpDown4.Value;
-            if (checkBox13.Checked || checkBox14.Checked)
+            flagFilterValues[Convert.ToInt32(flagFilterKeys[flagCombo.SelectedIndex], 16)] = (int)flagValueUpDown.Value;
+            if (hidePiecesCheck.Checked || hideObjectsCheck.Checked)
             {
                 GenerateEntireMap();
                 DrawMap();
@@ -260,8 +260,8 @@ namespace Ralrator
             {
                 flagFilterKeys.Add(k.ToString("X2"));
             }
-            comboBox1.Items.Clear();
-            comboBox1.Items.AddRange(flagFilterKeys.ToArray());
+            flagCombo.Items.Clear();
+            flagCombo.Items.AddRange(flagFilterKeys.ToArray());
             fullMap = null;
         }
 
@@ -329,7 +329,7 @@ namespace Ralrator
         /// </summary>
         public void WriteToFile(System.IO.BinaryWriter w)
         {
-            w.Write(allmaps[(int)numericUpDown1.Value].Serialize());
+            w.Write(allmaps[(int)mapNumberUpDown.Value].Serialize());
         }
 
         /// <summary>
@@ -338,7 +338,7 @@ namespace Ralrator
         /// </summary>
         public void ReadFromFile(System.IO.BinaryReader r)
         {
-            int mapnum = (int)numericUpDown1.Value;
+            int mapnum = (int)mapNumberUpDown.Value;
             Map m = Map.DeSerialize(r.ReadBytes((int)r.BaseStream.Length));
             if (m == null)
             {
@@ -370,7 +370,7 @@ namespace Ralrator
         /// </summary>
         public void MapPieceChanged(int piece)
         {
-            Map m = allmaps[(int)numericUpDown1.Value];
+            Map m = allmaps[(int)mapNumberUpDown.Value];
             foreach (ArrayList pieces in new ArrayList[] { m.bgpieces, m.fgpieces })
             {
                 foreach (PiecePlacement p in pieces)

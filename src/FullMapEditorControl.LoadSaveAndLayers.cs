@@ -240,7 +240,7 @@ namespace Ralrator
                 }
             }
             FillMapPieceFilterList();
-            numericUpDown4.Value = 0;
+            flagValueUpDown.Value = 0;
         }
 
         public void SaveMapsToProject(ProjectFile project)
@@ -322,7 +322,7 @@ namespace Ralrator
 
         private void DrawBG()
         {
-            int index = (int)numericUpDown1.Value;
+            int index = (int)mapNumberUpDown.Value;
             int viewWidth = pictureBox1Width;
             int viewHeight = pictureBox1Height;
             if (viewWidth % 4 != 0) { viewWidth -= (viewWidth % 4); }
@@ -400,7 +400,7 @@ namespace Ralrator
 
         private void DrawFG1(bool bgcolor)
         {
-            int index = (int)numericUpDown1.Value;
+            int index = (int)mapNumberUpDown.Value;
             int viewWidth = pictureBox1Width;
             int viewHeight = pictureBox1Height;
             if (viewWidth % 4 != 0) { viewWidth -= (viewWidth % 4); }
@@ -485,7 +485,7 @@ namespace Ralrator
 
         private void DrawFG2(bool bgcolor)
         {
-            int index = (int)numericUpDown1.Value;
+            int index = (int)mapNumberUpDown.Value;
             int viewWidth = pictureBox1Width;
             int viewHeight = pictureBox1Height;
             if (viewWidth % 4 != 0) { viewWidth -= (viewWidth % 4); }
@@ -570,7 +570,7 @@ namespace Ralrator
 
         private void DrawLayersNew(bool bgcolor)
         {
-            int index = (int)numericUpDown1.Value;
+            int index = (int)mapNumberUpDown.Value;
             Ralrator.fullmap.DisplaySettings displaySettings = dispSettings.displaySettings[allmaps[index].displaySettingsIndex];
             // Draw Layer 2 (background)
             if (drawBG2 && displaySettings.enableLayer2)

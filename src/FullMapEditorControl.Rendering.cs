@@ -12,7 +12,7 @@ namespace Ralrator
 	{
 		private void renderMapLayer(int layerNum, bool bgcolor, bool transparent, bool subLayer)
 		{
-			int mapnum = (int)this.numericUpDown1.Value;
+			int mapnum = (int)this.mapNumberUpDown.Value;
 			int width4 = this.pictureBox1Width;
 			int height4 = this.pictureBox1Height;
 			DisplaySettings dispSettings = this.dispSettings.displaySettings[this.allmaps[mapnum].displaySettingsIndex];
@@ -56,7 +56,7 @@ namespace Ralrator
 
 				bool visOk = true;
 
-				if (checkBox13.Checked)
+				if (hidePiecesCheck.Checked)
 				{
 					if (flagFilterValues.ContainsKey(piecePlacement.visibilityFlag))
 					{
@@ -275,7 +275,7 @@ namespace Ralrator
 
 		private void DrawLayersNewFull(byte[] buffer, bool bgcolor, int totalWidth, int totalHeight, int startX, int endX, int startY, int endY)
 		{
-			int mapnum = (int)this.numericUpDown1.Value;
+			int mapnum = (int)this.mapNumberUpDown.Value;
 			DisplaySettings settings = this.dispSettings.displaySettings[allmaps[mapnum].displaySettingsIndex];
 			
 
@@ -310,7 +310,7 @@ namespace Ralrator
 
 		private void renderMapLayerFull(byte[] buffer, int layerNum, bool bgcolor, bool transparent, bool subLayer, int totalWidth, int totalHeight, int startX, int endX, int startY, int endY)
 		{
-			int mapnum = (int)this.numericUpDown1.Value;
+			int mapnum = (int)this.mapNumberUpDown.Value;
 			DisplaySettings dispSettings = this.dispSettings.displaySettings[allmaps[mapnum].displaySettingsIndex];
 
 
@@ -336,7 +336,7 @@ namespace Ralrator
 
 				bool visOk = true;
 
-				if (checkBox13.Checked)
+				if (hidePiecesCheck.Checked)
 				{
 					if (flagFilterValues.ContainsKey(piecePlacement.visibilityFlag))
 					{
@@ -537,7 +537,7 @@ namespace Ralrator
 			int totalWidth = 0;
 			int totalHeight = 0;
 			
-			int mapnum = (int)this.numericUpDown1.Value;
+			int mapnum = (int)this.mapNumberUpDown.Value;
 			foreach (PiecePlacement piecePlacement in allmaps[mapnum].bgpieces)
 			{
 				int pieceNum = piecePlacement.piecenum + 2;
@@ -599,7 +599,7 @@ namespace Ralrator
 			Bitmap oldbm = fullMap;
 			int totalWidth = 0;
 			int totalHeight = 0;
-			int mapnum = (int)this.numericUpDown1.Value;
+			int mapnum = (int)this.mapNumberUpDown.Value;
 			foreach (PiecePlacement piecePlacement in allmaps[mapnum].bgpieces)
 			{
 				int pieceNum = piecePlacement.piecenum + 2;
@@ -676,7 +676,7 @@ namespace Ralrator
 
 
 			
-			Util.SetFormField(this.label9, "Text", headerText);
+			Util.SetFormField(this.headerLabel, "Text", headerText);
 
 			try
 			{
@@ -699,7 +699,7 @@ namespace Ralrator
 				{
 					bool visOk = true;
 
-					if (checkBox14.Checked)
+					if (hideObjectsCheck.Checked)
 					{
 						if (flagFilterValues.ContainsKey(op.visibilityFlag))
 						{
@@ -788,7 +788,7 @@ namespace Ralrator
 				foreach(PiecePlacement placement in collisionLayerPieces){
 					bool visOk = true;
 
-					if (checkBox13.Checked)
+					if (hidePiecesCheck.Checked)
 					{
 						if (flagFilterValues.ContainsKey(placement.visibilityFlag))
 						{
@@ -862,7 +862,7 @@ namespace Ralrator
 				foreach(PiecePlacement placement in collisionLayerPieces){
 					bool visOk = true;
 
-					if (checkBox13.Checked)
+					if (hidePiecesCheck.Checked)
 					{
 						if (flagFilterValues.ContainsKey(placement.visibilityFlag))
 						{

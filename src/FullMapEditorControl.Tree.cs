@@ -6,7 +6,7 @@ namespace Ralrator {
 		#region Selection/Tree Stuff
 		public void UpdateSelectedMap() {
 			try {
-			int mapnum = (int)numericUpDown1.Value;
+			int mapnum = (int)mapNumberUpDown.Value;
 			fullmapnumber = mapnum;
 
 			hscroll = 0;
@@ -906,17 +906,17 @@ namespace Ralrator {
 			maxvscroll = maxPanX*16 - pictureBox1Height;
             somEditVScroll1.setTotalHeight(maxPanX * 16);
 
-			numericUpDown2.Value = allmaps[mapnum].tileset16;
-			numericUpDown3.Value = allmaps[mapnum].tileset8;
+			mapTileset16UpDown.Value = allmaps[mapnum].tileset16;
+			mapTileset8UpDown.Value = allmaps[mapnum].tileset8;
 			if (allmaps[mapnum].layer2offset == 192) {
-				checkBox6.Checked = true;
+				layer2ForegroundTilesCheck.Checked = true;
 			} else {
-				checkBox6.Checked = false;
+				layer2ForegroundTilesCheck.Checked = false;
 			}
 			if (allmaps[mapnum].layer1offset == 192) {
-				checkBox5.Checked = true;
+				layer1ForegroundTilesCheck.Checked = true;
 			} else {
-				checkBox5.Checked = false;
+				layer1ForegroundTilesCheck.Checked = false;
 			}
 			
 			mapNode.Expand();

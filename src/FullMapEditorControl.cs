@@ -72,7 +72,7 @@ namespace Ralrator
 
             this.doorEditor = doorEditor;
 
-            toolTip1.SetToolTip(linkLabel2, "Not implemented yet!");
+            toolTip1.SetToolTip(moreOptionsLink, "Not implemented yet!");
 
             this.pictureBox1.MouseEnter += new System.EventHandler(this.MapMouseEnter);
             this.pictureBox1.MouseLeave += new System.EventHandler(this.MapMouseLeave);
@@ -197,7 +197,7 @@ namespace Ralrator
         private void additiveCheck_CheckedChanged(object sender, EventArgs e)
         {
             bool add = additiveCheck.Checked;
-            int mapnum = (int)numericUpDown1.Value;
+            int mapnum = (int)mapNumberUpDown.Value;
 
             allmaps[mapnum].additiveTransparency = add;
 
@@ -210,7 +210,7 @@ namespace Ralrator
         /// </summary>
         public void transparentLayerList_SelectedIndexChanged(object o, EventArgs e)
         {
-            int mapnum = (int)numericUpDown1.Value;
+            int mapnum = (int)mapNumberUpDown.Value;
 
             allmaps[mapnum].fgTransparent = transparentLayerList.SelectedIndex;
 
@@ -238,7 +238,7 @@ namespace Ralrator
             int mx = (this.hscroll + e.X) / 16;
             int my = (this.vscroll + e.Y) / 16;
 
-            int mapnum = (int)numericUpDown1.Value;
+            int mapnum = (int)mapNumberUpDown.Value;
             Ralrator.fullmap.Map m = this.allmaps[mapnum];
 
             if (this.drawTriggers == true)
@@ -654,7 +654,7 @@ namespace Ralrator
 
             string[] cmd = name.Split(' ');
             
-            int mapnum = (int)numericUpDown1.Value;
+            int mapnum = (int)mapNumberUpDown.Value;
             switch (cmd[0])
             {
                 case "foreground":
@@ -817,7 +817,7 @@ namespace Ralrator
             int mx = (this.hscroll + e.X) / 16;
             int my = (this.vscroll + e.Y) / 16;
 
-            label10.Text = "X = " + (mx) + " Y = " + (my);
+            positionLabel.Text = "X = " + (mx) + " Y = " + (my);
         }
         #endregion
 
@@ -828,7 +828,7 @@ namespace Ralrator
         public void ShowMap(int mapNum)
         {
             // mapNum here is the number of the full map to view
-            numericUpDown1.Value = mapNum;
+            mapNumberUpDown.Value = mapNum;
         }
 
         /// <summary>
@@ -838,7 +838,7 @@ namespace Ralrator
         public void ShowMapObject(int mapnum, int objNum)
         {
             // mapNum here is the number of the full map to view
-            numericUpDown1.Value = mapnum;
+            mapNumberUpDown.Value = mapnum;
 
             int counter = 0;
             foreach (TreeNode n1 in this.customTreeView1.Nodes)
@@ -875,7 +875,7 @@ namespace Ralrator
         public void ShowMapPiece(int mapnum, int pieceNum, bool fg)
         {
             // mapNum here is the number of the full map to view
-            numericUpDown1.Value = mapnum;
+            mapNumberUpDown.Value = mapnum;
 
             int counter = 0;
             foreach (TreeNode n1 in this.customTreeView1.Nodes)

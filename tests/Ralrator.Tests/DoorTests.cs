@@ -45,7 +45,7 @@ namespace Ralrator.Tests
                 Assert.Equal("Door 0x001: map 2 (9, 6)", Get<ListBox>(doors, "doorList").Items[1]);
                 TestApp.Call(Get<LinkLabel>(doors, "mapLink"), "OnClick", EventArgs.Empty);
                 Assert.Equal("fullMapsNode", Shown());
-                Assert.Equal(2, Get<NumericUpDown>(Get<FullMapEditorControl>(TestApp.Form, "mapEditor"), "numericUpDown1").Value);
+                Assert.Equal(2, Get<NumericUpDown>(Get<FullMapEditorControl>(TestApp.Form, "mapEditor"), "mapNumberUpDown").Value);
             });
             TestApp.SaveProject();
             TestApp.OpenProject(path);
@@ -75,7 +75,7 @@ namespace Ralrator.Tests
                 DisplaySettings s = view.displaySettings[1];
                 Assert.True(s.modified && s.backgroundRed == 0x1A && s.transparencySettings == TransparencySettingsEnum.SPRITES_OVER_LAYER2);
                 FullMapEditorControl map = Get<FullMapEditorControl>(TestApp.Form, "mapEditor");
-                Get<NumericUpDown>(map, "numericUpDown1").Value = 0;
+                Get<NumericUpDown>(map, "mapNumberUpDown").Value = 0;
                 typeof(FullMapEditorControl).GetMethod("GenerateEntireMap", BindingFlags.Instance | BindingFlags.NonPublic, null, Type.EmptyTypes, null).Invoke(map, null);
                 byte[] b = Get<byte[]>(map, "mapBuffer");
                 Assert.Contains(System.Linq.Enumerable.Range(0, b.Length / 3), i => b[i * 3] == 0x1F && b[i * 3 + 1] == 0 && b[i * 3 + 2] == 0x1A);

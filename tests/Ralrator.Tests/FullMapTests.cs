@@ -40,7 +40,7 @@ namespace Ralrator.Tests
             {
                 TreeView tree = F<TreeView>("categoriesTree");
                 tree.SelectedNode = tree.Nodes.Find("fullMapsNode", true)[0];
-                G<NumericUpDown>(F<object>("mapEditor"), "numericUpDown1").Value = 0;
+                G<NumericUpDown>(F<object>("mapEditor"), "mapNumberUpDown").Value = 0;
                 return F<FullMapEditorControl>("mapEditor");
             });
         }
@@ -91,7 +91,7 @@ namespace Ralrator.Tests
                 TestApp.Form.MapPieceChanged(3);
                 Assert.Equal(0xFF0000, Pixel(ed, 8, 24));
 
-                G<NumericUpDown>(ed, "numericUpDown1").Value = 1;
+                G<NumericUpDown>(ed, "mapNumberUpDown").Value = 1;
                 Assert.Equal(new Size(688, 64), G<Bitmap>(ed, "fullMap").Size);
                 PictureBox pb = G<PictureBox>(ed, "pictureBox1");
                 G<SomEditVScroll>(ed, "somEditVScroll2").StepDown(20);
@@ -215,7 +215,7 @@ namespace Ralrator.Tests
             FullMapEditorControl ed = Show("fullmapfile");
             TestApp.UI(() =>
             {
-                G<NumericUpDown>(ed, "numericUpDown1").Value = 1;
+                G<NumericUpDown>(ed, "mapNumberUpDown").Value = 1;
                 byte[] before = ed.allmaps[1].Serialize();
                 MemoryStream ms = new MemoryStream();
                 ed.WriteToFile(new BinaryWriter(ms));
