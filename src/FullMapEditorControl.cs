@@ -397,13 +397,13 @@ namespace Ralrator
 
                     ToolStripMenuItem tileset8Item = new ToolStripMenuItem("Tileset8 " + m.tileset8 + ": edit");
                     tileset8Item.Name = "tileset8 " + m.tileset8;
-                    tileset8Item.Click += new EventHandler(this.mi1_Click);
+                    tileset8Item.Click += new EventHandler(this.menuItem_Click);
 
                     menuStrip1.Items.Add(tileset8Item);
 
                     ToolStripMenuItem tileset16Item = new ToolStripMenuItem("Tileset16 " + m.tileset16 + ": edit");
                     tileset16Item.Name = "tileset16 " + m.tileset16 + " " + m.tileset8;
-                    tileset16Item.Click += new EventHandler(this.mi1_Click);
+                    tileset16Item.Click += new EventHandler(this.menuItem_Click);
 
                     menuStrip1.Items.Add(tileset16Item);
 
@@ -411,7 +411,7 @@ namespace Ralrator
                     {
                         ToolStripMenuItem triggerItem = new ToolStripMenuItem("Trigger " + (selectedTrigger + 1) + ": edit");
                         triggerItem.Name = "trigger " + selectedTrigger;
-                        triggerItem.Click += new EventHandler(this.mi1_Click);
+                        triggerItem.Click += new EventHandler(this.menuItem_Click);
 
                         menuStrip1.Items.Add(triggerItem);
                     } // if //
@@ -420,7 +420,7 @@ namespace Ralrator
                     {
                         ToolStripMenuItem objectItem = new ToolStripMenuItem("Object " + (movingObject + 1) + ": edit");
                         objectItem.Name = "object " + movingObject;
-                        objectItem.Click += new EventHandler(this.mi1_Click);
+                        objectItem.Click += new EventHandler(this.menuItem_Click);
 
                         menuStrip1.Items.Add(objectItem);
                     }
@@ -502,8 +502,8 @@ namespace Ralrator
 
                         ToolStripMenuItem pieceItem = new ToolStripMenuItem("Piece " + (selectedSourcePiece_bg[s] + 2).ToString() + ": Edit");
                         pieceItem.Name = ((this.allmaps[mapnum].layer1offset == 192) ? "foreground " : "background ") + (selectedSourcePiece_bg[s] + 2).ToString();
-                        tileItem.Click += new EventHandler(this.mi1_Click);
-                        pieceItem.Click += new EventHandler(this.mi1_Click);
+                        tileItem.Click += new EventHandler(this.menuItem_Click);
+                        pieceItem.Click += new EventHandler(this.menuItem_Click);
                         pieceItem.Image = tileItem.Image;
 
                         menuStrip1.Items.Add(tileItem);
@@ -588,8 +588,8 @@ namespace Ralrator
                         pieceItem.Name = ((this.allmaps[mapnum].layer2offset == 192) ? "foreground " : "background ") + (selectedSourcePiece_fg[s] + 2).ToString();
                         pieceItem.Image = tileItem.Image;
 
-                        tileItem.Click += new EventHandler(this.mi1_Click);
-                        pieceItem.Click += new EventHandler(this.mi1_Click);
+                        tileItem.Click += new EventHandler(this.menuItem_Click);
+                        pieceItem.Click += new EventHandler(this.menuItem_Click);
 
                         menuStrip1.Items.Add(tileItem);
                         menuStrip1.Items.Add(pieceItem);
@@ -602,7 +602,7 @@ namespace Ralrator
 
                         ToolStripMenuItem collisionItem = new ToolStripMenuItem("Layer " + collLayer + " Collision Type [x" + collType.ToString("X") + "]: info");
                         collisionItem.Name = "collision " + collType;
-                        collisionItem.Click += new EventHandler(this.mi1_Click);
+                        collisionItem.Click += new EventHandler(this.menuItem_Click);
 
                         menuStrip1.Items.Add(collisionItem);
                         ix += 1;
@@ -638,7 +638,7 @@ namespace Ralrator
             }
         } // func
 
-        void mi1_Click(object sender, EventArgs e)
+        void menuItem_Click(object sender, EventArgs e)
         {
             string name = ((ToolStripMenuItem)sender).Name;
             

@@ -96,7 +96,7 @@ namespace Ralrator.Tests
             {
                 ToolStripMenuItem item = new ToolStripMenuItem();
                 item.Name = "collision 16";
-                TestApp.Call(Get<FullMapEditorControl>(TestApp.Form, "mapEditor"), "mi1_Click", item, EventArgs.Empty);
+                TestApp.Call(Get<FullMapEditorControl>(TestApp.Form, "mapEditor"), "menuItem_Click", item, EventArgs.Empty);
                 Assert.Equal("collisionNode", Shown());
                 Assert.Equal(16, Get<ListBox>(view, "typeList").SelectedIndex);
                 Assert.Equal("Type [x10]: SIGN", Get<Label>(view, "typeName").Text);

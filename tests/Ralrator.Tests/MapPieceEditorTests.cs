@@ -112,7 +112,7 @@ namespace Ralrator.Tests
                 {
                     ToolStripMenuItem mi = new ToolStripMenuItem();
                     mi.Name = item;
-                    TestApp.Call(TestApp.Get<FullMapEditorControl>(TestApp.Form, "mapEditor"), "mi1_Click", mi, EventArgs.Empty);
+                    TestApp.Call(TestApp.Get<FullMapEditorControl>(TestApp.Form, "mapEditor"), "menuItem_Click", mi, EventArgs.Empty);
                     Assert.Equal("mapPiecesNode", TestApp.Get<TreeView>(TestApp.Form, "categoriesTree").SelectedNode.Name);
                     Assert.Equal(new decimal[] { item[0] == 'f' ? 4 : 3, m.tileset16, m.tileset8, m.paletteSet },
                         new[] { UpDown("pieceUpDown").Value, UpDown("tileset16UpDown").Value, UpDown("tileset8UpDown").Value, UpDown("paletteSetUpDown").Value });
