@@ -202,19 +202,19 @@ namespace Ralrator
                     ParseDoorData(allmaps[i], doorData);
 
                     // Generate a list of all tiles flagged as doors
-                    ArrayList colllayer = allmaps[i].bgpieces; if (allmaps[i].useLayer2Collision) { colllayer = allmaps[i].fgpieces; }
+                    ArrayList collisionPieces = allmaps[i].bgpieces; if (allmaps[i].useLayer2Collision) { collisionPieces = allmaps[i].fgpieces; }
                     for (int j = 0; j < 128; j++) { for (int k = 0; k < 128; k++) { collisionSearchBuffer[k, j] = 0; } }
-                    for (int j = 0; j < colllayer.Count; j++)
+                    for (int j = 0; j < collisionPieces.Count; j++)
                     {
-                        PiecePlacement placement = (PiecePlacement)colllayer[j];
+                        PiecePlacement placement = (PiecePlacement)collisionPieces[j];
                         int sourceMap = placement.piecenum;
                         MapPiece mp = MapEditorControl.allmaps[sourceMap + 2];
                         for (int k = placement.y; k < placement.y + mp.height; k++)
                         {
                             for (int m = placement.x; m < placement.x + mp.width; m++)
                             {
-                                int currentTileKey = allmaps[i].tileset16;
-                                Tileset16 tileset16 = tileManager.getTileset16(currentTileKey);
+                                int tileset16Num = allmaps[i].tileset16;
+                                Tileset16 tileset16 = tileManager.getTileset16(tileset16Num);
                                 int adj = 0; if (allmaps[i].useLayer2Collision) { adj = 0xC0; }
                                 Tile16 tileType = tileset16.getTile(adj + mp.data[(k - placement.y) * mp.width + (m - placement.x)]);
                                 collisionSearchBuffer[m, k] = tileType.getCollisionType().getSomType();

@@ -522,9 +522,9 @@ namespace Ralrator
 				}
 				else
 				{
-					int bankListtrigbank = RomExpansionController.getInstance().requestSpace(GlobalOffsetsAndStuff.numFullMaps);
-					int bankListtrigbankPC = bankListtrigbank + (12 << 20) - 512;
-					romFile.Seek(bankListtrigbank, SeekOrigin.Begin);
+					int triggerCountList = RomExpansionController.getInstance().requestSpace(GlobalOffsetsAndStuff.numFullMaps);
+					int triggerCountListPC = triggerCountList + (12 << 20) - 512;
+					romFile.Seek(triggerCountList, SeekOrigin.Begin);
 					for (int i = 0; i < GlobalOffsetsAndStuff.numFullMaps - 1; i++)
 					{
 						byte num = (byte) (allmaps[i].triggers.Count);
@@ -872,9 +872,9 @@ namespace Ralrator
 					romFile.Write((byte) 0xE2); //SEP
 					romFile.Write((byte) 0x20);
 					romFile.Write((byte) 0xBF); //LDA trigger count list,X
-					romFile.Write((byte) bankListtrigbankPC);
-					romFile.Write((byte) (bankListtrigbankPC >> 8));
-					romFile.Write((byte) (bankListtrigbankPC >> 16));
+					romFile.Write((byte) triggerCountListPC);
+					romFile.Write((byte) (triggerCountListPC >> 8));
+					romFile.Write((byte) (triggerCountListPC >> 16));
 					romFile.Write((byte) 0x85); //STA $02
 					romFile.Write((byte) 0x02);
 					romFile.Write((byte) 0xFA); //PLX

@@ -278,16 +278,16 @@ namespace Ralrator
                 int pieceIndex = 0;
                 foreach (PiecePlacement p in m.fgpieces)
                 {
-                    int fmapnum = p.piecenum;
-                    MapPiece fp = MapEditorControl.allmaps[fmapnum + 2];
+                    int pieceNum = p.piecenum;
+                    MapPiece piece = MapEditorControl.allmaps[pieceNum + 2];
 
-                    if (mx >= p.x && my >= p.y && mx < p.x + fp.width && my < p.y + fp.height && p.visible)
+                    if (mx >= p.x && my >= p.y && mx < p.x + piece.width && my < p.y + piece.height && p.visible)
                     {
                         fgSelectedPieces.Add(pieceIndex);
 
                         int fx = mx - p.x;
                         int fy = my - p.y;
-                        byte fgTileIndex = fp.data[fy * fp.width + fx];
+                        byte fgTileIndex = piece.data[fy * piece.width + fx];
 
                         int tileset16num_fg = this.allmaps[mapnum].tileset16;
                         Tileset16 tileset16_fg = this.tileManager.getTileset16(tileset16num_fg);
@@ -332,15 +332,15 @@ namespace Ralrator
 
                 foreach (PiecePlacement p in collisionPieces)
                 {
-                    int fmapnum = p.piecenum;
-                    MapPiece fp = MapEditorControl.allmaps[fmapnum + 2];
+                    int pieceNum = p.piecenum;
+                    MapPiece piece = MapEditorControl.allmaps[pieceNum + 2];
 
-                    if (mx >= p.x && my >= p.y && mx < p.x + fp.width && my < p.y + fp.height && p.visible)
+                    if (mx >= p.x && my >= p.y && mx < p.x + piece.width && my < p.y + piece.height && p.visible)
                     {                        
                         int fx = mx - p.x;
                         int fy = my - p.y;
                         
-                        int bgTileIndex = fp.data[fy * fp.width + fx];
+                        int bgTileIndex = piece.data[fy * piece.width + fx];
 
                         if (m.useLayer2Collision == true)
                         {
@@ -376,10 +376,10 @@ namespace Ralrator
                     int pieceIndex = 0;
                     foreach (PiecePlacement p in m.bgpieces)
                     {
-                        int fmapnum = p.piecenum;
-                        MapPiece fp = MapEditorControl.allmaps[fmapnum + 2];
+                        int pieceNum = p.piecenum;
+                        MapPiece piece = MapEditorControl.allmaps[pieceNum + 2];
 
-                        if (mx >= p.x && my >= p.y && mx < p.x + fp.width && my < p.y + fp.height && p.visible)
+                        if (mx >= p.x && my >= p.y && mx < p.x + piece.width && my < p.y + piece.height && p.visible)
                         {
                             selectedPiece.Add(pieceIndex);
                         }
