@@ -992,7 +992,7 @@ namespace Ralrator
 			Util.SetFormField(this.pictureBox1, "Image", capture);
 		}
 
-		int getDoorForegroundCount(int mapnum)
+		int getDoorTileCount(int mapnum)
 		{
 			int tileset16 = allmaps[mapnum].tileset16;
 			int retval = 0;

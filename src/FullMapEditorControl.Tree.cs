@@ -804,7 +804,7 @@ namespace Ralrator {
 				objectsNode.Nodes.Add(objNode);
 			}
 			mapNode.Nodes.Add(objectsNode);
-            getDoorForegroundCount(mapnum);
+            getDoorTileCount(mapnum);
 
             TreeNode triggersNode = new TreeNode("Map triggers: ");
 			Button addTriggerButton = getAddButton();
