@@ -425,8 +425,6 @@ namespace Ralrator
                         StatusMessage(TRANSLATION.getMessage("statusMessage.error.notSom", new string[] { romname }));
                         return;
                     }
-                    filestream = new FileStream(romname, FileMode.Open, FileAccess.Read);
-                    filestream.Close();
                 }
                 else
                 {
